@@ -1,0 +1,6 @@
+/// <summary>
+/// Alert with no fields beyond the inherited user data.
+/// </summary>
+public class PlainAlert : UserEventArgs
+{
+}

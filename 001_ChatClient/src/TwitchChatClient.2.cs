@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Twitch.Common.Enums;
+using Twitch.Common.Models;
+
+public partial class TwitchChatClient : TwitchChatClientBase
+{
+    /// <summary>
+    /// This returns null when the key is absent instead of throwing.
+    /// </summary>
+    private string GetTagValue(Dictionary<string, string> b, string key)
+    {
+        string result;
+        b.TryGetValue(key, out result);
+        return result;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    protected override void HandleMessage(ViewerProfile b)
+    {
+        // The command is compared against a fixed set of values, and only the first match is
+        // handled. An unmatched command still goes on to the latency check below.
+        string command = b.ChannelName;
+        if (command == Module.s<string>(121457721))
+        {
+            this.ReportFault(b);
+        }
+        else if (command == Module.q<string>(927556025))
+        {
+            this.RaiseViewerStatus(b);
+        }
+        else if (command == Module.s<string>(-819233242))
+        {
+            this.RaiseRoomState(b);
+        }
+        else if (command == Module.o<string>(-190455932))
+        {
+            this.MergeHeaders(b);
+        }
+        else if (command == Module.r<string>(1956452676))
+        {
+            this.Shutdown();
+        }
+        else if (command == Module.o<string>(-228848889))
+        {
+            this.ReceiveAsync(b);
+        }
+        else if (command == Module.r<string>(501939428))
+        {
+            this.RegisterViewer(b);
+        }
+        else if (command == Module.p<string>(1383038375))
+        {
+            this.RaiseChatMessage(b);
+        }
+        else if (command == Module.r<string>(-554659284))
+        {
+            this.NotifyStateChanged(b);
+        }
+        else if (command == Module.r<string>(-125838562))
+        {
+            this.StartPollAsync(b);
+        }
+        else if (command == Module.r<string>(-753616552))
+        {
+            this.ProcessCommand(b);
+        }
+        else if (command == Module.r<string>(1378414003))
+        {
+            this.ConnectAsync(b);
+        }
+        else if (command == Module.o<string>(-497599588))
+        {
+            this.ParseHeaders(b);
+        }
+        else if (command == Module.q<string>(1058644255))
+        {
+            this.HandleEventMessage(b);
+        }
+        else if (command == Module.q<string>(1796320176))
+        {
+            this.Shutdown(b);
+        }
+        // Latency is logged only when LogLatency is on and UpdatedAt is set, but the interval
+        // itself is measured from CreatedAt.
+        if (b.UpdatedAt != default(DateTime) && LogLatency)
+        {
+            DateTime now = DateTime.Now;
+            // DateTime.Now is local time, so CreatedAt must be local time too. For example, a
+            // CreatedAt of 12:00:00.000 read at 12:00:00.250 gives 250 ms.
+            TimeSpan timeSpan = now - b.CreatedAt;
+            string arg = string.Format(Module.q<string>(-1468995260), timeSpan.TotalMilliseconds);
+            string text;
+            // A message whose metadata lacks this key is never logged, even when latency logging
+            // is on.
+            if (b.Metadata.TryGetValue(Module.q<string>(665379565), out text))
+            {
+                TwitchChatClientBase.Log.Verbose(string.Concat(new string[]
+                {
+                    Module.r<string>(-1052052454),
+                    UserName,
+                    Module.q<string>(6356582),
+                    text,
+                    arg,
+                    Module.p<string>(636447922)
+                }));
+            }
+        }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void RaiseChatMessage(ViewerProfile b)
+    {
+        // With no subscriber, the message is dropped before any tags are read.
+        if (this.chatMessageHandler == null)
+        {
+            return;
+        }
+        string displayName;
+        // If the tag is missing, MessageId stays null and the event is still raised.
+        b.Metadata.TryGetValue(Module.s<string>(554688425), out displayName);
+        MessageEventArgs2 e = new MessageEventArgs2(new ChatMessage3
+        {
+            IsInternal = b.IsFollower,
+            MessageId = displayName,
+            UserId = b.Language,
+            Username = b.LoginName,
+            Role = b.Role,
+            IsSubscriber = (b.IsStaff || b.IsFounder),
+            DisplayName = b.Nickname,
+            Color = b.Bio,
+            Channel = b.Region,
+            MessageText = b.AvatarUrl,
+            IsHighlighted = b.IsMuted,
+            IsMe = b.IsBanned,
+            IsCustomReward = b.IsVerified,
+            IsAnonymous = b.Language == BotUserName,
+            IsReply = b.IsActive,
+            ReplyTo = b.Note,
+            Bits = b.Points,
+            IsFirstMessage = b.IsHighlighted,
+            Emotes = b.Emotes,
+            CheerEmotes = b.CheerEmotes,
+            Badges = b.Badges,
+            MonthsSubscribed = b.Level,
+            IsTest = b.IsPinned
+        });
+        this.chatMessageHandler(this, e);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void RaiseRoomState(ViewerProfile b)
+    {
+        if (this.roomStateHandler == null)
+        {
+            return;
+        }
+        string displayName;
+        b.Metadata.TryGetValue(Module.q<string>(-836189923), out displayName);
+        RoomStateEventArgs e = new RoomStateEventArgs(new ChatMessage2
+        {
+            MessageId = displayName,
+            UserId = b.Language,
+            Username = b.LoginName,
+            DisplayName = b.Nickname,
+            Message = b.AvatarUrl,
+            Emotes = b.Emotes,
+            Badges = b.Badges
+        });
+        this.roomStateHandler(this, e);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void RaiseViewerStatus(ViewerProfile b)
+    {
+        if (this.noticeHandler == null)
+        {
+            return;
+        }
+        // GetTagValue returns null for a missing tag, and Convert.ToInt32(null) gives 0. A tag
+        // that is present but not numeric throws FormatException.
+        int msgId = Convert.ToInt32(this.GetTagValue(b.Metadata, Module.s<string>(1037405499)));
+        // The indexer throws KeyNotFoundException when this tag is missing, unlike the TryGetValue
+        // lookups used elsewhere.
+        string displayName = b.Metadata[Module.q<string>(1350620194)];
+        ViewerStatus e = new ViewerStatus
+        {
+            UserId = b.Language,
+            UserName = b.LoginName,
+            DisplayName = b.Nickname,
+            ViewerCount = msgId,
+            ProfileImage = displayName,
+            IsTest = b.IsPinned
+        };
+        this.noticeHandler(this, e);
+    }
+
+    private void RegisterViewer(ViewerProfile b)
+    {
+        // Tags is filled before the handler check, so a channel is recorded even when nobody
+        // listens for joins. This comparison ignores case.
+        if (string.Equals(b.LoginName, Domain, StringComparison.OrdinalIgnoreCase) && !this.IsIgnoredUser(b.Region))
+        {
+            Tags.Add(b.Region);
+        }
+        if (this.itemsAddedHandler == null)
+        {
+            return;
+        }
+        ViewerRole viewerRole = ViewerRole.Viewer;
+        // This check is case-sensitive, unlike the Tags check above. A login that differs from
+        // Domain only in case is recorded in Tags but queued with the Viewer role.
+        if (Domain == b.LoginName)
+        {
+            viewerRole = ViewerRole.Broadcaster;
+        }
+        ChannelViewer item = new ChannelViewer
+        {
+            User = new TwitchUser
+            {
+                Username = b.LoginName,
+                Role = viewerRole
+            },
+            Channel = b.Region
+        };
+        // The viewer is queued rather than the handler being called directly, so delivery happens
+        // wherever Enqueue drains.
+        this.Enqueue(item);
+    }
+
+    private DateTime StartedAt
+    {
+        get
+        {
+            return this.lastPingTime;
+        }
+        set
+        {
+            this.lastPingTime = value;
+        }
+    }
+}

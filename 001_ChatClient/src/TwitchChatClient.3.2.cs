@@ -1,0 +1,285 @@
+using Newtonsoft.Json;
+using Serilog;
+using Serilog.Core;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Twitch.Common.Enums;
+using Twitch.Common.Extensions;
+using Twitch.Common.Models;
+using Twitch.Common.Models.Api;
+
+public partial class TwitchChatClient : IrcClientBase
+{
+    /// <summary>
+    /// Rebuilds CheermotesByPrefix from the credential source; the map is cleared only after the
+    /// fetch completes, so a failed fetch leaves the previous entries in place.
+    /// </summary>
+    private async Task LoadCheermotesAsync()
+    {
+        var cheermotes = await Credentials.GetCheermotesAsync();
+        CheermotesByPrefix.Clear();
+        foreach (Cheermote cheermote in cheermotes)
+        {
+            // Add throws on a duplicate key, so two cheermotes with the same prefix abort the load
+            // partway, leaving the map holding only the entries added before the duplicate.
+            CheermotesByPrefix.Add(cheermote.Prefix, cheermote);
+        }
+
+        Log.Debug(string.Format(Module.ResolveKeyed<string>(-131194615), Nickname, CheermotesByPrefix.Count));
+    }
+
+    /// <summary>
+    /// Global badges are loaded first and channel badges are then merged into them, so this order
+    /// must stay: channel entries need an existing global entry to overlay.
+    /// </summary>
+    private async Task LoadBadgesAsync()
+    {
+        List<TwitchApiBadge> badges;
+        badges = await Credentials.GetGlobalBadgesAsync();
+        BadgesByName.Clear();
+        foreach (TwitchApiBadge item in badges)
+        {
+            // Keyed by badge Id; a duplicate global Id throws and stops the load.
+            BadgesByName.Add(item.Id, item);
+        }
+
+        badges = await Credentials.GetChannelBadgesAsync(ChannelUser.Id);
+        foreach (TwitchApiBadge badge in badges)
+        {
+            // Channel badges whose Id has no global counterpart are skipped, never added as new
+            // entries.
+            if (!BadgesByName.TryGetValue(badge.Id, out TwitchApiBadge badgeVersions))
+            {
+                continue;
+            }
+
+            // Merge by version Id: a channel version replaces the global version with the same Id
+            // in place, otherwise it is appended. For example, global versions {1, 2} merged with
+            // channel versions {2, 3} give {1, channel 2, 3}.
+            foreach (TwitchApiBadgeVersion version in badge.Versions)
+            {
+                // The lambda captures the loop variable; in C# 5 and later each foreach iteration
+                // gets its own copy, so the match uses the current version.
+                int num = badgeVersions.Versions.FindIndex((TwitchApiBadgeVersion v) => v.Id == version.Id);
+                if (num != -1)
+                {
+                    // This mutates the list inside the stored global badge object, so the channel
+                    // overlay becomes part of BadgesByName itself.
+                    badgeVersions.Versions[num] = version;
+                }
+                else
+                {
+                    badgeVersions.Versions.Add(version);
+                }
+            }
+        }
+
+        // Count reflects badge sets, not versions, since channel merging never adds keys.
+        Log.Debug(string.Format(Module.ResolveOffset<string>(-1105128734), Nickname, BadgesByName.Count));
+    }
+
+    /// <summary>
+    /// Bundles this client and the emote service into a closure and runs its RunAsync on the thread
+    /// pool; the returned task is the only way to observe completion or failure.
+    /// </summary>
+    private Task LoadWithContext(IEmoteService b)
+    {
+        LoadClosure closure = new LoadClosure();
+        closure.Owner = this;
+        closure.User = b;
+        return RunTask(closure.RunAsync);
+    }
+
+    internal static string GetUserName(TwitchUser b)
+    {
+        return b.Name;
+    }
+
+    internal static Delegate CombineDelegates2(Delegate b, Delegate a)
+    {
+        return Delegate.Combine(b, a);
+    }
+
+    internal static Delegate RemoveDelegate2(Delegate b, Delegate a)
+    {
+        return Delegate.Remove(b, a);
+    }
+
+    internal static CancellationTokenSource CreateCancellationSource()
+    {
+        return new CancellationTokenSource();
+    }
+
+    internal static void SubscribeChannel(ClientOptions b, string channel)
+    {
+        b.Subscribe(channel);
+    }
+
+    internal static bool StartsWithText(string b, string value)
+    {
+        return b.StartsWith(value);
+    }
+
+    internal static string SubstringFrom(string b, int startIndex)
+    {
+        return b.Substring(startIndex);
+    }
+
+    internal static string ConcatStrings(string[] value)
+    {
+        return string.Concat(value);
+    }
+
+    internal static string GetUserId(TwitchUser b)
+    {
+        return b.Id;
+    }
+
+    internal static string GetDisplayName(TwitchUser b)
+    {
+        return b.Display;
+    }
+
+    internal static ReadOnlySpan<char> AsCharSpan(string b)
+    {
+        return b.AsSpan();
+    }
+
+    internal static int GetLength(string b)
+    {
+        return b.Length;
+    }
+
+    internal static TwitchEmote CreateEmote(string id, string code, int x, int y)
+    {
+        return new TwitchEmote(id, code, x, y);
+    }
+
+    internal static ThirdPartyEmote CreateThirdPartyEmote(string provider, string id, string name, int width, int height)
+    {
+        return new ThirdPartyEmote(provider, id, name, width, height);
+    }
+
+    internal static int GetTextLength(string b)
+    {
+        return b.Length;
+    }
+
+    internal static char GetCharAt(string b, int index)
+    {
+        return b[index];
+    }
+
+    internal static bool IsEqualText(string b, string value)
+    {
+        return b == value;
+    }
+
+    internal static DateTime GetCurrentTime()
+    {
+        return SystemClock.GetNow();
+    }
+
+    internal static string FormatText(string format, object arg0)
+    {
+        return string.Format(format, arg0);
+    }
+
+    internal static void LogVerbose(ILogger b, string messageTemplate)
+    {
+        b.Verbose(messageTemplate);
+    }
+
+    /// <summary>
+    /// Convert.ToInt32 returns 0 for null and throws FormatException or OverflowException for
+    /// non-numeric or out-of-range text.
+    /// </summary>
+    internal static int ParseInt(string value)
+    {
+        return Convert.ToInt32(value);
+    }
+
+    internal static bool EqualsWithComparison(string a, string b, StringComparison comparisonType)
+    {
+        return string.Equals(a, b, comparisonType);
+    }
+
+    internal static bool EqualsText(string a, string b)
+    {
+        return string.Equals(a, b);
+    }
+
+    internal static TwitchUser CreateUser()
+    {
+        return new TwitchUser();
+    }
+
+    internal static void SetUserName(TwitchUser b, string value)
+    {
+        b.Name = value;
+    }
+
+    internal static void SetUserRole(TwitchUser b, ViewerRole value)
+    {
+        b.Role = value;
+    }
+
+    internal static void CancelSource2(CancellationTokenSource b)
+    {
+        b.Cancel();
+    }
+
+    internal static Task RunTask(Func<Task> b)
+    {
+        return Task.Run(b);
+    }
+
+    internal static SubscriptionTier ToSubscriptionTier(string b)
+    {
+        return b.ToSubTier();
+    }
+
+    internal static double Power(double x, double y)
+    {
+        return Math.Pow(x, y);
+    }
+
+    internal static string ReplaceText(string b, string oldValue, string newValue)
+    {
+        return b.Replace(oldValue, newValue);
+    }
+
+    internal static void PrintLine(string value)
+    {
+        Console.WriteLine(value);
+    }
+
+    internal static void LogError(string messageTemplate)
+    {
+        Log.Error(messageTemplate);
+    }
+
+    internal static string JoinThreeStrings(string str0, string str1, string str2)
+    {
+        return str0 + str1 + str2;
+    }
+
+    internal static void LogDebug(ILogger b, string messageTemplate)
+    {
+        b.Debug(messageTemplate);
+    }
+
+    internal static bool IsNotEqualText(string a, string b)
+    {
+        return a != b;
+    }
+
+    private sealed partial class ChannelNameHolder
+    {
+        public string ChannelName;
+    }
+}

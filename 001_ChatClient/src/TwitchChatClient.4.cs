@@ -1,0 +1,236 @@
+#nullable enable
+using System;
+using System.Runtime.CompilerServices;
+
+public partial class TwitchChatClient : TwitchChatClientBase
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void DispatchMessage(ViewerProfile b)
+    {
+        string messageId;
+        b.Metadata.TryGetValue(Module.p<string>(-1897870144), out messageId);
+
+        // The amount, currency, emote and exponent tags are required; a missing one throws from
+        // the indexer, unlike the optional message id above.
+        var amount = ParseInt(b.Metadata[Module.s<string>(1066347537)]);
+        var currency = b.Metadata[Module.r<string>(-542586229)];
+        var emote = b.Metadata[Module.q<string>(2006061344)];
+        var exponent = ParseInt(b.Metadata[Module.q<string>(-944642340)]);
+        // The base amount is in minor units scaled by the exponent, e.g. amount 500 with exponent
+        // 2 gives 5.0.
+        var value = amount / Power(10d, exponent);
+
+        // All tags are parsed before the subscriber check, so malformed tags still throw when
+        // nobody listens.
+        if (MessageReceived == null)
+            return;
+
+        var message = new ChatMessage
+        {
+            MessageId = messageId,
+            UserId = b.Language,
+            UserName = b.Login,
+            DisplayName = b.Nickname,
+            Role = b.Role,
+            IsSubscriber = b.IsStaff || b.IsVip || b.IsModerator,
+            Color = b.Bio,
+            Emote = emote,
+            BaseAmount = amount,
+            CurrencyCode = currency,
+            CurrencyExponent = exponent,
+            Amount = value,
+            Emotes = b.Emotes,
+            Badges = b.Badges,
+            Message = b.AvatarUrl ?? string.Empty,
+            MonthsSubscribed = b.Level
+        };
+
+        MessageReceived.Invoke(this, message);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void ProcessCommand(ViewerProfile b)
+    {
+        // Events without a command tag are ignored; the same key is read again below.
+        if (!b.Metadata.ContainsKey(Module.s<string>(-1017178722)))
+            return;
+
+        var command = b.Metadata[Module.s<string>(-1017178722)];
+
+        if (AreEqual(command, Module.p<string>(-1415432509)))
+            RaiseRejected(b);
+        else if (AreEqual(command, Module.q<string>(-1596501657)))
+            RaiseRequested(b);
+        else if (AreEqual(command, Module.s<string>(100913389)))
+            RegisterEntry(b);
+        else if (AreEqual(command, Module.r<string>(458960187)))
+            RaiseResponded(b);
+        else if (AreEqual(command, Module.q<string>(-727737506)))
+            DispatchMessage(b);
+        else if (AreEqual(command, Module.q<string>(1987007364)))
+            LinkEntry(b);
+        else if (AreEqual(command, Module.r<string>(1664776850)))
+            RaiseCompleted(b);
+        else if (!AreEqual(command, Module.s<string>(1652236204))
+                 && !AreEqual(command, Module.o<string>(-2133365075))
+                 && !AreEqual(command, Module.o<string>(1624100823)))
+            PrintLine(command);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void ReportFault(ViewerProfile b)
+    {
+        string notice;
+        // Notices without a command tag are dropped without logging.
+        if (!b.Metadata.TryGetValue(Module.s<string>(-1017178722), out notice))
+            return;
+
+        // Only the first matching prefix logs, so order matters if one prefix starts another;
+        // unmatched notices are not logged.
+        if (HasPrefix(notice, Module.o<string>(971420554)))
+            LogError(JoinStrings(new string[] { Module.o<string>(-1495816470), UserName, Module.q<string>(1459072611), notice, Module.r<string>(657917455), b.AvatarUrl }));
+        else if (HasPrefix(notice, Module.o<string>(856241683)))
+            LogError(JoinStrings(new string[] { Module.q<string>(717814857), UserName, Module.p<string>(-1735399846), notice, Module.s<string>(1780150982), b.AvatarUrl }));
+        else if (HasPrefix(notice, Module.p<string>(825996603)))
+            LogError(JoinStrings(new string[] { Module.s<string>(-538660501), UserName, Module.q<string>(-1147219842), notice, Module.s<string>(1780150982), b.AvatarUrl }));
+        else if (HasPrefix(notice, Module.q<string>(987154983)))
+            LogError(JoinStrings(new string[] { Module.q<string>(717814857), UserName, Module.o<string>(-218761113), notice, Module.o<string>(625883941), b.AvatarUrl }));
+        else if (HasPrefix(notice, Module.p<string>(-1147964185)))
+            LogError(JoinStrings(new string[] { Module.o<string>(-1495816470), UserName, Module.q<string>(-1147219842), notice, Module.q<string>(2065660302), b.AvatarUrl }));
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void ParseHeaders(ViewerProfile b)
+    {
+        string restricted, enabled, count, limit;
+
+        // Each setting is updated only when its tag is present, so absent tags keep the previous
+        // state.
+        if (b.Metadata.TryGetValue(Module.o<string>(-141975199), out restricted))
+            IsRestricted = EqualsText(restricted, Module.q<string>(-1236618279));
+
+        if (b.Metadata.TryGetValue(Module.r<string>(589345007), out enabled))
+            IsEnabled = EqualsText(enabled, Module.p<string>(1301803226));
+
+        int itemCount;
+        // A count or limit that fails to parse is skipped rather than reset.
+        if (b.Metadata.TryGetValue(Module.o<string>(-449118855), out count) && int.TryParse(count, out itemCount))
+            ItemCount = itemCount;
+
+        int limitValue;
+        if (b.Metadata.TryGetValue(Module.o<string>(-833048425), out limit) && int.TryParse(limit, out limitValue))
+            Limit = limitValue;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void Shutdown(ViewerProfile b)
+    {
+        IsListening = true;
+        LogDebug(TwitchChatClientBase.Log, ConcatThree(Module.p<string>(983493642), UserName, Module.q<string>(-1911113409)));
+        SetConnected();
+    }
+
+    private DateTime LastActivity
+    {
+        get
+        {
+            return lastActivity;
+        }
+
+        set
+        {
+            lastActivity = value;
+        }
+    }
+
+    private void ThrottleRequest(SentMessage message)
+    {
+        var syncer = new BadgeSyncer();
+        syncer.Owner = this;
+
+        // Cancelling the previous source before replacing it stops a pending earlier send from
+        // running against a stale token.
+        CancelToken(cancelSource);
+        cancelSource = CreateTokenSource();
+
+        // Sends are spaced 50 ms apart; if the last send was 20 ms ago, the wait drops to 30 ms.
+        syncer.Delay = 50;
+
+        var now = DateTime.UtcNow;
+        var diff = now.Subtract(LastActivity);
+
+        // A gap of 50 ms or more, or a clock moving backwards, leaves the full 50 ms delay.
+        if (diff.TotalMilliseconds < syncer.Delay)
+            syncer.Delay -= (int)diff.TotalMilliseconds;
+
+        // The message is queued before the task starts so the syncer finds it.
+        outgoingQueue.Add(message);
+
+        RunTask(syncer.SyncAsync);
+
+        // The timestamp records when this send was scheduled, not when it actually goes out.
+        LastActivity = now;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void MergeHeaders(ViewerProfile b)
+    {
+        // Only state for the current user is merged; events about other users are ignored.
+        if (IsNotEqual(b.Language, GetUserId(CurrentUser)))
+            return;
+
+        // This key is removed from the event's own metadata before copying, so later readers of b
+        // no longer see it.
+        b.Metadata.Remove(Module.o<string>(-1063406167));
+
+        // Later values overwrite earlier ones for the same key; keys already stored but absent
+        // here are kept.
+        foreach (var keyValue in b.Metadata)
+            emoteSets[keyValue.Key] = keyValue.Value;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void NotifyStateChanged(ViewerProfile b)
+    {
+        // With no user tag the clear applies to the whole room.
+        if (!b.Metadata.ContainsKey(Module.s<string>(1425348686)))
+        {
+            if (Closed2 == null)
+                return;
+
+            Closed2.Invoke(this, EventArgs.Empty);
+            return;
+        }
+
+        var userId = b.Metadata[Module.s<string>(1425348686)];
+
+        // The presence of this key selects a timed clear; its duration is read from a different
+        // key, which must then be present.
+        if (b.Metadata.ContainsKey(Module.p<string>(506029266)))
+        {
+            if (ErrorRaised == null)
+                return;
+
+            var duration = ParseInt(b.Metadata[Module.s<string>(129855427)]);
+            var userName = b.AvatarUrl;
+            var info = new DelayInfo
+            {
+                UserId = userId,
+                UserName = userName,
+                Duration = duration
+            };
+            ErrorRaised.Invoke(this, info);
+            return;
+        }
+
+        if (StatusChanged2 == null)
+            return;
+
+        var alert = new PlainAlert
+        {
+            UserId = userId,
+            UserName = b.AvatarUrl
+        };
+        StatusChanged2.Invoke(this, alert);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// No fields beyond the base; only its type tells it apart.
+/// </summary>
+public class UnknownPayload : AnonymousMessage
+{
+}

@@ -1,0 +1,32 @@
+using Newtonsoft.Json;
+using System;
+
+/// <summary>
+/// Response model for a moderator comment.
+/// </summary>
+public class ModeratorComment
+{
+    [JsonProperty("broadcaster_id")]
+    public string BroadcasterId { get; set; }
+
+    [JsonProperty("moderator_id")]
+    public string ModeratorId { get; set; }
+
+    [JsonProperty("id")]
+    public string Id { get; set; }
+
+    [JsonProperty("text")]
+    public string Text { get; set; }
+
+    /// <summary>
+    /// All timestamps are nullable, so a missing value stays null instead of DateTime.MinValue.
+    /// </summary>
+    [JsonProperty("created_at")]
+    public DateTime? CreatedAt { get; set; }
+
+    [JsonProperty("updated_at")]
+    public DateTime? UpdatedAt { get; set; }
+
+    [JsonProperty("expires_at")]
+    public DateTime? ExpiresAt { get; set; }
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Twitch.Common.Models.Api;
+
+public partial class TwitchApiClient
+{
+    public async Task<List<TwitchApiEmote>> GetEmotes(List<string> emoteIds)
+    {
+        // Caps each request at 25 ids, so 60 ids make three requests of 25, 25 and 10.
+        const int emotesPerRequest = 25;
+
+        var emoteList = new List<TwitchApiEmote>();
+
+        // Twitch has a maximum number of emotes per request
+        // Iterate emotes in batches (chunks) of 25
+        foreach (var emoteChunk in ChunkHelper.Chunks(emoteIds, emotesPerRequest))
+        {
+            // Skips empty chunks so no request is sent with a blank id list.
+            if (!emoteChunk.Any()) continue;
+
+            // Ids are joined with bare "&" and no "emote_set_id=" before each, so only the first
+            // id in a chunk follows the parameter name.
+            var payloadEmoteString = string.Join("&", emoteChunk);
+            var payloadEmote = payloadEmoteString.TrimStart('&');
+            // The base ends in "/" and the path starts with "/", so the URL holds "helix//chat".
+            var requestEmotes = $"{"https://api.twitch.tv/helix/" + "/chat/emotes?emote_set_id="}{payloadEmote}";
+
+            var apiEmoteSegment = await GetAsync<DataResponse<TwitchApiEmote>>(requestEmotes).ConfigureAwait(false);
+
+            // A batch with no matches adds nothing; later batches still run.
+            if (apiEmoteSegment.Data.Count <= 0) continue;
+
+            emoteList.AddRange(apiEmoteSegment.Data);
+        }
+
+        return emoteList;
+    }
+
+    public async Task<EventSubResponse> Block()
+    {
+        var request = "https://api.twitch.tv/helix/users/blocks";
+
+        return await GetAsync<EventSubResponse>(request).ConfigureAwait(false);
+    }
+
+    public async Task<int> GetTotalCount(string endpoint)
+    {
+        var request = "https://api.twitch.tv/helix/" + endpoint + "";
+
+        var response = await GetAsync<PagedResponse<List<ApiItem>>>(request).ConfigureAwait(false);
+
+        // A response without a total yields 0.
+        return response.Total.GetValueOrDefault();
+    }
+
+    public async Task<ApiResult> GetDropsEntitlement(string id)
+    {
+        var parameter = $"id={id}";
+        var request = $"https://api.twitch.tv/helix/{"entitlements/drops?"}{parameter}";
+
+        var entitlement = await GetAsync<ApiResult>(request).ConfigureAwait(false);
+
+        return entitlement;
+    }
+
+    public async Task<List<ApiItem2>> GetFollowers(string authToken, string broadcasterId, string clientId)
+    {
+        var request = "https://api.twitch.tv/helix/" + "users/follows?";
+
+        var result = await GetAsyncChange(authToken, broadcasterId, clientId, request).ConfigureAwait(false);
+
+        return result;
+    }
+}

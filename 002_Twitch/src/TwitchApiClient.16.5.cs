@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Twitch.Common;
+using Twitch.Common.Http;
+using Twitch.Common.Models.Api;
+
+public partial class TwitchApiClient
+{
+    /// <summary>
+    /// Results from all chunks are merged in chunk order.
+    /// </summary>
+    public async Task<List<TwitchApiEmote>> GetEmotesAsync(List<string> channelIds)
+    {
+        var emoteChunks = Batching.Chunk(channelIds, 25);
+        var emotes = new List<TwitchApiEmote>();
+        var baseUrl = UrlResolver.BaseLink;
+
+        foreach (var chunk in emoteChunks)
+        {
+            // An empty chunk is skipped, so no request goes out without an id.
+            if (!chunk.Any())
+            {
+                continue;
+            }
+
+            // Each id after the first gets its own id= key, so ids a, b, c become "a&id=b&id=c"
+            // after the fixed "?id=".
+            var parameters = string.Join("&id=", chunk).TrimStart('&');
+            var url = baseUrl + "/chat/emotes?id=" + parameters;
+
+            var response = await GetResourceAsync<ApiResponse<TwitchApiEmote>>(url).ConfigureAwait(false);
+
+            if (response.Data.Count > 0)
+            {
+                emotes.AddRange(response.Data);
+            }
+        }
+
+        return emotes;
+    }
+
+    public async Task<EventSubResponse> GetEventSubsAsync()
+    {
+        var url = UrlResolver.BaseLink + "/eventsub/subscriptions";
+
+        var result = await GetResourceAsync<EventSubResponse>(url).ConfigureAwait(false);
+
+        return result;
+    }
+
+    public async Task<int> GetEntryCountAsync(string queryPath)
+    {
+        var url = "" + queryPath + "";
+
+        var result = await GetResourceAsync<ApiListResponse<List<ApiItem>>>(url).ConfigureAwait(false);
+
+        // A missing total counts as zero.
+        return result.Total.GetValueOrDefault();
+    }
+
+    public async Task<List<QueryRecord>> QueryRecordsAsync(string firstKey, string secondKey, string thirdKey)
+    {
+        var result = await QueryAsync(firstKey, secondKey, thirdKey, "").ConfigureAwait(false);
+
+        return result;
+    }
+}

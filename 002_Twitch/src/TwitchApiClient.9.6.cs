@@ -1,0 +1,133 @@
+#region
+
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Twitch.Common.Exceptions;
+using Twitch.Common.Models.Api;
+
+#endregion
+
+public partial class TwitchApiClient
+{
+    /// <summary>
+    ///     Updates a channel points reward with the settings of the given reward.
+    /// </summary>
+    /// <param name="channel">The reward holding the settings to send.</param>
+    /// <param name="pathSuffix">The part of the request path that follows the rewards endpoint.</param>
+    /// <returns>
+    ///     A task containing the updated reward, or null when the reward is missing or the response holds no single reward.
+    /// </returns>
+    public async Task<ApiResponse3?> UpdateCustomReward(ApiResponse3? channel, string pathSuffix)
+    {
+        // A null reward returns null without making a request.
+        if (channel == null) return null;
+
+        // The suffix is appended as given, so it must carry its own separator or query string.
+        string requestUrl = "https://api.twitch.tv/helix/channel_points/custom_rewards" + pathSuffix;
+
+        var body = new JObject();
+        body["title"] = channel.Title;
+        body["prompt"] = channel.Prompt;
+        body["cost"] = channel.Cost;
+        body["background_color"] = channel.BackgroundColor;
+        body["is_enabled"] = channel.Enabled;
+        body["is_user_input_required"] = channel.IsUserInputRequired;
+        body["should_redemptions_skip_request_queue"] = channel.ShouldSkipRequestQueue;
+
+        // Limit, cooldown and pause fields are only written when enabled, so a disabled or null
+        // setting leaves them out of the body instead of sending false.
+        if (channel.MaxPerStreamSetting != null && channel.MaxPerStreamSetting.IsEnabled)
+        {
+            body["is_max_per_stream_enabled"] = true;
+            body["max_per_stream"] = channel.MaxPerStreamSetting.MaxPerStream;
+        }
+
+        if (channel.MaxPerUserPerStreamSetting != null && channel.MaxPerUserPerStreamSetting.IsEnabled)
+        {
+            body["is_max_per_user_per_stream_enabled"] = true;
+            body["max_per_user_per_stream"] = channel.MaxPerUserPerStreamSetting.MaxPerUserPerStream;
+        }
+
+        if (channel.GlobalCooldownSetting != null && channel.GlobalCooldownSetting.IsEnabled)
+        {
+            body["is_global_cooldown_enabled"] = true;
+            body["global_cooldown_seconds"] = channel.GlobalCooldownSetting.GlobalCooldownSeconds;
+        }
+
+        // A reward that is not paused sends no is_paused field at all; only true is ever written.
+        if (channel.IsPaused) body["is_paused"] = true;
+
+        var response = await MakeRequestAsync<ApiResponse2<List<ApiResponse3>>>(requestUrl, body).ConfigureAwait(false);
+        // Anything other than exactly one reward, including an empty list or several, is reported
+        // as null rather than picking one.
+        return response.Data.Count == 1 ? response.Data[0] : null;
+    }
+
+    /// <summary>
+    ///     Create a marker for the owner of the channel when broadcasting that they are streaming.
+    /// </summary>
+    /// <param name="channelName">The name of the channel to create a stream marker.</param>
+    /// <param name="secondPart">An optional description for the stream marker.</param>
+    /// <returns>
+    ///     A task containing a boolean value, returning true should the call succeed.
+    /// </returns>
+    public async Task<bool> CreateStreamMarker(string channelName, string? secondPart = null)
+    {
+        string requestUrl = $"https://api.twitch.tv/helix/streams/markers";
+
+        var body = new JObject();
+        body["user_id"] = channelName;
+
+        // Both null and empty descriptions are left out of the body, so the marker is created
+        // without one.
+        if (!string.IsNullOrEmpty(secondPart)) body.Add("description", secondPart);
+
+        return await MakeRequestAsync<bool>(requestUrl, Headers, RequestMethod.POST, body).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    ///     Gets the latest stream marker for a channel.
+    /// </summary>
+    /// <param name="login">The channel name to retrieve the latest stream marker from.</param>
+    /// <param name="videoId">An optional video to retrieve the marker from.</param>
+    /// <returns>
+    ///     A task containing the most recent stream marker, or null when none is found or the request fails.
+    /// </returns>
+    public async Task<StreamMarker?> GetLatestStreamVideo(string? login = null, string? videoId = null)
+    {
+        try
+        {
+            var requestUrl = $"https://api.twitch.tv/helix/streams/markers";
+
+            var body = new JObject();
+            // A null login is sent as an empty user_id rather than leaving the field out.
+            body.Add("user_id", login ?? "");
+
+            if (!string.IsNullOrEmpty(videoId))
+                body["video_id"] = videoId;
+
+            // A TwitchApiError from this call is caught below and turned into null, so callers
+            // cannot tell a failed request from an empty list.
+            var list = await MakeRequestAsync<ApiResponse<StreamMarker>>(requestUrl, body).ConfigureAwait(false);
+            // Only the first marker in the response is returned; an empty list gives null.
+            return list.Data.Count > 0 ? list.Data[0] : null;
+        }
+        catch (TwitchApiError)
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    ///     Checks a user against the service.
+    /// </summary>
+    /// <param name="login">The login name of the user to check.</param>
+    /// <returns>
+    ///     A task containing the result of the check.
+    /// </returns>
+    public async Task<bool> CheckExists(string login)
+    {
+        return await MakeUserRequestAsync<bool>(login, "users", null, "GET").ConfigureAwait(false);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Defines no members yet.
+/// </summary>
+public class ListenerOptions
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of all payload shapes; callers downcast according to the header's message type.
+/// </summary>
+public class MessagePayload
+{
+}

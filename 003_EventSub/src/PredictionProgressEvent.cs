@@ -1,0 +1,21 @@
+using System;
+using Newtonsoft.Json;
+
+[Serializable]
+public class PredictionProgressEvent : PredictionBase
+{
+	[JsonProperty("locks_at")]
+	public DateTime LocksAt { get; set; }
+
+	public PredictionProgressEvent() : base()
+	{
+	}
+
+	/// <summary>
+	/// Base copies the shared prediction fields; only LocksAt is added here.
+	/// </summary>
+	public PredictionProgressEvent(PredictionProgressPayload Event) : base(Event)
+	{
+		LocksAt = Event.LocksAt;
+	}
+}

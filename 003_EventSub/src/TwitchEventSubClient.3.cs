@@ -1,0 +1,261 @@
+using System;
+using Newtonsoft.Json;
+
+public partial class TwitchEventSubClient
+{
+    /// <summary>
+    /// Handles one dequeued socket message: applies session-level messages (welcome, reconnect,
+    /// options) to client state, or maps a notification to its typed event, then logs total
+    /// handling time.
+    /// </summary>
+    private void ProcessMessage(ChannelMessage messageToProcess)
+    {
+        var messageProcessingTime = StartStopwatch();
+        var messageReceivedAtTime = GetCurrentTime();
+        // Time the message waited between being stamped on receipt and being picked up here; e.g.
+        // stamped at 10:00:00.200 and read at 10:00:00.450 logs 250ms.
+        var messageQueuedLength = messageReceivedAtTime - messageToProcess.timestamp;
+        // The wrapper exposes the payload as a typed object so the branches below can select on
+        // its runtime type.
+        var baseMessage = new EventSubMessage(messageToProcess.payload);
+
+        LogVerbose(Logger, FormatTwo("Message Queued: {0}ms Message JSON: {1}", messageQueuedLength.TotalMilliseconds, ToJsonString(messageToProcess.payload, Formatting.None, Array.Empty<JsonConverter>())));
+
+        // Any payload type not matched below is skipped silently, and only the timing log still
+        // runs.
+        object payload = baseMessage.Payload;
+
+        if (payload is WelcomePayload welcome)
+        {
+            // The stored session is replaced on every welcome message, so later reads see the
+            // newest session.
+            session = welcome.Session;
+            RaiseDisconnected();
+            // Five seconds of slack over the server's keepalive window; e.g. a 10-second window
+            // gives a 15-second timeout, so a keepalive arriving slightly late does not count as a
+            // lost connection.
+            keepaliveTimeout = TimeSpan.FromSeconds(welcome.Session.KeepaliveTimeoutSeconds + 5);
+            // Runs after keepaliveTimeout is set, so the scheduled reconnect uses the new timeout.
+            ScheduleReconnect();
+        }
+        else if (payload is ReconnectPayload)
+        {
+            Disconnect();
+        }
+        else if (payload is ClientOptions)
+        {
+            ScheduleReconnect();
+        }
+        else if (payload is NotificationPayload notification)
+        {
+            Type eventType;
+            // The subscription type string picks the class the event body is deserialized into; a
+            // type with no cache entry is only logged at debug level and raises no event.
+            if (typeCache.TryGetValue(notification.Subscription.Type, out eventType))
+            {
+                var eventData = ToObject(notification.Event, eventType);
+
+                // Each case matches a single runtime type, and an object whose type matches no
+                // case raises nothing.
+                switch (eventData)
+                {
+                    case Selection selection:
+                        ItemSelected?.Invoke(this, new ItemSelectedArgs(selection));
+                        break;
+
+                    case UserProfile userProfile:
+                        OrderCancelled?.Invoke(this, new OrderCancelledArgs(userProfile));
+                        break;
+
+                    case ErrorReport errorReport:
+                        ListRefreshed?.Invoke(this, new ListRefreshedArgs(errorReport));
+                        break;
+
+                    case ChannelBanEvent channelBanEvent:
+                        PlaylistUpdated?.Invoke(this, new PlaylistUpdatedArgs(channelBanEvent));
+                        break;
+
+                    case ModeratorEventInfo moderatorEventInfo:
+                        ModeratorAction?.Invoke(this, new ModeratorActionArgs(moderatorEventInfo));
+                        break;
+
+                    case ImageTile imageTile:
+                        ChatSent?.Invoke(this, new ChatSentArgs(imageTile));
+                        break;
+
+                    case TextBlock textBlock:
+                        TaskStarted?.Invoke(this, new TaskStartedArgs(textBlock));
+                        break;
+
+                    case FileEntry fileEntry:
+                        FileReceived?.Invoke(this, new FileReceivedArgs(fileEntry));
+                        break;
+
+                    case ErrorDetails errorDetails:
+                        ErrorOccurred?.Invoke(this, new ErrorOccurredArgs(errorDetails));
+                        break;
+
+                    case AccountInfo accountInfo:
+                        VendorUpdated?.Invoke(this, new VendorUpdatedArgs(accountInfo));
+                        break;
+
+                    case OrderItem orderItem:
+                        NotebookSaved?.Invoke(this, new NotebookSavedArgs(orderItem));
+                        break;
+
+                    case PaymentRecord paymentRecord:
+                        ReportGenerated?.Invoke(this, new ReportGeneratedArgs(paymentRecord));
+                        break;
+
+                    case ProfileChange profileChange:
+                        ProfileUpdated?.Invoke(this, new ProfileUpdatedArgs(profileChange));
+                        break;
+
+                    case InvoiceLine invoiceLine:
+                        UserLoggedIn?.Invoke(this, new UserLoggedInArgs(invoiceLine));
+                        break;
+
+                    case LoginAttempt loginAttempt:
+                        // One deserialized type feeds three events, selected by its Status value;
+                        // a status matching none of the three raises nothing.
+                        var status = loginAttempt.Status;
+                        if (AreEqual(status, Module.r<string>(202339426)))
+                        {
+                            TicketClosed?.Invoke(this, new TicketClosedArgs(loginAttempt));
+                        }
+                        else if (AreEqual(status, Module.u<string>(-198336038)))
+                        {
+                            LoginAttempted?.Invoke(this, new LoginAttemptArgs(loginAttempt));
+                        }
+                        else if (AreEqual(status, Module.u<string>(-1310116883)))
+                        {
+                            DataSynced?.Invoke(this, new DataSyncedArgs(loginAttempt));
+                        }
+                        break;
+
+                    case SessionToken sessionToken:
+                        CartUpdated?.Invoke(this, new CartUpdatedArgs(sessionToken));
+                        break;
+
+                    case TagGroup tagGroup:
+                        CommentAdded?.Invoke(this, new CommentAddedArgs(tagGroup));
+                        break;
+
+                    case NotificationMessage notificationMessage:
+                        StockChanged?.Invoke(this, new StockChangedArgs(notificationMessage));
+                        break;
+
+                    case ProductReview productReview:
+                        ProductAdded?.Invoke(this, new ProductAddedArgs(productReview));
+                        break;
+
+                    case ReportFilter reportFilter:
+                        ShipmentDispatched?.Invoke(this, new ShipmentDispatchedArgs(reportFilter));
+                        break;
+
+                    case ScheduleEntry scheduleEntry:
+                        ScheduleChanged?.Invoke(this, new ScheduleChangedArgs(scheduleEntry));
+                        break;
+
+                    case UploadJob uploadJob:
+                        ImageUploaded?.Invoke(this, new ImageUploadedArgs(uploadJob));
+                        break;
+
+                    case WorkflowStep workflowStep:
+                        InviteSent?.Invoke(this, new InviteSentArgs(workflowStep));
+                        break;
+
+                    case ShipmentStatus shipmentStatus:
+                        OrderPlaced?.Invoke(this, new OrderPlacedArgs(shipmentStatus));
+                        break;
+
+                    case Invoice invoice:
+                        BookingConfirmed?.Invoke(this, new BookingConfirmedArgs(invoice));
+                        // BookingConfirmed always fires first; TargetReached fires as well only
+                        // when CurrentAmount is at least TargetAmount, so equal amounts count as
+                        // reached.
+                        if (invoice.CurrentAmount >= invoice.TargetAmount)
+                        {
+                            TargetReached?.Invoke(this, new TargetReachedArgs(invoice));
+                        }
+                        break;
+
+                    case Customer customer:
+                        // Customer events raise the same TargetReached event as a completed
+                        // Invoice, so handlers of that event can receive either source.
+                        TargetReached?.Invoke(this, new TargetReachedArgs(customer));
+                        break;
+
+                    case Subscription subscription:
+                        SubscriptionRenewed?.Invoke(this, new SubscriptionRenewedArgs(subscription));
+                        break;
+
+                    case Wallet wallet:
+                        RefundIssued?.Invoke(this, new RefundIssuedArgs(wallet));
+                        break;
+
+                    case Vendor vendor:
+                        PaymentFailed?.Invoke(this, new PaymentFailedArgs(vendor));
+                        break;
+
+                    case Reminder reminder:
+                        ProgressChanged?.Invoke(this, new ProgressChangedArgs(reminder));
+                        break;
+
+                    case Comment comment:
+                        SessionExpired?.Invoke(this, new SessionExpiredArgs(comment));
+                        break;
+
+                    case Notebook notebook:
+                        Shoutout?.Invoke(this, new ShoutoutEventArgs(notebook));
+                        break;
+
+                    case Playlist playlist:
+                        ProfileViewed?.Invoke(this, new ProfileViewedArgs(playlist));
+                        break;
+
+                    case Gallery gallery:
+                        DownloadFinished?.Invoke(this, new DownloadFinishedArgs(gallery));
+                        break;
+
+                    case CategoryInfo categoryInfo:
+                        CategoryChanged?.Invoke(this, new CategoryChangedArgs(categoryInfo));
+                        break;
+
+                    case Ticket ticket:
+                        PhotoTagged?.Invoke(this, new PhotoTaggedArgs(ticket));
+                        break;
+
+                    case Basket basket:
+                        // Unlike the other notification cases, this one also reschedules the
+                        // reconnect timer, and does so before handlers run.
+                        ScheduleReconnect();
+                        BasketChanged?.Invoke(this, new BasketChangedArgs(basket));
+                        break;
+
+                    case Invitation invitation:
+                        ReviewPosted?.Invoke(this, new ReviewPostedArgs(invitation));
+                        break;
+
+                    case Photo photo:
+                        NoteSaved?.Invoke(this, new NoteSavedArgs(photo));
+                        break;
+
+                    case Note note:
+                        messageReceivedHandler?.Invoke(this, new GalleryOpenedArgs(note));
+                        break;
+                }
+            }
+            else
+            {
+                LogDebug(Logger, ConcatTwo("Topic not found for subscription type: ", notification.Subscription.Type));
+            }
+        }
+
+        // Processing time covers the whole method, subscriber handlers included, because events
+        // are raised synchronously on this thread.
+        StopStopwatch(messageProcessingTime);
+        var processDuration = GetElapsed(messageProcessingTime);
+        LogVerbose(Logger, FormatOne("Message Processing took: {0}ms", processDuration.TotalMilliseconds));
+    }
+}
