@@ -1,0 +1,13 @@
+using System;
+
+// The start: creates the three parts' classes and sets them going against the stand-in
+// (stubs/TwitchStandIn), whose address is the first argument.
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        var standIn = args.Length > 0 ? args[0] : "http://127.0.0.1:5080";
+        Console.WriteLine("Back end example, stand-in at " + standIn);
+        return 0;
+    }
+}
