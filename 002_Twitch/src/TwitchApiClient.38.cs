@@ -7,11 +7,12 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Twitch.Common.Exceptions;
 using Twitch.Common.Models;
 
 public partial class TwitchApiClient
 {
-    private const string BaseUrl = "https://api.twitch.tv/helix/";
+    private static string BaseUrl => Environment.GetEnvironmentVariable("TWITCH_HELIX_URL") ?? "https://api.twitch.tv/helix/";
     private const string ClientIdHeaderName = "Client-ID";
 
     private readonly string clientId;
@@ -21,6 +22,16 @@ public partial class TwitchApiClient
     private readonly List<int> userIds;
     private readonly int[] retryCodes;
     private readonly List<string> logins;
+
+    public TwitchApiClient(string clientId)
+    {
+        this.clientId = clientId;
+        httpClient = new HttpClient();
+        httpClient.DefaultRequestHeaders.Add(ClientIdHeaderName, clientId);
+        userIds = new List<int> { 200, 202, 204, 304 };
+        retryCodes = new[] { 500, 1000 };
+        logins = new List<string>();
+    }
 
     ~TwitchApiClient()
     {
@@ -34,8 +45,36 @@ public partial class TwitchApiClient
         httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", oauth);
     }
 
+    /// <summary>
+    /// Sends one request; a relative url is taken from BaseUrl. Statuses in userIds and 429 (which
+    /// the callers handle) come back as they are; any other status throws the error it maps to.
+    /// </summary>
+    private async Task<HttpResponseMessage> SendRequest(string url, string method, JObject body, string caller = null)
+    {
+        var request = new HttpRequestMessage(new HttpMethod(method), url.StartsWith("http") ? url : BaseUrl + url.TrimStart('/'));
+        if (body != null)
+            request.Content = new StringContent(body.ToString(), System.Text.Encoding.UTF8, "application/json");
+
+        var response = await httpClient.SendAsync(request).ConfigureAwait(false);
+        logins.Add($"{request.Method} {request.RequestUri}");
+        var status = (int)response.StatusCode;
+        if (userIds.Contains(status) || status == 429)
+            return response;
+
+        var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+        Log.Warning("Request from {Caller} failed [{StatusCode}]: {Content}", caller, status, content);
+        if (status == 401)
+            throw new TwitchApiUnauthorized(content);
+        if (status >= 500)
+            throw new TwitchApiServerError(response.StatusCode, content);
+        throw new TwitchApiError(response.StatusCode, content);
+    }
+
     protected async Task<T> ReadResponseAsync<T>(HttpResponseMessage response)
     {
+        if ((int)response.StatusCode == 429)
+            throw new RateLimitExceededException(response);
+
         // Invariant culture keeps number parsing the same on every host locale. Unknown JSON
         // fields are ignored.
         var jsonConfig = new JsonSerializerSettings
@@ -166,11 +205,11 @@ public partial class TwitchApiClient
         return response.IsSuccessStatusCode;
     }
 
-    public async Task<CachedPage> GetCurrentUserAsync()
+    public async Task<TwitchUser> GetCurrentUserAsync()
     {
-        var response = await LoadAsync($"{BaseUrl}users");
+        var response = await GetAsync<GetUsersResponse>($"{BaseUrl}users");
 
-        return response;
+        return response?.Data.FirstOrDefault();
     }
 
     public async Task<TwitchUser> GetUserAsync(string id)

@@ -1,0 +1,42 @@
+// Stands in for Twitch's Helix API (/helix/...): the routes the built TwitchApiClient calls,
+// answered from the store with the envelope Helix uses ({"data": [...]}).
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+public static partial class HelixRoutes
+{
+    public static void Map(WebApplication app, Store store)
+    {
+        app.MapGet("/helix/users", (HttpRequest request) =>
+        {
+            if (!Authorized(request, store)) return Unauthorized();
+            lock (store.Lock)
+            {
+                var users = request.Query.ContainsKey("id") ? store.Where("users", "id", request.Query["id"])
+                    : request.Query.ContainsKey("login") ? store.Where("users", "login", request.Query["login"])
+                    : store.Where("users", "id", new[] { UserOfToken(request, store) });
+                return Data(users.Select(u => u.DeepClone()));
+            }
+        });
+    }
+
+    /// <summary>A request carries a client id and a token that Data/tokens.json issued.</summary>
+    public static bool Authorized(HttpRequest request, Store store) =>
+        request.Headers.ContainsKey("Client-ID") && UserOfToken(request, store) != null;
+
+    /// <summary>The user id the token names: tokens are issued as "token-USERID" in Data/tokens.json.</summary>
+    public static string UserOfToken(HttpRequest request, Store store)
+    {
+        var token = request.Headers.Authorization.ToString().Split(' ').Last();
+        lock (store.Lock)
+            return (string)store.Where("tokens", "token", new[] { token }).FirstOrDefault()?["user_id"];
+    }
+
+    public static IResult Data(System.Collections.Generic.IEnumerable<JsonNode> items) =>
+        Results.Text(new JsonObject { ["data"] = new JsonArray(items.ToArray()), ["pagination"] = new JsonObject() }.ToJsonString(), "application/json");
+
+    public static IResult Unauthorized() =>
+        Results.Text("{\"error\":\"Unauthorized\",\"status\":401,\"message\":\"Invalid OAuth token\"}", "application/json", statusCode: 401);
+}
