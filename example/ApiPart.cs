@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 // The API client: pointed at the stand-in, given a client id and a token.
@@ -13,6 +14,15 @@ public static class ApiPart
         Console.WriteLine($"[api] token belongs to {me?.Login} ({me?.Id})");
         var user = await api.GetUserByLoginAsync("viewer");
         Console.WriteLine($"[api] user 'viewer': id {user?.Id}, display name {user?.DisplayName}");
+        var channel = await api.GetChannelAsync(me?.Id);
+        Console.WriteLine($"[api] channel of {me?.Login}: {channel?.Data?.FirstOrDefault()?["title"]}");
+        var streams = await api.GetStreamsAsync(me?.Login);
+        Console.WriteLine($"[api] {me?.Login} is live: {streams?.Data?.Count > 0}");
+        var games = await api.GetTopGamesAsync();
+        Console.WriteLine($"[api] top games: {games.Count}, first {games.FirstOrDefault()?.Name}");
+        var chatters = await api.GetChatters(me?.Id);
+        Console.WriteLine($"[api] chatters of {me?.Login}: {string.Join(", ", chatters.Select(c => c.Name))}");
+        Console.WriteLine($"[api] viewer follows {me?.Login}: {await api.IsFollowingAsync(user?.Id, me?.Id)}");
         return api;
     }
 }

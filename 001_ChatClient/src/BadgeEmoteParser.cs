@@ -4,7 +4,7 @@ using System.Linq;
 using Twitch.Common.Models;
 using Twitch.Common.Models.Api;
 
-public class BadgeEmoteParser : ChatViewer {
+public partial class BadgeEmoteParser : ChatViewer {
     private readonly List<IMessageParser> _messageParsers;
     private readonly Dictionary<string, Cheermote> _cheermotes;
     private readonly Dictionary<string, TwitchApiBadge> _badgeImages;

@@ -8,7 +8,7 @@ using Serilog;
 
 public class BttvEmoteCache : IMessageParser
 {
-	private const string BaseUrl = "https://api.betterttv.net/3/cached/";
+	private static string BaseUrl => Environment.GetEnvironmentVariable("BTTV_API_URL") ?? "https://api.betterttv.net/3/cached/";
 
 	private readonly HttpClient _client;
 	private readonly Dictionary<string, MediaItem> _globalEmotes;

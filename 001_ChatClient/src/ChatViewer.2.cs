@@ -7,7 +7,7 @@ using Twitch.Common.Models;
 /// Viewer state is set only inside this library, except IsHidden and the collection fields, which
 /// any caller can change.
 /// </summary>
-public class ChatViewer
+public partial class ChatViewer
 {
     /// <summary>
     /// Represents if the current user is a subscriber.
@@ -35,6 +35,19 @@ public class ChatViewer
     public string ColorHex { get; internal set; }
 
     public string Tag { get; internal set; }
+
+    public string Prefix { get; internal set; }
+
+    public string UserColor { get; internal set; }
+
+    public int Bits { get; internal set; }
+
+    /// <summary>
+    /// Parses one raw line into this viewer; the parser subclass supplies it.
+    /// </summary>
+    public virtual void NotSupported(string message)
+    {
+    }
 
     /// <summary>
     /// The datetime when this user account was created.

@@ -1,4 +1,4 @@
-public class EmoteService : IEmoteService
+public class EmoteService : IMessageParser
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Runtime.CompilerServices.SpecialName]
@@ -27,7 +27,7 @@ public class EmoteService : IEmoteService
     {
     }
 
-    public void Initialize(string channelId, string channelName)
+    public void ProcessMessage(string channelId, string channelName)
     {
     }
 
@@ -36,7 +36,7 @@ public class EmoteService : IEmoteService
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public bool TryGetEmote(string text, out ContactCard emote)
+    public bool TryParse(string text, out MediaItem emote)
     {
         emote = null;
         // A string that fails the regex, or whose code list comes out empty, yields false with
@@ -50,7 +50,7 @@ public class EmoteService : IEmoteService
 				return false;
 			}
 
-            ContactCard card = new ContactCard();
+            MediaItem card = new MediaItem();
             card.Name = text;
             card.ImageUrl = Module.q<string>(431293734) + code + Module.s<string>(404984916);
             card.Type = Module.q<string>(1001707399);

@@ -15,7 +15,7 @@ using Serilog;
 /// </summary>
 public class FrankerFaceZEmoteClient : IMessageParser
 {
-    private const string _BaseApiEndpoint = "https://api.frankerfacez.com/v1/";
+    private static string _BaseApiEndpoint => Environment.GetEnvironmentVariable("FFZ_API_URL") ?? "https://api.frankerfacez.com/v1/";
 
     private readonly HttpClient _httpClient;
     private readonly Dictionary<string, MediaItem> _idToGlobalEmoteCache;
@@ -34,7 +34,7 @@ public class FrankerFaceZEmoteClient : IMessageParser
 
     public string ProviderName => "FrankerFaceZ";
 
-    protected override void ReleaseResources()
+    protected void ReleaseResources()
     {
         _httpClient.Dispose();
     }

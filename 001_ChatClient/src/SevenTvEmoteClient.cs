@@ -11,13 +11,13 @@ using Serilog;
 /// <summary>
 /// Keeps the global and channel emote sets in two dictionaries keyed by emote code.
 /// </summary>
-public class SevenTvEmoteClient : IEmoteResolver
+public class SevenTvEmoteClient : IMessageParser
 {
-    private const string SevenTvApiUrl = "https://api.7tv.app/v2/";
+    private static string SevenTvApiUrl => Environment.GetEnvironmentVariable("SEVENTV_API_URL") ?? "https://api.7tv.app/v2/";
     private static readonly JsonSerializer Serializer = new JsonSerializer();
     private readonly HttpClient _httpClient;
-    private readonly Dictionary<string, Emote> _globalEmotes = new Dictionary<string, Emote>();
-    private readonly Dictionary<string, Emote> _channelEmotes = new Dictionary<string, Emote>();
+    private readonly Dictionary<string, MediaItem> _globalEmotes = new Dictionary<string, MediaItem>();
+    private readonly Dictionary<string, MediaItem> _channelEmotes = new Dictionary<string, MediaItem>();
     private string _channelId;
     private string _channelName;
 
@@ -41,13 +41,13 @@ public class SevenTvEmoteClient : IEmoteResolver
 
     public string ProviderName => "7TV";
 
-    public void SetContext(string channelId, string channelName)
+    public void ProcessMessage(string channelId, string channelName)
     {
         _channelId = channelId;
         _channelName = channelName;
     }
 
-    public async Task LoadEmoteSetsAsync()
+    public async Task RunAsync()
     {
         // Both sets are emptied before any request, so a failed or non-success request leaves its
         // set empty.
@@ -73,7 +73,7 @@ public class SevenTvEmoteClient : IEmoteResolver
 
                 foreach (var globalEmote in data!)
                 {
-                    var emote = new Emote
+                    var emote = new MediaItem
                     {
                         Name = globalEmote.Name
                     };
@@ -87,7 +87,7 @@ public class SevenTvEmoteClient : IEmoteResolver
                     }
 
                     // The size tag is always "3x", whichever address was picked.
-                    emote.ItemType = "3x";
+                    emote.Type = "3x";
 
                     // On a duplicate name the first emote is kept and later ones are only logged.
                     if (!this._globalEmotes.ContainsKey(globalEmote.Name))
@@ -133,7 +133,7 @@ public class SevenTvEmoteClient : IEmoteResolver
 
                 foreach (var channelEmote in data!)
                 {
-                    var emote = new Emote
+                    var emote = new MediaItem
                     {
                         Name = channelEmote.Name
                     };
@@ -144,7 +144,7 @@ public class SevenTvEmoteClient : IEmoteResolver
                         emote.ImageUrl = gifUrls.Last();
                     }
 
-                    emote.ItemType = "3x";
+                    emote.Type = "3x";
 
                     if (!this._channelEmotes.ContainsKey(channelEmote.Name))
                     {
@@ -171,7 +171,7 @@ public class SevenTvEmoteClient : IEmoteResolver
         }
     }
 
-    public bool TryGetSet(string code, out Emote emote)
+    public bool TryParse(string code, out MediaItem emote)
     {
         // Global emotes are checked first, so a global code hides a channel emote with the same
         // code.

@@ -13,8 +13,8 @@ using Twitch.Common.Models.Api;
 using WebSocketSharp;
 using WebSocketCloseStatus = System.Net.WebSockets.WebSocketCloseStatus;
 
-public abstract class TwitchChatClientBase {
-	private const string TwitchIrcUrl = "wss://irc-ws.chat.twitch.tv:443";
+public abstract partial class TwitchChatClientBase {
+	private static string TwitchIrcUrl => Environment.GetEnvironmentVariable("TWITCH_IRC_URL") ?? "wss://irc-ws.chat.twitch.tv:443";
 
 	protected          TwitchApiClient           SessionState;
 	protected static   ILogger                   Logger => Log.ForContext(string.Empty, string.Empty, false);
@@ -135,7 +135,7 @@ public abstract class TwitchChatClientBase {
 			_socket.OnMessage += OnSocketMessage;
 			// Returns without waiting for the handshake. Success here only means the attempt
 			// started; Ready is raised later from OnSocketOpen.
-			_socket.ConnectAsync();
+			Task.Run(_socket.Connect); // WebSocket.ConnectAsync uses delegate BeginInvoke, which .NET does not support
 			Task.Factory.StartNew(ReadIncomingAsync, TaskCreationOptions.LongRunning);
 			Status = ConnectionState.Connecting;
 		}
@@ -204,7 +204,7 @@ public abstract class TwitchChatClientBase {
 		// One frame can carry several lines. Each non-empty line becomes its own queued message
 		// stamped with the receive time, and every line also refreshes _lastActivity for the idle
 		// check.
-		foreach (var s in b1.Split(new [] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries)) {
+		foreach (var s in b1.Split(new [] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries)) {
 			_incoming.Writer.TryWrite(new ChannelMessage(s));
 			_lastActivity = Clock.GetUtcNow();
 		}

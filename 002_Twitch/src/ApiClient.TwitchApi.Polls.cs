@@ -53,12 +53,12 @@ public partial class TwitchApiClient
     public async Task<List<PollSummary>> GetTeams()
     {
         // -1 is passed as the item limit.
-        var list = await FetchItemsAsync<PollSummary>("https://api.twitch.tv/kraken/teams", -1).ConfigureAwait(false);
+        var list = await FetchItemsAsync<PollSummary>(BaseUrl + "../kraken/teams", -1).ConfigureAwait(false);
         return list;
     }
 
     public async Task<AnalyticsReport> GetTeamInfo(int count)
     {
-        return await GetReportAsync("https://api.twitch.tv/kraken/teams/", count).ConfigureAwait(false);
+        return await GetReportAsync(BaseUrl + "../kraken/teams/", count).ConfigureAwait(false);
     }
 }

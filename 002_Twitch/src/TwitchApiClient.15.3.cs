@@ -39,7 +39,7 @@ public partial class TwitchApiClient
             pageSize = 100;
         values.Add("first", pageSize.ToString());
 
-        var sb = "https://api.twitch.tv/helix/clips?" +
+        var sb = BaseUrl + "clips?" +
                  CoreClient.MapClient.MapToString(values);
 
         List<ClipData> data;
@@ -88,7 +88,7 @@ public partial class TwitchApiClient
             pageSize = limit + 10;
         values.Add("first", pageSize.ToString());
 
-        var sb = "https://api.twitch.tv/helix/clips?" +
+        var sb = BaseUrl + "clips?" +
                  CoreClient.MapClient.MapToString(values);
 
         List<ClipData> data;

@@ -78,7 +78,7 @@ public partial class TwitchApiClient
 
     public async Task<IEnumerable<TwitchUser>> GetChatters(string broadcasterId)
     {
-        var url = "https://api.twitch.tv/helix/chat/chatters?broadcaster_id=" + broadcasterId + "&first=1000";
+        var url = BaseUrl + "chat/chatters?broadcaster_id=" + broadcasterId + "&first=1000";
 
         var data = await GetTwitchDataPaginatedAsync<UserRecord>(url, -1).ConfigureAwait(false);
 
@@ -102,7 +102,7 @@ public partial class TwitchApiClient
 
     public async Task<Poll> GetLatestPoll(string channelId, string channelName)
     {
-        var url = "https://api.twitch.tv/helix/polls?broadcaster_id=" + channelId + "&id=" + channelName;
+        var url = BaseUrl + "polls?broadcaster_id=" + channelId + "&id=" + channelName;
         var res = await GetTwitchDataPaginatedAsync<Poll>(url, -1).ConfigureAwait(false);
 
         // Only the first record is returned; an empty result yields null.

@@ -22,7 +22,7 @@ public partial class TwitchApiClient
         var data =
             "{"
                 + "\"query\":\" fragment tokenFields on GuestStarInviteLinkInvite { ... on GuestStarInviteLinkInvite { __typename inviteID token } ... on GuestStarInviteLink { __typename invite { __typename inviteID token } }} query getTokenInvite($channelID: ID!, $deviceID: ID!, $clientIntegrityToken: String!) { user(id: $channelID) { __typename id guestStarSettings { __typename slotSettings { __typename browserSourceToken } } incomingGuestStarInviteLinks { __typename ...tokenFields } outgoingGuestStarInviteLinks(sessionDeviceID: $deviceID, integrityToken: $clientIntegrityToken) { __typename ...tokenFields } } }\"," +
-                $"\"variables\":{{\"channelID\":\"{channelId}\",\"deviceID\":\"{deviceId}\",\"clientIntegrityToken\":\"{clientIntegrityToken}";
+                $"\"variables\":{{\"channelID\":\"{channelId}\",\"deviceID\":\"{deviceId}\",\"clientIntegrityToken\":\"{clientIntegrityToken}\"}}}}";
         var response = await SendQueryAsync<ApiResponse3<GuestStarInvite>>(data).ConfigureAwait(false);
         // A null Data becomes an empty list, so callers never receive null.
         return response.Data ?? new List<GuestStarInvite>();
@@ -38,7 +38,7 @@ public partial class TwitchApiClient
         var data =
             "{" +
                 "\"query\":\"mutation RedeemGuestStarInviteToken($token: String!, $inviteID: ID!) { user { redeemInviteLink(input: {inviteID: $inviteID, token: $token}) { error { code __typename } guestSession { guestToken __typename } __typename } __typename } }\"," +
-                $"\"variables\":{{\"inviteID\":\"{inviteId}\",\"token\":\"{token}";
+                $"\"variables\":{{\"inviteID\":\"{inviteId}\",\"token\":\"{token}\"}}}}";
         var response = await SendQueryAsync<ApiResponse3<GuestSession>>(data).ConfigureAwait(false);
         // Only the first session is used; the result is null when the list is empty.
         return response.Data.FirstOrDefault();
@@ -50,7 +50,7 @@ public partial class TwitchApiClient
             "{"
                 + "\"query\":\"query{badges{__typename id setID version imageURL(size:DOUBLE)}}\","
                 + "\"variables\":{}"
-            + "};";
+            + "}";
         var response = await SendQueryAsync<ApiResponse3<TwitchApiBadge>>(data).ConfigureAwait(false);
         var badges = new List<TwitchApiBadge>();
         // Copies into a fresh list, so callers never hold the response's own list.

@@ -56,7 +56,7 @@ public partial class TwitchApiClient
     /// <returns>Returns boolean if success.</returns>
     public async Task<bool> SetChannelInfoAsync(string broadcasterId, string title, string gameId, string language = null)
     {
-        string url = "https://api.twitch.tv/helix/channels?broadcaster_id=" + broadcasterId;
+        string url = BaseUrl + "channels?broadcaster_id=" + broadcasterId;
 
         Dictionary<string, string> content = new Dictionary<string, string>();
         content.Add("title", title);
@@ -79,7 +79,7 @@ public partial class TwitchApiClient
     /// <param name="channelId">The ID of the broadcaster that's running the campaign.</param>
     /// <returns></returns>
     public async Task<CharityData> GetCharityAsync(string channelId) {
-        string url = "https://api.twitch.tv/helix/charity/campaigns?broadcaster_id=" + channelId;
+        string url = BaseUrl + "charity/campaigns?broadcaster_id=" + channelId;
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, url, ClientApiSettingsProvider.Settings.ApiToken);
         Stream json = await response.Content.ReadAsGZipStreamAsync();
@@ -94,7 +94,7 @@ public partial class TwitchApiClient
     /// <param name="channelId">The channel to check if the user is following.</param>
     /// <returns>Returns boolean if success.</returns>
     public async Task<bool> IsFollowingAsync(string userId, string channelId) {
-        string defaultUrl = "https://api.twitch.tv/helix/users/follows?from_id=";
+        string defaultUrl = BaseUrl + "users/follows?from_id=";
         // Both IDs go into the query, so a non-empty data array means this one follow exists. A
         // null ID is concatenated as an empty string rather than throwing.
         string standardQuery = defaultUrl + userId + "&to_id=" + channelId;
@@ -115,7 +115,7 @@ public partial class TwitchApiClient
     /// <returns>Returns boolean if the user is a moderator.</returns>
     public async Task<bool> CheckModeratorAsync(string broadcasterId, string userId)
     {
-        string url = "https://api.twitch.tv/helix/moderation/moderators?broadcaster_id=" + broadcasterId;
+        string url = BaseUrl + "moderation/moderators?broadcaster_id=" + broadcasterId;
         // The user_id filter narrows the list to this one user, so any entry in data means that
         // user moderates the channel.
         url += "&user_id=" + userId;
@@ -139,7 +139,7 @@ public partial class TwitchApiClient
         if (channelId is null || announcement is null)
             throw new ArgumentException();
 
-        string url = "https://api.twitch.tv/helix/chat/announcements?broadcaster_id=" + channelId;
+        string url = BaseUrl + "chat/announcements?broadcaster_id=" + channelId;
         // The broadcaster is passed as its own moderator, so the announcement is made as the
         // channel owner, not as another moderator.
         url += "&moderator_id=" + channelId;
@@ -161,7 +161,7 @@ public partial class TwitchApiClient
     /// <returns>Returns a <see cref="ShieldModeStatus"/>.</returns>
     public async Task<ShieldModeStatus> GetShieldModeAsync(string broadcasterId, string moderatorId)
     {
-        string url = "https://api.twitch.tv/helix/moderation/shield_mode?broadcaster_id=" + broadcasterId;
+        string url = BaseUrl + "moderation/shield_mode?broadcaster_id=" + broadcasterId;
         url += "&moderator_id=" + moderatorId;
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, url, ClientApiSettingsProvider.Settings.ApiToken);
@@ -178,7 +178,7 @@ public partial class TwitchApiClient
     /// <returns>Returns boolean if success.</returns>
     public async Task<bool> SetChatSettingAsync(string broadcasterId, string setting)
     {
-        string url = "https://api.twitch.tv/helix/chat/settings?broadcaster_id=" + broadcasterId;
+        string url = BaseUrl + "chat/settings?broadcaster_id=" + broadcasterId;
         // As with announcements, the broadcaster doubles as moderator_id.
         url += "&moderator_id=" + broadcasterId;
 
@@ -201,7 +201,7 @@ public partial class TwitchApiClient
     /// <returns>Returns a <see cref="ShieldModeStatus"/>.</returns>
     public async Task<ShieldModeStatus> UpdateShieldModeAsync(string broadcasterId, string moderatorId, bool enabled)
     {
-        string url = "https://api.twitch.tv/helix/moderation/shield_mode?broadcaster_id=" + broadcasterId;
+        string url = BaseUrl + "moderation/shield_mode?broadcaster_id=" + broadcasterId;
         url += "&moderator_id=" + moderatorId;
 
         var content = new {
@@ -229,7 +229,7 @@ public partial class TwitchApiClient
 
         // Only the target channel is in the query. The caller's token is used here instead of the
         // settings token.
-        string url = "https://api.twitch.tv/helix/raids?to_broadcaster_id=" + channelId;
+        string url = BaseUrl + "raids?to_broadcaster_id=" + channelId;
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Post, url, token);
         Stream body = await response.Content.ReadAsGZipStreamAsync();
@@ -249,7 +249,7 @@ public partial class TwitchApiClient
             throw new ArgumentException();
 
         // Here the query names the raiding broadcaster, whereas StartRaidAsync names the target.
-        string url = "https://api.twitch.tv/helix/raids?broadcaster_id=" + broadcasterId;
+        string url = BaseUrl + "raids?broadcaster_id=" + broadcasterId;
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Delete, url, token);
         Stream body = await response.Content.ReadAsGZipStreamAsync();
@@ -264,7 +264,7 @@ public partial class TwitchApiClient
     /// <returns>Returns boolean if any ban was found.</returns>
     public async Task<bool> CheckBanStatusAsync(string channelId)
     {
-        string url = "https://api.twitch.tv/helix/moderation/banned?broadcaster_id=" + channelId;
+        string url = BaseUrl + "moderation/banned?broadcaster_id=" + channelId;
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, url, ClientApiSettingsProvider.Settings.ApiToken);
         JArray array = (JArray)JObject.Parse(await response.GetJsonString())["data"];
@@ -282,10 +282,7 @@ public partial class TwitchApiClient
     {
         // The status=enabled query limits results to enabled subscriptions.
         // GetEventSubSubscriptionsAsync sends the same path without it.
-        var uriBuilder = new UriBuilder {
-            Scheme = "https",
-            Host = "api.twitch.tv",
-            Path = "helix/eventsub/subscriptions",
+        var uriBuilder = new UriBuilder(BaseUrl + "eventsub/subscriptions") {
             Query = "status=enabled"
         };
 
@@ -302,10 +299,7 @@ public partial class TwitchApiClient
     /// </summary>
     public async Task<EventSubResponse> GetEventSubSubscriptionsAsync()
     {
-        var uriBuilder = new UriBuilder {
-            Scheme = "https",
-            Host = "api.twitch.tv",
-            Path = "helix/eventsub/subscriptions"
+        var uriBuilder = new UriBuilder(BaseUrl + "eventsub/subscriptions") {
         };
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, uriBuilder.Uri.ToString());
@@ -321,10 +315,7 @@ public partial class TwitchApiClient
     /// <returns>Returns boolean if success.</returns>
     public async Task<bool> DeleteEventSubSubscriptionAsync(string subscriptionId)
     {
-        var uriBuilder = new UriBuilder {
-            Scheme = "https",
-            Host = "api.twitch.tv",
-            Path = "helix/eventsub/subscriptions",
+        var uriBuilder = new UriBuilder(BaseUrl + "eventsub/subscriptions") {
             Query = "id=" + Uri.EscapeDataString(subscriptionId ?? string.Empty)
         };
 
@@ -343,10 +334,7 @@ public partial class TwitchApiClient
     /// <returns>Returns a <see cref="EventSubResponse"/>.</returns>
     public async Task<EventSubResponse> CreateEventSubSubscriptionAsync(string type, string version, Dictionary<string, string> condition, string sessionId)
     {
-        var uriBuilder = new UriBuilder {
-            Scheme = "https",
-            Host = "api.twitch.tv",
-            Path = "helix/eventsub/subscriptions"
+        var uriBuilder = new UriBuilder(BaseUrl + "eventsub/subscriptions") {
         };
 
         // The transport is fixed to websocket, so events go to the session named by sessionId. The

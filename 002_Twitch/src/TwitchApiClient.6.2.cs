@@ -6,16 +6,6 @@ using Twitch.Common.Models.Api;
 
 public partial class TwitchApiClient
 {
-    /// <summary>
-    /// The target comes first in the parameter list, but in the body the source is written first.
-    /// </summary>
-    public async Task<RaidResponse> StartRaidAsync ( string to, string @from )
-    {
-        string path = $"api/v4/raids";
-        string body = $"{{\"from_broadcaster_id\":\"{@from}\",\"to_broadcaster_id\":\"{to}\"}}";
-        return await PostObjectApi<RaidResponse> ( path, body );
-    }
-
     public async Task<bool> CancelRaidAsync ( string @from )
     {
         string path = $"api/v4/raids/{@from}";
@@ -157,7 +147,7 @@ public partial class TwitchApiClient
     public async Task<List<GuestStarInvite>> InviteGuestStarUserAsync ( string userId, string sessionId, string stage )
     {
         // This is a full URL rather than a path relative to the API base.
-        string path = $"https://gql.twitch.tv/gql";
+        string path = GqlUrl;
         // The server runs the stored query that this hash names, so the body carries no query
         // text. It is a JSON array that holds a single operation.
         string body = $"[{{\"operationName\":\"InviteGuestStarUser\",\"variables\":{{\"input\":{{\"guestID\":\"{userId}\",\"layoutSource\":\"{stage}\",\"sessionID\":\"{sessionId}\"}}}},\"extensions\":{{\"persistedQuery\":{{\"version\":1,\"sha256Hash\":\"d19c1a091ef359ae43ba76500d58c01bdaab3d1a5b72ec88b7731e28ab262341\"}}}}}}]";

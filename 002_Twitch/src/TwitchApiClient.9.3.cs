@@ -40,7 +40,7 @@ public partial class TwitchApiClient
 			}
 		}
 		// One object per outcome, in list order; an empty list sends an empty array.
-		@object["outcome"] = jArray;
+		@object["outcomes"] = jArray;
 		@object["prediction_window"] = predictionWindow;
 		Prediction prediction = (await Request<DataResponse<Prediction>>("predictions", @object).ConfigureAwait(continueOnCapturedContext: false)).Data.FirstOrDefault();
 		return prediction;

@@ -9,6 +9,8 @@ using Twitch.ClientApi.Models;
 
 public partial class TwitchApiClient
 {
+	static string GqlUrl => Environment.GetEnvironmentVariable("TWITCH_GQL_URL") ?? "https://gql.twitch.tv/gql";
+
 	// HTTP REQUEST
 	internal async Task<string> HttpRequest(HttpMethod method, string apiUrl, string authToken, string content = null, bool handleRate = true)
 	{
@@ -16,7 +18,7 @@ public partial class TwitchApiClient
 		using (HttpClient httpClient = new HttpClient())
 		{
 			httpClient.DefaultRequestHeaders.Accept.Clear();
-			httpClient.DefaultRequestHeaders.Add("Accept", "application/json;");
+			httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
 			httpClient.DefaultRequestHeaders.Add("User-Agent", "spade-ext");
 			httpClient.DefaultRequestHeaders.Add("Client-Id", ClientId);
 			// Every request is sent with a bearer header, even when the token is null or empty.
@@ -87,7 +89,7 @@ public partial class TwitchApiClient
 			string payloadString = parameters.ToString();
 
 			HttpContent payload = new StringContent(payloadString, Encoding.UTF8, "application/json");
-			HttpResponseMessage response = await httpClient.PostAsync("https://gql.twitch.tv/gql", payload).ConfigureAwait(false);
+			HttpResponseMessage response = await httpClient.PostAsync(GqlUrl, payload).ConfigureAwait(false);
 
 			string responseMessage = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
@@ -98,7 +100,7 @@ public partial class TwitchApiClient
 			// Uses the same single-retry rule as HttpRequest, keyed on the fixed GQL URL.
 			if ((int)response.StatusCode == 429 && handleRate)
 			{
-				int rateLimitMs = RateLimiter.AddTimeout("https://gql.twitch.tv/gql");
+				int rateLimitMs = RateLimiter.AddTimeout(GqlUrl);
 
 				if (rateLimitMs > 0)
 				{
@@ -144,7 +146,7 @@ public partial class TwitchApiClient
 		using (HttpClient httpClient = new HttpClient())
 		{
 			httpClient.DefaultRequestHeaders.Accept.Clear();
-			httpClient.DefaultRequestHeaders.Add("Accept", "application/json;");
+			httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
 			httpClient.DefaultRequestHeaders.Add("User-Agent", "spade-ext");
 			httpClient.DefaultRequestHeaders.Add("Client-Id", ClientId);
 			httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + authToken);
@@ -168,7 +170,7 @@ public partial class TwitchApiClient
 			if (searchFor)
 			{
 				method = HttpMethod.Get;
-				var builder = new UriBuilder("https://gql.twitch.tv/gql");
+				var builder = new UriBuilder(GqlUrl);
 				builder.Query = "operationName=SearchResultsPage_SearchResults&variables=" + Uri.EscapeDataString(data["variables"].ToString()) + "&extensions=" + Uri.EscapeDataString(data["extensions"].ToString());
 				payloadString = builder.ToString();
 				request = new HttpRequestMessage(method, payloadString);
@@ -177,7 +179,7 @@ public partial class TwitchApiClient
 			{
 				method = HttpMethod.Post;
 				payloadString = data.ToString();
-				request = new HttpRequestMessage(method, "https://gql.twitch.tv/gql");
+				request = new HttpRequestMessage(method, GqlUrl);
 
 				request.Content = new StringContent(payloadString, Encoding.UTF8, "application/json");
 			}

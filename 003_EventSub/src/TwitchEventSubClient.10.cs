@@ -10,7 +10,7 @@ public partial class TwitchEventSubClient
     /// current session, stopping at the first refusal. Returns true only when every registration
     /// succeeded.
     /// </summary>
-    private async Task<bool> SubscribeAsync(List<EventSubscription> subscriptionList)
+    public async Task<bool> SubscribeAsync(List<NodeBase> subscriptionList)
     {
         // A second call while one is running is refused rather than queued, so two runs never
         // interleave over the shared list.
@@ -32,34 +32,34 @@ public partial class TwitchEventSubClient
         {
             try
             {
-                await context.CreateEventSubSubscription(subscription.Type, subscription.Version, subscription.Condition, sessionId);
+                await context.CreateEventSubSubscription(subscription.Kind, subscription.Label, subscription.Attributes, sessionId);
             }
             catch (TwitchApiUnauthorized)
             {
-                Logger.Debug("Could not subscribe, " + subscription.Type + "/" + subscription.Version + ". Retrying subscriptions");
+                Logger.Debug("Could not subscribe, " + subscription.Kind + "/" + subscription.Label + ". Retrying subscriptions");
                 // The flag is cleared before disconnecting, so a later attempt is not refused as
                 // already connecting.
                 isConnecting = false;
                 Disconnect();
                 return false;
             }
-            catch (TwitchApiError)
-            {
-                Logger.Debug("Could not subscribe, " + subscription.Type + "/" + subscription.Version + ". Retrying subscriptions");
-                isConnecting = false;
-                Disconnect();
-                return false;
-            }
             catch (RateLimitExceededException)
             {
-                Logger.Debug("Could not subscribe, " + subscription.Type + "/" + subscription.Version + ". Retrying subscriptions");
+                Logger.Debug("Could not subscribe, " + subscription.Kind + "/" + subscription.Label + ". Retrying subscriptions");
                 isConnecting = false;
                 Disconnect();
                 return false;
             }
             catch (TwitchApiServerError)
             {
-                Logger.Debug("Could not subscribe, " + subscription.Type + "/" + subscription.Version + ". Retrying subscriptions");
+                Logger.Debug("Could not subscribe, " + subscription.Kind + "/" + subscription.Label + ". Retrying subscriptions");
+                isConnecting = false;
+                Disconnect();
+                return false;
+            }
+            catch (TwitchApiError)
+            {
+                Logger.Debug("Could not subscribe, " + subscription.Kind + "/" + subscription.Label + ". Retrying subscriptions");
                 isConnecting = false;
                 Disconnect();
                 return false;
@@ -84,7 +84,7 @@ public partial class TwitchEventSubClient
             // burst of messages.
             while (messageChannel.Reader.TryRead(out ChannelMessage message))
             {
-                ProcessSubscriptionRequest(message);
+                ProcessMessage(message);
             }
         }
     }

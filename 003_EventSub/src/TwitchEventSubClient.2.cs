@@ -6,8 +6,6 @@ using WebSocketSharp;
 
 public partial class TwitchEventSubClient
 {
-    private Channel<ChannelMessage> messageChannel;
-
     private void OnMessageReceived(object sender, MessageEventArgs e)
     {
         var res = string.Empty;

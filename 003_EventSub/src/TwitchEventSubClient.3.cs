@@ -34,15 +34,15 @@ public partial class TwitchEventSubClient
             // Five seconds of slack over the server's keepalive window; e.g. a 10-second window
             // gives a 15-second timeout, so a keepalive arriving slightly late does not count as a
             // lost connection.
-            keepaliveTimeout = TimeSpan.FromSeconds(welcome.Session.KeepaliveTimeoutSeconds + 5);
-            // Runs after keepaliveTimeout is set, so the scheduled reconnect uses the new timeout.
+            keepAliveTimeout = TimeSpan.FromSeconds(welcome.Session.KeepaliveTimeoutSeconds + 5);
+            // Runs after keepAliveTimeout is set, so the scheduled reconnect uses the new timeout.
             ScheduleReconnect();
         }
         else if (payload is ReconnectPayload)
         {
             Disconnect();
         }
-        else if (payload is ClientOptions)
+        else if (payload is MessagePayloadKeepalive)
         {
             ScheduleReconnect();
         }
@@ -60,59 +60,59 @@ public partial class TwitchEventSubClient
                 switch (eventData)
                 {
                     case Selection selection:
-                        ItemSelected?.Invoke(this, new ItemSelectedArgs(selection));
+                        itemSelectedHandler?.Invoke(this, new ItemSelectedArgs(selection));
                         break;
 
                     case UserProfile userProfile:
-                        OrderCancelled?.Invoke(this, new OrderCancelledArgs(userProfile));
+                        orderCancelledHandler?.Invoke(this, new OrderCancelledArgs(userProfile));
                         break;
 
                     case ErrorReport errorReport:
-                        ListRefreshed?.Invoke(this, new ListRefreshedArgs(errorReport));
+                        listRefreshedHandler?.Invoke(this, new ListRefreshedArgs(errorReport));
                         break;
 
                     case ChannelBanEvent channelBanEvent:
-                        PlaylistUpdated?.Invoke(this, new PlaylistUpdatedArgs(channelBanEvent));
+                        playlistUpdatedHandler?.Invoke(this, new PlaylistUpdatedArgs(channelBanEvent));
                         break;
 
                     case ModeratorEventInfo moderatorEventInfo:
-                        ModeratorAction?.Invoke(this, new ModeratorActionArgs(moderatorEventInfo));
+                        otherHandler1?.Invoke(this, new ModeratorActionArgs(moderatorEventInfo));
                         break;
 
                     case ImageTile imageTile:
-                        ChatSent?.Invoke(this, new ChatSentArgs(imageTile));
+                        chatSentHandler?.Invoke(this, new ChatSentArgs(imageTile));
                         break;
 
                     case TextBlock textBlock:
-                        TaskStarted?.Invoke(this, new TaskStartedArgs(textBlock));
+                        taskStartedHandler?.Invoke(this, new TaskStartedArgs(textBlock));
                         break;
 
                     case FileEntry fileEntry:
-                        FileReceived?.Invoke(this, new FileReceivedArgs(fileEntry));
+                        otherHandler2?.Invoke(this, new FileReceivedArgs(fileEntry));
                         break;
 
                     case ErrorDetails errorDetails:
-                        ErrorOccurred?.Invoke(this, new ErrorOccurredArgs(errorDetails));
+                        errorOccurredHandler?.Invoke(this, new ErrorOccurredArgs(errorDetails));
                         break;
 
                     case AccountInfo accountInfo:
-                        VendorUpdated?.Invoke(this, new VendorUpdatedArgs(accountInfo));
+                        vendorUpdatedHandler?.Invoke(this, new VendorUpdatedArgs(accountInfo));
                         break;
 
                     case OrderItem orderItem:
-                        NotebookSaved?.Invoke(this, new NotebookSavedArgs(orderItem));
+                        notebookSavedHandler?.Invoke(this, new NotebookSavedArgs(orderItem));
                         break;
 
                     case PaymentRecord paymentRecord:
-                        ReportGenerated?.Invoke(this, new ReportGeneratedArgs(paymentRecord));
+                        reportGeneratedHandler?.Invoke(this, new ReportGeneratedArgs(paymentRecord));
                         break;
 
                     case ProfileChange profileChange:
-                        ProfileUpdated?.Invoke(this, new ProfileUpdatedArgs(profileChange));
+                        profileUpdatedHandler?.Invoke(this, new ProfileUpdatedArgs(profileChange));
                         break;
 
                     case InvoiceLine invoiceLine:
-                        UserLoggedIn?.Invoke(this, new UserLoggedInArgs(invoiceLine));
+                        userLoggedInHandler?.Invoke(this, new UserLoggedInArgs(invoiceLine));
                         break;
 
                     case LoginAttempt loginAttempt:
@@ -121,124 +121,124 @@ public partial class TwitchEventSubClient
                         var status = loginAttempt.Status;
                         if (AreEqual(status, Module.r<string>(202339426)))
                         {
-                            TicketClosed?.Invoke(this, new TicketClosedArgs(loginAttempt));
+                            ticketClosedHandler?.Invoke(this, new TicketClosedArgs(loginAttempt));
                         }
                         else if (AreEqual(status, Module.u<string>(-198336038)))
                         {
-                            LoginAttempted?.Invoke(this, new LoginAttemptArgs(loginAttempt));
+                            otherHandler3?.Invoke(this, new LoginAttemptArgs(loginAttempt));
                         }
                         else if (AreEqual(status, Module.u<string>(-1310116883)))
                         {
-                            DataSynced?.Invoke(this, new DataSyncedArgs(loginAttempt));
+                            dataSyncedHandler?.Invoke(this, new DataSyncedArgs(loginAttempt));
                         }
                         break;
 
                     case SessionToken sessionToken:
-                        CartUpdated?.Invoke(this, new CartUpdatedArgs(sessionToken));
+                        cartUpdatedHandler?.Invoke(this, new CartUpdatedArgs(sessionToken));
                         break;
 
                     case TagGroup tagGroup:
-                        CommentAdded?.Invoke(this, new CommentAddedArgs(tagGroup));
+                        commentAddedHandler?.Invoke(this, new CommentAddedArgs(tagGroup));
                         break;
 
                     case NotificationMessage notificationMessage:
-                        StockChanged?.Invoke(this, new StockChangedArgs(notificationMessage));
+                        stockChangedHandler?.Invoke(this, new StockChangedArgs(notificationMessage));
                         break;
 
                     case ProductReview productReview:
-                        ProductAdded?.Invoke(this, new ProductAddedArgs(productReview));
+                        productAddedHandler?.Invoke(this, new ProductAddedArgs(productReview));
                         break;
 
                     case ReportFilter reportFilter:
-                        ShipmentDispatched?.Invoke(this, new ShipmentDispatchedArgs(reportFilter));
+                        shipmentDispatchedHandler?.Invoke(this, new ShipmentDispatchedArgs(reportFilter));
                         break;
 
                     case ScheduleEntry scheduleEntry:
-                        ScheduleChanged?.Invoke(this, new ScheduleChangedArgs(scheduleEntry));
+                        otherHandler4?.Invoke(this, new ScheduleChangedArgs(scheduleEntry));
                         break;
 
                     case UploadJob uploadJob:
-                        ImageUploaded?.Invoke(this, new ImageUploadedArgs(uploadJob));
+                        imageUploadedHandler?.Invoke(this, new ImageUploadedArgs(uploadJob));
                         break;
 
                     case WorkflowStep workflowStep:
-                        InviteSent?.Invoke(this, new InviteSentArgs(workflowStep));
+                        inviteSentHandler?.Invoke(this, new InviteSentArgs(workflowStep));
                         break;
 
                     case ShipmentStatus shipmentStatus:
-                        OrderPlaced?.Invoke(this, new OrderPlacedArgs(shipmentStatus));
+                        orderPlacedHandler?.Invoke(this, new OrderPlacedArgs(shipmentStatus));
                         break;
 
                     case Invoice invoice:
-                        BookingConfirmed?.Invoke(this, new BookingConfirmedArgs(invoice));
+                        bookingConfirmedHandler?.Invoke(this, new BookingConfirmedArgs(invoice));
                         // BookingConfirmed always fires first; TargetReached fires as well only
                         // when CurrentAmount is at least TargetAmount, so equal amounts count as
                         // reached.
                         if (invoice.CurrentAmount >= invoice.TargetAmount)
                         {
-                            TargetReached?.Invoke(this, new TargetReachedArgs(invoice));
+                            otherHandler5?.Invoke(this, new TargetReachedArgs(invoice));
                         }
                         break;
 
                     case Customer customer:
                         // Customer events raise the same TargetReached event as a completed
                         // Invoice, so handlers of that event can receive either source.
-                        TargetReached?.Invoke(this, new TargetReachedArgs(customer));
+                        otherHandler5?.Invoke(this, new TargetReachedArgs(customer));
                         break;
 
                     case Subscription subscription:
-                        SubscriptionRenewed?.Invoke(this, new SubscriptionRenewedArgs(subscription));
+                        subscriptionRenewedHandler?.Invoke(this, new SubscriptionRenewedArgs(subscription));
                         break;
 
                     case Wallet wallet:
-                        RefundIssued?.Invoke(this, new RefundIssuedArgs(wallet));
+                        refundIssuedHandler?.Invoke(this, new RefundIssuedArgs(wallet));
                         break;
 
                     case Vendor vendor:
-                        PaymentFailed?.Invoke(this, new PaymentFailedArgs(vendor));
+                        paymentFailedHandler?.Invoke(this, new PaymentFailedArgs(vendor));
                         break;
 
                     case Reminder reminder:
-                        ProgressChanged?.Invoke(this, new ProgressChangedArgs(reminder));
+                        progressChangedHandler?.Invoke(this, new ProgressChangedArgs(reminder));
                         break;
 
                     case Comment comment:
-                        SessionExpired?.Invoke(this, new SessionExpiredArgs(comment));
+                        sessionExpiredHandler?.Invoke(this, new SessionExpiredArgs(comment));
                         break;
 
                     case Notebook notebook:
-                        Shoutout?.Invoke(this, new ShoutoutEventArgs(notebook));
+                        shoutoutHandler?.Invoke(this, new ShoutoutEventArgs(notebook));
                         break;
 
                     case Playlist playlist:
-                        ProfileViewed?.Invoke(this, new ProfileViewedArgs(playlist));
+                        profileViewedHandler?.Invoke(this, new ProfileViewedArgs(playlist));
                         break;
 
                     case Gallery gallery:
-                        DownloadFinished?.Invoke(this, new DownloadFinishedArgs(gallery));
+                        downloadFinishedHandler?.Invoke(this, new DownloadFinishedArgs(gallery));
                         break;
 
                     case CategoryInfo categoryInfo:
-                        CategoryChanged?.Invoke(this, new CategoryChangedArgs(categoryInfo));
+                        categoryChangedHandler?.Invoke(this, new CategoryChangedArgs(categoryInfo));
                         break;
 
                     case Ticket ticket:
-                        PhotoTagged?.Invoke(this, new PhotoTaggedArgs(ticket));
+                        photoTaggedHandler?.Invoke(this, new PhotoTaggedArgs(ticket));
                         break;
 
                     case Basket basket:
                         // Unlike the other notification cases, this one also reschedules the
                         // reconnect timer, and does so before handlers run.
                         ScheduleReconnect();
-                        BasketChanged?.Invoke(this, new BasketChangedArgs(basket));
+                        otherHandler6?.Invoke(this, new BasketChangedArgs(basket));
                         break;
 
                     case Invitation invitation:
-                        ReviewPosted?.Invoke(this, new ReviewPostedArgs(invitation));
+                        reviewPostedHandler?.Invoke(this, new ReviewPostedArgs(invitation));
                         break;
 
                     case Photo photo:
-                        NoteSaved?.Invoke(this, new NoteSavedArgs(photo));
+                        noteSavedHandler?.Invoke(this, new NoteSavedArgs(photo));
                         break;
 
                     case Note note:

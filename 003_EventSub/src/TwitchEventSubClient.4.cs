@@ -15,7 +15,7 @@ public partial class TwitchEventSubClient
         {
             // This plain read may already be out of date. That is harmless, because
             // CompareExchange below checks the snapshot before anything is stored.
-            EventHandler<ItemSelectedArgs> current = openedHandlers;
+            EventHandler<ItemSelectedArgs> current = itemSelectedHandler;
             EventHandler<ItemSelectedArgs> previous;
             do
             {
@@ -28,7 +28,7 @@ public partial class TwitchEventSubClient
                 // next pass starts from it without another read. For example, threads A and B both
                 // read list L and A stores L+a first. B then gets L+a back, rebuilds from it and
                 // stores L+a+b.
-                current = Interlocked.CompareExchange(ref openedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref itemSelectedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -36,7 +36,7 @@ public partial class TwitchEventSubClient
         {
             // Removal uses the same retry loop. A removal racing with an add on another thread
             // therefore cannot overwrite the add, and the add cannot undo the removal.
-            EventHandler<ItemSelectedArgs> current = openedHandlers;
+            EventHandler<ItemSelectedArgs> current = itemSelectedHandler;
             EventHandler<ItemSelectedArgs> previous;
             do
             {
@@ -45,7 +45,7 @@ public partial class TwitchEventSubClient
                 // The loop ends on reference identity, which is the same test CompareExchange
                 // applies. The == operator on delegates compares invocation lists. It could see an
                 // equal but different instance as a match and exit even though nothing was stored.
-                current = Interlocked.CompareExchange(ref openedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref itemSelectedHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -59,25 +59,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<OrderCancelledArgs> current = closedHandlers;
+            EventHandler<OrderCancelledArgs> current = orderCancelledHandler;
             EventHandler<OrderCancelledArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<OrderCancelledArgs> combined = (EventHandler<OrderCancelledArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref closedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref orderCancelledHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<OrderCancelledArgs> current = closedHandlers;
+            EventHandler<OrderCancelledArgs> current = orderCancelledHandler;
             EventHandler<OrderCancelledArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<OrderCancelledArgs> remaining = (EventHandler<OrderCancelledArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref closedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref orderCancelledHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -90,25 +90,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<ListRefreshedArgs> current = loadedHandlers;
+            EventHandler<ListRefreshedArgs> current = listRefreshedHandler;
             EventHandler<ListRefreshedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ListRefreshedArgs> combined = (EventHandler<ListRefreshedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref loadedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref listRefreshedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ListRefreshedArgs> current = loadedHandlers;
+            EventHandler<ListRefreshedArgs> current = listRefreshedHandler;
             EventHandler<ListRefreshedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ListRefreshedArgs> remaining = (EventHandler<ListRefreshedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref loadedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref listRefreshedHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -121,25 +121,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<PlaylistUpdatedArgs> current = savedHandlers;
+            EventHandler<PlaylistUpdatedArgs> current = playlistUpdatedHandler;
             EventHandler<PlaylistUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<PlaylistUpdatedArgs> combined = (EventHandler<PlaylistUpdatedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref savedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref playlistUpdatedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<PlaylistUpdatedArgs> current = savedHandlers;
+            EventHandler<PlaylistUpdatedArgs> current = playlistUpdatedHandler;
             EventHandler<PlaylistUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<PlaylistUpdatedArgs> remaining = (EventHandler<PlaylistUpdatedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref savedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref playlistUpdatedHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -148,29 +148,29 @@ public partial class TwitchEventSubClient
     /// <summary>
     /// Same compare-and-swap pattern, applied to renamedHandlers.
     /// </summary>
-    public event EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> Renamed
+    public event EventHandler<ModeratorActionArgs> Renamed
     {
         add
         {
-            EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> current = renamedHandlers;
-            EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> previous;
+            EventHandler<ModeratorActionArgs> current = otherHandler1;
+            EventHandler<ModeratorActionArgs> previous;
             do
             {
                 previous = current;
-                EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> combined = (EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref renamedHandlers, combined, previous);
+                EventHandler<ModeratorActionArgs> combined = (EventHandler<ModeratorActionArgs>)CombineDelegates(previous, value);
+                current = Interlocked.CompareExchange(ref otherHandler1, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> current = renamedHandlers;
-            EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> previous;
+            EventHandler<ModeratorActionArgs> current = otherHandler1;
+            EventHandler<ModeratorActionArgs> previous;
             do
             {
                 previous = current;
-                EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> remaining = (EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref renamedHandlers, remaining, previous);
+                EventHandler<ModeratorActionArgs> remaining = (EventHandler<ModeratorActionArgs>)RemoveDelegate(previous, value);
+                current = Interlocked.CompareExchange(ref otherHandler1, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -183,25 +183,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<ChatSentArgs> current = deletedHandlers;
+            EventHandler<ChatSentArgs> current = chatSentHandler;
             EventHandler<ChatSentArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ChatSentArgs> combined = (EventHandler<ChatSentArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref deletedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref chatSentHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ChatSentArgs> current = deletedHandlers;
+            EventHandler<ChatSentArgs> current = chatSentHandler;
             EventHandler<ChatSentArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ChatSentArgs> remaining = (EventHandler<ChatSentArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref deletedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref chatSentHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -214,25 +214,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<TaskStartedArgs> current = connectedHandlers;
+            EventHandler<TaskStartedArgs> current = taskStartedHandler;
             EventHandler<TaskStartedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<TaskStartedArgs> combined = (EventHandler<TaskStartedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref connectedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref taskStartedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<TaskStartedArgs> current = connectedHandlers;
+            EventHandler<TaskStartedArgs> current = taskStartedHandler;
             EventHandler<TaskStartedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<TaskStartedArgs> remaining = (EventHandler<TaskStartedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref connectedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref taskStartedHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -241,29 +241,29 @@ public partial class TwitchEventSubClient
     /// <summary>
     /// Same compare-and-swap pattern, applied to disconnectedHandlers.
     /// </summary>
-    public event EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> Disconnected
+    public event EventHandler<FileReceivedArgs> Disconnected
     {
         add
         {
-            EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> current = disconnectedHandlers;
-            EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> previous;
+            EventHandler<FileReceivedArgs> current = otherHandler2;
+            EventHandler<FileReceivedArgs> previous;
             do
             {
                 previous = current;
-                EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> combined = (EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref disconnectedHandlers, combined, previous);
+                EventHandler<FileReceivedArgs> combined = (EventHandler<FileReceivedArgs>)CombineDelegates(previous, value);
+                current = Interlocked.CompareExchange(ref otherHandler2, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> current = disconnectedHandlers;
-            EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> previous;
+            EventHandler<FileReceivedArgs> current = otherHandler2;
+            EventHandler<FileReceivedArgs> previous;
             do
             {
                 previous = current;
-                EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> remaining = (EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref disconnectedHandlers, remaining, previous);
+                EventHandler<FileReceivedArgs> remaining = (EventHandler<FileReceivedArgs>)RemoveDelegate(previous, value);
+                current = Interlocked.CompareExchange(ref otherHandler2, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -276,25 +276,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<ErrorOccurredArgs> current = startedHandlers;
+            EventHandler<ErrorOccurredArgs> current = errorOccurredHandler;
             EventHandler<ErrorOccurredArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ErrorOccurredArgs> combined = (EventHandler<ErrorOccurredArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref startedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref errorOccurredHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ErrorOccurredArgs> current = startedHandlers;
+            EventHandler<ErrorOccurredArgs> current = errorOccurredHandler;
             EventHandler<ErrorOccurredArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ErrorOccurredArgs> remaining = (EventHandler<ErrorOccurredArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref startedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref errorOccurredHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -308,25 +308,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<VendorUpdatedArgs> current = stoppedHandlers;
+            EventHandler<VendorUpdatedArgs> current = vendorUpdatedHandler;
             EventHandler<VendorUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<VendorUpdatedArgs> combined = (EventHandler<VendorUpdatedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref stoppedHandlers, combined, previous);
+                current = Interlocked.CompareExchange(ref vendorUpdatedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<VendorUpdatedArgs> current = stoppedHandlers;
+            EventHandler<VendorUpdatedArgs> current = vendorUpdatedHandler;
             EventHandler<VendorUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<VendorUpdatedArgs> remaining = (EventHandler<VendorUpdatedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref stoppedHandlers, remaining, previous);
+                current = Interlocked.CompareExchange(ref vendorUpdatedHandler, remaining, previous);
             }
             while (!ReferenceEquals(current, previous));
         }

@@ -14,7 +14,7 @@ public partial class TwitchEventSubClient
             // This is read once, before the loop. After that, each new snapshot comes from
             // CompareExchange's return value, so the field is never read twice without a check in
             // between.
-            EventHandler<NotebookSavedArgs> current = openedHandler;
+            EventHandler<NotebookSavedArgs> current = notebookSavedHandler;
             EventHandler<NotebookSavedArgs> previous;
             // There is no retry limit. The loop ends on the first pass that finds the field still
             // holding the snapshot the new list was built from. Example: threads adding A and B
@@ -31,7 +31,7 @@ public partial class TwitchEventSubClient
                 // way it returns the value it found, which becomes the next snapshot. A plain
                 // assignment here would let two racing adds both build from the same snapshot, and
                 // one handler would silently vanish.
-                current = Interlocked.CompareExchange(ref openedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref notebookSavedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -39,7 +39,7 @@ public partial class TwitchEventSubClient
         {
             // Removal mirrors add. A removal that loses the race is rebuilt from the newer list,
             // so it cannot bring back a handler another thread just removed.
-            EventHandler<NotebookSavedArgs> current = openedHandler;
+            EventHandler<NotebookSavedArgs> current = notebookSavedHandler;
             EventHandler<NotebookSavedArgs> previous;
             do
             {
@@ -50,7 +50,7 @@ public partial class TwitchEventSubClient
                 // The loop compares with ReferenceEquals rather than ==, because delegate ==
                 // compares invocation lists. A different list with equal contents must still count
                 // as a change, matching the reference comparison CompareExchange made.
-                current = Interlocked.CompareExchange(ref openedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref notebookSavedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -59,29 +59,29 @@ public partial class TwitchEventSubClient
     /// <summary>
     /// This follows the same compare-exchange loop as Opened3, on closedHandler2.
     /// </summary>
-    public event EventHandler<ReportGeneratedArgs> Closed2
+    public event EventHandler<ReportGeneratedArgs> Closed4
     {
         add
         {
-            EventHandler<ReportGeneratedArgs> current = closedHandler2;
+            EventHandler<ReportGeneratedArgs> current = reportGeneratedHandler;
             EventHandler<ReportGeneratedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ReportGeneratedArgs> combined = (EventHandler<ReportGeneratedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref closedHandler2, combined, previous);
+                current = Interlocked.CompareExchange(ref reportGeneratedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ReportGeneratedArgs> current = closedHandler2;
+            EventHandler<ReportGeneratedArgs> current = reportGeneratedHandler;
             EventHandler<ReportGeneratedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ReportGeneratedArgs> reduced = (EventHandler<ReportGeneratedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref closedHandler2, reduced, previous);
+                current = Interlocked.CompareExchange(ref reportGeneratedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -94,25 +94,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<ProfileUpdatedArgs> current = savedHandler;
+            EventHandler<ProfileUpdatedArgs> current = profileUpdatedHandler;
             EventHandler<ProfileUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ProfileUpdatedArgs> combined = (EventHandler<ProfileUpdatedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref savedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref profileUpdatedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ProfileUpdatedArgs> current = savedHandler;
+            EventHandler<ProfileUpdatedArgs> current = profileUpdatedHandler;
             EventHandler<ProfileUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<ProfileUpdatedArgs> reduced = (EventHandler<ProfileUpdatedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref savedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref profileUpdatedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -125,25 +125,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<UserLoggedInArgs> current = loadedHandler;
+            EventHandler<UserLoggedInArgs> current = userLoggedInHandler;
             EventHandler<UserLoggedInArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<UserLoggedInArgs> combined = (EventHandler<UserLoggedInArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref loadedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref userLoggedInHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<UserLoggedInArgs> current = loadedHandler;
+            EventHandler<UserLoggedInArgs> current = userLoggedInHandler;
             EventHandler<UserLoggedInArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<UserLoggedInArgs> reduced = (EventHandler<UserLoggedInArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref loadedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref userLoggedInHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -156,25 +156,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<TicketClosedArgs> current = changedHandler;
+            EventHandler<TicketClosedArgs> current = ticketClosedHandler;
             EventHandler<TicketClosedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<TicketClosedArgs> combined = (EventHandler<TicketClosedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref changedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref ticketClosedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<TicketClosedArgs> current = changedHandler;
+            EventHandler<TicketClosedArgs> current = ticketClosedHandler;
             EventHandler<TicketClosedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<TicketClosedArgs> reduced = (EventHandler<TicketClosedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref changedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref ticketClosedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -183,29 +183,29 @@ public partial class TwitchEventSubClient
     /// <summary>
     /// This follows the same compare-exchange loop as Opened3, on resetHandler.
     /// </summary>
-    public event EventHandler<ResetArgs> Reset
+    public event EventHandler<LoginAttemptArgs> Reset
     {
         add
         {
-            EventHandler<ResetArgs> current = resetHandler;
-            EventHandler<ResetArgs> previous;
+            EventHandler<LoginAttemptArgs> current = otherHandler3;
+            EventHandler<LoginAttemptArgs> previous;
             do
             {
                 previous = current;
-                EventHandler<ResetArgs> combined = (EventHandler<ResetArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref resetHandler, combined, previous);
+                EventHandler<LoginAttemptArgs> combined = (EventHandler<LoginAttemptArgs>)CombineDelegates(previous, value);
+                current = Interlocked.CompareExchange(ref otherHandler3, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<ResetArgs> current = resetHandler;
-            EventHandler<ResetArgs> previous;
+            EventHandler<LoginAttemptArgs> current = otherHandler3;
+            EventHandler<LoginAttemptArgs> previous;
             do
             {
                 previous = current;
-                EventHandler<ResetArgs> reduced = (EventHandler<ResetArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref resetHandler, reduced, previous);
+                EventHandler<LoginAttemptArgs> reduced = (EventHandler<LoginAttemptArgs>)RemoveDelegate(previous, value);
+                current = Interlocked.CompareExchange(ref otherHandler3, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -218,25 +218,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<DataSyncedArgs> current = failedHandler;
+            EventHandler<DataSyncedArgs> current = dataSyncedHandler;
             EventHandler<DataSyncedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<DataSyncedArgs> combined = (EventHandler<DataSyncedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref failedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref dataSyncedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<DataSyncedArgs> current = failedHandler;
+            EventHandler<DataSyncedArgs> current = dataSyncedHandler;
             EventHandler<DataSyncedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<DataSyncedArgs> reduced = (EventHandler<DataSyncedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref failedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref dataSyncedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -245,29 +245,29 @@ public partial class TwitchEventSubClient
     /// <summary>
     /// This follows the same compare-exchange loop as Opened3, on startedHandler.
     /// </summary>
-    public event EventHandler<CartUpdatedArgs> Started
+    public event EventHandler<CartUpdatedArgs> Started3
     {
         add
         {
-            EventHandler<CartUpdatedArgs> current = startedHandler;
+            EventHandler<CartUpdatedArgs> current = cartUpdatedHandler;
             EventHandler<CartUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<CartUpdatedArgs> combined = (EventHandler<CartUpdatedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref startedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref cartUpdatedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<CartUpdatedArgs> current = startedHandler;
+            EventHandler<CartUpdatedArgs> current = cartUpdatedHandler;
             EventHandler<CartUpdatedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<CartUpdatedArgs> reduced = (EventHandler<CartUpdatedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref startedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref cartUpdatedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -280,25 +280,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<CommentAddedArgs> current = stoppedHandler;
+            EventHandler<CommentAddedArgs> current = commentAddedHandler;
             EventHandler<CommentAddedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<CommentAddedArgs> combined = (EventHandler<CommentAddedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref stoppedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref commentAddedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<CommentAddedArgs> current = stoppedHandler;
+            EventHandler<CommentAddedArgs> current = commentAddedHandler;
             EventHandler<CommentAddedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<CommentAddedArgs> reduced = (EventHandler<CommentAddedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref stoppedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref commentAddedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
@@ -311,25 +311,25 @@ public partial class TwitchEventSubClient
     {
         add
         {
-            EventHandler<StockChangedArgs> current = expiredHandler;
+            EventHandler<StockChangedArgs> current = stockChangedHandler;
             EventHandler<StockChangedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<StockChangedArgs> combined = (EventHandler<StockChangedArgs>)CombineDelegates(previous, value);
-                current = Interlocked.CompareExchange(ref expiredHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref stockChangedHandler, combined, previous);
             }
             while (!ReferenceEquals(current, previous));
         }
         remove
         {
-            EventHandler<StockChangedArgs> current = expiredHandler;
+            EventHandler<StockChangedArgs> current = stockChangedHandler;
             EventHandler<StockChangedArgs> previous;
             do
             {
                 previous = current;
                 EventHandler<StockChangedArgs> reduced = (EventHandler<StockChangedArgs>)RemoveDelegate(previous, value);
-                current = Interlocked.CompareExchange(ref expiredHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref stockChangedHandler, reduced, previous);
             }
             while (!ReferenceEquals(current, previous));
         }

@@ -14,7 +14,7 @@ public partial class TwitchEventSubClient
 		{
 			// A stale read here only costs a retry, because the exchange below fails and hands
 			// back the newer value.
-			EventHandler<ProductAddedArgs> current = readyHandler;
+			EventHandler<ProductAddedArgs> current = productAddedHandler;
 			EventHandler<ProductAddedArgs> original;
 			// Loops until no other thread changed the field between the read and the exchange.
 			// ReferenceEquals is needed because delegate == compares invocation lists. If another
@@ -26,15 +26,15 @@ public partial class TwitchEventSubClient
 				// The new delegate is built from the snapshot, never from the field, so the
 				// exchange can tell whether the snapshot is still current.
 				var combined = (EventHandler<ProductAddedArgs>)CombineDelegates(original, value);
-				// Stores combined only if readyHandler still holds original. Either way it returns
+				// Stores combined only if productAddedHandler still holds original. Either way it returns
 				// what the field held, and that value feeds the next attempt.
-				current = Interlocked.CompareExchange(ref readyHandler, combined, original);
+				current = Interlocked.CompareExchange(ref productAddedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<ProductAddedArgs> current = readyHandler;
+			EventHandler<ProductAddedArgs> current = productAddedHandler;
 			EventHandler<ProductAddedArgs> original;
 			do
 			{
@@ -44,7 +44,7 @@ public partial class TwitchEventSubClient
 				var remaining = (EventHandler<ProductAddedArgs>)RemoveDelegate(original, value);
 				// This is the same exchange as in add. A failed attempt retries the removal
 				// against the newer list.
-				current = Interlocked.CompareExchange(ref readyHandler, remaining, original);
+				current = Interlocked.CompareExchange(ref productAddedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -57,25 +57,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<ShipmentDispatchedArgs> current = closedHandler3;
+			EventHandler<ShipmentDispatchedArgs> current = shipmentDispatchedHandler;
 			EventHandler<ShipmentDispatchedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<ShipmentDispatchedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref closedHandler3, combined, original);
+				current = Interlocked.CompareExchange(ref shipmentDispatchedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<ShipmentDispatchedArgs> current = closedHandler3;
+			EventHandler<ShipmentDispatchedArgs> current = shipmentDispatchedHandler;
 			EventHandler<ShipmentDispatchedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<ShipmentDispatchedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref closedHandler3, remaining, original);
+				current = Interlocked.CompareExchange(ref shipmentDispatchedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -84,29 +84,29 @@ public partial class TwitchEventSubClient
 	/// <summary>
 	/// This uses the same compare-and-swap pattern as Ready, on openedHandler2.
 	/// </summary>
-	public event EventHandler<SessionOpenedArgs> Opened4
+	public event EventHandler<ScheduleChangedArgs> Opened4
 	{
 		add
 		{
-			EventHandler<SessionOpenedArgs> current = openedHandler2;
-			EventHandler<SessionOpenedArgs> original;
+			EventHandler<ScheduleChangedArgs> current = otherHandler4;
+			EventHandler<ScheduleChangedArgs> original;
 			do
 			{
 				original = current;
-				var combined = (EventHandler<SessionOpenedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref openedHandler2, combined, original);
+				var combined = (EventHandler<ScheduleChangedArgs>)CombineDelegates(original, value);
+				current = Interlocked.CompareExchange(ref otherHandler4, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<SessionOpenedArgs> current = openedHandler2;
-			EventHandler<SessionOpenedArgs> original;
+			EventHandler<ScheduleChangedArgs> current = otherHandler4;
+			EventHandler<ScheduleChangedArgs> original;
 			do
 			{
 				original = current;
-				var remaining = (EventHandler<SessionOpenedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref openedHandler2, remaining, original);
+				var remaining = (EventHandler<ScheduleChangedArgs>)RemoveDelegate(original, value);
+				current = Interlocked.CompareExchange(ref otherHandler4, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -119,25 +119,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<ImageUploadedArgs> current = updatedHandler;
+			EventHandler<ImageUploadedArgs> current = imageUploadedHandler;
 			EventHandler<ImageUploadedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<ImageUploadedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref updatedHandler, combined, original);
+				current = Interlocked.CompareExchange(ref imageUploadedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<ImageUploadedArgs> current = updatedHandler;
+			EventHandler<ImageUploadedArgs> current = imageUploadedHandler;
 			EventHandler<ImageUploadedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<ImageUploadedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref updatedHandler, remaining, original);
+				current = Interlocked.CompareExchange(ref imageUploadedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -150,25 +150,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<InviteSentArgs> current = savedHandler2;
+			EventHandler<InviteSentArgs> current = inviteSentHandler;
 			EventHandler<InviteSentArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<InviteSentArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref savedHandler2, combined, original);
+				current = Interlocked.CompareExchange(ref inviteSentHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<InviteSentArgs> current = savedHandler2;
+			EventHandler<InviteSentArgs> current = inviteSentHandler;
 			EventHandler<InviteSentArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<InviteSentArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref savedHandler2, remaining, original);
+				current = Interlocked.CompareExchange(ref inviteSentHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -181,25 +181,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<OrderPlacedArgs> current = loadedHandler2;
+			EventHandler<OrderPlacedArgs> current = orderPlacedHandler;
 			EventHandler<OrderPlacedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<OrderPlacedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref loadedHandler2, combined, original);
+				current = Interlocked.CompareExchange(ref orderPlacedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<OrderPlacedArgs> current = loadedHandler2;
+			EventHandler<OrderPlacedArgs> current = orderPlacedHandler;
 			EventHandler<OrderPlacedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<OrderPlacedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref loadedHandler2, remaining, original);
+				current = Interlocked.CompareExchange(ref orderPlacedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -208,29 +208,29 @@ public partial class TwitchEventSubClient
 	/// <summary>
 	/// This uses the same compare-and-swap pattern as Ready, on startedHandler2.
 	/// </summary>
-	public event EventHandler<BookingConfirmedArgs> Started
+	public event EventHandler<BookingConfirmedArgs> Started4
 	{
 		add
 		{
-			EventHandler<BookingConfirmedArgs> current = startedHandler2;
+			EventHandler<BookingConfirmedArgs> current = bookingConfirmedHandler;
 			EventHandler<BookingConfirmedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<BookingConfirmedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref startedHandler2, combined, original);
+				current = Interlocked.CompareExchange(ref bookingConfirmedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<BookingConfirmedArgs> current = startedHandler2;
+			EventHandler<BookingConfirmedArgs> current = bookingConfirmedHandler;
 			EventHandler<BookingConfirmedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<BookingConfirmedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref startedHandler2, remaining, original);
+				current = Interlocked.CompareExchange(ref bookingConfirmedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -239,29 +239,29 @@ public partial class TwitchEventSubClient
 	/// <summary>
 	/// This uses the same compare-and-swap pattern as Ready, on stoppedHandler2.
 	/// </summary>
-	public event EventHandler<SessionStoppedArgs> Stopped2
+	public event EventHandler<TargetReachedArgs> Stopped2
 	{
 		add
 		{
-			EventHandler<SessionStoppedArgs> current = stoppedHandler2;
-			EventHandler<SessionStoppedArgs> original;
+			EventHandler<TargetReachedArgs> current = otherHandler5;
+			EventHandler<TargetReachedArgs> original;
 			do
 			{
 				original = current;
-				var combined = (EventHandler<SessionStoppedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref stoppedHandler2, combined, original);
+				var combined = (EventHandler<TargetReachedArgs>)CombineDelegates(original, value);
+				current = Interlocked.CompareExchange(ref otherHandler5, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<SessionStoppedArgs> current = stoppedHandler2;
-			EventHandler<SessionStoppedArgs> original;
+			EventHandler<TargetReachedArgs> current = otherHandler5;
+			EventHandler<TargetReachedArgs> original;
 			do
 			{
 				original = current;
-				var remaining = (EventHandler<SessionStoppedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref stoppedHandler2, remaining, original);
+				var remaining = (EventHandler<TargetReachedArgs>)RemoveDelegate(original, value);
+				current = Interlocked.CompareExchange(ref otherHandler5, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -274,25 +274,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<SubscriptionRenewedArgs> current = failedHandler2;
+			EventHandler<SubscriptionRenewedArgs> current = subscriptionRenewedHandler;
 			EventHandler<SubscriptionRenewedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<SubscriptionRenewedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref failedHandler2, combined, original);
+				current = Interlocked.CompareExchange(ref subscriptionRenewedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<SubscriptionRenewedArgs> current = failedHandler2;
+			EventHandler<SubscriptionRenewedArgs> current = subscriptionRenewedHandler;
 			EventHandler<SubscriptionRenewedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<SubscriptionRenewedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref failedHandler2, remaining, original);
+				current = Interlocked.CompareExchange(ref subscriptionRenewedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -305,25 +305,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<RefundIssuedArgs> current = refreshedHandler;
+			EventHandler<RefundIssuedArgs> current = refundIssuedHandler;
 			EventHandler<RefundIssuedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<RefundIssuedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref refreshedHandler, combined, original);
+				current = Interlocked.CompareExchange(ref refundIssuedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<RefundIssuedArgs> current = refreshedHandler;
+			EventHandler<RefundIssuedArgs> current = refundIssuedHandler;
 			EventHandler<RefundIssuedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<RefundIssuedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref refreshedHandler, remaining, original);
+				current = Interlocked.CompareExchange(ref refundIssuedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
@@ -336,25 +336,25 @@ public partial class TwitchEventSubClient
 	{
 		add
 		{
-			EventHandler<PaymentFailedArgs> current = clearedHandler;
+			EventHandler<PaymentFailedArgs> current = paymentFailedHandler;
 			EventHandler<PaymentFailedArgs> original;
 			do
 			{
 				original = current;
 				var combined = (EventHandler<PaymentFailedArgs>)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange(ref clearedHandler, combined, original);
+				current = Interlocked.CompareExchange(ref paymentFailedHandler, combined, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}
 		remove
 		{
-			EventHandler<PaymentFailedArgs> current = clearedHandler;
+			EventHandler<PaymentFailedArgs> current = paymentFailedHandler;
 			EventHandler<PaymentFailedArgs> original;
 			do
 			{
 				original = current;
 				var remaining = (EventHandler<PaymentFailedArgs>)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange(ref clearedHandler, remaining, original);
+				current = Interlocked.CompareExchange(ref paymentFailedHandler, remaining, original);
 			}
 			while (!ReferenceEquals(current, original));
 		}

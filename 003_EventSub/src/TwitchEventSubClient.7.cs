@@ -1,22 +1,6 @@
 public partial class TwitchEventSubClient
 {
     /// <summary>
-    /// One backing field per event. The accessors below replace these fields with
-    /// Interlocked.CompareExchange and take no lock, so adding or removing a handler never waits on
-    /// another thread.
-    /// </summary>
-    private System.EventHandler<ProgressChangedArgs> firstHandler;
-    private System.EventHandler<SessionExpiredArgs> secondHandler;
-    private System.EventHandler<ShoutoutEventArgs> thirdHandler;
-    private System.EventHandler<ProfileViewedArgs> fourthHandler;
-    private System.EventHandler<DownloadFinishedArgs> fifthHandler;
-    private System.EventHandler<CategoryChangedArgs> sixthHandler;
-    private System.EventHandler<PhotoTaggedArgs> seventhHandler;
-    private System.EventHandler<EighthEventArgs> eighthHandler;
-    private System.EventHandler<ReviewPostedArgs> ninthHandler;
-    private System.EventHandler<NoteSavedArgs> tenthHandler;
-
-    /// <summary>
     /// Add and remove on all ten events use the same compare-and-swap loop. Only the argument type
     /// and the backing field differ.
     /// </summary>
@@ -24,7 +8,7 @@ public partial class TwitchEventSubClient
         add {
             // A plain read is enough here. If it is stale, the CompareExchange below fails, hands
             // back the value the field really holds, and the loop runs once more.
-            System.EventHandler<ProgressChangedArgs> current = firstHandler;
+            System.EventHandler<ProgressChangedArgs> current = progressChangedHandler;
             System.EventHandler<ProgressChangedArgs> original;
             do {
                 original = current;
@@ -34,27 +18,27 @@ public partial class TwitchEventSubClient
                 // still holds it. The cast throws InvalidCastException if a delegate of another
                 // type comes back; null passes through.
                 System.EventHandler<ProgressChangedArgs> updated = (System.EventHandler<ProgressChangedArgs>)CombineDelegates(original, value);
-                // CompareExchange stores updated only if firstHandler still holds the same
+                // CompareExchange stores updated only if progressChangedHandler still holds the same
                 // instance that was read into original, and it returns whatever the field held. If
                 // another thread swapped the field in between, that returned value becomes the
                 // next original and the combine is redone on it. Example: two threads add A and B
                 // to an empty field. Both read null and the first stores its result. The second
                 // finds a non-null value, so it retries CombineDelegates on that value and B, and
                 // neither handler is dropped.
-                current = System.Threading.Interlocked.CompareExchange(ref firstHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref progressChangedHandler, updated, original);
             } while (current != original);
         }
         // Removal uses the same loop as adding. An add and a remove racing on this field therefore
         // apply one after the other, instead of one overwriting the other's result.
         remove {
-            System.EventHandler<ProgressChangedArgs> current = firstHandler;
+            System.EventHandler<ProgressChangedArgs> current = progressChangedHandler;
             System.EventHandler<ProgressChangedArgs> original;
             do {
                 original = current;
                 // The result is computed from the value just read, so a handler added by another
                 // thread after this read is kept once the retry picks it up.
                 System.EventHandler<ProgressChangedArgs> updated = (System.EventHandler<ProgressChangedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref firstHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref progressChangedHandler, updated, original);
             } while (current != original);
         }
     }
@@ -65,181 +49,181 @@ public partial class TwitchEventSubClient
     /// </summary>
     public event System.EventHandler<SessionExpiredArgs> SecondEvent {
         add {
-            System.EventHandler<SessionExpiredArgs> current = secondHandler;
+            System.EventHandler<SessionExpiredArgs> current = sessionExpiredHandler;
             System.EventHandler<SessionExpiredArgs> original;
             do {
                 original = current;
                 System.EventHandler<SessionExpiredArgs> updated = (System.EventHandler<SessionExpiredArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref secondHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref sessionExpiredHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<SessionExpiredArgs> current = secondHandler;
+            System.EventHandler<SessionExpiredArgs> current = sessionExpiredHandler;
             System.EventHandler<SessionExpiredArgs> original;
             do {
                 original = current;
                 System.EventHandler<SessionExpiredArgs> updated = (System.EventHandler<SessionExpiredArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref secondHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref sessionExpiredHandler, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<ShoutoutEventArgs> ThirdEvent {
         add {
-            System.EventHandler<ShoutoutEventArgs> current = thirdHandler;
+            System.EventHandler<ShoutoutEventArgs> current = shoutoutHandler;
             System.EventHandler<ShoutoutEventArgs> original;
             do {
                 original = current;
                 System.EventHandler<ShoutoutEventArgs> updated = (System.EventHandler<ShoutoutEventArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref thirdHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref shoutoutHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<ShoutoutEventArgs> current = thirdHandler;
+            System.EventHandler<ShoutoutEventArgs> current = shoutoutHandler;
             System.EventHandler<ShoutoutEventArgs> original;
             do {
                 original = current;
                 System.EventHandler<ShoutoutEventArgs> updated = (System.EventHandler<ShoutoutEventArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref thirdHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref shoutoutHandler, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<ProfileViewedArgs> FourthEvent {
         add {
-            System.EventHandler<ProfileViewedArgs> current = fourthHandler;
+            System.EventHandler<ProfileViewedArgs> current = profileViewedHandler;
             System.EventHandler<ProfileViewedArgs> original;
             do {
                 original = current;
                 System.EventHandler<ProfileViewedArgs> updated = (System.EventHandler<ProfileViewedArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref fourthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref profileViewedHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<ProfileViewedArgs> current = fourthHandler;
+            System.EventHandler<ProfileViewedArgs> current = profileViewedHandler;
             System.EventHandler<ProfileViewedArgs> original;
             do {
                 original = current;
                 System.EventHandler<ProfileViewedArgs> updated = (System.EventHandler<ProfileViewedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref fourthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref profileViewedHandler, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<DownloadFinishedArgs> FifthEvent {
         add {
-            System.EventHandler<DownloadFinishedArgs> current = fifthHandler;
+            System.EventHandler<DownloadFinishedArgs> current = downloadFinishedHandler;
             System.EventHandler<DownloadFinishedArgs> original;
             do {
                 original = current;
                 System.EventHandler<DownloadFinishedArgs> updated = (System.EventHandler<DownloadFinishedArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref fifthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref downloadFinishedHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<DownloadFinishedArgs> current = fifthHandler;
+            System.EventHandler<DownloadFinishedArgs> current = downloadFinishedHandler;
             System.EventHandler<DownloadFinishedArgs> original;
             do {
                 original = current;
                 System.EventHandler<DownloadFinishedArgs> updated = (System.EventHandler<DownloadFinishedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref fifthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref downloadFinishedHandler, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<CategoryChangedArgs> SixthEvent {
         add {
-            System.EventHandler<CategoryChangedArgs> current = sixthHandler;
+            System.EventHandler<CategoryChangedArgs> current = categoryChangedHandler;
             System.EventHandler<CategoryChangedArgs> original;
             do {
                 original = current;
                 System.EventHandler<CategoryChangedArgs> updated = (System.EventHandler<CategoryChangedArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref sixthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref categoryChangedHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<CategoryChangedArgs> current = sixthHandler;
+            System.EventHandler<CategoryChangedArgs> current = categoryChangedHandler;
             System.EventHandler<CategoryChangedArgs> original;
             do {
                 original = current;
                 System.EventHandler<CategoryChangedArgs> updated = (System.EventHandler<CategoryChangedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref sixthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref categoryChangedHandler, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<PhotoTaggedArgs> SeventhEvent {
         add {
-            System.EventHandler<PhotoTaggedArgs> current = seventhHandler;
+            System.EventHandler<PhotoTaggedArgs> current = photoTaggedHandler;
             System.EventHandler<PhotoTaggedArgs> original;
             do {
                 original = current;
                 System.EventHandler<PhotoTaggedArgs> updated = (System.EventHandler<PhotoTaggedArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref seventhHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref photoTaggedHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<PhotoTaggedArgs> current = seventhHandler;
+            System.EventHandler<PhotoTaggedArgs> current = photoTaggedHandler;
             System.EventHandler<PhotoTaggedArgs> original;
             do {
                 original = current;
                 System.EventHandler<PhotoTaggedArgs> updated = (System.EventHandler<PhotoTaggedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref seventhHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref photoTaggedHandler, updated, original);
             } while (current != original);
         }
     }
-    public event System.EventHandler<EighthEventArgs> EighthEvent {
+    public event System.EventHandler<BasketChangedArgs> EighthEvent {
         add {
-            System.EventHandler<EighthEventArgs> current = eighthHandler;
-            System.EventHandler<EighthEventArgs> original;
+            System.EventHandler<BasketChangedArgs> current = otherHandler6;
+            System.EventHandler<BasketChangedArgs> original;
             do {
                 original = current;
-                System.EventHandler<EighthEventArgs> updated = (System.EventHandler<EighthEventArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref eighthHandler, updated, original);
+                System.EventHandler<BasketChangedArgs> updated = (System.EventHandler<BasketChangedArgs>)CombineDelegates(original, value);
+                current = System.Threading.Interlocked.CompareExchange(ref otherHandler6, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<EighthEventArgs> current = eighthHandler;
-            System.EventHandler<EighthEventArgs> original;
+            System.EventHandler<BasketChangedArgs> current = otherHandler6;
+            System.EventHandler<BasketChangedArgs> original;
             do {
                 original = current;
-                System.EventHandler<EighthEventArgs> updated = (System.EventHandler<EighthEventArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref eighthHandler, updated, original);
+                System.EventHandler<BasketChangedArgs> updated = (System.EventHandler<BasketChangedArgs>)RemoveDelegate(original, value);
+                current = System.Threading.Interlocked.CompareExchange(ref otherHandler6, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<ReviewPostedArgs> NinthEvent {
         add {
-            System.EventHandler<ReviewPostedArgs> current = ninthHandler;
+            System.EventHandler<ReviewPostedArgs> current = reviewPostedHandler;
             System.EventHandler<ReviewPostedArgs> original;
             do {
                 original = current;
                 System.EventHandler<ReviewPostedArgs> updated = (System.EventHandler<ReviewPostedArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref ninthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref reviewPostedHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<ReviewPostedArgs> current = ninthHandler;
+            System.EventHandler<ReviewPostedArgs> current = reviewPostedHandler;
             System.EventHandler<ReviewPostedArgs> original;
             do {
                 original = current;
                 System.EventHandler<ReviewPostedArgs> updated = (System.EventHandler<ReviewPostedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref ninthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref reviewPostedHandler, updated, original);
             } while (current != original);
         }
     }
     public event System.EventHandler<NoteSavedArgs> TenthEvent {
         add {
-            System.EventHandler<NoteSavedArgs> current = tenthHandler;
+            System.EventHandler<NoteSavedArgs> current = noteSavedHandler;
             System.EventHandler<NoteSavedArgs> original;
             do {
                 original = current;
                 System.EventHandler<NoteSavedArgs> updated = (System.EventHandler<NoteSavedArgs>)CombineDelegates(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref tenthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref noteSavedHandler, updated, original);
             } while (current != original);
         }
         remove {
-            System.EventHandler<NoteSavedArgs> current = tenthHandler;
+            System.EventHandler<NoteSavedArgs> current = noteSavedHandler;
             System.EventHandler<NoteSavedArgs> original;
             do {
                 original = current;
                 System.EventHandler<NoteSavedArgs> updated = (System.EventHandler<NoteSavedArgs>)RemoveDelegate(original, value);
-                current = System.Threading.Interlocked.CompareExchange(ref tenthHandler, updated, original);
+                current = System.Threading.Interlocked.CompareExchange(ref noteSavedHandler, updated, original);
             } while (current != original);
         }
     }

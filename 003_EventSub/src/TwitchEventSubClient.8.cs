@@ -39,22 +39,6 @@ public partial class TwitchEventSubClient
     }
 
     /// <summary>
-    /// Sends every subscription even after one fails; returns true only if all succeeded, and true
-    /// for an empty list.
-    /// </summary>
-    public async Task<bool> SubscribeAsync(List<EventSubscription> subscriptions)
-    {
-        bool result = true;
-
-        foreach (var subscription in subscriptions)
-        {
-            result &= await SendSubscription(subscription);
-        }
-
-        return result;
-    }
-
-    /// <summary>
     /// Restarts the keep-alive timer. Each call cancels the pending delay so only the latest timer
     /// can fire; if the interval elapses with no further call, the connection is dropped.
     /// </summary>
@@ -66,7 +50,7 @@ public partial class TwitchEventSubClient
         }
 
         cancellationSource = new CancellationTokenSource();
-        keepAliveTask = Task.Delay(_VCexr1t86Su3xqwJFN5btk8DsYd, cancellationSource.Token);
+        keepAliveTask = Task.Delay(keepAliveTimeout, cancellationSource.Token);
         // NotOnCanceled keeps a timer that was reset from disconnecting.
         keepAliveTask.ContinueWith(HandleReconnectDelay, TaskContinuationOptions.NotOnCanceled);
     }

@@ -29,9 +29,11 @@ public partial class TwitchEventSubClient
         // Each connection gets a fresh channel and token source. The channel declares a single
         // reader, so only one consumer may read it.
         messageChannel = Channel.CreateUnbounded<ChannelMessage>(new() {SingleReader = true});
-        socket = new WebSocket("wss://eventsub.wss.twitch.tv/ws");
+        socket = new WebSocket(EventSubUrl);
 
-        socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+        // WebSocketSharp has no SslConfiguration on a ws:// address (the stand-in).
+        if (EventSubUrl.StartsWith("wss"))
+            socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
 
         socket.OnOpen += OnSocketOpened;
         socket.OnClose += OnSocketClosed;
@@ -39,13 +41,15 @@ public partial class TwitchEventSubClient
         socket.OnMessage += OnMessageReceived;
         // ConnectAsync does not wait for the handshake, so the true returned below means the
         // attempt began, not that the socket is open.
-        socket.ConnectAsync();
-        Task.Factory.StartNew(StartAsync, TaskCreationOptions.LongRunning);
+        // WebSocketSharp's ConnectAsync uses delegate BeginInvoke, which .NET does not support; the
+        // same connect runs on the thread pool instead.
+        Task.Run(socket.Connect);
+        Task.Factory.StartNew(ReadChannelAsync, TaskCreationOptions.LongRunning);
         isStopping = false;
         return true;
     }
 
-    private async Task ProcessEventsAsync()
+    public async Task ProcessEventsAsync()
     {
         EventSubResponse response = null;
         try

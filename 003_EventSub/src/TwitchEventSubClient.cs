@@ -12,13 +12,13 @@ using WebSocket = WebSocketSharp.WebSocket;
 
 public partial class TwitchEventSubClient
 {
-	private const string EventSubUrl = "wss://eventsub.wss.twitch.tv/ws";
+	private static string EventSubUrl => Environment.GetEnvironmentVariable("TWITCH_EVENTSUB_URL") ?? "wss://eventsub.wss.twitch.tv/ws";
 
 	private bool isStopping = false;
 
 	private WebSocketSharp.WebSocket socket;
 
-	protected ApiClient context;
+	protected TwitchApiClient context;
 
 	private CancellationTokenSource cancellation;
 
@@ -46,13 +46,13 @@ public partial class TwitchEventSubClient
 
 	private EventHandler<PlaylistUpdatedArgs> playlistUpdatedHandler;
 
-	private EventHandler<_0nq8XXisd9XMyZ785VwEahANgGh> otherHandler1;
+	private EventHandler<ModeratorActionArgs> otherHandler1;
 
 	private EventHandler<ChatSentArgs> chatSentHandler;
 
 	private EventHandler<TaskStartedArgs> taskStartedHandler;
 
-	private EventHandler<_O4t3Wrhe7MpDFgGSmTvhT66bgZZ> otherHandler2;
+	private EventHandler<FileReceivedArgs> otherHandler2;
 
 	private EventHandler<ErrorOccurredArgs> errorOccurredHandler;
 
@@ -68,7 +68,7 @@ public partial class TwitchEventSubClient
 
 	private EventHandler<TicketClosedArgs> ticketClosedHandler;
 
-	private EventHandler<_3PY7iCIdJewgr763mxqncW8lWBk> otherHandler3;
+	private EventHandler<LoginAttemptArgs> otherHandler3;
 
 	private EventHandler<DataSyncedArgs> dataSyncedHandler;
 
@@ -82,7 +82,7 @@ public partial class TwitchEventSubClient
 
 	private EventHandler<ShipmentDispatchedArgs> shipmentDispatchedHandler;
 
-	private EventHandler<_kEKGAST24oAVKoebud9W1DyeIWj> otherHandler4;
+	private EventHandler<ScheduleChangedArgs> otherHandler4;
 
 	private EventHandler<ImageUploadedArgs> imageUploadedHandler;
 
@@ -92,7 +92,7 @@ public partial class TwitchEventSubClient
 
 	private EventHandler<BookingConfirmedArgs> bookingConfirmedHandler;
 
-	private EventHandler<_kUqvpc1TcRcevE3l6nUnsOmZKwf> otherHandler5;
+	private EventHandler<TargetReachedArgs> otherHandler5;
 
 	private EventHandler<SubscriptionRenewedArgs> subscriptionRenewedHandler;
 
@@ -114,7 +114,7 @@ public partial class TwitchEventSubClient
 
 	private EventHandler<PhotoTaggedArgs> photoTaggedHandler;
 
-	private EventHandler<_bLyDASecc6VcIadynDCciBDzcqO> otherHandler6;
+	private EventHandler<BasketChangedArgs> otherHandler6;
 
 	private EventHandler<ReviewPostedArgs> reviewPostedHandler;
 
@@ -148,7 +148,7 @@ public partial class TwitchEventSubClient
 
 	private CancellationTokenSource cancellationSource = CreateCancellationSource();
 
-	private readonly List<EventSubscription> subscriptions = new List<EventSubscription>();
+	private readonly List<NodeBase> subscriptions = new List<NodeBase>();
 
 	public event EventHandler Opened
 	{
@@ -283,30 +283,23 @@ public partial class TwitchEventSubClient
 		}
 	}
 
-	public TwitchEventSubClient(ApiClient a)
+	public TwitchEventSubClient(TwitchApiClient a)
 	{
 	    context = a;
 	    // Built once per client from every loaded assembly: types that carry the attribute are
 	    // keyed by its value. ToDictionary throws if two types carry the same value, so each value
 	    // must be unique across all loaded assemblies.
 	    typeCache = GetLoadedAssemblies(GetCurrentDomain())
-	        .SelectMany(AttributeCache.Instance.GetTypesFromAssembly, AttributeCache.Instance.CreateAssemblyTypePair)
-	        .Select(AttributeCache.Instance.CreateAttributeEntry)
-	        .Where(AttributeCache.Instance.HasAttributes)
-	        .ToDictionary(AttributeCache.Instance.GetAttributeValue, AttributeCache.Instance.GetEntryType);
+	        .SelectMany(x => x.GetTypes(), (x, y) => new { Assembly = x, Type = y })
+	        .Select(x => new { x.Type, Attributes = x.Type.GetCustomAttributes(typeof(TagAttribute), false) })
+	        .Where(x => x.Attributes.Length > 0)
+	        .ToDictionary(x => ((TagAttribute)x.Attributes[0]).Label, x => x.Type);
 	}
 
-	    [AsyncStateMachine(typeof(WebSocketStarter))]
     public Task<bool> ConnectAsync()
     {
-        // Starts the connection state machine at state -1, the initial state, and hands back its
-        // task. The result tells the caller whether the connection was made.
-        WebSocketStarter stateMachine = default;
-	    stateMachine.builder = AsyncTaskMethodBuilder<bool>.Create();
-	    stateMachine.owner = this;
-	    stateMachine.state = -1;
-	    stateMachine.builder.Start(ref stateMachine);
-	    return stateMachine.builder.Task;
+        // The state machine behind this entry point is the plain async Connect (TwitchEventSubClient.9.cs).
+        return Connect();
     }
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -20,6 +20,9 @@ public static partial class HelixRoutes
                 return Data(users.Select(u => u.DeepClone()));
             }
         });
+        MapPart3(app, store);
+        MapPart1(app, store);
+        MapPart2(app, store);
     }
 
     /// <summary>A request carries a client id and a token that Data/tokens.json issued.</summary>

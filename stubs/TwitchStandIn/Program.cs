@@ -22,6 +22,9 @@ public static class StandIn
         app.UseWebSockets();
         var store = Store.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "Data"));
         HelixRoutes.Map(app, store);
+        EmoteRoutes.Map(app, store);
+        IrcRelay.Map(app, store);
+        EventSubRoutes.Map(app, store);
         return app;
     }
 

@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Threading.Tasks;
+using Twitch.Common.Enums;
 using Twitch.Common.Exceptions;
 using Xunit;
 
@@ -26,5 +28,53 @@ public class ApiClientTests
     public async Task AnUnknownTokenIsMappedToTwitchApiUnauthorized()
     {
         await Assert.ThrowsAsync<TwitchApiUnauthorized>(() => Client("bad-token").GetCurrentUserAsync());
+    }
+
+    [Fact]
+    public async Task TopGamesFollowThePageCursorUntilItRunsOut()
+    {
+        // 105 games: a page of 100, then one of 5 reached through pagination.cursor.
+        var games = await Client().GetTopGamesAsync();
+        Assert.Equal(105, games.Count);
+        Assert.Equal("Just Chatting", games[0].Name);
+        Assert.Equal("Game 105", games[104].Name);
+    }
+
+    [Fact]
+    public async Task ChattersOfAChannelComeBackAsViewersAndAnUnknownChannelHasNone()
+    {
+        var chatters = (await Client().GetChatters("1001")).ToList();
+        Assert.Equal(new[] { "streamer", "viewer", "moderator" }, chatters.Select(c => c.Name));
+        Assert.All(chatters, c => Assert.Equal(ViewerRole.Viewer, c.Role));
+        Assert.Empty(await Client().GetChatters("9999"));
+    }
+
+    [Fact]
+    public async Task ChannelInfoSetByItsOwnerIsWhatTheNextReadReturns()
+    {
+        var api = Client("token-1002");
+        Assert.True(await api.SetChannelInfoAsync("1002", "Now playing", "27471"));
+        var channel = (await api.GetChannelAsync("1002")).Data.Single();
+        Assert.Equal("Now playing", (string)channel["title"]);
+        Assert.Equal("Minecraft", (string)channel["game_name"]);
+        Assert.False(await api.SetChannelInfoAsync("1002", "x", "no-such-game"));
+        Assert.False(await api.SetChannelInfoAsync("1001", "not mine", "27471"));
+    }
+
+    [Fact]
+    public async Task StreamsListOnlyLiveChannels()
+    {
+        var api = Client();
+        var live = (await api.GetStreamsAsync("streamer")).Data.Single();
+        Assert.Equal("live", (string)live["type"]);
+        Assert.Empty((await api.GetStreamsAsync("viewer")).Data);
+    }
+
+    [Fact]
+    public async Task FollowingIsTrueOnlyForAStoredFollow()
+    {
+        var api = Client();
+        Assert.True(await api.IsFollowingAsync("1002", "1001"));
+        Assert.False(await api.IsFollowingAsync("1001", "1002"));
     }
 }

@@ -1,12 +1,177 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Twitch.Common.Models.Api;
 using Xunit;
 
+/// <summary>
+/// The chat client's built pieces: the parser (BadgeEmoteParser over ChatViewer) and the websocket
+/// connection base (TwitchChatClientBase.4) against the stand-in's IRC relay. No concrete chat
+/// client is built yet (see notes/chat.md), so the connection tests drive the base through a
+/// minimal subclass that only collects what HandleMessage receives.
+/// </summary>
 public class ChatClientTests
 {
-    [Fact]
-    public void Fnv1aHashFollowsTheFnv1aSteps()
+    private sealed class RelayClient : TwitchChatClientBase
     {
-        Assert.Equal(0u, Fnv1aHash.ComputeHash(null));
-        Assert.Equal(2166136261u, Fnv1aHash.ComputeHash(""));
-        Assert.Equal(unchecked((2166136261u ^ 'a') * 16777619u), Fnv1aHash.ComputeHash("a"));
+        public readonly BlockingCollection<ChatViewer> Handled = new BlockingCollection<ChatViewer>();
+
+        public RelayClient(string username) : base(username) { }
+
+        protected override void HandleMessage(ChatViewer b) => Handled.Add(b);
+
+        public ChatViewer Next(string command) =>
+            Enumerable.Range(0, 50).Select(_ => Handled.TryTake(out var m, 200) ? m : null).FirstOrDefault(m => m != null && m.ChannelName == command);
+    }
+
+    private static BadgeEmoteParser Parse(string line, Dictionary<string, TwitchApiBadge> badges = null, Dictionary<string, Cheermote> cheermotes = null)
+    {
+        var parser = new BadgeEmoteParser(true, new List<IMessageParser>(), cheermotes ?? new Dictionary<string, Cheermote>(StringComparer.OrdinalIgnoreCase), badges ?? new Dictionary<string, TwitchApiBadge>());
+        parser.NotSupported(line);
+        return parser;
+    }
+
+    [Fact]
+    public void ParserReadsTagsPrefixCommandChannelAndText()
+    {
+        var m = Parse("@display-name=Viewer;id=abc-1;tmi-sent-ts=1700000000000;color=#FF0000;badge-info=subscriber/7 :viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :hello there");
+
+        Assert.Equal("PRIVMSG", m.ChannelName);
+        Assert.Equal("streamer", m.Description);
+        Assert.Equal("hello there", m.ColorHex);
+        Assert.Equal("Viewer", m.Locale);
+        Assert.Equal("viewer", m.Bio);
+        Assert.Equal("abc-1", m.Status);
+        Assert.Equal("#FF0000", m.UserColor);
+        Assert.Equal(7, m.Points);
+        Assert.Equal(DateTimeOffset.FromUnixTimeMilliseconds(1700000000000).DateTime, m.LastSeen);
+    }
+
+    [Fact]
+    public void ParserTakesEmoteRangesAndSkipsOnesOutsideTheText()
+    {
+        var m = Parse("@emotes=25:0-4,12-16/88:6-10/99:40-45 :viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :Kappa hello Kappa");
+
+        var emotes = m.Emotes.Cast<TwitchEmote>().ToList();
+        Assert.Equal(new[] { "Kappa", "Kappa", "hello" }, emotes.Select(e => e.Name));
+        Assert.Equal(new[] { "25", "25", "88" }, emotes.Select(e => e.Id));
+        Assert.Equal(12, emotes.Last(e => e.Id == "25").StartIndex);
+    }
+
+    [Fact]
+    public void ParserKeepsOnlyBadgesFoundInTheBadgeMap()
+    {
+        var badges = new Dictionary<string, TwitchApiBadge>
+        {
+            ["broadcaster"] = new TwitchApiBadge { Id = "broadcaster", Versions = { new TwitchApiBadgeVersion { Id = "1", ImageLarge = "http://img/b1" } } }
+        };
+        var m = Parse("@badges=broadcaster/1,partner/1,broadcaster/2 :streamer!streamer@streamer.tmi.twitch.tv PRIVMSG #streamer :hi", badges);
+
+        var badge = Assert.Single(m.Badges);
+        Assert.Equal("1", badge.Version);
+        Assert.Equal("http://img/b1", badge.ImageUrl);
+        Assert.True(m.IsPartner);
+    }
+
+    [Fact]
+    public void ParserMatchesCheerWordsToTheHighestTierReached()
+    {
+        var cheer = new Cheermote { Prefix = "Cheer" };
+        foreach (var min in new[] { 1, 100 })
+            cheer.Tiers.Add(new CheermoteTier { MinBits = min, Color = "c" + min, Images = new CheermoteImages { Dark = new CheermoteImageSet { Animated = new Dictionary<string, string> { ["1"] = "gif" + min } } } });
+        var m = Parse("@bits=150 :viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :Cheer150 nice", cheermotes: new Dictionary<string, Cheermote>(StringComparer.OrdinalIgnoreCase) { ["Cheer"] = cheer });
+
+        Assert.Equal(150, m.Bits);
+        var emote = Assert.Single(m.CheerEmotes);
+        Assert.Equal(150, emote.Bits);
+        Assert.Equal("c100", emote.Color);
+        Assert.Equal(0, emote.StartIndex);
+        Assert.Equal(7, emote.EndIndex);
+    }
+
+    [Fact]
+    public void ParserStripsTheMeActionAndMarksIt()
+    {
+        var m = Parse(":viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :\u0001ACTION waves\u0001");
+
+        Assert.True(m.IsLive);
+        Assert.Equal("waves", m.ColorHex);
+    }
+
+    [Fact]
+    public void ParserRejectsTagsWithoutAFollowingSpace()
+    {
+        Assert.Throws<FormatException>(() => Parse("@id=1"));
+    }
+
+    private static async Task<RelayClient> LoggedInAsync(string login, string token, string channel)
+    {
+        _ = StandInFixture.Address;
+        var client = new RelayClient(login);
+        var ready = new TaskCompletionSource<bool>();
+        client.Ready += (s, e) => ready.TrySetResult(true);
+        Assert.True(await client.ConnectAsync());
+        await ready.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        await client.SendMessageAsync("PASS oauth:" + token);
+        await client.SendMessageAsync("NICK " + login);
+        Assert.NotNull(client.Next("001"));
+        await client.SendMessageAsync("JOIN #" + channel);
+        Assert.NotNull(client.Next("ROOMSTATE"));
+        return client;
+    }
+
+    [Fact]
+    public async Task TwoClientsInOneChannelSeeEachOthersMessagesWithTags()
+    {
+        var streamer = await LoggedInAsync("streamer", "token-1001", "streamer");
+        var viewer = await LoggedInAsync("viewer", "token-1002", "streamer");
+
+        await streamer.SendMessageAsync("PRIVMSG #streamer :Kappa welcome");
+        var m = viewer.Next("PRIVMSG");
+
+        Assert.Equal("Kappa welcome", m.ColorHex);
+        Assert.Equal("Streamer", m.Locale);
+        Assert.Equal("1001", m.Metadata["user-id"]);
+        Assert.Contains("broadcaster/1", m.Metadata["badges"]);
+        Assert.Equal("Kappa", Assert.IsType<TwitchEmote>(Assert.Single(m.Emotes)).Name);
+        streamer.Disconnect();
+        viewer.Disconnect();
+    }
+
+    [Fact]
+    public async Task ServerPingIsAnsweredAndReconnectClosesTheSocket()
+    {
+        var client = await LoggedInAsync("viewer", "token-1002", "pingroom");
+        var sent = new BlockingCollection<string>();
+        var closed = new TaskCompletionSource<bool>();
+        client.MessageSent += (s, line) => sent.Add(line);
+        client.Closed += (s, status) => closed.TrySetResult(true);
+
+        using var http = new HttpClient();
+        await http.PostAsync(StandInFixture.Address + "/irc/send?channel=pingroom", new StringContent("PING :tmi.twitch.tv"));
+        Assert.True(sent.TryTake(out var pong, 5000));
+        Assert.Equal("PONG :tmi.twitch.tv", pong);
+
+        await http.PostAsync(StandInFixture.Address + "/irc/send?channel=pingroom", new StringContent(":tmi.twitch.tv RECONNECT"));
+        await closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.False(client.IsSocketAlive);
+    }
+
+    [Fact]
+    public async Task RelayedLinesReachHandleMessageParsed()
+    {
+        var client = await LoggedInAsync("viewer", "token-1002", "noticeroom");
+
+        using var http = new HttpClient();
+        await http.PostAsync(StandInFixture.Address + "/irc/send?channel=noticeroom", new StringContent("@msg-id=resub;badge-info=subscriber/3;system-msg=resubscribed :tmi.twitch.tv USERNOTICE #noticeroom :again"));
+        var m = client.Next("USERNOTICE");
+
+        Assert.Equal("resubscribed", m.Title);
+        Assert.Equal(3, m.Points);
+        Assert.True(m.IsBanned);   // msg-id containing "sub"
+        client.Disconnect();
     }
 }

@@ -4,6 +4,9 @@ namespace Twitch.ClientApi.Models
 {
     public class RaidResponse
     {
+        public RaidResponse()
+        {
+        }
 
         /// <summary>
         /// Expects the shape {data:{setChannelRaid:{...}}}. If data or setChannelRaid is absent,

@@ -13,5 +13,13 @@ namespace Twitch.Common.Models
 
         [JsonProperty("display_name")]
         public string DisplayName { get; set; }
+
+        /// <summary>The login, as the chatter lists fill it.</summary>
+        public string Name { get; set; }
+
+        /// <summary>The display name, as the chatter lists fill it.</summary>
+        public string Display { get; set; }
+
+        public Twitch.Common.Enums.ViewerRole Role { get; set; }
     }
 }

@@ -1,0 +1,13 @@
+using System;
+using Newtonsoft.Json;
+
+/// <summary>
+/// The event body of a channel.poll.end notification (TwitchEventSubClient.ProcessMessage switches on it;
+/// the type registry finds it by its Tag).
+/// </summary>
+[Tag(Label = "channel.poll.end")]
+public class LoginAttempt
+{
+    [JsonProperty("status")]
+    public string Status { get; set; }
+}

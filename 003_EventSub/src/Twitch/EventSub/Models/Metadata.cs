@@ -1,0 +1,11 @@
+namespace Twitch.EventSub.Models
+{
+    /// <summary>
+    /// The metadata of an EventSub websocket message; its message_type picks the payload class
+    /// (EventSubMessage in JsonEvent.cs).
+    /// </summary>
+    public class Metadata
+    {
+        public string message_type { get; set; }
+    }
+}

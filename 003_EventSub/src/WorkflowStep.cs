@@ -1,0 +1,10 @@
+using System;
+using Newtonsoft.Json;
+
+/// <summary>
+/// The event body of a channel.goal.begin notification (TwitchEventSubClient.ProcessMessage switches on it;
+/// the type registry finds it by its Tag).
+/// </summary>
+[Tag(Label = "channel.goal.begin")]
+public class WorkflowStep
+{}

@@ -1,0 +1,208 @@
+// Stands in for Helix's polls, predictions, clips and stream markers, the older (kraken) team
+// list on the same host, and the GraphQL endpoint (/gql): the integrity token and Guest Star
+// invite links. Polls, predictions and markers live in the store's tables; clips, teams and
+// Guest Star invites are seeded from Data/clips.json, teams.json and guest_invites.json.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+public static partial class HelixRoutes
+{
+    static void MapPart3(WebApplication app, Store store)
+    {
+        // Polls: created ACTIVE; TERMINATED stays listed, ARCHIVED is no longer returned.
+        app.MapPost("/helix/polls", async (HttpRequest request) =>
+        {
+            var body = await Body3(request);
+            if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
+            var choices = body["choices"] as JsonArray ?? new JsonArray();
+            var poll = new JsonObject
+            {
+                ["id"] = Guid.NewGuid().ToString(),
+                ["broadcaster_id"] = (string)body["broadcaster_id"],
+                ["title"] = (string)body["title"],
+                ["choices"] = new JsonArray(choices.Select(c => (JsonNode)new JsonObject { ["id"] = Guid.NewGuid().ToString(), ["title"] = (string)c["title"], ["votes"] = 0 }).ToArray()),
+                ["duration"] = (int?)body["duration"] ?? 0,
+                ["status"] = "ACTIVE",
+                ["started_at"] = DateTime.UtcNow.ToString("o"),
+            };
+            if (string.IsNullOrEmpty((string)poll["title"]) || choices.Count < 2) return BadRequest3("a poll needs a title and at least two choices");
+            lock (store.Lock) store.Table("polls").Add(poll);
+            return Data(new[] { poll.DeepClone() });
+        });
+        app.MapGet("/helix/polls", (HttpRequest request) => ListOwned3(request, store, "polls", "ARCHIVED"));
+        app.MapMethods("/helix/polls", new[] { "PATCH", "PUT" }, async (HttpRequest request) =>
+        {
+            var body = await Body3(request);
+            if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
+            var status = (string)body["status"];
+            if (status != "TERMINATED" && status != "ARCHIVED") return BadRequest3("status must be TERMINATED or ARCHIVED");
+            lock (store.Lock)
+            {
+                var poll = store.Where("polls", "id", new[] { (string)body["id"] }).FirstOrDefault(p => (string)p["broadcaster_id"] == (string)body["broadcaster_id"]);
+                if (poll == null) return NotFound3("poll not found");
+                if ((string)poll["status"] != "ACTIVE") return BadRequest3("the poll has already ended");
+                poll["status"] = status;
+                poll["ended_at"] = DateTime.UtcNow.ToString("o");
+                return Data(new[] { poll.DeepClone() });
+            }
+        });
+
+        // Predictions: ACTIVE can be LOCKED; ACTIVE or LOCKED can be RESOLVED (with one of its
+        // outcomes as the winner) or CANCELED.
+        app.MapPost("/helix/predictions", async (HttpRequest request) =>
+        {
+            var body = await Body3(request);
+            if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
+            var outcomes = body["outcomes"] as JsonArray ?? new JsonArray();
+            if (string.IsNullOrEmpty((string)body["title"]) || outcomes.Count < 2) return BadRequest3("a prediction needs a title and at least two outcomes");
+            var prediction = new JsonObject
+            {
+                ["id"] = Guid.NewGuid().ToString(),
+                ["broadcaster_id"] = (string)body["broadcaster_id"],
+                ["title"] = (string)body["title"],
+                ["winning_outcome_id"] = null,
+                ["outcomes"] = new JsonArray(outcomes.Select(o => (JsonNode)new JsonObject { ["id"] = Guid.NewGuid().ToString(), ["title"] = (string)o["title"], ["users"] = 0, ["channel_points"] = 0 }).ToArray()),
+                ["prediction_window"] = (int?)body["prediction_window"] ?? 0,
+                ["status"] = "ACTIVE",
+                ["created_at"] = DateTime.UtcNow.ToString("o"),
+            };
+            lock (store.Lock) store.Table("predictions").Add(prediction);
+            return Data(new[] { prediction.DeepClone() });
+        });
+        app.MapGet("/helix/predictions", (HttpRequest request) => ListOwned3(request, store, "predictions", null));
+        app.MapMethods("/helix/predictions", new[] { "PATCH", "PUT" }, async (HttpRequest request) =>
+        {
+            var body = await Body3(request);
+            if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
+            var status = (string)body["status"];
+            lock (store.Lock)
+            {
+                var prediction = store.Where("predictions", "id", new[] { (string)body["id"] }).FirstOrDefault(p => (string)p["broadcaster_id"] == (string)body["broadcaster_id"]);
+                if (prediction == null) return NotFound3("prediction not found");
+                var current = (string)prediction["status"];
+                if (current == "RESOLVED" || current == "CANCELED") return BadRequest3("the prediction has already ended");
+                if (status == "LOCKED" && current != "ACTIVE") return BadRequest3("only an active prediction can be locked");
+                if (status == "RESOLVED")
+                {
+                    var winner = (string)body["winning_outcome_id"];
+                    if (!prediction["outcomes"].AsArray().Any(o => (string)o["id"] == winner)) return BadRequest3("winning_outcome_id is not an outcome of this prediction");
+                    prediction["winning_outcome_id"] = winner;
+                }
+                else if (status != "LOCKED" && status != "CANCELED") return BadRequest3("status must be RESOLVED, CANCELED or LOCKED");
+                prediction["status"] = status;
+                return Data(new[] { prediction.DeepClone() });
+            }
+        });
+
+        // Clips: filtered by each of broadcaster_id, game_id and id that the request gives.
+        app.MapGet("/helix/clips", (HttpRequest request) =>
+        {
+            if (!Authorized(request, store)) return Unauthorized();
+            lock (store.Lock)
+            {
+                var clips = store.Table("clips").OfType<JsonObject>().Where(c =>
+                    new[] { "broadcaster_id", "game_id", "id" }.All(f => !request.Query.ContainsKey(f) || request.Query[f].Contains((string)c[f])));
+                return Data(clips.Select(c => c.DeepClone()).ToList());
+            }
+        });
+
+        // Stream markers: added for the token's own user.
+        app.MapPost("/helix/streams/markers", async (HttpRequest request) =>
+        {
+            var body = await Body3(request);
+            if (!OwnsChannel3(request, store, (string)body["user_id"])) return Unauthorized();
+            var marker = new JsonObject
+            {
+                ["id"] = Guid.NewGuid().ToString(),
+                ["user_id"] = (string)body["user_id"],
+                ["created_at"] = DateTime.UtcNow.ToString("o"),
+                ["description"] = (string)body["description"] ?? "",
+                ["position_seconds"] = 0,
+            };
+            lock (store.Lock) store.Table("markers").Add(marker);
+            return Data(new[] { marker.DeepClone() });
+        });
+
+        // The older API's team list on the same host.
+        app.MapGet("/kraken/teams", (HttpRequest request) =>
+        {
+            if (!Authorized(request, store)) return Unauthorized();
+            lock (store.Lock) return Data(store.Table("teams").Select(t => t.DeepClone()).ToList());
+        });
+
+        app.MapPost("/gql", async (HttpRequest request) =>
+        {
+            if (!request.Headers.ContainsKey("Client-Id")) return BadRequest3("missing Client-Id");
+            var body = await Body3(request);
+            var query = (string)body["query"] ?? "";
+            var variables = body["variables"] as JsonObject ?? new JsonObject();
+            lock (store.Lock)
+            {
+                if (query.Contains("getTokenInvite"))
+                {
+                    // The channel's open invite links.
+                    var invites = store.Where("guest_invites", "channel_id", new[] { (string)variables["channelID"] })
+                        .Where(i => i["guest_token"] == null)
+                        .Select(i => (JsonNode)new JsonObject { ["inviteID"] = (string)i["inviteID"], ["token"] = (string)i["token"] });
+                    return Gql3(new JsonArray(invites.ToArray()));
+                }
+                if (query.Contains("RedeemGuestStarInviteToken"))
+                {
+                    // An invite link redeems once, for the token it was issued with.
+                    var invite = store.Where("guest_invites", "inviteID", new[] { (string)variables["inviteID"] })
+                        .FirstOrDefault(i => (string)i["token"] == (string)variables["token"] && i["guest_token"] == null);
+                    if (invite == null) return Gql3(new JsonArray());
+                    invite["guest_token"] = "guest-" + Guid.NewGuid();
+                    return Gql3(new JsonArray(new JsonObject { ["guestToken"] = (string)invite["guest_token"] }));
+                }
+                if (query.Contains("ClientIntegrity"))
+                {
+                    // An integrity token is issued to a signed-in user only.
+                    var user = UserOfToken(request, store);
+                    if (user == null) return Unauthorized();
+                    var token = new JsonObject { ["token"] = "integrity-" + Guid.NewGuid(), ["user_id"] = user, ["expiration"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeMilliseconds() };
+                    store.Table("integrity_tokens").Add(token);
+                    return Gql3(new JsonObject { ["integrity"] = new JsonObject { ["token"] = (string)token["token"], ["expiration"] = (long)token["expiration"] } });
+                }
+                return BadRequest3("unknown operation");
+            }
+        });
+    }
+
+    /// <summary>Authorized, with the token's user as the channel named.</summary>
+    static bool OwnsChannel3(HttpRequest request, Store store, string channel) =>
+        Authorized(request, store) && UserOfToken(request, store) == channel;
+
+    /// <summary>The channel's records of a table (those with an "id" given, if any), leaving out a hidden status.</summary>
+    static IResult ListOwned3(HttpRequest request, Store store, string table, string hiddenStatus)
+    {
+        var channel = (string)request.Query["broadcaster_id"];
+        if (!OwnsChannel3(request, store, channel)) return Unauthorized();
+        lock (store.Lock)
+        {
+            var records = store.Where(table, "broadcaster_id", new[] { channel })
+                .Where(r => !request.Query.ContainsKey("id") || request.Query["id"].Contains((string)r["id"]))
+                .Where(r => (string)r["status"] != hiddenStatus);
+            return Data(records.Select(r => r.DeepClone()).ToList());
+        }
+    }
+
+    static async Task<JsonObject> Body3(HttpRequest request)
+    {
+        var text = await new StreamReader(request.Body).ReadToEndAsync();
+        return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text) as JsonObject ?? new JsonObject();
+    }
+
+    static IResult Gql3(JsonNode data) => Results.Text(new JsonObject { ["data"] = data }.ToJsonString(), "application/json");
+
+    static IResult BadRequest3(string message) =>
+        Results.Text(new JsonObject { ["error"] = "Bad Request", ["status"] = 400, ["message"] = message }.ToJsonString(), "application/json", statusCode: 400);
+
+    static IResult NotFound3(string message) =>
+        Results.Text(new JsonObject { ["error"] = "Not Found", ["status"] = 404, ["message"] = message }.ToJsonString(), "application/json", statusCode: 404);
+}
