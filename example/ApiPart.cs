@@ -8,6 +8,7 @@ public static class ApiPart
     public static async Task<TwitchApiClient> Run(string standIn)
     {
         Environment.SetEnvironmentVariable("TWITCH_HELIX_URL", standIn + "/helix/");
+        Environment.SetEnvironmentVariable("TWITCH_BADGES_URL", standIn + "/badges/");
         var api = new TwitchApiClient("standin-client");
         api.SetOauth("token-1001");
         var me = await api.GetCurrentUserAsync();
@@ -23,6 +24,9 @@ public static class ApiPart
         var chatters = await api.GetChatters(me?.Id);
         Console.WriteLine($"[api] chatters of {me?.Login}: {string.Join(", ", chatters.Select(c => c.Name))}");
         Console.WriteLine($"[api] viewer follows {me?.Login}: {await api.IsFollowingAsync(user?.Id, me?.Id)}");
+        Console.WriteLine($"[api] global badges: {string.Join(", ", (await api.GetBadgesAsync()).Select(b => b.Id))}");
+        Console.WriteLine($"[api] emotes 25, 88: {string.Join(", ", (await api.GetEmotesAsync(new System.Collections.Generic.List<string> { "25", "88" })).Select(e => e.Name))}");
+        Console.WriteLine($"[api] videos of {me?.Login}: {(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=" + me?.Id })).Count}");
         return api;
     }
 }

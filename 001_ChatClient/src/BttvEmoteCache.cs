@@ -48,7 +48,7 @@ public class BttvEmoteCache : IMessageParser
 		if (response.IsSuccessStatusCode)
 		{
 			var content = await (response.Content.ReadAsStringAsync());
-			var emotes = JsonConvert.DeserializeObject<List<EmoteImage>>(content);
+			var emotes = JsonConvert.DeserializeObject<List<Emote>>(content);
 
 			// Clearing only after a successful response means a failed request keeps the previous
 			// entries.

@@ -11,11 +11,11 @@ public class EmoteGroup
     /// <summary>
     /// Either list may be null, so callers check before iterating.
     /// </summary>
-    private List<EmoteImage> _channelEmotes;
+    private List<Emote> _channelEmotes;
     /// <summary>
     /// Kept apart from channel emotes; nothing here merges the two lists.
     /// </summary>
-    private List<EmoteImage> _sharedEmotes;
+    private List<Emote> _sharedEmotes;
 
     /// <summary>
     /// Id, mapped as `id` from JSON (Model)
@@ -31,7 +31,7 @@ public class EmoteGroup
     /// Channel emotes, mapped as `channelEmotes` from JSON (Model)
     /// </summary>
     [JsonProperty("channelEmotes")]
-    public List<EmoteImage> ChannelEmotes
+    public List<Emote> ChannelEmotes
     {
         get => _channelEmotes;
         set => _channelEmotes = value;
@@ -41,7 +41,7 @@ public class EmoteGroup
     /// Shared emotes, mapped as `sharedEmotes` from JSON (Model)
     /// </summary>
     [JsonProperty("sharedEmotes")]
-    public List<EmoteImage> SharedEmotes
+    public List<Emote> SharedEmotes
     {
         get => _sharedEmotes;
         set => _sharedEmotes = value;

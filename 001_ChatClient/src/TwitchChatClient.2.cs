@@ -17,7 +17,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    protected override void HandleMessage(ViewerProfile b)
+    protected override void HandleMessage(ChatViewer b)
     {
         // The command is compared against a fixed set of values, and only the first match is
         // handled. An unmatched command still goes on to the latency check below.
@@ -110,7 +110,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void RaiseChatMessage(ViewerProfile b)
+    private void RaiseChatMessage(ChatViewer b)
     {
         // With no subscriber, the message is dropped before any tags are read.
         if (this.chatMessageHandler == null)
@@ -150,7 +150,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void RaiseRoomState(ViewerProfile b)
+    private void RaiseRoomState(ChatViewer b)
     {
         if (this.roomStateHandler == null)
         {
@@ -172,7 +172,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void RaiseViewerStatus(ViewerProfile b)
+    private void RaiseViewerStatus(ChatViewer b)
     {
         if (this.noticeHandler == null)
         {
@@ -196,7 +196,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         this.noticeHandler(this, e);
     }
 
-    private void RegisterViewer(ViewerProfile b)
+    private void RegisterViewer(ChatViewer b)
     {
         // Tags is filled before the handler check, so a channel is recorded even when nobody
         // listens for joins. This comparison ignores case.

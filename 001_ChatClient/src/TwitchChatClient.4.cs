@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 public partial class TwitchChatClient : TwitchChatClientBase
 {
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void DispatchMessage(ViewerProfile b)
+    private void DispatchMessage(ChatViewer b)
     {
         string messageId;
         b.Metadata.TryGetValue(Module.p<string>(-1897870144), out messageId);
@@ -49,7 +49,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ProcessCommand(ViewerProfile b)
+    private void ProcessCommand(ChatViewer b)
     {
         // Events without a command tag are ignored; the same key is read again below.
         if (!b.Metadata.ContainsKey(Module.s<string>(-1017178722)))
@@ -78,7 +78,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ReportFault(ViewerProfile b)
+    private void ReportFault(ChatViewer b)
     {
         string notice;
         // Notices without a command tag are dropped without logging.
@@ -100,7 +100,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ParseHeaders(ViewerProfile b)
+    private void ParseHeaders(ChatViewer b)
     {
         string restricted, enabled, count, limit;
 
@@ -123,7 +123,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void Shutdown(ViewerProfile b)
+    private void Shutdown(ChatViewer b)
     {
         IsListening = true;
         LogDebug(TwitchChatClientBase.Log, ConcatThree(Module.p<string>(983493642), UserName, Module.q<string>(-1911113409)));
@@ -173,7 +173,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void MergeHeaders(ViewerProfile b)
+    private void MergeHeaders(ChatViewer b)
     {
         // Only state for the current user is merged; events about other users are ignored.
         if (IsNotEqual(b.Language, GetUserId(CurrentUser)))
@@ -190,7 +190,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void NotifyStateChanged(ViewerProfile b)
+    private void NotifyStateChanged(ChatViewer b)
     {
         // With no user tag the clear applies to the whole room.
         if (!b.Metadata.ContainsKey(Module.s<string>(1425348686)))

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Twitch.Common.Models.Api;
 
-public partial class PageLoader
+public partial class TwitchApiClient
 {
 	/// <summary>
 	/// Each key is joined as given with "&amp;", so keys should already be "name=value" pairs;

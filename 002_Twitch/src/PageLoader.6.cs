@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Twitch.Common;
+using Twitch.Common.Models.Api;
 
-public partial class PageLoader
+public partial class TwitchApiClient
 {
 	public async Task<AdSchedule> GetAdScheduleAsync(string key)
 	{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 using Twitch.Common.Models;
+using Twitch.Common.Models.Api;
 
 public partial class TwitchApiClient
 {

@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Twitch.Common;
+using Twitch.Common.Models.Api;
 
 public partial class TwitchApiClient
 {

@@ -13,7 +13,7 @@ public partial class TwitchApiClient
 		// owner; first=1000 asks for the largest page.
 		string text = string.Concat(new string[5]
 		{
-			"https://api.twitch.tv/helix/chat/chatters?broadcaster_id=",
+			BaseUrl + "chat/chatters?broadcaster_id=",
 			twitchUser.Id,
 			"&moderator_id=",
 			twitchUser.Id,
@@ -64,9 +64,9 @@ public partial class TwitchApiClient
 		return users;
 	}
 
-	private async Task<List<Cheermote>> GetCheermotesAsync()
+	public async Task<List<Cheermote>> GetCheermotesAsync()
 	{
-		string text = "https://api.twitch.tv/helix/bits/cheermotes";
+		string text = BaseUrl + "bits/cheermotes";
 		ApiResponse<Cheermote> response = await GetAsyncPrivate<ApiResponse<Cheermote>>(text).ConfigureAwait(false);
 		return ((IEnumerable<Cheermote>)response.Data).ToList();
 	}

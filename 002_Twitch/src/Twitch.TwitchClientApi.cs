@@ -2,7 +2,7 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-public partial class ApiClient
+public partial class TwitchApiClient
 {
   public async Task<ChannelPointsRedemption> MarkRedemption(string broadcasterId, string rewardId, string redemptionId)
   {

@@ -40,15 +40,6 @@ public partial class TwitchApiClient
         return emotes;
     }
 
-    public async Task<EventSubResponse> GetEventSubsAsync()
-    {
-        var url = UrlResolver.BaseLink + "/eventsub/subscriptions";
-
-        var result = await GetResourceAsync<EventSubResponse>(url).ConfigureAwait(false);
-
-        return result;
-    }
-
     public async Task<int> GetEntryCountAsync(string queryPath)
     {
         var url = "" + queryPath + "";

@@ -34,15 +34,6 @@ public partial class TwitchApiClient
 		return await GetAnalyticsReportAsync("", id).ConfigureAwait(false);
 	}
 
-	public async Task<EventSubResponse> GetEventSubscriptionsAsync()
-	{
-		string url = "https://api.twitch.tv/helix/eventsub/subscriptions";
-		// The endpoint is fixed and takes no filters, so every call asks for the whole
-		// subscription list.
-		EventSubResponse response = await GetAsync<EventSubResponse>(url).ConfigureAwait(false);
-		return response;
-	}
-
 	/// <summary>
 	/// Gets the names of the users matching the query
 	/// </summary>

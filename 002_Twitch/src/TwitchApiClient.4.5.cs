@@ -60,24 +60,6 @@ public partial class TwitchApiClient
         return data["data"][0].ToObject<Prediction>();
     }
 
-    public async Task<Prediction> CreatePredictionAsync(string channelID, string title, List<string> choices, int duration)
-    {
-        ValidateParameters(channelID, title, duration.ToString());
-
-        var prediction = new CreatePrediction
-        {
-            BroadcasterID = channelID,
-            Title = title,
-            PredictionWindow = duration
-        };
-        foreach (var value in choices)
-        {
-            prediction.Outcomes.Add(new PredictionOutcome { Title = value });
-        }
-
-        return await SetModifyPrediction(prediction, true);
-    }
-
     public async Task<Prediction> EndPredictionAsync(string channelID, Guid predictionID, PredictionEndType endType, Guid? winningOutcomeID = null)
     {
         ValidateParameters(channelID);
@@ -232,16 +214,6 @@ public partial class TwitchApiClient
         }
 
         return new GameInfo(data["streams"], false);
-    }
-
-    public async Task<bool> IsFollowingAsync(string userName, string subName)
-    {
-        var test = $"https://api.twitch.tv/kraken/users/{userName}/subscriptions/{subName}";
-
-        var response = await oldClientAPI.GetAsync(test);
-        var data = await ApiHelper.ResponseCheck(response);
-
-        return !ApiHelper.CheckForError(data, "");
     }
 
     public async Task<bool> UpdateStatusAsync(string channelID, string title)

@@ -32,34 +32,6 @@ public partial class TwitchApiClient
         }
     }
 
-    public async Task<EventSubResponse> CreateEventSubscriptionAsync(string sessionId, string callback, Dictionary<string, string> condition, string secret)
-    {
-        var body = new JObject();
-        body.Add(
-            Module.o<string>(1914179265), 
-            JToken.FromObject(callback)
-        );
-        // The secret is added only when the condition dictionary holds exactly one entry. With any
-        // other count, the request goes out without it and a warning is logged instead.
-        if (condition.Count == 1)
-        {
-            body.Add(
-                Module.o<string>(-1470111915), 
-                JToken.FromObject(secret)
-            );
-        }
-        else
-        {
-            Log.Warning(
-                Module.p<string>(1602369061) + callback + Module.q<string>(-1363081723) + secret
-            );
-        }
-
-        return await this.UpdateAsync<EventSubResponse>(
-            Module.r<string>(-1421709196) + sessionId, body    
-        ).ConfigureAwait(false);
-    }
-
     public async Task<bool> IsUserSubscribedAsync(string host, string resourcePath, string channelName)
     {
         var url = Module.o<string>(1214045559) + host + Module.p<string>(1276324402) + resourcePath + Module.q<string>(720768471) + channelName;

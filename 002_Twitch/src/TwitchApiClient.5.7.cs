@@ -18,6 +18,8 @@ using Twitch.ClientApi.Models;
 /// </summary>
 public partial class TwitchApiClient
 {
+    private static string BadgesUrl => Environment.GetEnvironmentVariable("TWITCH_BADGES_URL") ?? "https://badges.twitch.tv/";
+
     /// <summary>
     /// Returns a list of global badges.
     /// </summary>
@@ -26,7 +28,7 @@ public partial class TwitchApiClient
 
         // Called without a token argument, unlike the channel and moderation calls that pass the
         // settings token.
-        HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, "https://badges.twitch.tv/v1/badges/global/display?language=en");
+        HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, BadgesUrl + "v1/badges/global/display?language=en");
         Stream json = await response.Content.ReadAsGZipStreamAsync();
 
         return DeserializeApiResponse<TwitchApiDisplayBadgeResponse>(json).Convert();
@@ -38,7 +40,7 @@ public partial class TwitchApiClient
     /// <param name="channelId"></param>
     /// <returns>Returns a list of <see cref="TwitchApiBadge"/>.</returns>
     public async Task<List<TwitchApiBadge>> GetChannelBadgesAsync(string channelId) {
-        string url = string.Concat("https://badges.twitch.tv/v1/badges/channels/", channelId, "/display?language=en");
+        string url = string.Concat(BadgesUrl + "v1/badges/channels/", channelId, "/display?language=en");
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, url);
         Stream json = await response.Content.ReadAsGZipStreamAsync();
 

@@ -24,7 +24,7 @@ public partial class TwitchApiClient
         if (channel == null) return null;
 
         // The suffix is appended as given, so it must carry its own separator or query string.
-        string requestUrl = "https://api.twitch.tv/helix/channel_points/custom_rewards" + pathSuffix;
+        string requestUrl = BaseUrl + "channel_points/custom_rewards" + pathSuffix;
 
         var body = new JObject();
         body["title"] = channel.Title;
@@ -58,7 +58,7 @@ public partial class TwitchApiClient
         // A reward that is not paused sends no is_paused field at all; only true is ever written.
         if (channel.IsPaused) body["is_paused"] = true;
 
-        var response = await MakeRequestAsync<ApiResponse2<List<ApiResponse3>>>(requestUrl, body).ConfigureAwait(false);
+        var response = await MakeRequestAsync<ApiResponse<ApiResponse3>>(requestUrl, body).ConfigureAwait(false);
         // Anything other than exactly one reward, including an empty list or several, is reported
         // as null rather than picking one.
         return response.Data.Count == 1 ? response.Data[0] : null;
@@ -74,7 +74,7 @@ public partial class TwitchApiClient
     /// </returns>
     public async Task<bool> CreateStreamMarker(string channelName, string? secondPart = null)
     {
-        string requestUrl = $"https://api.twitch.tv/helix/streams/markers";
+        string requestUrl = BaseUrl + "streams/markers";
 
         var body = new JObject();
         body["user_id"] = channelName;
@@ -98,7 +98,7 @@ public partial class TwitchApiClient
     {
         try
         {
-            var requestUrl = $"https://api.twitch.tv/helix/streams/markers";
+            var requestUrl = BaseUrl + "streams/markers";
 
             var body = new JObject();
             // A null login is sent as an empty user_id rather than leaving the field out.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
@@ -16,6 +17,25 @@ public partial class TwitchApiClient
     protected Task<List<T>> GetAllPagesAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
     protected Task<T> GetTwitchDataAsync<T>(string url) => GetAsync<T>(url);
     public Task<List<Twitch.Common.Models.Api.TwitchApiBadge>> GetGlobalBadgesAsync() => GetBadgesAsync();
+    // api5: emotes (TwitchApiClient.16.5), emote sets, cheermotes, token, search, streams, videos, ads, analytics, subscriptions
+    protected Task<T> GetResourceAsync<T>(string url) => GetAsync<T>(url);
+    protected Task<bool> UpdateAsync(string url, JObject body) => PostAsync(url, body);
+    protected Task<T> UpdateAsync<T>(string url, JObject body) => PostAsync<T>(url, body);
+    protected Task<List<T>> GetHelixPaginatedAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
+    protected Task<ApiItem2> PerformDeviceFlowAuthorisationRequest(string url, string method, JObject body) => SendRequestAsync<ApiItem2>(url, method, body);
+    protected Task<T> PerformRevokationRequest<T>(string url, JObject body) => PostAsync<T>(url, body);
+    // The keys RevokeAuthorization (Twitch.ClientApi.2.6) may revoke; no copy fills it, so it revokes nothing.
+    private readonly HashSet<int> _registeredKeys = new HashSet<int>();
+    protected Task<T> GetJsonAsync<T>(string url) => GetAsync<T>(url);
+    protected Task<LeaderboardPage> GetLeaderboardPageAsync(string url, int index) => GetAsync<LeaderboardPage>(url + index);
+    protected Task<AnalyticsReport> GetAnalyticsReportAsync(string url, int id) => GetReportAsync(url, id);
+    // The four parts joined as the other copies of this helper join them (TwitchApiClient.21.3 FetchItems, PageLoader.16 FetchEntriesAsync).
+    protected Task<List<ApiItem2>> GetItemsAsync(string first, string second, string third, string fourth) => FetchListAsync<ApiItem2>(first + second + third + fourth);
+    protected Task<List<T>> GetPagedListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
+    private Task<T> GetAsyncPrivate<T>(string url) => GetAsync<T>(url);
+    protected Task<List<Twitch.Common.Models.Api.QueryRecord>> QueryAsync(string first, string second, string third, string fourth) => FetchListAsync<Twitch.Common.Models.Api.QueryRecord>(first + second + third + fourth);
+    // 001 (IRC.MessageHandler) loads the emotes of the USERSTATE emote-sets through this name; no 002 copy defines it.
+    public async Task<List<Twitch.Common.Models.Api.TwitchApiEmote>> GetEmoteSetAsync(List<string> emoteSetIds) => (await GetAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.TwitchApiEmote>>("chat/emotes/set?emote_set_id=" + string.Join("&emote_set_id=", emoteSetIds))).Data;
 
     // api3: polls, predictions, clips, markers, Guest Star, GraphQL
     private string ClientId => clientId;
@@ -45,7 +65,7 @@ public partial class TwitchApiClient
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> GetShieldModeStatusAsync(string channelId, string userId) => GetShieldModeAsync(channelId, userId);
     public async Task<bool> IsShieldModeActiveAsync(string channelId, string userId) => (await GetShieldModeAsync(channelId, userId))?.IsActive == true;
     // api2: the request helpers of TwitchApiClient.6.2 (paths from the API host root, bodies as JSON text)
-    private static string ApiRoot(string path) => path.StartsWith("http") ? path : new System.Uri(new System.Uri(BaseUrl), "/" + path).ToString();
+    private static string ApiRoot(string path) => path.StartsWith("http") ? path : new System.Uri(new System.Uri(BaseUrl), "/" + path.TrimStart('/')).ToString();
     protected Task<bool> PostApiClient(string path, string body) => PostAsync(ApiRoot(path), string.IsNullOrEmpty(body) ? null : JObject.Parse(body));
     protected Task<T> PostObjectApi<T>(string path, string body, string authKey = null) => PostAsync<T>(ApiRoot(path), string.IsNullOrEmpty(body) ? null : JObject.Parse(body));
     protected Task<T> GetObjectApi<T>(string path, string authKey = null) => GetAsync<T>(ApiRoot(path));
@@ -58,4 +78,40 @@ public partial class TwitchApiClient
     // The stale-subscription cleanup calls the delete under this name (TwitchEventSubClient.9.cs).
     public Task<bool> HasSubscriptionAsync(string subscriptionId) => DeleteEventSubSubscriptionAsync(subscriptionId);
     protected Task<T> StreamChatGqlPostOne<T>(string path, string body) => HttpRequest<T>(System.Net.Http.HttpMethod.Post, path, accessToken, body);
+    // api4: moderation, VIPs, blocked terms, clear chat, channel-point rewards
+    // No file names the PubSub address: the update goes to a placeholder, the way the project marks unreadable text.
+    internal Task<bool> PubsubUpdate(string authToken, string pubsubToken, JObject data) => HttpRequest<bool>(System.Net.Http.HttpMethod.Post, "{unreadable-pubsub-address}", authToken, data.ToString());
+    // The Exec* helpers of Twitch/ClientApi/ApiClient.cs: route and method from the name; the "json" entry is the body, the others the query.
+    private Task<JObject> Exec(string route, string method, Dictionary<string, string> data) => SendRequestAsync<JObject>(route + "?" + string.Join("&", System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(data, p => p.Key != "json"), p => p.Key + "=" + System.Uri.EscapeDataString(p.Value))), method, data.TryGetValue("json", out var json) ? JObject.Parse(json) : null);
+    private Task<JObject> ExecUsersGet(Dictionary<string, string> data) => Exec("users", "GET", data);
+    private Task<JObject> ExecModerationBanPost(Dictionary<string, string> data) => Exec("moderation/bans", "POST", data);
+    private Task<JObject> ExecModerationUnbanDelete(Dictionary<string, string> data) => Exec("moderation/bans", "DELETE", data);
+    private async Task<JObject> ExecStreamGet(string channelId) => (JObject)System.Linq.Enumerable.FirstOrDefault((await GetAsync<JObject>("streams?user_id=" + channelId))["data"]); // the live stream's record; none when offline
+    private BotInfo GetBotInfo(string channel) => Task.Run(() => GetUserByLoginAsync(channel)).Result is Twitch.Common.Models.TwitchUser user ? new BotInfo { UserId = user.Id } : null; // the channel's user record; null for an unknown channel
+    private System.Action<string> _outputUserInfo;
+    private Task<JObject> GetChannelByName(string name) => GetAsync<JObject>(BaseUrl + "../kraken/users?login=" + name); // the older API's user look-up (as TwitchApiClient.17.5 names it), on the Helix host
+    private Task<System.Net.Http.HttpResponseMessage> GetResponse(string method, string url, JObject body) => SendRequest(url, method, body);
+    // The chatter groups TwitchApiClient.22.4 reads, from the Helix chatter list (one group; Helix names no roles there).
+    private async Task<ChatterList> GetChattersAsync(string channel) => (await GetChatters(channel)).ToList() is var chatters ? new ChatterList { ChatterCount = chatters.Count, Chatters = new Dictionary<string, List<string>> { ["viewers"] = chatters.Select(c => c.Name).ToList() } } : null;
+    // The request helpers of Twitch.ClientApi.3.2 (slugs from the API host root, as "/api/chat/" is written; the caller picks the method).
+    protected Task<T> PostJsonAsync<T>(string slug, JObject body) => PostAsync<T>(ApiRoot(slug), body);
+    protected Task<ApiLoginEntry> SendCommandAsync(string slug, string method, JObject body) => SendRequestAsync<ApiLoginEntry>(ApiRoot(slug), method, body);
+    protected Task<Twitch.Common.Models.Api.ApiItem> SendItemAsync(string slug, string method, string name, JObject body) => SendRequestAsync<Twitch.Common.Models.Api.ApiItem>(ApiRoot(slug), method, body);
+    // The request helpers of TwitchApiClient.9.6 (the two-argument form updates: PATCH) and of Twitch.TwitchClientApi.cs.
+    private Dictionary<string, string> Headers => null; // the shared client already sends the Client-ID and the token
+    protected Task<T> MakeRequestAsync<T>(string url, Dictionary<string, string> headers, RequestMethod method, JObject body) => SendRequestAsync<T>(url, method.ToString(), body);
+    protected Task<T> MakeRequestAsync<T>(string url, JObject body) => MakeRequestAsync<T>(url, Headers, RequestMethod.PATCH, body);
+    protected Task<T> MakeUserRequestAsync<T>(string login, string route, JObject body, string method) => SendRequestAsync<T>(route + "?login=" + login, method, body);
+    protected Task<T> Patch<T>(string url, JObject body) => SendPayloadAsync<T>(url, body);
+    protected Task<T> Send<T>(string url, JObject body) => PostAsync<T>(url, body);
+    protected Task<PageItem> UpdateReward(string route, string name, JObject body) => SendPayloadAsync<PageItem>(route + name, body);
+    // The request helpers of TwitchApiClient.4.5 (replies as JSON objects; an empty 204 reply is null).
+    private static string ClientAPI => BaseUrl.TrimEnd('/');
+    private static void ValidateParameters(params string[] values) { if (values.Any(string.IsNullOrEmpty)) throw new System.ArgumentException("A parameter is empty."); }
+    protected Task<JObject> GetRequest(string url) => GetAsync<JObject>(url);
+    protected Task<JObject> PostAuthRequest(string url, string content) => PostAsync<JObject>(url, JObject.Parse(content));
+    protected Task<JObject> PatchAuthRequest(string url, string content) => SendPayloadAsync<JObject>(url, JObject.Parse(content));
+    protected Task<JObject> DeleteAuthRequest(string url) => SendRequestAsync<JObject>(url, "DELETE");
+    private async Task<Twitch.Common.Models.Api.Poll> SetModifyPoll(Twitch.Common.Models.Api.CreatePoll poll, bool create) => (await SendRequestAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.Poll>>("polls", create ? "POST" : "PATCH", JObject.FromObject(poll))).Data.FirstOrDefault();
+    private async Task<int> GetGameInfo(string name) => int.TryParse((string)(await GetAsync<JObject>("games?name=" + System.Uri.EscapeDataString(name)))["data"]?.FirstOrDefault()?["id"], out var id) ? id : 0;
 }

@@ -11,7 +11,7 @@ public partial class TwitchApiClient
 	/// </summary>
 	internal async Task<bool> Helix_AddOrRemoveModerator(string authToken, string channel, string target, bool add)
 	{
-		string apiUrl = $"https://api.twitch.tv/helix/moderation/moderators?broadcaster_id={channel}&user_id={target}";
+		string apiUrl = $"{BaseUrl}moderation/moderators?broadcaster_id={channel}&user_id={target}";
 
 		HttpMethod method = add ? HttpMethod.Post : HttpMethod.Delete;
 

@@ -112,6 +112,10 @@ public static class EventSubRoutes
             using var stop = new CancellationTokenSource();
             try
             {
+                // The welcome goes out a moment after the upgrade, as over a network: WebSocketSharp
+                // (netstandard 1.0.1) hands a message that arrives while its OnOpen runs to a delegate
+                // BeginInvoke, which .NET does not support, and the message is lost.
+                await Task.Delay(250);
                 await SendAsync(session, "session_welcome", new JsonObject
                 {
                     ["session"] = new JsonObject
@@ -188,7 +192,6 @@ public static class EventSubRoutes
                     {
                         ["id"] = session.Id,
                         ["status"] = "reconnecting",
-                        ["keepalive_timeout_seconds"] = null,
                         ["reconnect_url"] = $"ws://{request.Host}/ws",
                     }
                 });

@@ -1,5 +1,6 @@
 // Stands in for Helix's channel, stream, video, game and search, follow, chatter, badge,
-// cheermote and emote routes, and for the id host's token validation and revoke (/id/oauth2/...).
+// cheermote and emote routes, for the older badges host (/badges/v1/badges/...), and for the id
+// host's token validation and revoke (/id/oauth2/...).
 // The records live in the store's tables, seeded from Data/channels.json, streams.json,
 // videos.json, games.json, follows.json, chatters.json, badges.json, cheermotes.json and
 // emotes.json; lists are paged the way Helix pages them (first, after, pagination.cursor).
@@ -166,6 +167,17 @@ public static partial class HelixRoutes
                 return Data(store.Where("badges", "broadcaster_id", request.Query["broadcaster_id"]).Select(Strip1));
         });
 
+        // The older badges host (/badges/v1/badges/...): the same records in its badge_sets shape,
+        // {"badge_sets": {SET: {"versions": {VERSION: {image_url_1x, ...}}}}}; it asks for no token.
+        app.MapGet("/badges/v1/badges/global/display", () =>
+        {
+            lock (store.Lock) return BadgeSets1(store.Table("badges").OfType<JsonObject>().Where(b => b["broadcaster_id"] == null));
+        });
+        app.MapGet("/badges/v1/badges/channels/{id}/display", (string id) =>
+        {
+            lock (store.Lock) return BadgeSets1(store.Where("badges", "broadcaster_id", new[] { id }));
+        });
+
         // Cheermotes: the global ones plus the channel's own when broadcaster_id is given.
         app.MapGet("/helix/bits/cheermotes", (HttpRequest request) =>
         {
@@ -245,6 +257,23 @@ public static partial class HelixRoutes
         var copy = (JsonObject)record.DeepClone();
         copy.Remove("broadcaster_id");
         return copy;
+    }
+
+    static IResult BadgeSets1(IEnumerable<JsonObject> badges)
+    {
+        var sets = new JsonObject();
+        foreach (var badge in badges)
+        {
+            var versions = new JsonObject();
+            foreach (var version in badge["versions"].AsArray().OfType<JsonObject>())
+            {
+                var copy = (JsonObject)version.DeepClone();
+                copy.Remove("id");
+                versions[(string)version["id"]] = copy;
+            }
+            sets[(string)badge["set_id"]] = new JsonObject { ["versions"] = versions };
+        }
+        return Results.Text(new JsonObject { ["badge_sets"] = sets }.ToJsonString(), "application/json");
     }
 
     static async Task<JsonObject> Body1(HttpRequest request)

@@ -77,4 +77,35 @@ public class ApiClientTests
         Assert.True(await api.IsFollowingAsync("1002", "1001"));
         Assert.False(await api.IsFollowingAsync("1001", "1002"));
     }
+
+    [Fact]
+    public async Task EmotesAreLookedUpByIdAndByEmoteSet()
+    {
+        var api = Client();
+        var emotes = await api.GetEmotesAsync(new System.Collections.Generic.List<string> { "25", "300001", "no-such-emote" });
+        Assert.Equal(new[] { "Kappa", "streamerHype" }, emotes.Select(e => e.Name));
+        var set = await api.GetEmoteSetAsync(new System.Collections.Generic.List<string> { "0" });
+        Assert.Equal(new[] { "25", "88" }, set.Select(e => e.Id));
+    }
+
+    [Fact]
+    public async Task BadgesComeFromTheBadgesHostWithTheirVersions()
+    {
+        var api = Client();
+        var global = await api.GetBadgesAsync();
+        Assert.Equal(new[] { "broadcaster", "moderator", "subscriber" }, global.Select(b => b.Id));
+        Assert.Equal(new[] { "0", "3" }, global[2].Versions.Select(v => v.Id));
+        var channel = (await api.GetChannelBadgesAsync("1001")).Single();
+        Assert.Equal(new[] { "0", "6" }, channel.Versions.Select(v => v.Id));
+        Assert.Empty(await api.GetChannelBadgesAsync("9999"));
+    }
+
+    [Fact]
+    public async Task VideosAreListedByTheQueryKeysGiven()
+    {
+        var api = Client();
+        Assert.Equal(2, (await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=1001" })).Count);
+        Assert.Single(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "&id=50002" }));
+        Assert.Empty(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=9999" }));
+    }
 }

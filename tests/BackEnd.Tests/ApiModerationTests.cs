@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Twitch.Common.Enums;
 using Twitch.Common.Exceptions;
+using Twitch.Common.Models.Api;
 using Xunit;
 
 /// <summary>Part 2 of the API client: moderation, shield mode, chat settings, chat, raids and charity.</summary>
@@ -84,5 +88,104 @@ public class ApiModerationTests
         Assert.False(await api.CheckModeratorAsync("1001", "1002"));
         Assert.True(await api.CheckBanStatusAsync("1001"));
         Assert.False(await api.CheckBanStatusAsync("1002"));
+    }
+
+    // api4: ban, timeout, unban (Twitch/ClientApi/ApiClient.cs), moderators, VIPs, blocked terms, clear chat, rewards.
+
+    [Fact]
+    public async Task ABanShowsInTheBannedListUntilUnbanned()
+    {
+        var api = ApiClientTests.Client("token-1003");
+        // The copy always sends its duration; Helix takes 1 to 1209600 seconds, so 0 is refused.
+        Assert.False(await api.PatchItemAsync("1003", "moderator", "1002", "spam", 0));
+        Assert.True(await api.PatchItemAsync("1003", "moderator", "1002", "spam", 1209600));
+        Assert.True(await api.CheckBanStatusAsync("1003"));
+        Assert.False(await api.PatchItemAsync("1003", "moderator", "1002", "again", 600)); // 400: already banned
+        Assert.True(await api.UpdateItemAsync("1003", "moderator", "1002", null));
+        Assert.False(await api.CheckBanStatusAsync("1003"));
+        await Assert.ThrowsAsync<TwitchApiError>(() => api.UpdateItemAsync("1003", "moderator", "1002", null)); // not banned
+        Assert.False(await api.PatchItemAsync("1003", "nobody-here", "1002", "spam", 600)); // no record for the channel: nothing sent
+    }
+
+    [Fact]
+    public async Task ATimeoutLeavesTheBannedListWhenItExpires()
+    {
+        var api = ApiClientTests.Client("token-1003");
+        Assert.True(await api.PatchItemAsync("1003", "moderator", "1001", "cool down", 1));
+        Assert.True(await api.CheckBanStatusAsync("1003"));
+        await Task.Delay(1500);
+        Assert.False(await api.CheckBanStatusAsync("1003"));
+    }
+
+    [Fact]
+    public async Task AModeratorIsAddedAndRemoved()
+    {
+        var api = ApiClientTests.Client("token-1003");
+        await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", true); // 204: the empty reply reads as false
+        Assert.True(await api.CheckModeratorAsync("1003", "1002"));
+        await Assert.ThrowsAsync<ArgumentException>(() => api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", true)); // 400 body is no bool
+        await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", false);
+        Assert.False(await api.CheckModeratorAsync("1003", "1002"));
+    }
+
+    [Fact]
+    public async Task VipsAreListed()
+    {
+        var vips = (await ApiClientTests.Client().GetVipsAsync("1001")).ToList();
+        Assert.Equal("viewer", Assert.Single(vips).Name);
+        Assert.Equal(ViewerRole.Vip, vips[0].Role);
+        Assert.Empty(await ApiClientTests.Client().GetVipsAsync("1003"));
+    }
+
+    [Fact]
+    public async Task BlockedTermsAreAddedAndBadOnesRefused()
+    {
+        var api = ApiClientTests.Client();
+        Assert.True(await api.AddBlockedTermsAsync("1001", new List<string> { "spoiler", "leak" }));
+        Assert.Contains("\"text\":\"leak\"", await Get("/helix/moderation/blocked_terms?broadcaster_id=1001&moderator_id=1001"));
+        Assert.False(await api.AddBlockedTermsAsync("1001", null));
+        await Assert.ThrowsAsync<ArgumentException>(() => api.AddBlockedTermsAsync("", new List<string> { "x" }));
+        await Assert.ThrowsAsync<TwitchApiError>(() => api.AddBlockedTermsAsync("1001", new List<string> { "x" })); // 400: too short
+    }
+
+    [Fact]
+    public async Task ChatIsClearedAndMessagesDeletedByModeratorsOnly()
+    {
+        var api = ApiClientTests.Client("token-1003");
+        Assert.True(await api.SendChatMessageAsync("1003", "1003", "to be cleared"));
+        Assert.True(await api.ClearChatAsync("1003", new[] { "messages" }));
+        await api.DeleteChatMessageAsync("/helix/moderation/chat?broadcaster_id=1003&moderator_id=1003", "DELETE", true);
+        var missing = await Assert.ThrowsAsync<TwitchApiError>(() => api.DeleteChatMessageAsync("/helix/moderation/chat?broadcaster_id=1003&moderator_id=1003&message_id=none", "DELETE", true));
+        Assert.Equal(HttpStatusCode.NotFound, missing.ErrorCode);
+        var denied = await Assert.ThrowsAsync<TwitchApiError>(() => ApiClientTests.Client("token-1002").ClearChatAsync("1003", new[] { "messages" }));
+        Assert.Equal(HttpStatusCode.Forbidden, denied.ErrorCode);
+    }
+
+    [Fact]
+    public async Task ACustomRewardIsUpdatedByItsBroadcaster()
+    {
+        var api = ApiClientTests.Client();
+        var reward = new ApiResponse3 { Title = "Stretch", Prompt = "Stand up", Cost = 250, Enabled = true, GlobalCooldownSetting = new GlobalCooldownSetting { IsEnabled = true, GlobalCooldownSeconds = 60 } };
+        var updated = await api.UpdateCustomReward(reward, "?broadcaster_id=1001&id=reward-1");
+        Assert.Equal(("Stretch", 250, 60), (updated.Title, updated.Cost, updated.GlobalCooldownSetting.GlobalCooldownSeconds));
+        Assert.Null(await api.UpdateCustomReward(null, "?broadcaster_id=1001&id=reward-1"));
+        Assert.Equal(HttpStatusCode.NotFound, (await Assert.ThrowsAsync<TwitchApiError>(() => api.UpdateCustomReward(reward, "?broadcaster_id=1001&id=none"))).ErrorCode);
+        await Assert.ThrowsAsync<TwitchApiError>(() => ApiClientTests.Client("token-1002").UpdateCustomReward(reward, "?broadcaster_id=1001&id=reward-1"));
+    }
+
+    [Fact]
+    public async Task ARedemptionUpdateRunsWithThePlaceholderPath()
+    {
+        // Twitch.TwitchClientApi.cs names its path only by placeholders ("redemption_path_1"...): no route matches.
+        var error = await Assert.ThrowsAsync<TwitchApiError>(() => ApiClientTests.Client().MarkRedemption("1001", "reward-1", "redemption-1"));
+        Assert.Equal(HttpStatusCode.NotFound, error.ErrorCode);
+    }
+
+    static async Task<string> Get(string path)
+    {
+        var http = new HttpClient();
+        http.DefaultRequestHeaders.Add("Client-ID", "standin-client");
+        http.DefaultRequestHeaders.Add("Authorization", "Bearer token-1001");
+        return await http.GetStringAsync(StandInFixture.Address + path);
     }
 }

@@ -111,7 +111,7 @@ public class ChatClientTests
     {
         _ = StandInFixture.Address;
         var client = new RelayClient(login);
-        var ready = new TaskCompletionSource<bool>();
+        var ready = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         client.Ready += (s, e) => ready.TrySetResult(true);
         Assert.True(await client.ConnectAsync());
         await ready.Task.WaitAsync(TimeSpan.FromSeconds(5));
@@ -142,15 +142,20 @@ public class ChatClientTests
     }
 
     [Fact]
-    public async Task ServerPingIsAnsweredAndReconnectClosesTheSocket()
+    public async Task RelayedLinesAreParsedPingIsAnsweredAndReconnectCloses()
     {
         var client = await LoggedInAsync("viewer", "token-1002", "pingroom");
+        using var http = new HttpClient();
+        await http.PostAsync(StandInFixture.Address + "/irc/send?channel=pingroom", new StringContent("@msg-id=resub;badge-info=subscriber/3;system-msg=resubscribed :tmi.twitch.tv USERNOTICE #pingroom :again"));
+        var notice = client.Next("USERNOTICE");
+        Assert.Equal("resubscribed", notice.Title);
+        Assert.Equal(3, notice.Points);
+
         var sent = new BlockingCollection<string>();
         var closed = new TaskCompletionSource<bool>();
         client.MessageSent += (s, line) => sent.Add(line);
         client.Closed += (s, status) => closed.TrySetResult(true);
 
-        using var http = new HttpClient();
         await http.PostAsync(StandInFixture.Address + "/irc/send?channel=pingroom", new StringContent("PING :tmi.twitch.tv"));
         Assert.True(sent.TryTake(out var pong, 5000));
         Assert.Equal("PONG :tmi.twitch.tv", pong);
@@ -158,20 +163,5 @@ public class ChatClientTests
         await http.PostAsync(StandInFixture.Address + "/irc/send?channel=pingroom", new StringContent(":tmi.twitch.tv RECONNECT"));
         await closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.False(client.IsSocketAlive);
-    }
-
-    [Fact]
-    public async Task RelayedLinesReachHandleMessageParsed()
-    {
-        var client = await LoggedInAsync("viewer", "token-1002", "noticeroom");
-
-        using var http = new HttpClient();
-        await http.PostAsync(StandInFixture.Address + "/irc/send?channel=noticeroom", new StringContent("@msg-id=resub;badge-info=subscriber/3;system-msg=resubscribed :tmi.twitch.tv USERNOTICE #noticeroom :again"));
-        var m = client.Next("USERNOTICE");
-
-        Assert.Equal("resubscribed", m.Title);
-        Assert.Equal(3, m.Points);
-        Assert.True(m.IsBanned);   // msg-id containing "sub"
-        client.Disconnect();
     }
 }

@@ -14,6 +14,7 @@ public static class StandInFixture
         var url = StandIn.Address(app);
         Environment.SetEnvironmentVariable("TWITCH_HELIX_URL", url + "/helix/");
         Environment.SetEnvironmentVariable("TWITCH_ID_URL", url + "/id/");
+        Environment.SetEnvironmentVariable("TWITCH_BADGES_URL", url + "/badges/");
         Environment.SetEnvironmentVariable("TWITCH_GQL_URL", url + "/gql");
         Environment.SetEnvironmentVariable("TWITCH_IRC_URL", url.Replace("http://", "ws://") + "/irc");
         Environment.SetEnvironmentVariable("TWITCH_EVENTSUB_URL", url.Replace("http://", "ws://") + "/ws");

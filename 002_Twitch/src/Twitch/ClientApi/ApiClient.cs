@@ -7,13 +7,10 @@ using Newtonsoft.Json.Linq;
 using Serilog;
 using Twitch.Common.Api;
 using Twitch.Common.Enum;
+using Twitch.Common.Models;
 
-namespace Twitch.ClientApi
-{
-    public partial class ApiClient
+    public partial class TwitchApiClient
     {
-        private static readonly JsonSerializer Serializer = new JsonSerializer();
-
         public async Task<bool> GetIsStreamOnline(string channelId, JObject outJO)
         {
             try
@@ -161,4 +158,3 @@ namespace Twitch.ClientApi
             return false;
         }
     }
-}

@@ -12,5 +12,10 @@ namespace Twitch.Common.Models
 
         [JsonProperty("pagination")]
         public JObject Pagination { get; set; }
+
+        /// <summary>The channel read from a user record (Twitch.ClientApi's FetchItemAsync).</summary>
+        public string Channel_Id { get; set; }
+
+        public string DisplayName { get; set; }
     }
 }

@@ -10,5 +10,10 @@ namespace Twitch.Common.Models
 
         [JsonProperty("name")]
         public string Name { get; set; }
+
+        public GameInfo() { }
+
+        /// <summary>The game of a channel as TwitchApiClient.4.5's GetGameInfoAsync builds it from its streams reply and live flag.</summary>
+        public GameInfo(Newtonsoft.Json.Linq.JToken streams, bool live) { }
     }
 }

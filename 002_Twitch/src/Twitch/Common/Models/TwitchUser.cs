@@ -21,5 +21,9 @@ namespace Twitch.Common.Models
         public string Display { get; set; }
 
         public Twitch.Common.Enums.ViewerRole Role { get; set; }
+
+        public bool Subscribed { get; set; }
+
+        public string SubscriptionTier { get; set; }
     }
 }

@@ -11,5 +11,8 @@ namespace Twitch.Common.Models.Api
 
         [JsonProperty("pagination")]
         public Dictionary<string, string> Pagination { get; set; }
+
+        [JsonProperty("total")]
+        public int? Total { get; set; }
     }
 }

@@ -1,0 +1,4 @@
+/// <summary>A Helix game record (games?name=), read by BuildQueryAsync.</summary>
+public class Entry
+{
+}

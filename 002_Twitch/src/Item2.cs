@@ -1,0 +1,4 @@
+/// <summary>A Helix stream record (streams), read by FetchAllAsync.</summary>
+public class Item2
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>A page of the leaderboard PageLoader.6 reads.</summary>
+public class LeaderboardPage
+{
+}

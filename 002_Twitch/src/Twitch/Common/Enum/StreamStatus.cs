@@ -1,0 +1,8 @@
+namespace Twitch.Common.Enum
+{
+    public enum StreamStatus
+    {
+        Online,
+        Offline,
+    }
+}
