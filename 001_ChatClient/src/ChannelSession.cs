@@ -12,7 +12,7 @@ internal class ChannelSession
 
     private readonly Action<ChannelSession> _onDelayElapsed;
 
-    private NoticeEventArgs2 _session;
+    private GiftSubscriptionInfo _session;
 
     private CancellationTokenSource _cancellationSource = ChannelSession.CreateCancellationSource();
 
@@ -23,19 +23,19 @@ internal class ChannelSession
     /// </summary>
     private DateTime _lastMessageTime = DateTime.UtcNow.AddYears(-1);
 
-    private List<UserStateEventArgs> _messages = new List<UserStateEventArgs>();
+    private List<SubscriptionGift> _messages = new List<SubscriptionGift>();
 
     private DateTime LastMessageTime { get => _lastMessageTime; set => _lastMessageTime = value; }
 
     public string Login { get => _login; set => _login = value; }
 
-    public int SessionId => Session?.Id ?? -1;
+    public int SessionId => Session?.Gifts ?? -1;
 
     public bool HasSession => Session != null;
 
-    public NoticeEventArgs2 Session { get => _session; set => _session = value; }
+    public GiftSubscriptionInfo Session { get => _session; set => _session = value; }
 
-    public List<UserStateEventArgs> Messages { get => _messages; set => _messages = value; }
+    public List<SubscriptionGift> Messages { get => _messages; set => _messages = value; }
 
     public ChannelSession(string login, Action<ChannelSession> onChanged, Action<ChannelSession> onDelayElapsed)
     {
@@ -44,7 +44,7 @@ internal class ChannelSession
         _onDelayElapsed = onDelayElapsed;
     }
 
-    public void SetSession(NoticeEventArgs2 session)
+    public void SetSession(GiftSubscriptionInfo session)
     {
         Session = session;
 
@@ -60,24 +60,24 @@ internal class ChannelSession
     internal void AttachMessages()
     {
         // Requires Session; any list the session already held is replaced.
-        Session.Messages = new List<UserStateEventArgs>();
+        Session.Messages = new List<SubscriptionGift>();
 
         // Works on a copy; null entries are skipped, not attached.
         var messages = Messages.ToArray();
 
         for (int i = 0; i < messages.Length; i++)
         {
-            UserStateEventArgs message = messages[i];
+            SubscriptionGift message = messages[i];
             if (message == null)
                 continue;
 
-            message.IsAttached = true;
-            message.SessionId = SessionId;
+            message.FromSubBomb = true;
+            message.SubBombCount = SessionId;
             Session.Messages.Add(message);
         }
     }
 
-    public void EnqueueMessage(UserStateEventArgs message)
+    public void EnqueueMessage(SubscriptionGift message)
     {
         int remainingMs;
 

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// Chat message payload; donation fields stay at their defaults when the JSON omits them.
 /// </summary>
-public class ChatMessage2 : JsonPayload
+public class ChatMessage2 : UserEventArgs
 {
     [JsonProperty("msgId")]
     public string MessageId { get; set; }

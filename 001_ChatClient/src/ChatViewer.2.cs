@@ -111,6 +111,8 @@ public partial class ChatViewer
 
     public bool IsHidden { get; set; }
 
+    public bool IsPinned { get; set; }
+
     /// <summary>
     /// This returns the backing list itself, so tags added by callers appear in ToString.
     /// </summary>

@@ -1,5 +1,5 @@
 /// <summary>A cheer word (prefix and bits) found in a chat message, with its tier color, image and range.</summary>
-public class CheerEmote
+public class CheerEmote : Emote
 {
     public CheerEmote(string prefix, int bits, string color, string imageUrl, int startIndex, int endIndex)
     {
@@ -19,7 +19,5 @@ public class CheerEmote
 
     public string ImageUrl { get; }
 
-    public int StartIndex { get; }
 
-    public int EndIndex { get; }
 }

@@ -1,3 +1,4 @@
+using Twitch.Common.Models;
 /// <summary>
 /// Duration reads 0 when the "duration" field is missing.
 /// </summary>

@@ -58,4 +58,14 @@ public class Emote
             return this.imageType;
         }
     }
+
+    // The name, kind and character range of an emote found in a chat message (TwitchEmote,
+    // ThirdPartyEmote, CheerEmote); the message models (ChatMessage3, SubscriptionMessage) cut by them.
+    public string Name { get; protected set; }
+
+    public string Type { get; protected set; }
+
+    public int StartIndex { get; protected set; }
+
+    public int EndIndex { get; protected set; }
 }

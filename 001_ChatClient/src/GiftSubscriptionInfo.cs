@@ -1,3 +1,4 @@
+using Twitch.Common.Models;
 using Newtonsoft.Json;
 using Twitch.Common.Enums;
 
@@ -17,4 +18,7 @@ public class GiftSubscriptionInfo : UserEventArgs
 
     [JsonProperty("subTier")]
     public SubscriptionTier SubTier { get; set; }
+
+    /// <summary>The single gifts of this batch, attached by the gift grouping (ChannelSession).</summary>
+    public System.Collections.Generic.List<SubscriptionGift> Messages { get; set; }
 }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Serilog;
 using Twitch.Common.Models.Api;
 
-public partial class CharityClient : IrcClientBase
+public partial class TwitchChatClient : TwitchChatClientBase
 {
     /// <summary>
     ///     Join a chat channel unless it is already joined
@@ -18,8 +18,8 @@ public partial class CharityClient : IrcClientBase
         if (IsInChannel(channel))
             return;
 
-        Logger.Debug("[Irc] " + UserName + " joining -> " + channel);
-        await SendCommandAsync("JOIN #" + channel);
+        Logger.Debug("[Irc] " + Username + " joining -> " + channel);
+        await SendMessageAsync("JOIN #" + channel);
     }
 
     /// <summary>
@@ -31,8 +31,8 @@ public partial class CharityClient : IrcClientBase
         if (!IsInChannel(channel))
             return;
 
-        Logger.Debug("[Irc] " + UserName + " leaving -> " + channel);
-        await SendCommandAsync("PART #" + channel);
+        Logger.Debug("[Irc] " + Username + " leaving -> " + channel);
+        await SendMessageAsync("PART #" + channel);
     }
 
     private async void NoOp()
@@ -42,24 +42,24 @@ public partial class CharityClient : IrcClientBase
     /// <summary>
     ///     Handle message processing for user state messages
     /// </summary>
-    public async void HandleUserState(IrcMessage message)
+    public async void HandleUserState(ChatViewer message)
     {
-        if (UserStateReceived != null)
-            UserStateReceived(this, new EmoteQuery { UserId = message.UserId, Channel = message.Channel });
+        if (_reconnected != null)
+            _reconnected(this, new PlainNotice { UserId = message.Title, Channel = message.Description });
 
         // The event above fires for every user state, but emotes and tags are only loaded for the
         // signed-in user.
-        if (message.UserId != ConnectedUser.Id)
+        if (message.Title != User.Id)
             return;
 
-        if (message.Tags.TryGetValue("emote-sets", out string emotesets))
+        if (message.Metadata.TryGetValue("emote-sets", out string emotesets))
         {
             // Collect api information for emote set ids
             var emotesetIds = emotesets.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            var emoteData = await ConnectionOptions.GetEmoteSetAsync(emotesetIds).ConfigureAwait(false);
+            var emoteData = await SessionState.GetEmoteSetAsync(emotesetIds).ConfigureAwait(false);
 
-            if (UseBadges)
-                Log.Verbose(string.Format("[Irc] {0} loaded emotes for [{1}] -> {2}", UserName, ChannelName, emoteData.Count));
+            if (IsVerbose)
+                Log.Verbose(string.Format("[Irc] {0} loaded emotes for [{1}] -> {2}", Username, channelName, emoteData.Count));
 
             // Merge the response back into our lookup
             emoteUrls.Clear();
@@ -77,17 +77,17 @@ public partial class CharityClient : IrcClientBase
             }
 
             if (duplicateEmotes.Count > 0)
-                Log.Error(string.Format("[Irc] {0} -> [{1}{2}] duplicated: {3}", UserName, duplicateEmotes.Count, duplicateEmotes.Count > 1 ? " emotes" : string.Empty, string.Join(", ", duplicateEmotes)));
+                Log.Error(string.Format("[Irc] {0} -> [{1}{2}] duplicated: {3}", Username, duplicateEmotes.Count, duplicateEmotes.Count > 1 ? " emotes" : string.Empty, string.Join(", ", duplicateEmotes)));
 
-            // emote-sets is removed before the copy below, so badgeMap keeps only the remaining
+            // emote-sets is removed before the copy below, so emoteSets keeps only the remaining
             // state tags.
-            message.Tags.Remove("emote-sets");
+            message.Metadata.Remove("emote-sets");
         }
 
         // The map is rebuilt from this message alone, so tags missing from it do not linger from
         // earlier states.
-        badgeMap.Clear();
-        foreach (var tag in message.Tags)
-            badgeMap[tag.Key] = tag.Value;
+        emoteSets.Clear();
+        foreach (var tag in message.Metadata)
+            emoteSets[tag.Key] = tag.Value;
     }
 }

@@ -1,3 +1,4 @@
+using Twitch.Common.Models;
 /// <summary>
 /// Alert with no fields beyond the inherited user data.
 /// </summary>

@@ -6,5 +6,5 @@ using Twitch.Common.Models;
 /// </summary>
 public class PlainNotice : UserEventArgs
 {
-    
+    public string Channel { get; set; }
 }

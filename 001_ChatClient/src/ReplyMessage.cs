@@ -1,3 +1,4 @@
+using Twitch.Common.Models;
 /// <summary>
 /// Reply to a chat message; both properties stay null when their JSON field is absent.
 /// </summary>

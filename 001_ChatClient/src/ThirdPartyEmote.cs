@@ -12,13 +12,9 @@ public class ThirdPartyEmote : Emote
         EndIndex = endIndex;
     }
 
-    public string Type { get; }
 
-    public string Name { get; }
 
     public string ImageUrl { get; }
 
-    public int StartIndex { get; }
 
-    public int EndIndex { get; }
 }

@@ -1,4 +1,5 @@
 using System;
+using Twitch.ChatClient;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Twitch.Common.Enums;
@@ -40,11 +41,11 @@ public partial class TwitchChatClient : TwitchChatClientBase
         }
         else if (command == Module.r<string>(1956452676))
         {
-            this.Shutdown();
+            this.Disconnect();
         }
         else if (command == Module.o<string>(-228848889))
         {
-            this.ReceiveAsync(b);
+            this.HandleUserState(b);
         }
         else if (command == Module.r<string>(501939428))
         {
@@ -82,9 +83,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
         {
             this.Shutdown(b);
         }
-        // Latency is logged only when LogLatency is on and UpdatedAt is set, but the interval
+        // Latency is logged only when IsVerbose is on and UpdatedAt is set, but the interval
         // itself is measured from CreatedAt.
-        if (b.UpdatedAt != default(DateTime) && LogLatency)
+        if (b.LastSeen != default(DateTime) && IsVerbose)
         {
             DateTime now = DateTime.Now;
             // DateTime.Now is local time, so CreatedAt must be local time too. For example, a
@@ -96,10 +97,10 @@ public partial class TwitchChatClient : TwitchChatClientBase
             // is on.
             if (b.Metadata.TryGetValue(Module.q<string>(665379565), out text))
             {
-                TwitchChatClientBase.Log.Verbose(string.Concat(new string[]
+                TwitchChatClientBase.Logger.Verbose(string.Concat(new string[]
                 {
                     Module.r<string>(-1052052454),
-                    UserName,
+                    Username,
                     Module.q<string>(6356582),
                     text,
                     arg,
@@ -113,68 +114,68 @@ public partial class TwitchChatClient : TwitchChatClientBase
     private void RaiseChatMessage(ChatViewer b)
     {
         // With no subscriber, the message is dropped before any tags are read.
-        if (this.chatMessageHandler == null)
+        if (this._connected == null)
         {
             return;
         }
-        string displayName;
+        string channelName;
         // If the tag is missing, MessageId stays null and the event is still raised.
-        b.Metadata.TryGetValue(Module.s<string>(554688425), out displayName);
+        b.Metadata.TryGetValue(Module.s<string>(554688425), out channelName);
         MessageEventArgs2 e = new MessageEventArgs2(new ChatMessage3
         {
-            IsInternal = b.IsFollower,
-            MessageId = displayName,
-            UserId = b.Language,
-            Username = b.LoginName,
+            IsInternal = b.IsSubscriber,
+            MessageId = channelName,
+            UserId = b.Title,
+            Username = b.Bio,
             Role = b.Role,
-            IsSubscriber = (b.IsStaff || b.IsFounder),
-            DisplayName = b.Nickname,
-            Color = b.Bio,
-            Channel = b.Region,
-            MessageText = b.AvatarUrl,
-            IsHighlighted = b.IsMuted,
-            IsMe = b.IsBanned,
-            IsCustomReward = b.IsVerified,
-            IsAnonymous = b.Language == BotUserName,
-            IsReply = b.IsActive,
-            ReplyTo = b.Note,
-            Bits = b.Points,
-            IsFirstMessage = b.IsHighlighted,
+            IsSubscriber = (b.IsPartner || b.IsFounder),
+            DisplayName = b.Locale,
+            Color = b.UserColor,
+            Channel = b.Description,
+            MessageText = b.ColorHex,
+            IsHighlighted = b.IsBanned,
+            IsMe = b.IsLive,
+            IsCustomReward = b.IsMuted,
+            IsAnonymous = b.Title == Username,
+            IsReply = b.IsVerified,
+            ReplyTo = b.Status,
+            Bits = b.Bits,
+            FirstMessage = b.IsHidden,
             Emotes = b.Emotes,
             CheerEmotes = b.CheerEmotes,
             Badges = b.Badges,
-            MonthsSubscribed = b.Level,
+            MonthsSubscribed = b.Points,
             IsTest = b.IsPinned
         });
-        this.chatMessageHandler(this, e);
+        this._connected(this, e);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void RaiseRoomState(ChatViewer b)
     {
-        if (this.roomStateHandler == null)
+        if (this._disconnected == null)
         {
             return;
         }
-        string displayName;
-        b.Metadata.TryGetValue(Module.q<string>(-836189923), out displayName);
-        RoomStateEventArgs e = new RoomStateEventArgs(new ChatMessage2
+        string channelName;
+        b.Metadata.TryGetValue(Module.q<string>(-836189923), out channelName);
+        DisconnectEventArgs e = new DisconnectEventArgs(new ChatMessage2
         {
-            MessageId = displayName,
-            UserId = b.Language,
-            Username = b.LoginName,
-            DisplayName = b.Nickname,
-            Message = b.AvatarUrl,
+            MessageId = channelName,
+            UserId = b.Title,
+            UserName = b.Bio,
+            DisplayName = b.Locale,
+            Message = b.ColorHex,
             Emotes = b.Emotes,
             Badges = b.Badges
         });
-        this.roomStateHandler(this, e);
+        this._disconnected(this, e);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void RaiseViewerStatus(ChatViewer b)
     {
-        if (this.noticeHandler == null)
+        if (this._messageReceived2 == null)
         {
             return;
         }
@@ -186,43 +187,43 @@ public partial class TwitchChatClient : TwitchChatClientBase
         string displayName = b.Metadata[Module.q<string>(1350620194)];
         ViewerStatus e = new ViewerStatus
         {
-            UserId = b.Language,
-            UserName = b.LoginName,
-            DisplayName = b.Nickname,
+            UserId = b.Title,
+            UserName = b.Bio,
+            DisplayName = b.Locale,
             ViewerCount = msgId,
-            ProfileImage = displayName,
+            ProfileImage = channelName,
             IsTest = b.IsPinned
         };
-        this.noticeHandler(this, e);
+        this._messageReceived2(this, e);
     }
 
     private void RegisterViewer(ChatViewer b)
     {
         // Tags is filled before the handler check, so a channel is recorded even when nobody
         // listens for joins. This comparison ignores case.
-        if (string.Equals(b.LoginName, Domain, StringComparison.OrdinalIgnoreCase) && !this.IsIgnoredUser(b.Region))
+        if (string.Equals(b.Bio, Domain, StringComparison.OrdinalIgnoreCase) && !this.IsInChannel(b.Description))
         {
-            Tags.Add(b.Region);
+            Tags.Add(b.Description);
         }
-        if (this.itemsAddedHandler == null)
+        if (this._entryListHandler == null)
         {
             return;
         }
         ViewerRole viewerRole = ViewerRole.Viewer;
         // This check is case-sensitive, unlike the Tags check above. A login that differs from
         // Domain only in case is recorded in Tags but queued with the Viewer role.
-        if (Domain == b.LoginName)
+        if (Domain == b.Bio)
         {
             viewerRole = ViewerRole.Broadcaster;
         }
-        ChannelViewer item = new ChannelViewer
+        ChatEntry item = new ChatEntry
         {
             User = new TwitchUser
             {
-                Username = b.LoginName,
+                Name = b.Bio,
                 Role = viewerRole
             },
-            Channel = b.Region
+            Channel = b.Description
         };
         // The viewer is queued rather than the handler being called directly, so delivery happens
         // wherever Enqueue drains.

@@ -12,24 +12,24 @@ using Twitch.Common.Extensions;
 using Twitch.Common.Models;
 using Twitch.Common.Models.Api;
 
-public partial class TwitchChatClient : IrcClientBase
+public partial class TwitchChatClient : TwitchChatClientBase
 {
     /// <summary>
-    /// Rebuilds CheermotesByPrefix from the credential source; the map is cleared only after the
+    /// Rebuilds CheermoteMap from the credential source; the map is cleared only after the
     /// fetch completes, so a failed fetch leaves the previous entries in place.
     /// </summary>
     private async Task LoadCheermotesAsync()
     {
-        var cheermotes = await Credentials.GetCheermotesAsync();
-        CheermotesByPrefix.Clear();
+        var cheermotes = await SessionState.GetCheermotesAsync();
+        CheermoteMap.Clear();
         foreach (Cheermote cheermote in cheermotes)
         {
             // Add throws on a duplicate key, so two cheermotes with the same prefix abort the load
             // partway, leaving the map holding only the entries added before the duplicate.
-            CheermotesByPrefix.Add(cheermote.Prefix, cheermote);
+            CheermoteMap.Add(cheermote.Prefix, cheermote);
         }
 
-        Log.Debug(string.Format(Module.ResolveKeyed<string>(-131194615), Nickname, CheermotesByPrefix.Count));
+        Log.Debug(string.Format(Module.ResolveKeyed<string>(-131194615), Username, CheermoteMap.Count));
     }
 
     /// <summary>
@@ -39,20 +39,20 @@ public partial class TwitchChatClient : IrcClientBase
     private async Task LoadBadgesAsync()
     {
         List<TwitchApiBadge> badges;
-        badges = await Credentials.GetGlobalBadgesAsync();
-        BadgesByName.Clear();
+        badges = await SessionState.GetGlobalBadgesAsync();
+        BadgeMap.Clear();
         foreach (TwitchApiBadge item in badges)
         {
             // Keyed by badge Id; a duplicate global Id throws and stops the load.
-            BadgesByName.Add(item.Id, item);
+            BadgeMap.Add(item.Id, item);
         }
 
-        badges = await Credentials.GetChannelBadgesAsync(ChannelUser.Id);
+        badges = await SessionState.GetChannelBadgesAsync(channelId);
         foreach (TwitchApiBadge badge in badges)
         {
             // Channel badges whose Id has no global counterpart are skipped, never added as new
             // entries.
-            if (!BadgesByName.TryGetValue(badge.Id, out TwitchApiBadge badgeVersions))
+            if (!BadgeMap.TryGetValue(badge.Id, out TwitchApiBadge badgeVersions))
             {
                 continue;
             }
@@ -68,7 +68,7 @@ public partial class TwitchChatClient : IrcClientBase
                 if (num != -1)
                 {
                     // This mutates the list inside the stored global badge object, so the channel
-                    // overlay becomes part of BadgesByName itself.
+                    // overlay becomes part of BadgeMap itself.
                     badgeVersions.Versions[num] = version;
                 }
                 else
@@ -79,19 +79,7 @@ public partial class TwitchChatClient : IrcClientBase
         }
 
         // Count reflects badge sets, not versions, since channel merging never adds keys.
-        Log.Debug(string.Format(Module.ResolveOffset<string>(-1105128734), Nickname, BadgesByName.Count));
-    }
-
-    /// <summary>
-    /// Bundles this client and the emote service into a closure and runs its RunAsync on the thread
-    /// pool; the returned task is the only way to observe completion or failure.
-    /// </summary>
-    private Task LoadWithContext(IEmoteService b)
-    {
-        LoadClosure closure = new LoadClosure();
-        closure.Owner = this;
-        closure.User = b;
-        return RunTask(closure.RunAsync);
+        Log.Debug(string.Format(Module.ResolveOffset<string>(-1105128734), Username, BadgeMap.Count));
     }
 
     internal static string GetUserName(TwitchUser b)
@@ -112,11 +100,6 @@ public partial class TwitchChatClient : IrcClientBase
     internal static CancellationTokenSource CreateCancellationSource()
     {
         return new CancellationTokenSource();
-    }
-
-    internal static void SubscribeChannel(ClientOptions b, string channel)
-    {
-        b.Subscribe(channel);
     }
 
     internal static bool StartsWithText(string b, string value)
@@ -181,7 +164,7 @@ public partial class TwitchChatClient : IrcClientBase
 
     internal static DateTime GetCurrentTime()
     {
-        return SystemClock.GetNow();
+        return Clock.GetUtcNow();
     }
 
     internal static string FormatText(string format, object arg0)

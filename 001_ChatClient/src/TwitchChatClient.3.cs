@@ -10,13 +10,13 @@ public partial class TwitchChatClient : TwitchChatClientBase
     /// Queues an outgoing message behind a throttle of at most 50 ms, measured from the previous
     /// call's timestamp held in StartedAt.
     /// </summary>
-    private void Enqueue(ChatClientMessage message)
+    private void Enqueue(ChatEntry message)
     {
         DateTime now;
         // Any pending delay task from an earlier call is cancelled and replaced by a fresh token
         // source, so only the latest enqueue owns the running delay.
-        CancelToken(cancellationSource);
-        cancellationSource = CreateTokenSource();
+        CancelSource2(cancellationSource);
+        cancellationSource = CreateCancellationSource();
         int remainingDelay = 50;
         now = GetCurrentTime();
         // The wait shrinks by the time already elapsed since the last call: a call 20 ms after the
@@ -41,17 +41,17 @@ public partial class TwitchChatClient : TwitchChatClientBase
     /// Handles a batch that completes: the bulk-gift info is reported first, then every collected
     /// gift is reported as part of that batch with the entry's gift count.
     /// </summary>
-    private void RemoveEntry(CacheEntry ircChannel)
+    private void RemoveEntry(ChannelSession ircChannel)
     {
-        if (ircChannel.GiftInfo != null)
+        if (ircChannel.Session != null)
         {
-            if (faulted != null)
+            if (_userLeft != null)
             {
-                faulted(this, ircChannel.GiftInfo);
+                _userLeft(this, ircChannel.Session);
             }
         }
 
-        foreach (var gift in ircChannel.Gifts)
+        foreach (var gift in ircChannel.Messages)
         {
             // Null slots in the gift list are skipped rather than reported.
             if (gift == null)
@@ -60,45 +60,45 @@ public partial class TwitchChatClient : TwitchChatClientBase
             }
 
             gift.FromSubBomb = true;
-            gift.SubBombCount = ircChannel.GiftCount;
+            gift.SubBombCount = ircChannel.SessionId;
 
-            if (itemChanged != null)
+            if (_modeChanged != null)
             {
-                itemChanged(this, gift);
+                _modeChanged(this, gift);
             }
         }
 
         // The entry is closed before removal, so a later notice for the same key starts a new
         // entry.
         ircChannel.Close();
-        entries.Remove(ircChannel.Key);
+        entries.Remove(ircChannel.Login);
     }
 
     /// <summary>
     /// Handles a batch that breaks up before it completes: only the first collected gift is
     /// reported, as a single gift with a count of 1.
     /// </summary>
-    private void ReleaseFirstItem(CacheEntry ircChannel)
+    private void ReleaseFirstItem(ChannelSession ircChannel)
     {
         // FirstOrDefault gives null on an empty list, in which case nothing is reported, but the
         // entry is still closed and removed.
-        SubscriptionGift st = ircChannel.Gifts.FirstOrDefault();
+        SubscriptionGift st = ircChannel.Messages.FirstOrDefault();
 
         if (st != null)
         {
             st.FromSubBomb = false;
             st.SubBombCount = 1;
-            if (itemChanged != null)
+            if (_modeChanged != null)
             {
-                itemChanged(this, st);
+                _modeChanged(this, st);
             }
         }
 
         ircChannel.Close();
 
-        entries.Remove(ircChannel.Key);
+        entries.Remove(ircChannel.Login);
     }
-    private void RegisterEntry(ViewerProfile ircMessage)
+    private void RegisterEntry(ChatViewer ircMessage)
     {
         #region Message Parse
 
@@ -106,16 +106,16 @@ public partial class TwitchChatClient : TwitchChatClientBase
         string recipientId = ircMessage.Metadata[Module.o<string>(1263432546)];
         string recipientUsername = ircMessage.Metadata[Module.o<string>(1378611417)];
         string id = ircMessage.Metadata[Module.q<string>(-1341488863)];
-        int months = ParseInt(GetParameter(ircMessage.Metadata, Module.r<string>(234409712)));
-        int monthsGifted = ParseInt(GetParameter(ircMessage.Metadata, Module.p<string>(-1899527897)));
-        int senderCount = ParseInt(GetParameter(ircMessage.Metadata, Module.p<string>(-1366249002)));
+        int months = ParseInt(GetTagValue(ircMessage.Metadata, Module.r<string>(234409712)));
+        int monthsGifted = ParseInt(GetTagValue(ircMessage.Metadata, Module.p<string>(-1899527897)));
+        int senderCount = ParseInt(GetTagValue(ircMessage.Metadata, Module.p<string>(-1366249002)));
         string channel_name = ircMessage.Metadata[Module.o<string>(-233892777)];
         // A gift whose sender id matches the bot's own user name is treated as anonymous.
-        bool is_closed = AreEqual(ircMessage.Language, BotUserName);
+        bool is_closed = EqualsText(ircMessage.Title, Username);
 
         #endregion
 
-        CacheEntry ircChannel;
+        ChannelSession ircChannel;
 
         // A missing key or a null value both lead to a new entry, so individual gifts and the bulk
         // notice that arrive for the same key share one entry whichever comes first.
@@ -123,66 +123,66 @@ public partial class TwitchChatClient : TwitchChatClientBase
         {
             // The entry receives both outcome handlers, and either one removes it from the cache
             // when it runs.
-            ircChannel = new CacheEntry(channel_name, RemoveEntry, ReleaseFirstItem);
+            ircChannel = new ChannelSession(channel_name, RemoveEntry, ReleaseFirstItem);
             entries[channel_name] = ircChannel;
         }
 
-        ircChannel.AddGift(new SubscriptionGift
+        ircChannel.EnqueueMessage(new SubscriptionGift
         {
-            UserId = ircMessage.Language,
-            UserName = ircMessage.Login,
-            DisplayName = ircMessage.Nickname,
-            SubTier = ParseSubTier(id),
+            UserId = ircMessage.Title,
+            UserName = ircMessage.Bio,
+            DisplayName = ircMessage.Locale,
+            SubTier = ToSubscriptionTier(id),
             IsAnonymous = is_closed,
-            Months = months,
-            SenderCount = senderCount,
+            CumulativeMonths = months,
+            TotalSubsGifted = senderCount,
             MonthsGifted = monthsGifted,
             FromSubBomb = false,
             SubBombCount = 1,
-            RecipientId = recipientId,
+            RecipientUserId = recipientId,
             RecipientUsername = recipientUsername,
             RecipientDisplayName = recipientDisplayName,
             Badges = ircMessage.Badges,
         });
     }
-    private void LinkEntry(ViewerProfile message)
+    private void LinkEntry(ChatViewer message)
     {
         // The anonymity rule is the same as for individual gifts: a sender matching the bot's user
         // name.
-        bool is_closed = AreEqual(message.Language, BotUserName);
+        bool is_closed = EqualsText(message.Title, Username);
         string channelName = message.Metadata[Module.r<string>(2068004365)];
-        int giftCount = ParseInt(GetParameter(message.Metadata, Module.q<string>(-2105382430)));
-        int totalGifts = ParseInt(GetParameter(message.Metadata, Module.p<string>(-805891724)));
+        int giftCount = ParseInt(GetTagValue(message.Metadata, Module.q<string>(-2105382430)));
+        int totalGifts = ParseInt(GetTagValue(message.Metadata, Module.p<string>(-805891724)));
         string tier = message.Metadata[Module.r<string>(2117743682)];
 
-        CacheEntry ircChannel;
+        ChannelSession ircChannel;
 
         if (!entries.TryGetValue(channelName, out ircChannel) || ircChannel == null)
         {
-            ircChannel = new CacheEntry(channelName, RemoveEntry, ReleaseFirstItem);
+            ircChannel = new ChannelSession(channelName, RemoveEntry, ReleaseFirstItem);
             entries[channelName] = ircChannel;
         }
 
-        ircChannel.SetGiftInfo(new GiftSubscriptionInfo
+        ircChannel.SetSession(new GiftSubscriptionInfo
         {
-            UserId = message.Language,
-            UserName = message.Login,
-            DisplayName = message.Nickname,
+            UserId = message.Title,
+            UserName = message.Bio,
+            DisplayName = message.Locale,
             IsAnonymous = is_closed,
-            GiftCount = giftCount,
+            Gifts = giftCount,
             TotalGifts = totalGifts,
-            SubTier = ParseSubTier(tier)
+            SubTier = ToSubscriptionTier(tier)
         });
     }
-    private void RaiseRequested(ViewerProfile message)
+    private void RaiseRequested(ChatViewer message)
     {
-        if (requested == null)
+        if (_channelUpdated == null)
         {
             return;
         }
 
-        int cumulativeMonths = ParseInt(GetParameter(message.Metadata, Module.q<string>(-498942358)));
-        bool shareStreak = AreEqual(message.Metadata[Module.p<string>(1755504725)], Module.r<string>(1061144970));
+        int cumulativeMonths = ParseInt(GetTagValue(message.Metadata, Module.q<string>(-498942358)));
+        bool shareStreak = EqualsText(message.Metadata[Module.p<string>(1755504725)], Module.r<string>(1061144970));
         // Streak months default to 0 when the streak field is absent instead of failing the
         // lookup.
         int streakMonths = message.Metadata.ContainsKey(Module.r<string>(433366980)) ? ParseInt(message.Metadata[Module.o<string>(-1577646272)]) : 0;
@@ -190,24 +190,24 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         ResubscriptionInfo info = new ResubscriptionInfo
         {
-            UserId = message.Language,
-            UserName = message.Login,
-            DisplayName = message.Nickname,
+            UserId = message.Title,
+            UserName = message.Bio,
+            DisplayName = message.Locale,
             Role = message.Role,
-            SubTier = ParseSubTier(tier),
+            SubTier = ToSubscriptionTier(tier),
             CumulativeMonths = cumulativeMonths,
             ShareStreak = shareStreak,
             StreakMonths = streakMonths,
-            SystemMessage = message.Bio,
+            SystemMessage = message.Title,
             Emotes = message.Emotes,
             Badges = message.Badges,
-            Message = message.AvatarUrl ?? string.Empty
+            Message = message.ColorHex ?? string.Empty
         };
-        requested(this, info);
+        _channelUpdated(this, info);
     }
-    private void RaiseRejected(ViewerProfile message)
+    private void RaiseRejected(ChatViewer message)
     {
-        if (rejected == null)
+        if (_errorOccurred == null)
         {
             return;
         }
@@ -221,19 +221,19 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         SubscriptionMessage ub = new SubscriptionMessage
         {
-            UserId = message.Language,
-            UserName = message.Login,
-            DisplayName = message.Nickname,
+            UserId = message.Title,
+            UserName = message.Bio,
+            DisplayName = message.Locale,
             Role = message.Role,
-            SubTier = ParseSubTier(tier),
-            SystemMessage = message.Bio,
+            SubTier = ToSubscriptionTier(tier),
+            SystemMessage = message.Title,
             Emotes = message.Emotes,
             Badges = message.Badges,
-            Message = message.AvatarUrl ?? string.Empty
+            Message = message.ColorHex ?? string.Empty
         };
-        rejected(this, ub);
+        _errorOccurred(this, ub);
     }
-    private void RaiseResponded(ViewerProfile message)
+    private void RaiseResponded(ChatViewer message)
     {
         string color;
         // When no announcement colour is given, a default colour value is used.
@@ -244,59 +244,59 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         message.Metadata.TryGetValue(Module.o<string>(-1879746040), out string messageId);
 
-        if (responded != null)
+        if (_subscriptionMessage2Received != null)
         {
             SubscriptionMessage2 ub = new SubscriptionMessage2
             {
                 MessageId = messageId,
-                UserId = message.Language,
-                UserName = message.Login,
-                DisplayName = message.Nickname,
+                UserId = message.Title,
+                UserName = message.Bio,
+                DisplayName = message.Locale,
                 Role = message.Role,
-                IsSubscriber = message.IsStaff || message.IsBroadcaster,
-                SystemMessage = message.Bio,
+                IsSubscriber = message.IsPartner || message.IsFounder,
+                SystemMessage = message.Title,
                 Emotes = message.Emotes,
                 Badges = message.Badges,
-                Message = message.AvatarUrl ?? string.Empty,
-                MonthsSubscribed = message.Level,
+                Message = message.ColorHex ?? string.Empty,
+                MonthsSubscribed = message.Points,
                 AnnouncementColor = color
             };
-            responded(this, ub);
+            _subscriptionMessage2Received(this, ub);
         }
     }
-    private void RaiseCompleted(ViewerProfile message)
+    private void RaiseCompleted(ChatViewer message)
     {
         string messageId;
         message.Metadata.TryGetValue(Module.r<string>(-623231732), out messageId);
-        int baseAmount = ParseInt(GetParameter(message.Metadata, Module.r<string>(-113765507)));
+        int baseAmount = ParseInt(GetTagValue(message.Metadata, Module.r<string>(-113765507)));
         string currencyCode = message.Metadata[Module.r<string>(942833205)];
-        int exponent = ParseInt(GetParameter(message.Metadata, Module.r<string>(-841022131)));
+        int exponent = ParseInt(GetTagValue(message.Metadata, Module.r<string>(-841022131)));
         // The amount is scaled by the currency exponent: a base amount of 1500 with exponent 2
         // gives 15.0.
         double amount = baseAmount / Power(10d, exponent);
         // The charity name goes through text replacement before it is reported.
         string charityName = ReplaceText(message.Metadata[Module.p<string>(555212773)], Module.s<string>(-687119611), Module.q<string>(-1446359447));
 
-        if (completed != null)
+        if (_charityDonationReceived != null)
         {
             CharityDonation donation = new CharityDonation
             {
                 MessageId = messageId,
-                UserId = message.Language,
-                UserName = message.Login,
-                DisplayName = message.Nickname,
+                UserId = message.Title,
+                UserName = message.Bio,
+                DisplayName = message.Locale,
                 Role = message.Role,
-                IsSubscriber = message.IsStaff || message.IsBroadcaster || message.IsModerator,
-                SystemMessage = message.Bio,
+                IsSubscriber = message.IsPartner || message.IsFounder || message.IsStaff,
+                SystemMessage = message.Title,
                 BaseAmount = baseAmount,
                 CurrencyCode = currencyCode,
                 CurrencyExponent = exponent,
                 DonationAmount = amount,
                 CharityName = charityName,
                 Badges = message.Badges,
-                MonthsSubscribed = message.Level
+                MonthsSubscribed = message.Points
             };
-            completed(this, donation);
+            _charityDonationReceived(this, donation);
         }
     }
     #endregion

@@ -7,7 +7,7 @@ using Serilog;
 using Twitch.Common.Exceptions;
 using Twitch.Common.Models;
 
-public partial class TwitchChatClient : IrcClientBase
+public partial class TwitchChatClient : TwitchChatClientBase
 {
     private async Task<bool> JoinChannelAsync(string channelName, string channelId)
     {
@@ -19,28 +19,28 @@ public partial class TwitchChatClient : IrcClientBase
         isSubscribed = true;
         // Handlers are removed here and added again below, so repeated joins never attach them
         // twice.
-        Ready -= OnConnectionLost;
-        Disconnected -= OnSocketClosed;
-        pendingOperations.Clear();
-        displayName = channelName;
+        Ready -= HandleEvent;
+        Closed -= OnSocketClosed;
+        Tags.Clear();
+        this.channelName = channelName;
         this.channelId = channelId;
 
         try
         {
-            currentUser = await Credentials.GetCurrentUserAsync();
+            User = await SessionState.GetCurrentUserAsync();
         } catch (TwitchApiUnauthorized)
         {
-            Log.Debug("[" + Nickname + Module.Resolve<string>(-1671253389));
+            Log.Debug("[" + Username + Module.Resolve<string>(-1671253389));
             Disconnect();
             RaiseDisconnected();
             return false;
         }
 
-        if (currentUser != null)
+        if (User != null)
         {
-            if (IsRoomStateEnabled)
+            if (EmotesEnabled)
             {
-                Log.Debug("[" + Nickname + "] " + "Successfully refreshed token");
+                Log.Debug("[" + Username + "] " + "Successfully refreshed token");
 
                 var tasks = new List<Task>();
 
@@ -48,23 +48,23 @@ public partial class TwitchChatClient : IrcClientBase
 
                 tasks.Add(Task.Run(() => LoadBadgesAsync()));
 
-                tasks.AddRange(MessageHandlers.Select(s => LoadWithContext(s)));
+                tasks.AddRange(Plugins.Select(s => LoadEmoteSetsAsync(s)));
 
                 // Connection starts only after every preload finishes. A faulted preload makes
                 // this await throw, so the connect step is skipped.
                 await Task.WhenAll(tasks);
             }
 
-            Ready += OnConnectionLost;
-            Disconnected += OnSocketClosed;
+            Ready += HandleEvent;
+            Closed += OnSocketClosed;
             await ConnectAsync();
             // Cleared after connecting so that later joins are allowed again. The result reflects
             // the connection state at this point.
             isSubscribed = false;
-            return IsConnected;
+            return IsSocketAlive;
         }
 
-        Log.Debug("[" + Nickname + "] " + "Token seems to not work, probably nothing we can do =(");
+        Log.Debug("[" + Username + "] " + "Token seems to not work, probably nothing we can do =(");
         isSubscribed = false;
 
         Disconnect();
@@ -72,19 +72,4 @@ public partial class TwitchChatClient : IrcClientBase
         return false;
     }
 
-    private async Task<bool> HasAccessAsync(string channelName, string token)
-    {
-        // Requires currentUser to be set by an earlier successful join.
-        return await Credentials.CheckAccessAsync(channelName, currentUser.Id, token).ConfigureAwait(false);
-    }
-
-    private async Task RevokeAccessAsync(string token)
-    {
-        await Credentials.SetAccessAsync(token, false).ConfigureAwait(false);
-    }
-
-    private async Task RequestAccessAsync(string token)
-    {
-        await Credentials.SetAccessAsync(token, true).ConfigureAwait(false);
-    }
 }

@@ -22,30 +22,30 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         // All tags are parsed before the subscriber check, so malformed tags still throw when
         // nobody listens.
-        if (MessageReceived == null)
+        if (_chatMessageReceived == null)
             return;
 
         var message = new ChatMessage
         {
             MessageId = messageId,
-            UserId = b.Language,
-            UserName = b.Login,
-            DisplayName = b.Nickname,
+            UserId = b.Title,
+            UserName = b.Bio,
+            DisplayName = b.Locale,
             Role = b.Role,
-            IsSubscriber = b.IsStaff || b.IsVip || b.IsModerator,
-            Color = b.Bio,
+            IsSubscriber = b.IsPartner || b.IsVip || b.IsStaff,
+            Color = b.UserColor,
             Emote = emote,
             BaseAmount = amount,
             CurrencyCode = currency,
             CurrencyExponent = exponent,
-            Amount = value,
+            CurrencyValue = value,
             Emotes = b.Emotes,
             Badges = b.Badges,
-            Message = b.AvatarUrl ?? string.Empty,
-            MonthsSubscribed = b.Level
+            Message = b.ColorHex ?? string.Empty,
+            MonthsSubscribed = b.Points
         };
 
-        MessageReceived.Invoke(this, message);
+        _chatMessageReceived.Invoke(this, message);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,23 +57,23 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         var command = b.Metadata[Module.s<string>(-1017178722)];
 
-        if (AreEqual(command, Module.p<string>(-1415432509)))
+        if (EqualsText(command, Module.p<string>(-1415432509)))
             RaiseRejected(b);
-        else if (AreEqual(command, Module.q<string>(-1596501657)))
+        else if (EqualsText(command, Module.q<string>(-1596501657)))
             RaiseRequested(b);
-        else if (AreEqual(command, Module.s<string>(100913389)))
+        else if (EqualsText(command, Module.s<string>(100913389)))
             RegisterEntry(b);
-        else if (AreEqual(command, Module.r<string>(458960187)))
+        else if (EqualsText(command, Module.r<string>(458960187)))
             RaiseResponded(b);
-        else if (AreEqual(command, Module.q<string>(-727737506)))
+        else if (EqualsText(command, Module.q<string>(-727737506)))
             DispatchMessage(b);
-        else if (AreEqual(command, Module.q<string>(1987007364)))
+        else if (EqualsText(command, Module.q<string>(1987007364)))
             LinkEntry(b);
-        else if (AreEqual(command, Module.r<string>(1664776850)))
+        else if (EqualsText(command, Module.r<string>(1664776850)))
             RaiseCompleted(b);
-        else if (!AreEqual(command, Module.s<string>(1652236204))
-                 && !AreEqual(command, Module.o<string>(-2133365075))
-                 && !AreEqual(command, Module.o<string>(1624100823)))
+        else if (!EqualsText(command, Module.s<string>(1652236204))
+                 && !EqualsText(command, Module.o<string>(-2133365075))
+                 && !EqualsText(command, Module.o<string>(1624100823)))
             PrintLine(command);
     }
 
@@ -87,16 +87,16 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         // Only the first matching prefix logs, so order matters if one prefix starts another;
         // unmatched notices are not logged.
-        if (HasPrefix(notice, Module.o<string>(971420554)))
-            LogError(JoinStrings(new string[] { Module.o<string>(-1495816470), UserName, Module.q<string>(1459072611), notice, Module.r<string>(657917455), b.AvatarUrl }));
-        else if (HasPrefix(notice, Module.o<string>(856241683)))
-            LogError(JoinStrings(new string[] { Module.q<string>(717814857), UserName, Module.p<string>(-1735399846), notice, Module.s<string>(1780150982), b.AvatarUrl }));
-        else if (HasPrefix(notice, Module.p<string>(825996603)))
-            LogError(JoinStrings(new string[] { Module.s<string>(-538660501), UserName, Module.q<string>(-1147219842), notice, Module.s<string>(1780150982), b.AvatarUrl }));
-        else if (HasPrefix(notice, Module.q<string>(987154983)))
-            LogError(JoinStrings(new string[] { Module.q<string>(717814857), UserName, Module.o<string>(-218761113), notice, Module.o<string>(625883941), b.AvatarUrl }));
-        else if (HasPrefix(notice, Module.p<string>(-1147964185)))
-            LogError(JoinStrings(new string[] { Module.o<string>(-1495816470), UserName, Module.q<string>(-1147219842), notice, Module.q<string>(2065660302), b.AvatarUrl }));
+        if (StartsWithText(notice, Module.o<string>(971420554)))
+            LogError(ConcatStrings(new string[] { Module.o<string>(-1495816470), Username, Module.q<string>(1459072611), notice, Module.r<string>(657917455), b.ColorHex }));
+        else if (StartsWithText(notice, Module.o<string>(856241683)))
+            LogError(ConcatStrings(new string[] { Module.q<string>(717814857), Username, Module.p<string>(-1735399846), notice, Module.s<string>(1780150982), b.ColorHex }));
+        else if (StartsWithText(notice, Module.p<string>(825996603)))
+            LogError(ConcatStrings(new string[] { Module.s<string>(-538660501), Username, Module.q<string>(-1147219842), notice, Module.s<string>(1780150982), b.ColorHex }));
+        else if (StartsWithText(notice, Module.q<string>(987154983)))
+            LogError(ConcatStrings(new string[] { Module.q<string>(717814857), Username, Module.o<string>(-218761113), notice, Module.o<string>(625883941), b.ColorHex }));
+        else if (StartsWithText(notice, Module.p<string>(-1147964185)))
+            LogError(ConcatStrings(new string[] { Module.o<string>(-1495816470), Username, Module.q<string>(-1147219842), notice, Module.q<string>(2065660302), b.ColorHex }));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -126,57 +126,15 @@ public partial class TwitchChatClient : TwitchChatClientBase
     private void Shutdown(ChatViewer b)
     {
         IsListening = true;
-        LogDebug(TwitchChatClientBase.Log, ConcatThree(Module.p<string>(983493642), UserName, Module.q<string>(-1911113409)));
-        SetConnected();
-    }
-
-    private DateTime LastActivity
-    {
-        get
-        {
-            return lastActivity;
-        }
-
-        set
-        {
-            lastActivity = value;
-        }
-    }
-
-    private void ThrottleRequest(SentMessage message)
-    {
-        var syncer = new BadgeSyncer();
-        syncer.Owner = this;
-
-        // Cancelling the previous source before replacing it stops a pending earlier send from
-        // running against a stale token.
-        CancelToken(cancelSource);
-        cancelSource = CreateTokenSource();
-
-        // Sends are spaced 50 ms apart; if the last send was 20 ms ago, the wait drops to 30 ms.
-        syncer.Delay = 50;
-
-        var now = DateTime.UtcNow;
-        var diff = now.Subtract(LastActivity);
-
-        // A gap of 50 ms or more, or a clock moving backwards, leaves the full 50 ms delay.
-        if (diff.TotalMilliseconds < syncer.Delay)
-            syncer.Delay -= (int)diff.TotalMilliseconds;
-
-        // The message is queued before the task starts so the syncer finds it.
-        outgoingQueue.Add(message);
-
-        RunTask(syncer.SyncAsync);
-
-        // The timestamp records when this send was scheduled, not when it actually goes out.
-        LastActivity = now;
+        LogDebug(TwitchChatClientBase.Logger, JoinThreeStrings(Module.p<string>(983493642), Username, Module.q<string>(-1911113409)));
+        RaiseConnected();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void MergeHeaders(ChatViewer b)
     {
         // Only state for the current user is merged; events about other users are ignored.
-        if (IsNotEqual(b.Language, GetUserId(CurrentUser)))
+        if (IsNotEqualText(b.Title, GetUserId(User)))
             return;
 
         // This key is removed from the event's own metadata before copying, so later readers of b
@@ -195,10 +153,10 @@ public partial class TwitchChatClient : TwitchChatClientBase
         // With no user tag the clear applies to the whole room.
         if (!b.Metadata.ContainsKey(Module.s<string>(1425348686)))
         {
-            if (Closed2 == null)
+            if (_plainEventRaised == null)
                 return;
 
-            Closed2.Invoke(this, EventArgs.Empty);
+            _plainEventRaised.Invoke(this, EventArgs.Empty);
             return;
         }
 
@@ -208,29 +166,29 @@ public partial class TwitchChatClient : TwitchChatClientBase
         // key, which must then be present.
         if (b.Metadata.ContainsKey(Module.p<string>(506029266)))
         {
-            if (ErrorRaised == null)
+            if (_delayInfoReceived == null)
                 return;
 
             var duration = ParseInt(b.Metadata[Module.s<string>(129855427)]);
-            var userName = b.AvatarUrl;
+            var userName = b.ColorHex;
             var info = new DelayInfo
             {
                 UserId = userId,
                 UserName = userName,
                 Duration = duration
             };
-            ErrorRaised.Invoke(this, info);
+            _delayInfoReceived.Invoke(this, info);
             return;
         }
 
-        if (StatusChanged2 == null)
+        if (_plainAlertReceived == null)
             return;
 
         var alert = new PlainAlert
         {
             UserId = userId,
-            UserName = b.AvatarUrl
+            UserName = b.ColorHex
         };
-        StatusChanged2.Invoke(this, alert);
+        _plainAlertReceived.Invoke(this, alert);
     }
 }

@@ -4,13 +4,6 @@ using Serilog;
 
 public partial class TwitchChatClient : TwitchChatClientBase
 {
-    public async Task<bool> ExistsAsync(
-        string name,
-        string tag)
-    {
-        return await Options.ExistsAsync(name, tag).ConfigureAwait(false);
-    }
-
     /// <summary>
     /// Sends only to the first entry in Tags; with no entries the call returns silently without
     /// logging, unlike the empty or overlong cases.
@@ -27,13 +20,13 @@ public partial class TwitchChatClient : TwitchChatClientBase
         // while 500 characters still pass.
         if (message != null && message.Length > 500)
         {
-            Log.Error(string.Format(Module.p<string>(-2109523949), UserName, (object)message.Length, message));
+            Log.Error(string.Format(Module.p<string>(-2109523949), Username, (object)message.Length, message));
             return;
         }
 
         if (string.IsNullOrEmpty(message))
         {
-            Log.Error(Module.o<string>(-1495816470) + UserName + Module.s<string>(-959744579));
+            Log.Error(Module.o<string>(-1495816470) + Username + Module.s<string>(-959744579));
             return;
         }
 
@@ -41,7 +34,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         // The sent line is also parsed and handled locally; a null parse skips that handling after
         // the send has already happened.
-        await SendLineAsync(Module.o<string>(-1470597030) + channel + Module.q<string>(-1327161531) + message);
+        await SendMessageAsync(Module.o<string>(-1470597030) + channel + Module.q<string>(-1327161531) + message);
 
         var parsed = ParseMessage(message);
 
@@ -53,22 +46,5 @@ public partial class TwitchChatClient : TwitchChatClientBase
         HandleMessage(parsed);
     }
 
-    public async Task DisableModeAsync(
-        string name)
-    {
-        await Options.SetModeAsync(name, false, 0);
-    }
 
-    public async Task EnableModeAsync(
-        string name,
-        int limit)
-    {
-        await Options.SetModeAsync(name, true, limit);
-    }
-
-    public async Task ClearFlagAsync(
-        string name)
-    {
-        await Options.SetFlagAsync(name, false).ConfigureAwait(false);
-    }
 }

@@ -3,28 +3,23 @@ using Twitch.Common.Models.Api;
 
 public partial class TwitchChatClient : TwitchChatClientBase
 {
-    public async Task<bool> CheckChannelAccess(string channelName, string query)
-    {
-        return await Options.CheckAccessAsync(channelName, query).ConfigureAwait(false);
-    }
-
     public async Task<ShieldModeStatus> ShieldMode(string channelId, bool enabled)
     {
-        // The current account's Identity.Id is passed along with the channel and the requested
+        // The current account's User.Id is passed along with the channel and the requested
         // state.
-        return await Options.FetchShieldModeStatus(channelId, Identity.Id, enabled);
+        return await SessionState.FetchShieldModeStatus(channelId, User.Id, enabled);
     }
 
     public async Task<bool> CheckModerator(string broadcasterId, string moderatorId)
     {
         // When not connected, this returns false before any lookup.
-        if (!IsConnected)
+        if (!IsSocketAlive)
             return false;
 
-        // Asking about the account's own channel returns false here without calling Options.
-        if (broadcasterId == Identity.Id)
+        // Asking about the account's own channel returns false here without calling SessionState.
+        if (broadcasterId == User.Id)
             return false;
 
-        return await Options.CheckModeratorAsync(Identity.Id, broadcasterId, moderatorId).ConfigureAwait(false);
+        return await SessionState.CheckModeratorAsync(User.Id, broadcasterId, moderatorId).ConfigureAwait(false);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Twitch.ChatClient;
 using System.Collections.Generic;
 using System.Threading;
 using Twitch.Common.Models;

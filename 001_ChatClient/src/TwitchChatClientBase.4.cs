@@ -324,7 +324,7 @@ public abstract partial class TwitchChatClientBase {
 		Status = ConnectionState.Connected;
 		Connected?.Invoke(this, EventArgs.Empty);
 	}
-	private void RaiseClosed(WebSocketCloseStatus b) {
+	protected void RaiseClosed(WebSocketCloseStatus b) {
 		// Every close resets ShouldReconnect and marks the client Disconnected before subscribers
 		// run.
 		ShouldReconnect = false;

@@ -10,9 +10,6 @@ public class TwitchEmote : Emote
         EndIndex = endIndex;
     }
 
-    public string Name { get; }
 
-    public int StartIndex { get; }
 
-    public int EndIndex { get; }
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Twitch.Common.Models.Api;
-using Twitch.Common.Models.Api.Errors;
 
 public partial class TwitchApiClient
 {
@@ -19,27 +18,15 @@ public partial class TwitchApiClient
 
     public async System.Threading.Tasks.Task<System.Collections.Generic.List<PredictionSummary>> GetBlockedTermsAsync(System.String oauthToken)
     {
-        System.String url = "https://api.twitch.tv/v5/blocked_terms?oauth_token=" + oauthToken;
+        System.String url = BaseUrl + "../v5/blocked_terms?oauth_token=" + oauthToken;
         return await this.DoTwitchGetRequestAsync<PredictionSummary>(url, apiV: -1).ConfigureAwait(false);
     }
 
     public async System.Threading.Tasks.Task<ChannelInfo> GetChannelAccessTokensAsync()
     {
-        System.String url = "https://api.twitch.tv/api/channels/access_token";
+        System.String url = BaseUrl + "../api/channels/access_token";
         // Takes no parameters, so every call requests the same fixed record.
         ChannelInfo token = await this.DoTwitchGetSingleRequestAsync(url).ConfigureAwait(false);
         return token;
-    }
-
-    public async System.Threading.Tasks.Task<Twitch.Common.Models.Api.ShieldModeStatus> GetShieldModeStatusAsync(System.String channelName, System.String oauthToken)
-    {
-        // The channel name and token go into the path and query as given, without URL encoding.
-        System.String url = "https://api.twitch.tv/kraken/channels/" + channelName + "?oauth_token=" + oauthToken;
-        System.Collections.Generic.List<Twitch.Common.Models.Api.ShieldModeStatus> sms = await this.DoTwitchGetRequestAsync<Twitch.Common.Models.Api.ShieldModeStatus>(url, apiV: -1).ConfigureAwait(false);
-        // Returns null unless the response holds exactly one status, so both an empty list and
-        // several entries give null.
-        if(sms.Count != 1)
-                return null;
-        return sms[0];
     }
 }

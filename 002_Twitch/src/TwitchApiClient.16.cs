@@ -8,7 +8,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Twitch.Common;
 using Twitch.Common.Models.Api;
-using Twitch.Common.Models.Api.Request;
 
 public partial class TwitchApiClient
 {

@@ -33,6 +33,8 @@ public partial class TwitchApiClient
     protected Task<List<ApiItem2>> GetItemsAsync(string first, string second, string third, string fourth) => FetchListAsync<ApiItem2>(first + second + third + fourth);
     protected Task<List<T>> GetPagedListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
     private Task<T> GetAsyncPrivate<T>(string url) => GetAsync<T>(url);
+    public Task<IEnumerable<Twitch.Common.Models.TwitchUser>> GetModeratorsAsync(string broadcasterId) => GetModerators(broadcasterId);
+    public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId) => GetShieldModeAsync(broadcasterId, moderatorId);
     protected Task<List<Twitch.Common.Models.Api.QueryRecord>> QueryAsync(string first, string second, string third, string fourth) => FetchListAsync<Twitch.Common.Models.Api.QueryRecord>(first + second + third + fourth);
     // 001 (IRC.MessageHandler) loads the emotes of the USERSTATE emote-sets through this name; no 002 copy defines it.
     public async Task<List<Twitch.Common.Models.Api.TwitchApiEmote>> GetEmoteSetAsync(List<string> emoteSetIds) => (await GetAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.TwitchApiEmote>>("chat/emotes/set?emote_set_id=" + string.Join("&emote_set_id=", emoteSetIds))).Data;
@@ -72,9 +74,9 @@ public partial class TwitchApiClient
     protected async Task<bool> DeleteApi(string path) => (await SendRequest(ApiRoot(path), "DELETE", null)).IsSuccessStatusCode;
     protected async Task<bool> PatchApi(string path, string body) => (await SendRequest(ApiRoot(path), "PATCH", JObject.Parse(body))).IsSuccessStatusCode;
 
-    // eventsub: the EventSub subscription calls in the forms 003 (TwitchEventSubClient) calls them; built in TwitchApiClient.5.7.cs
-    // (GetEventSubsAsync() is built in TwitchApiClient.6.2.cs)
-    public Task<Twitch.Common.Models.Api.EventSubResponse> CreateEventSubSubscription(string type, string version, Dictionary<string, string> condition, string sessionId) => CreateEventSubSubscriptionAsync(type, version, condition, sessionId);
+    // eventsub: the EventSub subscription calls in the forms 003 (TwitchEventSubClient) calls them; built in TwitchApiClient.6.2.cs
+    // (its create goes through the core's error mapping, which the subscribe's failure paths catch) and TwitchApiClient.5.7.cs
+    public Task<Twitch.Common.Models.Api.EventSubResponse> CreateEventSubSubscription(string type, string version, Dictionary<string, string> condition, string sessionId) => CreateEventSubAsync(type, sessionId, condition, version);
     // The stale-subscription cleanup calls the delete under this name (TwitchEventSubClient.9.cs).
     public Task<bool> HasSubscriptionAsync(string subscriptionId) => DeleteEventSubSubscriptionAsync(subscriptionId);
     protected Task<T> StreamChatGqlPostOne<T>(string path, string body) => HttpRequest<T>(System.Net.Http.HttpMethod.Post, path, accessToken, body);
@@ -114,4 +116,16 @@ public partial class TwitchApiClient
     protected Task<JObject> DeleteAuthRequest(string url) => SendRequestAsync<JObject>(url, "DELETE");
     private async Task<Twitch.Common.Models.Api.Poll> SetModifyPoll(Twitch.Common.Models.Api.CreatePoll poll, bool create) => (await SendRequestAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.Poll>>("polls", create ? "POST" : "PATCH", JObject.FromObject(poll))).Data.FirstOrDefault();
     private async Task<int> GetGameInfo(string name) => int.TryParse((string)(await GetAsync<JObject>("games?name=" + System.Uri.EscapeDataString(name)))["data"]?.FirstOrDefault()?["id"], out var id) ? id : 0;
+    // The request helpers of TwitchApiClient.26.5 (a grant is a POST) and TwitchApiClient.7.4.
+    protected Task<bool> SendRequestAsync(string path) => PostAsync(path, (JObject)null);
+    protected Task<T> PatchAsync<T>(string path, JObject body) => SendPayloadAsync<T>(path, body);
+    protected Task<ApiItem2> PatchEntry(string endpoint, string key, JObject body) => SendPayloadAsync<ApiItem2>(endpoint + key, body);
+    protected Task<bool> HttpPost(string path) => PostAsync(path, (JObject)null);
+    // The request helpers of Twitch.ClientApi.10 (a list reply's records; the single form takes the first).
+    protected Task<List<T>> DoTwitchGetRequestAsync<T>(string url, int apiV) => FetchListAsync<T>(url);
+    protected async Task<Twitch.Common.Models.Api.ChannelInfo> DoTwitchGetSingleRequestAsync(string url) => (await FetchListAsync<Twitch.Common.Models.Api.ChannelInfo>(url)).FirstOrDefault();
+    // chat3: the chat client's API helpers (001 TwitchChatClient.9 / .Interface) under the names they call.
+    public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId, bool enabled) => UpdateShieldModeAsync(broadcasterId, moderatorId, enabled);
+    public Task<bool> CheckModeratorAsync(string requesterId, string broadcasterId, string userId) => CheckModeratorAsync(broadcasterId, userId);
+    public Task<Twitch.Common.Models.Api.CharityData> FetchCharityData(string channelId) => GetCharityAsync(channelId);
 }

@@ -3,7 +3,8 @@
 // announcements, chat messages, whispers, raids and charity campaigns (Data/charity.json).
 // Shield mode and chat settings read back as last set; a raid stays pending until cancelled.
 // Also (api4): bans and timeouts (POST/DELETE moderation/bans; a timeout leaves the banned list when it
-// expires), moderators and VIPs added and removed (Data/vips.json), blocked terms (Data/blocked_terms.json),
+// expires), moderators and VIPs added and removed (Data/vips.json), blocked terms (Data/blocked_terms.json; also the
+// older GET /v5/blocked_terms),
 // chat messages deleted one or all (moderation/chat, and the older POST /api/chat/{channel}), channel-point
 // custom rewards and their redemptions (Data/custom_rewards.json, redemptions.json).
 using System;
@@ -336,6 +337,17 @@ public static partial class HelixRoutes
                 if (term != null) store.Table("blocked_terms").Remove(term);
             }
             return Results.NoContent();
+        });
+
+        // The older list of blocked terms (Twitch.ClientApi.10): the token comes in the query; the token's own channel.
+        app.MapGet("/v5/blocked_terms", (HttpRequest request) =>
+        {
+            lock (store.Lock)
+            {
+                var user = (string)store.Where("tokens", "token", new[] { (string)request.Query["oauth_token"] }).FirstOrDefault()?["user_id"];
+                if (user == null) return Unauthorized();
+                return Data(store.Where("blocked_terms", "broadcaster_id", new[] { user }).Select(t => t.DeepClone()));
+            }
         });
 
         // Chat messages (those sent through chat/messages): one by message_id, or all of the channel's.

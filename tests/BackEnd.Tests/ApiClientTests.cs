@@ -108,4 +108,21 @@ public class ApiClientTests
         Assert.Single(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "&id=50002" }));
         Assert.Empty(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=9999" }));
     }
+
+    [Fact]
+    public async Task CheermotesAreTheGlobalOnesWithTheirTiers()
+    {
+        var cheermotes = await Client().GetCheermotesAsync();
+        Assert.Equal(new[] { "Cheer", "PogChamp" }, cheermotes.Select(c => c.Prefix));
+        Assert.Equal(2, cheermotes[0].Tiers.Count);
+    }
+
+    [Fact]
+    public async Task ModeratorsOfAChannelComeBackWithTheModeratorRole()
+    {
+        var mods = (await Client().GetModeratorsAsync("1001")).ToList();
+        Assert.Equal("moderator", mods.Single().Name);
+        Assert.Equal(ViewerRole.Moderator, mods[0].Role);
+        Assert.Empty(await Client().GetModeratorsAsync("1002"));
+    }
 }

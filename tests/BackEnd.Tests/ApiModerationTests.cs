@@ -143,6 +143,8 @@ public class ApiModerationTests
         var api = ApiClientTests.Client();
         Assert.True(await api.AddBlockedTermsAsync("1001", new List<string> { "spoiler", "leak" }));
         Assert.Contains("\"text\":\"leak\"", await Get("/helix/moderation/blocked_terms?broadcaster_id=1001&moderator_id=1001"));
+        Assert.Equal(3, (await api.GetBlockedTermsAsync("token-1001")).Count);
+        await Assert.ThrowsAsync<TwitchApiUnauthorized>(() => api.GetBlockedTermsAsync("bad-token"));
         Assert.False(await api.AddBlockedTermsAsync("1001", null));
         await Assert.ThrowsAsync<ArgumentException>(() => api.AddBlockedTermsAsync("", new List<string> { "x" }));
         await Assert.ThrowsAsync<TwitchApiError>(() => api.AddBlockedTermsAsync("1001", new List<string> { "x" })); // 400: too short
@@ -174,11 +176,13 @@ public class ApiModerationTests
     }
 
     [Fact]
-    public async Task ARedemptionUpdateRunsWithThePlaceholderPath()
+    public async Task RedemptionAndVipCallsRunWithThePlaceholderPaths()
     {
-        // Twitch.TwitchClientApi.cs names its path only by placeholders ("redemption_path_1"...): no route matches.
-        var error = await Assert.ThrowsAsync<TwitchApiError>(() => ApiClientTests.Client().MarkRedemption("1001", "reward-1", "redemption-1"));
-        Assert.Equal(HttpStatusCode.NotFound, error.ErrorCode);
+        // Their only copies hide the paths (Twitch.TwitchClientApi.cs "redemption_path_1"..., 26.5 Module.r): no route matches.
+        var api = ApiClientTests.Client();
+        Assert.Equal(HttpStatusCode.NotFound, (await Assert.ThrowsAsync<TwitchApiError>(() => api.MarkRedemption("1001", "reward-1", "redemption-1"))).ErrorCode);
+        Assert.False(await api.AddItemAsync("1001", "1001")); // no grant in one's own channel: nothing sent
+        Assert.Equal(HttpStatusCode.NotFound, (await Assert.ThrowsAsync<TwitchApiError>(() => api.AddItemAsync("1001", "1003"))).ErrorCode);
     }
 
     static async Task<string> Get(string path)

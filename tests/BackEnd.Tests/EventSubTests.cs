@@ -117,7 +117,7 @@ public class EventSubTests
         client.Disconnect();
     }
 
-    [Fact(Skip = "TwitchApiClient.5.7 CreateEventSubSubscriptionAsync goes through the HttpMethod form of SendRequestAsync (TwitchApiClient.Forms.cs), which does not map 4xx to the Twitch.Common.Exceptions yet")]
+    [Fact]
     public async Task SubscribingWithARefusedTokenReturnsFalseAndDropsTheSocket()
     {
         var client = await ConnectedAsync(ApiClientTests.Client("bad-token"));
@@ -127,7 +127,7 @@ public class EventSubTests
         Assert.Equal(WebSocketCloseStatus.NormalClosure, await Within(closed));
     }
 
-    [Fact(Skip = "TwitchApiClient.5.7 CreateEventSubSubscriptionAsync goes through the HttpMethod form of SendRequestAsync (TwitchApiClient.Forms.cs), which does not map 4xx to the Twitch.Common.Exceptions yet")]
+    [Fact]
     public async Task ADuplicateSubscriptionIsAnApiErrorThatStopsTheSubscribing()
     {
         var client = await ConnectedAsync();

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Twitch.Common.Models;
+using WebSocketCloseStatus = System.Net.WebSockets.WebSocketCloseStatus;
+
+/// <summary>
+/// The members the built TwitchChatClient fragments call that no file defines under any name
+/// (gaps), written from their callers. Each says who calls it.
+/// </summary>
+public partial class TwitchChatClient : TwitchChatClientBase
+{
+    /// <summary>The constructor takes the API client the connect path (JoinChannelAsync) loads through.</summary>
+    public TwitchChatClient(TwitchApiClient api, string username) : base(username)
+    {
+        SessionState = api;
+    }
+
+    // The channel joined by JoinChannelAsync (.4.2) and logged in to by HandleEvent (.8);
+    // currentChannel is the one joined before (.8).
+    private string channelName;
+    private string channelId;
+    private string currentChannel;
+    // Set while JoinChannelAsync runs (.4.2).
+    private bool isSubscribed;
+    // Joined channels: RegisterViewer (.2) adds, SendMessageAsync (.7) sends to the first,
+    // JoinChannelAsync (.4.2) clears, IRC.MessageHandler checks.
+    private readonly List<string> Tags = new List<string>();
+    // Gift grouping by channel (.3 RegisterEntry/LinkEntry).
+    private readonly Dictionary<string, ChannelSession> entries = new Dictionary<string, ChannelSession>();
+    // Viewer batching (.3 Enqueue).
+    private readonly List<ChatEntry> messageQueue = new List<ChatEntry>();
+    private CancellationTokenSource cancellationSource = CreateCancellationSource();
+    private DateTime lastPingTime = DateTime.UtcNow.AddYears(-1);
+    // USERSTATE tags (.4 MergeHeaders, IRC.MessageHandler) and the emote-set emotes (IRC.MessageHandler).
+    private readonly Dictionary<string, string> emoteSets = new Dictionary<string, string>();
+    private readonly Dictionary<string, string> emoteUrls = new Dictionary<string, string>();
+    // Room state read by ParseHeaders (.4); set by Shutdown(ChatViewer) (.4).
+    public bool IsRestricted { get; private set; }
+    public bool IsEnabled { get; private set; }
+    public int ItemCount { get; private set; }
+    public int Limit { get; private set; }
+    public bool IsListening { get; private set; }
+
+    private bool IsInChannel(string channel) => Tags.Contains(channel);
+
+    /// <summary>Undoes JoinChannelAsync's handlers when the socket closes (as CharityClient.3 does for its copy).</summary>
+    private void OnSocketClosed(object sender, WebSocketCloseStatus status)
+    {
+        Ready -= HandleEvent;
+        Closed -= OnSocketClosed;
+        Tags.Clear();
+    }
+
+    /// <summary>JoinChannelAsync (.4.2) reports a failed login with it.</summary>
+    private void RaiseDisconnected() => RaiseClosed(WebSocketCloseStatus.EndpointUnavailable);
+
+    /// <summary>
+    /// The local echo of a sent message (.7 SendMessageAsync) read back by the built parser, in
+    /// the line form ChatViewer.ToString writes.
+    /// </summary>
+    private ChatViewer ParseMessage(string message)
+    {
+        var echo = new BadgeEmoteParser(EmotesEnabled, Plugins, CheermoteMap, BadgeMap);
+        echo.NotSupported(":" + Username + "!" + Username + "@" + Username + ".tmi.twitch.tv PRIVMSG #" + Tags[0] + " :" + message);
+        return echo;
+    }
+
+    // Dispatcher (.2 HandleMessage) targets no file defines; each raises the one event left
+    // without a raiser whose payload fits the line.
+    private void HandleEventMessage(ChatViewer b) =>
+        _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = b.Status, Message = b.ColorHex });
+
+    private void StartPollAsync(ChatViewer b) =>
+        _entryListHandler2?.Invoke(this, new List<ChatEntry> { new ChatEntry { User = new TwitchUser { Name = b.Bio }, Channel = b.Description } });
+
+    private void ConnectAsync(ChatViewer b) =>
+        _userJoined?.Invoke(this, new RawMessageEventArgs());
+
+    // Events over the handler fields TwitchChatClient.cs declares without an event.
+    public event EventHandler<List<ChatEntry>> ViewersJoined { add { _entryListHandler += value; } remove { _entryListHandler -= value; } }
+    public event EventHandler<List<ChatEntry>> ViewersLeft { add { _entryListHandler2 += value; } remove { _entryListHandler2 -= value; } }
+    public event EventHandler<DelayInfo> UserTimedOut { add { _delayInfoReceived += value; } remove { _delayInfoReceived -= value; } }
+    public event EventHandler<PlainAlert> UserBanned { add { _plainAlertReceived += value; } remove { _plainAlertReceived -= value; } }
+    public event EventHandler<ReplyMessage> MessageDeleted { add { _replyReceived += value; } remove { _replyReceived -= value; } }
+    public event EventHandler ChatCleared { add { _plainEventRaised += value; } remove { _plainEventRaised -= value; } }
+    public event EventHandler<SubscriptionMessage2> AnnouncementReceived { add { _subscriptionMessage2Received += value; } remove { _subscriptionMessage2Received -= value; } }
+    public event EventHandler<CharityDonation> CharityDonationReceived { add { _charityDonationReceived += value; } remove { _charityDonationReceived -= value; } }
+    public event EventHandler<ChatMessage> ChatMessageReceived { add { _chatMessageReceived += value; } remove { _chatMessageReceived -= value; } }
+}
