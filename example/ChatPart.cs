@@ -7,9 +7,23 @@ public static class ChatPart
     public static async Task Run(string standIn, TwitchApiClient api)
     {
         Environment.SetEnvironmentVariable("TWITCH_IRC_URL", standIn.Replace("http://", "ws://") + "/irc");
-        // The connection base (TwitchChatClientBase) and the parser (BadgeEmoteParser) are built;
-        // no concrete chat client is built yet (notes/chat.md), so there is nothing to connect here.
-        Console.WriteLine("Chat: IRC relay at " + Environment.GetEnvironmentVariable("TWITCH_IRC_URL") + " (no concrete chat client built yet)");
-        await Task.CompletedTask;
+        var chat = new TwitchChatClient(api, "streamer");
+        // The cheermote and badge loaders log through hidden format strings (notes/chat3.md).
+        chat.EmotesEnabled = false;
+        chat.MessageReceived += (s, line) => Console.WriteLine("[chat] <- " + line);
+        chat.MessageSent += (s, line) => Console.WriteLine("[chat] -> " + line);
+        chat.Connected += (s, e) => Console.WriteLine($"[chat] message {e.Message.DisplayName}: {e.Message.MessageText}");
+        chat.ChatCleared += (s, e) => Console.WriteLine("[chat] chat cleared");
+        chat.UserTimedOut += (s, e) => Console.WriteLine($"[chat] {e.UserName} timed out for {e.Duration}s");
+
+        // Loads the user through the API, then opens the socket; the login lines are hidden
+        // strings, so the relay answers them with 451 (not registered).
+        await chat.JoinChannelAsync("streamer", "1001");
+        await Task.Delay(1000);
+        Console.WriteLine("[chat] signed in as " + chat.User?.Login);
+        await chat.JoinChannelAsync("streamer");
+        await chat.SendMessageAsync("Kappa hello from the example");
+        await Task.Delay(500);
+        chat.Disconnect();
     }
 }

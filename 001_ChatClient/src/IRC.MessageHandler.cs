@@ -19,7 +19,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
             return;
 
         Logger.Debug("[Irc] " + Username + " joining -> " + channel);
-        await SendMessageAsync("JOIN #" + channel);
+        await SendLoggedAsync("JOIN #" + channel);
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
             return;
 
         Logger.Debug("[Irc] " + Username + " leaving -> " + channel);
-        await SendMessageAsync("PART #" + channel);
+        await SendLoggedAsync("PART #" + channel);
     }
 
     private async void NoOp()

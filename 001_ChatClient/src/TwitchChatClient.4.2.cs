@@ -9,7 +9,7 @@ using Twitch.Common.Models;
 
 public partial class TwitchChatClient : TwitchChatClientBase
 {
-    private async Task<bool> JoinChannelAsync(string channelName, string channelId)
+    public async Task<bool> JoinChannelAsync(string channelName, string channelId)
     {
         if (isSubscribed)
             return false;

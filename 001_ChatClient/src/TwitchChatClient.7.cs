@@ -34,7 +34,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         // The sent line is also parsed and handled locally; a null parse skips that handling after
         // the send has already happened.
-        await SendMessageAsync(Module.o<string>(-1470597030) + channel + Module.q<string>(-1327161531) + message);
+        await SendLoggedAsync(Module.o<string>(-1470597030) + channel + Module.q<string>(-1327161531) + message);
 
         var parsed = ParseMessage(message);
 

@@ -16,19 +16,19 @@ public partial class TwitchChatClient : TwitchChatClientBase
 			return;
 		}
 		Log.Debug(Module.q<string>(717814857) + Username + Module.p<string>(683973676));
-		await SendMessageAsync(Module.r<string>(-1119177805));
+		await SendLoggedAsync(Module.r<string>(-1119177805));
 		// With a previous channel, an extra message naming it goes first, before the new channel's
 		// messages.
 		if (!string.IsNullOrEmpty(currentChannel))
 		{
-			await SendMessageAsync(Module.q<string>(-1169855655) + currentChannel);
-			await SendMessageAsync(Module.r<string>(-1168917122) + channelName);
-			await SendMessageAsync(Module.s<string>(108861162) + channelName + Module.s<string>(84117977) + channelName);
+			await SendLoggedAsync(Module.q<string>(-1169855655) + currentChannel);
+			await SendLoggedAsync(Module.r<string>(-1168917122) + channelName);
+			await SendLoggedAsync(Module.s<string>(108861162) + channelName + Module.s<string>(84117977) + channelName);
 		}
 		else
 		{
-			await SendMessageAsync(Module.s<string>(744236199) + channelName);
-			await SendMessageAsync(Module.s<string>(108861162) + channelName + Module.r<string>(1901400380) + channelName);
+			await SendLoggedAsync(Module.s<string>(744236199) + channelName);
+			await SendLoggedAsync(Module.s<string>(108861162) + channelName + Module.r<string>(1901400380) + channelName);
 		}
 		// Removes HandleEvent from Ready only after every message above has been awaited.
 		Ready -= new EventHandler(HandleEvent);

@@ -171,7 +171,7 @@ public abstract partial class TwitchChatClientBase {
 	private void OnSocketOpen(object b, EventArgs a) {
 		_lastActivity = Clock.GetUtcNow();
 		Task.Run(KeepAliveAsync);
-		RaiseReady();
+		Task.Run(RaiseReady); // WebSocketSharp raises OnOpen before it receives; IsAlive (a ping) in a Ready handler would time out here
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnSocketClose(object b, CloseEventArgs a) {

@@ -1,9 +1,10 @@
 // Module: a stand-in for the build's hidden string table, which is not part of this source.
-// Each method returns a placeholder that names its key ("{unreadable-KEY}") for string, and
-// default for any other type. It decodes nothing.
+// Each method returns a placeholder that names its key, "<unreadable-KEY>" (the way the first
+// commit marks unreadable text; it holds no braces, so a hidden format string still formats),
+// for string, and default for any other type. It decodes nothing.
 public static class Module
 {
-    private static T Placeholder<T>(long key) => typeof(T) == typeof(string) ? (T)(object)("{unreadable-" + key + "}") : default;
+    private static T Placeholder<T>(long key) => typeof(T) == typeof(string) ? (T)(object)("<unreadable-" + key + ">") : default;
 
     public static T o<T>(long key) => Placeholder<T>(key);
     public static T p<T>(long key) => Placeholder<T>(key);

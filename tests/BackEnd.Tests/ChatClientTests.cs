@@ -164,4 +164,73 @@ public class ChatClientTests
         await closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.False(client.IsSocketAlive);
     }
+    // The built client, TwitchChatClient (TwitchChatClient*.cs over TwitchChatClientBase.4).
+    private static TwitchChatClient ChatClient(string login, string token)
+    {
+        _ = StandInFixture.Address;
+        var api = new TwitchApiClient("standin-client");
+        api.SetOauth(token);
+        return new TwitchChatClient(api, login);
+    }
+
+    [Fact]
+    public async Task JoinChannelLoadsTheUserThroughTheApiAndLogsInWithThePlaceholderLines()
+    {
+        var client = ChatClient("streamer", "token-1001");
+        var received = new BlockingCollection<string>();
+        client.MessageReceived += (s, line) => received.Add(line);
+
+        await client.JoinChannelAsync("streamer", "1001");
+
+        Assert.Equal("1001", client.User.Id);
+        // The login lines are hidden strings (TwitchChatClient.8 HandleEvent): the relay refuses them.
+        string answer = null;
+        while (received.TryTake(out var line, 5000) && !(answer = line).Contains(" 451 ")) { }
+        Assert.Contains(" 451 ", answer);
+        client.Disconnect();
+    }
+
+    private static async Task<TwitchChatClient> OpenAsync()
+    {
+        var client = ChatClient("streamer", "token-1001");
+        var ready = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        client.Ready += (s, e) => ready.TrySetResult(true);
+        await client.ConnectAsync();
+        await ready.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        return client;
+    }
+
+    [Fact]
+    public async Task DispatcherRaisesTheChatMessageEventWithTheParsedFields()
+    {
+        var client = await OpenAsync();
+        var raised = new TaskCompletionSource<Twitch.ChatClient.MessageEventArgs2>(TaskCreationOptions.RunContinuationsAsynchronously);
+        client.Connected += (s, e) => raised.TrySetResult(e);
+
+        // The dispatcher's PRIVMSG case is a hidden string: the line carries its placeholder.
+        client.QueueMessage("@display-name=Viewer;emotes=25:0-4;id=m-1 :viewer!viewer@viewer.tmi.twitch.tv " + Module.p<string>(1383038375) + " #streamer :Kappa hi");
+        var m = (await raised.Task.WaitAsync(TimeSpan.FromSeconds(5))).Message;
+
+        Assert.Equal("Kappa hi", m.MessageText);
+        Assert.Equal("Viewer", m.DisplayName);
+        Assert.Equal("viewer", m.Username);
+        Assert.Equal("streamer", m.Channel);
+        Assert.Equal("Kappa", Assert.IsType<TwitchEmote>(Assert.Single(m.Emotes)).Name);
+        client.Disconnect();
+    }
+
+    [Fact]
+    public async Task DispatcherClearChatWithoutATargetRaisesChatClearedAndRoomStateSetsTheFlags()
+    {
+        var client = await OpenAsync();
+        var cleared = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        client.ChatCleared += (s, e) => cleared.TrySetResult(true);
+
+        client.QueueMessage("@" + Module.o<string>(-141975199) + "=" + Module.q<string>(-1236618279) + " :tmi.twitch.tv " + Module.o<string>(-497599588) + " #streamer");
+        client.QueueMessage(":tmi.twitch.tv " + Module.r<string>(-554659284) + " #streamer");
+
+        Assert.True(await cleared.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.True(client.IsRestricted);
+        client.Disconnect();
+    }
 }

@@ -65,10 +65,10 @@ public class ChatExtrasTests
         var completed = new List<ChannelSession>();
         var lone = new List<ChannelSession>();
         var session = new ChannelSession("gifter", completed.Add, lone.Add);
-        var gifts = Enumerable.Range(0, 3).Select(_ => new UserStateEventArgs()).ToList();
+        var gifts = Enumerable.Range(0, 3).Select(_ => new SubscriptionGift()).ToList();
 
         session.EnqueueMessage(gifts[0]);
-        session.SetSession(new NoticeEventArgs2 { Id = 3 });
+        session.SetSession(new GiftSubscriptionInfo { Gifts = 3 });
         session.EnqueueMessage(gifts[1]);
         Assert.Empty(completed);
         session.EnqueueMessage(gifts[2]);
@@ -76,7 +76,7 @@ public class ChatExtrasTests
         Assert.Same(session, Assert.Single(completed));
         session.AttachMessages();
         Assert.Equal(gifts, session.Session.Messages);
-        Assert.All(gifts, g => Assert.True(g.IsAttached && g.SessionId == 3));
+        Assert.All(gifts, g => Assert.True(g.FromSubBomb && g.SubBombCount == 3));
         Thread.Sleep(700);
         Assert.Empty(lone);
     }
@@ -89,8 +89,8 @@ public class ChatExtrasTests
         var session = new ChannelSession("gifter", completed.Add, s => lone.TrySetResult(s));
         var started = DateTime.UtcNow;
 
-        session.EnqueueMessage(new UserStateEventArgs());
-        session.EnqueueMessage(new UserStateEventArgs());
+        session.EnqueueMessage(new SubscriptionGift());
+        session.EnqueueMessage(new SubscriptionGift());
 
         Assert.Same(session, lone.Task.Wait(2000) ? lone.Task.Result : null);
         Assert.InRange((DateTime.UtcNow - started).TotalMilliseconds, 450, 1500);
