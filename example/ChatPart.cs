@@ -7,9 +7,10 @@ public static class ChatPart
     public static async Task Run(string standIn, TwitchApiClient api)
     {
         Environment.SetEnvironmentVariable("TWITCH_IRC_URL", standIn.Replace("http://", "ws://") + "/irc");
+        Environment.SetEnvironmentVariable("BTTV_API_URL", standIn + "/bttv/");
+        Environment.SetEnvironmentVariable("FFZ_API_URL", standIn + "/ffz/");
+        Environment.SetEnvironmentVariable("SEVENTV_API_URL", standIn + "/7tv/");
         var chat = new TwitchChatClient(api, "streamer");
-        // The cheermote and badge loaders log through hidden format strings (notes/chat3.md).
-        chat.EmotesEnabled = false;
         chat.MessageReceived += (s, line) => Console.WriteLine("[chat] <- " + line);
         chat.MessageSent += (s, line) => Console.WriteLine("[chat] -> " + line);
         chat.Connected += (s, e) => Console.WriteLine($"[chat] message {e.Message.DisplayName}: {e.Message.MessageText}");
