@@ -29,7 +29,10 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         RunTask(async () =>
         {
-            await Task.Delay(remainingDelay);
+            await Task.Delay(remainingDelay, cancellationSource.Token);
+            var items = messageQueue.ToList();
+            _entryListHandler?.Invoke(this, items);
+            messageQueue.Clear();
         });
 
         // StartedAt is updated only after the delay is scheduled, so the next call measures from

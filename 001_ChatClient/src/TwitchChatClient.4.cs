@@ -130,6 +130,48 @@ public partial class TwitchChatClient : TwitchChatClientBase
         RaiseConnected();
     }
 
+    private DateTime LastActivity
+    {
+        get
+        {
+            return lastActivity;
+        }
+
+        set
+        {
+            lastActivity = value;
+        }
+    }
+
+    private void ThrottleRequest(ChatEntry message)
+    {
+        var syncer = new BadgeSyncer();
+        syncer.Owner = this;
+
+        // Cancelling the previous source before replacing it stops a pending earlier send from
+        // running against a stale token.
+        CancelSource2(cancelSource);
+        cancelSource = CreateCancellationSource();
+
+        // Sends are spaced 50 ms apart; if the last send was 20 ms ago, the wait drops to 30 ms.
+        syncer.Delay = 50;
+
+        var now = DateTime.UtcNow;
+        var diff = now.Subtract(LastActivity);
+
+        // A gap of 50 ms or more, or a clock moving backwards, leaves the full 50 ms delay.
+        if (diff.TotalMilliseconds < syncer.Delay)
+            syncer.Delay -= (int)diff.TotalMilliseconds;
+
+        // The message is queued before the task starts so the syncer finds it.
+        outgoingQueue.Add(message);
+
+        RunTask(syncer.SyncAsync);
+
+        // The timestamp records when this send was scheduled, not when it actually goes out.
+        LastActivity = now;
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void MergeHeaders(ChatViewer b)
     {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Twitch.Common.Models;
 using WebSocketCloseStatus = System.Net.WebSockets.WebSocketCloseStatus;
 
@@ -32,6 +34,10 @@ public partial class TwitchChatClient : TwitchChatClientBase
     private readonly List<ChatEntry> messageQueue = new List<ChatEntry>();
     private CancellationTokenSource cancellationSource = CreateCancellationSource();
     private DateTime lastPingTime = DateTime.UtcNow.AddYears(-1);
+    // Part batching (.4 ThrottleRequest).
+    private readonly List<ChatEntry> outgoingQueue = new List<ChatEntry>();
+    private CancellationTokenSource cancelSource = CreateCancellationSource();
+    private DateTime lastActivity;
     // USERSTATE tags (.4 MergeHeaders, IRC.MessageHandler) and the emote-set emotes (IRC.MessageHandler).
     private readonly Dictionary<string, string> emoteSets = new Dictionary<string, string>();
     private readonly Dictionary<string, string> emoteUrls = new Dictionary<string, string>();
@@ -72,7 +78,26 @@ public partial class TwitchChatClient : TwitchChatClientBase
         _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = b.Status, Message = b.ColorHex });
 
     private void StartPollAsync(ChatViewer b) =>
-        _entryListHandler2?.Invoke(this, new List<ChatEntry> { new ChatEntry { User = new TwitchUser { Name = b.Bio }, Channel = b.Description } });
+        ThrottleRequest(new ChatEntry { User = new TwitchUser { Name = b.Bio }, Channel = b.Description });
+
+    /// <summary>
+    /// The delayed flush .4 ThrottleRequest runs (its closure class is missing): once the delay
+    /// passes uncancelled, the queued parts are raised as one list, as the join flush in .3 Enqueue.
+    /// </summary>
+    private sealed class BadgeSyncer
+    {
+        public int Delay;
+
+        public TwitchChatClient Owner;
+
+        internal async Task SyncAsync()
+        {
+            await Task.Delay(Delay, Owner.cancelSource.Token);
+            var items = Owner.outgoingQueue.ToList();
+            Owner._entryListHandler2?.Invoke(Owner, items);
+            Owner.outgoingQueue.Clear();
+        }
+    }
 
     private void ConnectAsync(ChatViewer b) =>
         _userJoined?.Invoke(this, new RawMessageEventArgs());

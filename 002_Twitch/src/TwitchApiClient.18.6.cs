@@ -13,13 +13,15 @@ using System.Net.Http.Headers;
 
 public partial class TwitchApiClient
 {
+    private static string TmiUrl => Environment.GetEnvironmentVariable("TWITCH_TMI_URL") ?? "https://tmi.twitch.tv/";
+    private static string TwitchEmotesUrl => Environment.GetEnvironmentVariable("TWITCHEMOTES_API_URL") ?? "https://api.twitchemotes.com/";
     /// <summary>
     /// Every returned user gets ViewerRole.Viewer, whatever the source record holds, so callers
     /// cannot tell moderators from viewers here.
     /// </summary>
     public async Task<IEnumerable<TwitchUser>> GetViewersAasAsync(string channel)
     {
-        string url = $"https://tmi.twitch.tv/group/user/{channel}/chatters";
+        string url = $"{TmiUrl}group/user/{channel}/chatters";
 
         // The -1 passed to GetManyAsync is the same value every lookup in this class uses for the
         // paged fetch.
@@ -44,7 +46,7 @@ public partial class TwitchApiClient
 
     public async Task<PageSummary> GetChannelIdAsync(string channel)
     {
-        string url = "https://api.twitch.tv/helix/" + $"users?login={channel}";
+        string url = BaseUrl + $"users?login={channel}";
 
         List<PageSummary> result = await GetManyAsync<PageSummary>(url, -1).ConfigureAwait(false);
 
@@ -62,7 +64,7 @@ public partial class TwitchApiClient
 
     public async Task<StreamData> GetStreamInfoAsync(string channel)
     {
-        string url = "https://api.twitch.tv/helix/" +
+        string url = BaseUrl +
             $"search/channels?query={channel}";
 
         List<StreamData> result = await GetManyAsync<StreamData>(url, -1).ConfigureAwait(false);
@@ -76,7 +78,7 @@ public partial class TwitchApiClient
 
     public async Task<List<TwitchApiEmote>> GetEmotesAsync()
     {
-        string url = "https://api.twitchemotes.com/api/v4/channels/";
+        string url = TwitchEmotesUrl + "api/v4/channels/";
 
         var result = await SendAsync<ApiResponse<TwitchApiEmote>>(url).ConfigureAwait(false);
 

@@ -32,6 +32,7 @@ public partial class TwitchApiClient
     // The four parts joined as the other copies of this helper join them (TwitchApiClient.21.3 FetchItems, PageLoader.16 FetchEntriesAsync).
     protected Task<List<ApiItem2>> GetItemsAsync(string first, string second, string third, string fourth) => FetchListAsync<ApiItem2>(first + second + third + fourth);
     protected Task<List<T>> GetPagedListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
+    protected Task<List<T>> GetManyAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
     private Task<T> GetAsyncPrivate<T>(string url) => GetAsync<T>(url);
     public Task<IEnumerable<Twitch.Common.Models.TwitchUser>> GetModeratorsAsync(string broadcasterId) => GetModerators(broadcasterId);
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId) => GetShieldModeAsync(broadcasterId, moderatorId);
