@@ -27,9 +27,10 @@ public partial class TwitchChatClient : TwitchChatClientBase
         }
         messageQueue.Add(message);
 
+        var token = cancellationSource.Token;
         RunTask(async () =>
         {
-            await Task.Delay(remainingDelay, cancellationSource.Token);
+            await Task.Delay(remainingDelay, token);
             var items = messageQueue.ToList();
             _entryListHandler?.Invoke(this, items);
             messageQueue.Clear();

@@ -152,6 +152,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         // running against a stale token.
         CancelSource2(cancelSource);
         cancelSource = CreateCancellationSource();
+        syncer.Token = cancelSource.Token;
 
         // Sends are spaced 50 ms apart; if the last send was 20 ms ago, the wait drops to 30 ms.
         syncer.Delay = 50;

@@ -73,7 +73,8 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     // Dispatcher (.2 HandleMessage) targets no file defines; each raises the one event left
-    // without a raiser whose payload fits the line.
+    // without a raiser whose payload fits the line (a part is queued for ViewersLeft, as
+    // RegisterViewer queues a join).
     private void HandleEventMessage(ChatViewer b) =>
         _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = b.Status, Message = b.ColorHex });
 
@@ -90,9 +91,13 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         public TwitchChatClient Owner;
 
+        // Set by ThrottleRequest to the token of the source it made for this call: by the time the
+        // task runs, cancelSource may already hold a later call's source.
+        public CancellationToken Token;
+
         internal async Task SyncAsync()
         {
-            await Task.Delay(Delay, Owner.cancelSource.Token);
+            await Task.Delay(Delay, Token);
             var items = Owner.outgoingQueue.ToList();
             Owner._entryListHandler2?.Invoke(Owner, items);
             Owner.outgoingQueue.Clear();

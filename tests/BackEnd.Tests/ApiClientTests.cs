@@ -125,4 +125,11 @@ public class ApiClientTests
         Assert.Equal(ViewerRole.Moderator, mods[0].Role);
         Assert.Empty(await Client().GetModeratorsAsync("1002"));
     }
+
+    [Fact]
+    public async Task ChannelSearchReturnsTheFirstHitOrNullWhenNothingMatches()
+    {
+        Assert.NotNull(await Client().GetStreamInfoAsync("stream"));
+        Assert.Null(await Client().GetStreamInfoAsync("no-such-channel"));
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -7,49 +8,52 @@ using Twitch.Common.Models.Api;
 using Xunit;
 
 /// <summary>
-/// The chat client's extras against the stand-in: the third-party emote providers (BTTV, FFZ,
-/// 7TV) that the client's base constructor finds by reflection, loaded for a channel and matched
-/// in a parsed message.
+/// The chat client's extras through the built client (TwitchChatClient) against the stand-in: the
+/// third-party emote providers (BTTV, FFZ, 7TV) that the base constructor finds by reflection,
+/// loaded on join and matched in a message; gift-bomb grouping; viewer join/part batching.
 /// </summary>
 public class ChatExtrasTests
 {
-    private sealed class PluginHost : TwitchChatClientBase
+    // The built client, as the example creates it (EmotesEnabled on, the default), joined through
+    // its connect path; it also keeps each line as the client's parser read it.
+    private sealed class Joined : TwitchChatClient
     {
-        public PluginHost() : base("viewer") { }
+        public readonly BlockingCollection<ChatViewer> Parsed = new BlockingCollection<ChatViewer>();
 
-        public List<IMessageParser> Found => Plugins;
+        public Joined(TwitchApiClient api) : base(api, "streamer") { }
 
-        protected override void HandleMessage(ChatViewer b) { }
+        protected override void HandleMessage(ChatViewer b)
+        {
+            Parsed.Add(b);
+            base.HandleMessage(b);
+        }
     }
 
-    private static async Task<List<IMessageParser>> LoadedProviders()
+    private static async Task<Joined> JoinedAsync()
     {
         _ = StandInFixture.Address;
-        var providers = new PluginHost().Found;
-        foreach (var provider in providers)
-        {
-            provider.ProcessMessage("streamer", "1001");
-            await provider.RunAsync();
-        }
-        return providers;
+        var api = new TwitchApiClient("standin-client");
+        api.SetOauth("token-1001");
+        var client = new Joined(api);
+        await client.JoinChannelAsync("streamer", "1001");
+        return client;
     }
 
-    private static BadgeEmoteParser Parse(List<IMessageParser> providers, string text)
-    {
-        var parser = new BadgeEmoteParser(true, providers, new Dictionary<string, Cheermote>(StringComparer.OrdinalIgnoreCase), new Dictionary<string, TwitchApiBadge>());
-        parser.NotSupported("@id=m1 :viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :" + text);
-        return parser;
-    }
+    // The dispatcher's commands and tag keys are hidden strings: lines carry their placeholders.
+    private static readonly string UserNotice = " " + Module.r<string>(-753616552) + " #streamer";
+    private static readonly string MsgId = Module.s<string>(-1017178722);
 
     [Fact]
-    public async Task BttvFfzAndSevenTvEmoteWordsAreFoundInAMessage()
+    public async Task JoinLoadsTheProvidersAndTheirEmoteWordsAreFoundInAMessage()
     {
-        var providers = await LoadedProviders();
-        Assert.Contains(providers, p => p is BttvEmoteCache);
-        Assert.Contains(providers, p => p is FrankerFaceZEmoteClient);
-        Assert.Contains(providers, p => p is SevenTvEmoteClient);
+        var client = await JoinedAsync();
+        Assert.NotEmpty(client.Cheermotes);
 
-        var message = Parse(providers, "hi catJAM pepeJAM LilZ OMEGALUL EZ Clap");
+        // The parser looks up third-party words only in a line whose command is the plain PRIVMSG.
+        client.QueueMessage(":viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :hi catJAM pepeJAM LilZ OMEGALUL EZ Clap");
+        ChatViewer message;
+        while (client.Parsed.TryTake(out message, 5000) && message.ChannelName != "PRIVMSG") { }
+        client.Disconnect();
 
         var found = message.Emotes.OfType<ThirdPartyEmote>().ToDictionary(e => e.Name);
         Assert.Equal(new[] { "catJAM", "pepeJAM", "LilZ", "OMEGALUL", "EZ", "Clap" }, found.Keys);
@@ -60,25 +64,46 @@ public class ChatExtrasTests
     }
 
     [Fact]
-    public void GiftsAnnouncedByANoticeAreRaisedTogetherOnceAllArrive()
+    public async Task ACommunityGiftAndItsGiftsAreRaisedAsOneGroupedEvent()
     {
-        var completed = new List<ChannelSession>();
-        var lone = new List<ChannelSession>();
-        var session = new ChannelSession("gifter", completed.Add, lone.Add);
-        var gifts = Enumerable.Range(0, 3).Select(_ => new SubscriptionGift()).ToList();
+        var client = await JoinedAsync();
+        var bombs = new ConcurrentQueue<GiftSubscriptionInfo>();
+        var gifts = new ConcurrentQueue<SubscriptionGift>();
+        client.UserLeft += (s, e) => bombs.Enqueue(e);
+        client.ModeChanged += (s, e) => gifts.Enqueue(e);
 
-        session.EnqueueMessage(gifts[0]);
-        session.SetSession(new GiftSubscriptionInfo { Gifts = 3 });
-        session.EnqueueMessage(gifts[1]);
-        Assert.Empty(completed);
-        session.EnqueueMessage(gifts[2]);
+        client.QueueMessage("@" + MsgId + "=" + Module.q<string>(1987007364) + ";" + Module.r<string>(2068004365) + "=gifter;" + Module.q<string>(-2105382430) + "=3;" + Module.p<string>(-805891724) + "=10;" + Module.r<string>(2117743682) + "=1000 :tmi.twitch.tv" + UserNotice);
+        foreach (var n in new[] { "1", "2", "3" })
+            client.QueueMessage("@" + MsgId + "=" + Module.s<string>(100913389) + ";" + Module.r<string>(-1530612493) + "=R" + n + ";" + Module.o<string>(1263432546) + "=" + n + ";" + Module.o<string>(1378611417) + "=r" + n + ";" + Module.q<string>(-1341488863) + "=1000;" + Module.o<string>(-233892777) + "=gifter :tmi.twitch.tv" + UserNotice);
+        await Task.Delay(1000);
+        client.Disconnect();
 
-        Assert.Same(session, Assert.Single(completed));
-        session.AttachMessages();
-        Assert.Equal(gifts, session.Session.Messages);
+        Assert.Equal(3, Assert.Single(bombs).Gifts);
+        Assert.Equal(new[] { "r1", "r2", "r3" }, gifts.Select(g => g.RecipientUsername));
         Assert.All(gifts, g => Assert.True(g.FromSubBomb && g.SubBombCount == 3));
-        Thread.Sleep(700);
-        Assert.Empty(lone);
+    }
+
+    [Fact]
+    public async Task JoinsAndPartsInABurstAreRaisedAsOneBatchEach()
+    {
+        var client = await JoinedAsync();
+        var joined = new ConcurrentQueue<List<ChatEntry>>();
+        var left = new ConcurrentQueue<List<ChatEntry>>();
+        client.ViewersJoined += (s, e) => joined.Enqueue(e);
+        client.ViewersLeft += (s, e) => left.Enqueue(e);
+
+        foreach (var login in new[] { "v1", "v2", "v3" })
+            client.QueueMessage(":" + login + "!" + login + "@" + login + ".tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
+        foreach (var login in new[] { "v1", "v2" })
+            client.QueueMessage(":" + login + "!" + login + "@" + login + ".tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
+        await Task.Delay(300);
+        client.QueueMessage(":v4!v4@v4.tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
+        await Task.Delay(300);
+        client.Disconnect();
+
+        Assert.Equal(new[] { "v1,v2,v3", "v4" }, joined.Select(b => string.Join(",", b.Select(v => v.User.Name))));
+        Assert.Equal("v1,v2", string.Join(",", Assert.Single(left).Select(v => v.User.Name)));
+        Assert.All(joined.First(), v => Assert.Equal("streamer", v.Channel));
     }
 
     [Fact]
