@@ -16,12 +16,16 @@ public static class ChatPart
         chat.Connected += (s, e) => Console.WriteLine($"[chat] message {e.Message.DisplayName}: {e.Message.MessageText}");
         chat.ChatCleared += (s, e) => Console.WriteLine("[chat] chat cleared");
         chat.UserTimedOut += (s, e) => Console.WriteLine($"[chat] {e.UserName} timed out for {e.Duration}s");
+        chat.ViewersJoined += (s, e) => Console.WriteLine($"[chat] {e.Count} viewer(s) joined");
+        chat.ViewersLeft += (s, e) => Console.WriteLine($"[chat] {e.Count} viewer(s) left");
+        chat.UserLeft += (s, e) => Console.WriteLine($"[chat] gift bomb of {e.Gifts} by {e.DisplayName}");
 
-        // Loads the user through the API, then opens the socket; the login lines are hidden
+        // Loads the user, cheermotes, badges and the BTTV/FFZ/7TV emotes (EmotesEnabled is on)
+        // through the API and the providers, then opens the socket; the login lines are hidden
         // strings, so the relay answers them with 451 (not registered).
         await chat.JoinChannelAsync("streamer", "1001");
         await Task.Delay(1000);
-        Console.WriteLine("[chat] signed in as " + chat.User?.Login);
+        Console.WriteLine("[chat] signed in as " + chat.User?.Login + ", " + chat.Cheermotes.Count + " cheermotes loaded");
         await chat.JoinChannelAsync("streamer");
         await chat.SendMessageAsync("Kappa hello from the example");
         await Task.Delay(500);

@@ -6,13 +6,15 @@ using Twitch.ClientApi.Models;
 
 public partial class TwitchApiClient
 {
+	static string PassportUrl => System.Environment.GetEnvironmentVariable("TWITCH_PASSPORT_URL") ?? "https://passport.twitch.tv/";
+
 	/// <summary>
 	/// Every field in the posted body is null. Success is the bool parsed from the session
 	/// endpoint's response.
 	/// </summary>
 	public async Task<bool> VerifyFrontpageAuthCookie(string cookieToken)
 	{
-		string apiUrl = "https://passport.twitch.tv/sessions/current";
+		string apiUrl = PassportUrl + "sessions/current";
 		JObject header = new JObject()
 		{
 			{ "minutes_remaining", null },
@@ -34,7 +36,7 @@ public partial class TwitchApiClient
 	/// </summary>
 	internal async Task<bool> RefreshSession(string cookieToken, string sessionToken)
 	{
-		string apiUrl = $"https://passport.twitch.tv/sessions/{sessionToken}/refresh";
+		string apiUrl = $"{PassportUrl}sessions/{sessionToken}/refresh";
 		JObject header = new JObject()
 		{
 			{ "nonce", RequestId.GenerateFromMilliseconds() },

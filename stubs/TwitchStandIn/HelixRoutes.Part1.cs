@@ -1,6 +1,5 @@
 // Stands in for Helix's channel, stream, video, game and search, follow, chatter, badge,
-// cheermote and emote routes, for the older badges host (/badges/v1/badges/...), and for the id
-// host's token validation and revoke (/id/oauth2/...).
+// cheermote and emote routes, and for the older badges host (/badges/v1/badges/...).
 // The records live in the store's tables, seeded from Data/channels.json, streams.json,
 // videos.json, games.json, follows.json, chatters.json, badges.json, cheermotes.json and
 // emotes.json; lists are paged the way Helix pages them (first, after, pagination.cursor).
@@ -206,34 +205,6 @@ public static partial class HelixRoutes
             if (!Authorized(request, store)) return Unauthorized();
             lock (store.Lock)
                 return Data(store.Where("emotes", "emote_set_id", new[] { "0" }).Select(e => e.DeepClone()));
-        });
-
-        // The id host: a token issued in Data/tokens.json validates until it is revoked.
-        app.MapGet("/id/oauth2/validate", (HttpRequest request) =>
-        {
-            var token = request.Headers.Authorization.ToString().Split(' ').Last();
-            lock (store.Lock)
-            {
-                var record = store.Where("tokens", "token", new[] { token }).FirstOrDefault();
-                if (record == null) return Error1(401, "invalid access token");
-                var answer = (JsonObject)record.DeepClone();
-                answer.Remove("token");
-                return Results.Text(answer.ToJsonString(), "application/json");
-            }
-        });
-        app.MapPost("/id/oauth2/revoke", async (HttpRequest request) =>
-        {
-            var form = request.HasFormContentType ? await request.ReadFormAsync() : null;
-            var token = (string)form?["token"] ?? (string)request.Query["token"];
-            var clientId = (string)form?["client_id"] ?? (string)request.Query["client_id"];
-            lock (store.Lock)
-            {
-                var record = store.Where("tokens", "token", new[] { token }).FirstOrDefault();
-                if (record == null) return Error1(400, "Invalid token");
-                if ((string)record["client_id"] != clientId) return Error1(404, "client does not exist");
-                store.Table("tokens").Remove(record);
-                return Results.Ok();
-            }
         });
     }
 

@@ -1,7 +1,8 @@
 // Stands in for Helix's polls, predictions, clips and stream markers, the older (kraken) team
 // list on the same host, and the GraphQL endpoint (/gql): the integrity token and Guest Star
 // invite links. Polls, predictions and markers live in the store's tables; clips, teams and
-// Guest Star invites are seeded from Data/clips.json, teams.json and guest_invites.json.
+// Guest Star invites are seeded from Data/clips.json, teams.json and guest_invites.json. Also the
+// session host's cookie check and session refresh (/passport/sessions/...), from Data/sessions.json.
 using System;
 using System.IO;
 using System.Linq;
@@ -171,6 +172,21 @@ public static partial class HelixRoutes
                 }
                 return BadRequest3("unknown operation");
             }
+        });
+
+        // The session host (/passport/...): a session cookie of Data/sessions.json is current; its
+        // session refreshes while the cookie and session token belong together.
+        app.MapPost("/passport/sessions/current", (HttpRequest request) =>
+        {
+            var cookie = request.Headers.Authorization.ToString().Split(' ').Last();
+            lock (store.Lock)
+                return store.Where("sessions", "cookie", new[] { cookie }).Any() ? Results.Text("true", "application/json") : Results.Text("false", "application/json", statusCode: 401);
+        });
+        app.MapMethods("/passport/sessions/{session}/refresh", new[] { "PATCH" }, (HttpRequest request, string session) =>
+        {
+            var cookie = request.Headers.Authorization.ToString().Split(' ').Last();
+            lock (store.Lock)
+                return Results.Text(new JsonObject { ["status"] = store.Where("sessions", "cookie", new[] { cookie }).Any(s => (string)s["session"] == session) ? "SUCCESS" : "FAILED" }.ToJsonString(), "application/json");
         });
     }
 

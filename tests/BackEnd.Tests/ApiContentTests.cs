@@ -92,4 +92,14 @@ public class ApiContentTests
         Assert.Null(await api.GetGuestToken(invite.InviteId, invite.Token));
         Assert.Empty(await api.GetGuestSlotInviteData("1001", "device-1", "integrity"));
     }
+
+    [Fact]
+    public async Task ASessionCookieIsCurrentAndRefreshesOnlyItsOwnSession()
+    {
+        var api = ApiClientTests.Client();
+        Assert.True(await api.VerifyFrontpageAuthCookie("cookie-1001"));
+        Assert.False(await api.VerifyFrontpageAuthCookie("cookie-none"));
+        Assert.True(await api.RefreshSession("cookie-1001", "session-1001"));
+        Assert.False(await api.RefreshSession("cookie-1001", "session-other"));
+    }
 }

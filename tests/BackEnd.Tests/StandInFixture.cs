@@ -13,9 +13,9 @@ public static class StandInFixture
         app.StartAsync().GetAwaiter().GetResult();
         var url = StandIn.Address(app);
         Environment.SetEnvironmentVariable("TWITCH_HELIX_URL", url + "/helix/");
-        Environment.SetEnvironmentVariable("TWITCH_ID_URL", url + "/id/");
         Environment.SetEnvironmentVariable("TWITCH_BADGES_URL", url + "/badges/");
         Environment.SetEnvironmentVariable("TWITCH_GQL_URL", url + "/gql");
+        Environment.SetEnvironmentVariable("TWITCH_PASSPORT_URL", url + "/passport/");
         Environment.SetEnvironmentVariable("TWITCH_IRC_URL", url.Replace("http://", "ws://") + "/irc");
         Environment.SetEnvironmentVariable("TWITCH_EVENTSUB_URL", url.Replace("http://", "ws://") + "/ws");
         Environment.SetEnvironmentVariable("BTTV_API_URL", url + "/bttv/");

@@ -23,5 +23,8 @@ namespace Twitch.ClientApi.Extensions
                 return default;
             }
         }
+
+        /// <summary>The value as a JSON object (a request body).</summary>
+        public static JObject ToJObject(this object value) => JObject.FromObject(value);
     }
 }
