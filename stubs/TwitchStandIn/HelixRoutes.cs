@@ -9,6 +9,31 @@ public static partial class HelixRoutes
 {
     public static void Map(WebApplication app, Store store)
     {
+        // Rate limit: a token whose record has "points" may make that many Helix requests a
+        // second; past them the answer is 429 until the next second.
+        var used = new System.Collections.Generic.Dictionary<string, (long Second, int Count)>();
+        app.Use(async (context, next) =>
+        {
+            var token = context.Request.Headers.Authorization.ToString().Split(' ').Last();
+            int? points;
+            lock (store.Lock)
+                points = (int?)store.Where("tokens", "token", new[] { token }).FirstOrDefault()?["points"];
+            if (points != null && context.Request.Path.StartsWithSegments("/helix"))
+            {
+                var second = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                lock (used)
+                {
+                    used.TryGetValue(token, out var entry);
+                    used[token] = entry = entry.Second == second ? (second, entry.Count + 1) : (second, 1);
+                    if (entry.Count > points)
+                    {
+                        context.Response.StatusCode = 429;
+                        return;
+                    }
+                }
+            }
+            await next();
+        });
         app.MapGet("/helix/users", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();

@@ -41,6 +41,17 @@ public class ApiClientTests
     }
 
     [Fact]
+    public async Task ARateLimitedPageIsAskedAgainAfterTheBackOff()
+    {
+        // token-limited may make one request a second: the second page gets 429 until the wait
+        // (500 ms, then 1000 ms) reaches the next second.
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        var games = await Client("token-limited").GetTopGamesAsync();
+        Assert.Equal(105, games.Count);
+        Assert.True(watch.ElapsedMilliseconds >= 500);
+    }
+
+    [Fact]
     public async Task ChattersOfAChannelComeBackAsViewersAndAnUnknownChannelHasNone()
     {
         var chatters = (await Client().GetChatters("1001")).ToList();
