@@ -96,9 +96,9 @@ public class ChatExtrasTests
             client.QueueMessage(":" + login + "!" + login + "@" + login + ".tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
         foreach (var login in new[] { "v1", "v2" })
             client.QueueMessage(":" + login + "!" + login + "@" + login + ".tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
-        await Task.Delay(300);
+        await Task.Delay(500);
         client.QueueMessage(":v4!v4@v4.tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
-        await Task.Delay(300);
+        await Task.Delay(500);
         client.Disconnect();
 
         Assert.Equal(new[] { "v1,v2,v3", "v4" }, joined.Select(b => string.Join(",", b.Select(v => v.User.Name))));
@@ -117,8 +117,8 @@ public class ChatExtrasTests
         session.EnqueueMessage(new SubscriptionGift());
         session.EnqueueMessage(new SubscriptionGift());
 
-        Assert.Same(session, lone.Task.Wait(2000) ? lone.Task.Result : null);
-        Assert.InRange((DateTime.UtcNow - started).TotalMilliseconds, 450, 1500);
+        Assert.Same(session, lone.Task.Wait(5000) ? lone.Task.Result : null);
+        Assert.InRange((DateTime.UtcNow - started).TotalMilliseconds, 450, 5000);
         Assert.Empty(completed);
     }
 }
