@@ -73,13 +73,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     // Dispatcher (.2 HandleMessage) targets no file defines; each raises the one event left
-    // without a raiser whose payload fits the line (a part is queued for ViewersLeft, as
-    // RegisterViewer queues a join).
+    // without a raiser whose payload fits the line (the PART target is .6's StartPollAsync).
     private void HandleEventMessage(ChatViewer b) =>
         _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = b.Status, Message = b.ColorHex });
-
-    private void StartPollAsync(ChatViewer b) =>
-        ThrottleRequest(new ChatEntry { User = new TwitchUser { Name = b.Bio }, Channel = b.Description });
 
     /// <summary>
     /// The delayed flush .4 ThrottleRequest runs (its closure class is missing): once the delay

@@ -127,6 +127,10 @@ public partial class TwitchApiClient
     protected async Task<Twitch.Common.Models.Api.ChannelInfo> DoTwitchGetSingleRequestAsync(string url) => (await FetchListAsync<Twitch.Common.Models.Api.ChannelInfo>(url)).FirstOrDefault();
     // chat3: the chat client's API helpers (001 TwitchChatClient.9 / .Interface) under the names they call.
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId, bool enabled) => UpdateShieldModeAsync(broadcasterId, moderatorId, enabled);
-    public Task<bool> CheckModeratorAsync(string requesterId, string broadcasterId, string userId) => CheckModeratorAsync(broadcasterId, userId);
+    // chat5: TwitchChatClient.9's CheckModerator calls this form with (own id, recipient, text): the whisper send (IrcClient.2 WhisperAsync's form).
+    public Task<bool> CheckModeratorAsync(string fromUserId, string toUserId, string message) => SendWhisperAsync(fromUserId, toUserId, message);
     public Task<Twitch.Common.Models.Api.CharityData> FetchCharityData(string channelId) => GetCharityAsync(channelId);
+    // chat5: the follow and moderator checks of 001 ShieldModeService.6 (channel, user), in the order of .5.7's IsFollowingAsync/CheckModeratorAsync.
+    public Task<bool> CheckFollowingAsync(string channelId, string userId) => IsFollowingAsync(userId, channelId);
+    public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }

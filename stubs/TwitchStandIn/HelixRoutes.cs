@@ -9,9 +9,9 @@ public static partial class HelixRoutes
 {
     public static void Map(WebApplication app, Store store)
     {
-        // Rate limit: a token whose record has "points" may make that many Helix requests a
-        // second; past them the answer is 429 until the next second.
-        var used = new System.Collections.Generic.Dictionary<string, (long Second, int Count)>();
+        // Rate limit: a token whose record has "points" holds that many request points, and
+        // earns them back at that many a second; a request with no whole point left gets 429.
+        var buckets = new System.Collections.Generic.Dictionary<string, (double Points, System.DateTime At)>();
         app.Use(async (context, next) =>
         {
             var token = context.Request.Headers.Authorization.ToString().Split(' ').Last();
@@ -20,12 +20,13 @@ public static partial class HelixRoutes
                 points = (int?)store.Where("tokens", "token", new[] { token }).FirstOrDefault()?["points"];
             if (points != null && context.Request.Path.StartsWithSegments("/helix"))
             {
-                var second = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                lock (used)
+                var now = System.DateTime.UtcNow;
+                lock (buckets)
                 {
-                    used.TryGetValue(token, out var entry);
-                    used[token] = entry = entry.Second == second ? (second, entry.Count + 1) : (second, 1);
-                    if (entry.Count > points)
+                    var bucket = buckets.TryGetValue(token, out var b) ? b : (points.Value, now);
+                    bucket.Points = System.Math.Min(points.Value, bucket.Points + (now - bucket.At).TotalSeconds * points.Value);
+                    buckets[token] = bucket.Points < 1 ? (bucket.Points, now) : (bucket.Points - 1, now);
+                    if (bucket.Points < 1)
                     {
                         context.Response.StatusCode = 429;
                         return;

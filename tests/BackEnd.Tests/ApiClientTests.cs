@@ -43,12 +43,12 @@ public class ApiClientTests
     [Fact]
     public async Task ARateLimitedPageIsAskedAgainAfterTheBackOff()
     {
-        // token-limited may make one request a second: the second page gets 429 until the wait
-        // (500 ms, then 1000 ms) reaches the next second.
+        // token-limited earns one request point a second: the second page gets 429 until the
+        // waits (500 ms, then 1000 ms) have earned the point back.
         var watch = System.Diagnostics.Stopwatch.StartNew();
         var games = await Client("token-limited").GetTopGamesAsync();
         Assert.Equal(105, games.Count);
-        Assert.True(watch.ElapsedMilliseconds >= 500);
+        Assert.True(watch.ElapsedMilliseconds >= 1000);
     }
 
     [Fact]

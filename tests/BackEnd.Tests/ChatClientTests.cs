@@ -233,4 +233,79 @@ public class ChatClientTests
         Assert.True(client.IsRestricted);
         client.Disconnect();
     }
+
+    private static async Task<TwitchChatClient> JoinedAsync()
+    {
+        var client = ChatClient("streamer", "token-1001");
+        await client.JoinChannelAsync("streamer", "1001");
+        return client;
+    }
+
+    // The client's own JOIN (placeholder command) puts the channel in its list; lines are handled
+    // in order, so once a later line is received the JOIN has been handled.
+    private static async Task OwnJoinAsync(TwitchChatClient client)
+    {
+        var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        client.MessageReceived += (s, line) => { if (line.EndsWith(":end")) done.TrySetResult(true); };
+        client.QueueMessage(":streamer!streamer@streamer.tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
+        client.QueueMessage(":tmi.twitch.tv 366 streamer #streamer :end");
+        await done.Task.WaitAsync(TimeSpan.FromSeconds(5));
+    }
+
+    [Fact]
+    public async Task FollowAndModeratorChecksAskTheApi()
+    {
+        // ShieldModeService.6's checks (channel, user), handed on to TwitchApiClient.5.7 by id.
+        var client = ChatClient("streamer", "token-1001");
+        Assert.True(await client.IsFollowingAsync("1001", "1002"));
+        Assert.False(await client.IsFollowingAsync("1002", "1001"));
+        Assert.True(await client.IsModeratorAsync("1001", "1003"));
+        Assert.False(await client.IsModeratorAsync("1001", "1002"));
+    }
+
+    [Fact]
+    public async Task AReplyIsSentWithTheReplyTagBeforeTheChatLine()
+    {
+        var client = await JoinedAsync();
+        await OwnJoinAsync(client);
+        var sent = new BlockingCollection<string>();
+        client.MessageSent += (s, line) => sent.Add(line);
+
+        await client.SendMessageAsync("hi there", "m-1");
+
+        // ChatClient.4: the reply tag with the parent id, then the chat line; its fixed parts are hidden.
+        Assert.True(sent.TryTake(out var line, 5000));
+        Assert.Equal(Module.o<string>(-2065695505) + "m-1" + Module.p<string>(-388687518) + Module.p<string>(-44937086) + "streamer" + Module.q<string>(-1317810363) + "hi there", line);
+        client.Disconnect();
+    }
+
+    [Fact]
+    public async Task AViewersPartIsQueuedAndTheClientsOwnPartLeavesTheChannel()
+    {
+        var client = await JoinedAsync();
+        await OwnJoinAsync(client);
+        var left = new TaskCompletionSource<List<ChatEntry>>(TaskCreationOptions.RunContinuationsAsynchronously);
+        var sent = new BlockingCollection<string>();
+        client.ViewersLeft += (s, e) => left.TrySetResult(e);
+        client.MessageSent += (s, line) => sent.Add(line);
+
+        client.QueueMessage(":v1!v1@v1.tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
+        client.QueueMessage(":streamer!streamer@streamer.tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
+
+        Assert.Equal("v1", Assert.Single(await left.Task.WaitAsync(TimeSpan.FromSeconds(5))).User.Name);
+        Assert.True(sent.TryTake(out var line, 5000));
+        Assert.Equal("PART #streamer", line);
+        client.Disconnect();
+    }
+
+    [Fact]
+    public async Task AWhisperThroughTheClientReachesTheApi()
+    {
+        // TwitchChatClient.9's CheckModerator is the whisper send: (own id, recipient, text) to /helix/whispers.
+        var client = await JoinedAsync();
+        Assert.True(await client.CheckModerator("1002", "psst"));
+        Assert.False(await client.CheckModerator("9999", "psst")); // the stand-in refuses an unknown recipient
+        Assert.False(await client.CheckModerator("1001", "psst")); // the own id: refused without a call
+        client.Disconnect();
+    }
 }
