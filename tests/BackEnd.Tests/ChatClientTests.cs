@@ -234,10 +234,14 @@ public class ChatClientTests
         client.Disconnect();
     }
 
+    // Joined through the connect path; the socket opens after JoinChannelAsync returns (Ready).
     private static async Task<TwitchChatClient> JoinedAsync()
     {
         var client = ChatClient("streamer", "token-1001");
+        var ready = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        client.Ready += (s, e) => ready.TrySetResult(true);
         await client.JoinChannelAsync("streamer", "1001");
+        await ready.Task.WaitAsync(TimeSpan.FromSeconds(5));
         return client;
     }
 
@@ -250,6 +254,14 @@ public class ChatClientTests
         client.QueueMessage(":streamer!streamer@streamer.tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
         client.QueueMessage(":tmi.twitch.tv 366 streamer #streamer :end");
         await done.Task.WaitAsync(TimeSpan.FromSeconds(5));
+    }
+
+    // The first line the client sent that holds the text, past its keepalive and login lines.
+    private static string NextSent(BlockingCollection<string> sent, string text)
+    {
+        string line = null;
+        while (sent.TryTake(out line, 5000) && !line.Contains(text)) { }
+        return line;
     }
 
     [Fact]
@@ -274,8 +286,7 @@ public class ChatClientTests
         await client.SendMessageAsync("hi there", "m-1");
 
         // ChatClient.4: the reply tag with the parent id, then the chat line; its fixed parts are hidden.
-        Assert.True(sent.TryTake(out var line, 5000));
-        Assert.Equal(Module.o<string>(-2065695505) + "m-1" + Module.p<string>(-388687518) + Module.p<string>(-44937086) + "streamer" + Module.q<string>(-1317810363) + "hi there", line);
+        Assert.Equal(Module.o<string>(-2065695505) + "m-1" + Module.p<string>(-388687518) + Module.p<string>(-44937086) + "streamer" + Module.q<string>(-1317810363) + "hi there", NextSent(sent, "hi there"));
         client.Disconnect();
     }
 
@@ -293,8 +304,7 @@ public class ChatClientTests
         client.QueueMessage(":streamer!streamer@streamer.tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
 
         Assert.Equal("v1", Assert.Single(await left.Task.WaitAsync(TimeSpan.FromSeconds(5))).User.Name);
-        Assert.True(sent.TryTake(out var line, 5000));
-        Assert.Equal("PART #streamer", line);
+        Assert.Equal("PART #streamer", NextSent(sent, "PART"));
         client.Disconnect();
     }
 
@@ -304,7 +314,7 @@ public class ChatClientTests
         // TwitchChatClient.9's CheckModerator is the whisper send: (own id, recipient, text) to /helix/whispers.
         var client = await JoinedAsync();
         Assert.True(await client.CheckModerator("1002", "psst"));
-        Assert.False(await client.CheckModerator("9999", "psst")); // the stand-in refuses an unknown recipient
+        await Assert.ThrowsAsync<Twitch.Common.Exceptions.TwitchApiError>(() => client.CheckModerator("9999", "psst")); // the stand-in refuses an unknown recipient (400)
         Assert.False(await client.CheckModerator("1001", "psst")); // the own id: refused without a call
         client.Disconnect();
     }

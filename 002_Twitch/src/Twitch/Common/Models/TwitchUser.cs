@@ -14,8 +14,10 @@ namespace Twitch.Common.Models
         [JsonProperty("display_name")]
         public string DisplayName { get; set; }
 
-        /// <summary>The login, as the chatter lists fill it.</summary>
-        public string Name { get; set; }
+        /// <summary>The login, as the chatter lists fill it; a Helix user record (Login) reads its login here.</summary>
+        public string Name { get => name ?? Login; set => name = value; }
+
+        private string name;
 
         /// <summary>The display name, as the chatter lists fill it.</summary>
         public string Display { get; set; }
