@@ -25,7 +25,7 @@ public static class ChatPart
         // strings, so the relay answers them with 451 (not registered).
         await chat.JoinChannelAsync("streamer", "1001");
         await Task.Delay(1000);
-        Console.WriteLine("[chat] signed in as " + chat.User?.Login + ", " + chat.Cheermotes.Count + " cheermotes loaded");
+        Console.WriteLine("[chat] user loaded through the API: " + chat.User?.Login + ", " + chat.Cheermotes.Count + " cheermotes loaded");
         await chat.JoinChannelAsync("streamer");
         await chat.SendMessageAsync("Kappa hello from the example");
         await Task.Delay(500);

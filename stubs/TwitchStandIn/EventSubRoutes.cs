@@ -45,17 +45,17 @@ public static class EventSubRoutes
             var method = (string)body?["transport"]?["method"];
             var sessionId = (string)body?["transport"]?["session_id"];
             if (string.IsNullOrEmpty(type) || string.IsNullOrEmpty((string)body["version"]) || method != "websocket")
-                return Error(400, "Bad Request", "type, version and a websocket transport are required");
+                return HelixRoutes.Error(400, "type, version and a websocket transport are required");
             lock (sessions)
                 if (!sessions.ContainsKey(sessionId ?? ""))
-                    return Error(400, "Bad Request", "websocket transport session does not exist or has already disconnected");
+                    return HelixRoutes.Error(400, "websocket transport session does not exist or has already disconnected");
             var condition = body["condition"]?.DeepClone() ?? new JsonObject();
             lock (store.Lock)
             {
                 var duplicate = store.Table(Table).OfType<JsonObject>().Any(s => (string)s["type"] == type
                     && (string)s["transport"]["session_id"] == sessionId && s["condition"].ToJsonString() == condition.ToJsonString());
                 if (duplicate)
-                    return Error(409, "Conflict", "subscription already exists");
+                    return HelixRoutes.Error(409, "subscription already exists");
                 var subscription = new JsonObject
                 {
                     ["id"] = Guid.NewGuid().ToString(),
@@ -91,7 +91,7 @@ public static class EventSubRoutes
             {
                 var subscription = store.Table(Table).OfType<JsonObject>().FirstOrDefault(s => (string)s["id"] == request.Query["id"]);
                 if (subscription == null)
-                    return Error(404, "Not Found", "subscription not found");
+                    return HelixRoutes.Error(404, "subscription not found");
                 store.Table(Table).Remove(subscription);
                 return Results.StatusCode(204);
             }
@@ -198,9 +198,6 @@ public static class EventSubRoutes
             return Results.Ok(new { sent = targets.Count });
         });
     }
-
-    private static IResult Error(int status, string error, string message) =>
-        Results.Text(new JsonObject { ["error"] = error, ["status"] = status, ["message"] = message }.ToJsonString(), "application/json", statusCode: status);
 
     private static async Task SendAsync(Session session, string messageType, JsonObject payload, string subscriptionType = null, string subscriptionVersion = null)
     {

@@ -28,15 +28,15 @@ public static partial class HelixRoutes
             if (!Authorized(request, store)) return Unauthorized();
             var id = (string)request.Query["broadcaster_id"];
             if (UserOfToken(request, store) != id) return Unauthorized();
-            var body = await Body1(request);
+            var body = await Body(request);
             lock (store.Lock)
             {
                 var channel = store.Where("channels", "broadcaster_id", new[] { id }).FirstOrDefault();
-                if (channel == null) return Error1(400, "unknown broadcaster_id");
+                if (channel == null) return Error(400, "unknown broadcaster_id");
                 if (body["game_id"] != null)
                 {
                     var game = store.Where("games", "id", new[] { (string)body["game_id"] }).FirstOrDefault();
-                    if (game == null && (string)body["game_id"] != "") return Error1(400, "unknown game_id");
+                    if (game == null && (string)body["game_id"] != "") return Error(400, "unknown game_id");
                     channel["game_id"] = (string)body["game_id"];
                     channel["game_name"] = (string)game?["name"] ?? "";
                 }
@@ -146,7 +146,7 @@ public static partial class HelixRoutes
         app.MapGet("/helix/chat/chatters", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
-            if (!request.Query.ContainsKey("broadcaster_id")) return Error1(400, "missing broadcaster_id");
+            if (!request.Query.ContainsKey("broadcaster_id")) return Error(400, "missing broadcaster_id");
             lock (store.Lock)
                 return Page1(request, store.Where("chatters", "broadcaster_id", request.Query["broadcaster_id"]), 1000);
         });
@@ -161,7 +161,7 @@ public static partial class HelixRoutes
         app.MapGet("/helix/chat/badges", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
-            if (!request.Query.ContainsKey("broadcaster_id")) return Error1(400, "missing broadcaster_id");
+            if (!request.Query.ContainsKey("broadcaster_id")) return Error(400, "missing broadcaster_id");
             lock (store.Lock)
                 return Data(store.Where("badges", "broadcaster_id", request.Query["broadcaster_id"]).Select(Strip1));
         });
@@ -247,12 +247,4 @@ public static partial class HelixRoutes
         return Results.Text(new JsonObject { ["badge_sets"] = sets }.ToJsonString(), "application/json");
     }
 
-    static async Task<JsonObject> Body1(HttpRequest request)
-    {
-        try { return JsonNode.Parse(await new System.IO.StreamReader(request.Body).ReadToEndAsync()) as JsonObject ?? new JsonObject(); }
-        catch (System.Text.Json.JsonException) { return new JsonObject(); }
-    }
-
-    static IResult Error1(int status, string message) =>
-        Results.Text(new JsonObject { ["error"] = status == 401 ? "Unauthorized" : status == 404 ? "Not Found" : "Bad Request", ["status"] = status, ["message"] = message }.ToJsonString(), "application/json", statusCode: status);
 }

@@ -50,8 +50,8 @@ public static partial class HelixRoutes
         {
             var denied = Moderating2(request, store);
             if (denied != null) return denied;
-            var body = await Body2(request);
-            if (body["is_active"] == null) return Error2(400, "Bad Request", "is_active is required");
+            var body = await Body(request);
+            if (body["is_active"] == null) return Error(400, "is_active is required");
             lock (store.Lock)
             {
                 var shield = Shield2(store, request.Query["broadcaster_id"]);
@@ -72,13 +72,13 @@ public static partial class HelixRoutes
         {
             var denied = Moderating2(request, store);
             if (denied != null) return denied;
-            var body = await Body2(request);
+            var body = await Body(request);
             lock (store.Lock)
             {
                 var settings = Settings2(store, request.Query["broadcaster_id"]);
                 foreach (var field in body)
                 {
-                    if (settings[field.Key] == null && !settings.ContainsKey(field.Key)) return Error2(400, "Bad Request", "unknown setting " + field.Key);
+                    if (settings[field.Key] == null && !settings.ContainsKey(field.Key)) return Error(400, "unknown setting " + field.Key);
                     settings[field.Key] = bool.TryParse(field.Value?.ToString(), out var on) ? JsonValue.Create(on) : field.Value?.DeepClone();
                 }
                 return Data(new[] { settings.DeepClone() });
@@ -89,8 +89,8 @@ public static partial class HelixRoutes
         {
             var denied = Moderating2(request, store);
             if (denied != null) return denied;
-            var body = await Body2(request);
-            if (string.IsNullOrEmpty((string)body["message"])) return Error2(400, "Bad Request", "message is required");
+            var body = await Body(request);
+            if (string.IsNullOrEmpty((string)body["message"])) return Error(400, "message is required");
             lock (store.Lock)
                 store.Table("announcements").Add(new JsonObject { ["broadcaster_id"] = (string)request.Query["broadcaster_id"], ["message"] = (string)body["message"], ["color"] = (string)body["color"] ?? "primary" });
             return Results.NoContent();
@@ -100,10 +100,10 @@ public static partial class HelixRoutes
         app.MapPost("/helix/chat/messages", async (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
-            var body = await Body2(request);
+            var body = await Body(request);
             var message = (string)body["message"];
-            if ((string)body["sender_id"] != UserOfToken(request, store)) return Error2(401, "Unauthorized", "sender_id must match the token's user");
-            if (string.IsNullOrEmpty(message) || message.Length > 500) return Error2(400, "Bad Request", "message must be 1 to 500 characters");
+            if ((string)body["sender_id"] != UserOfToken(request, store)) return Error(401, "sender_id must match the token's user");
+            if (string.IsNullOrEmpty(message) || message.Length > 500) return Error(400, "message must be 1 to 500 characters");
             var sent = new JsonObject { ["message_id"] = Guid.NewGuid().ToString(), ["broadcaster_id"] = (string)body["broadcaster_id"], ["sender_id"] = (string)body["sender_id"], ["message"] = message };
             lock (store.Lock) store.Table("chat_messages").Add(sent);
             return Data(new[] { new JsonObject { ["message_id"] = (string)sent["message_id"], ["is_sent"] = true } });
@@ -114,12 +114,12 @@ public static partial class HelixRoutes
             if (!Authorized(request, store)) return Unauthorized();
             var from = (string)request.Query["from_user_id"];
             var to = (string)request.Query["to_user_id"];
-            if (from != UserOfToken(request, store)) return Error2(401, "Unauthorized", "from_user_id must match the token's user");
-            var body = await Body2(request);
+            if (from != UserOfToken(request, store)) return Error(401, "from_user_id must match the token's user");
+            var body = await Body(request);
             lock (store.Lock)
             {
-                if (!store.Where("users", "id", new[] { to }).Any()) return Error2(400, "Bad Request", "unknown to_user_id");
-                if (string.IsNullOrEmpty((string)body["message"])) return Error2(400, "Bad Request", "message is required");
+                if (!store.Where("users", "id", new[] { to }).Any()) return Error(400, "unknown to_user_id");
+                if (string.IsNullOrEmpty((string)body["message"])) return Error(400, "message is required");
                 store.Table("whispers").Add(new JsonObject { ["from_user_id"] = from, ["to_user_id"] = to, ["message"] = (string)body["message"] });
             }
             return Results.NoContent();
@@ -133,9 +133,9 @@ public static partial class HelixRoutes
             var to = (string)request.Query["to_broadcaster_id"];
             lock (store.Lock)
             {
-                if (from == to) return Error2(400, "Bad Request", "The broadcaster may not raid themselves.");
-                if (!store.Where("users", "id", new[] { to }).Any()) return Error2(400, "Bad Request", "unknown to_broadcaster_id");
-                if (store.Where("raids", "from_broadcaster_id", new[] { from }).Any()) return Error2(409, "Conflict", "The broadcaster is already in the process of raiding another channel.");
+                if (from == to) return Error(400, "The broadcaster may not raid themselves.");
+                if (!store.Where("users", "id", new[] { to }).Any()) return Error(400, "unknown to_broadcaster_id");
+                if (store.Where("raids", "from_broadcaster_id", new[] { from }).Any()) return Error(409, "The broadcaster is already in the process of raiding another channel.");
                 var raid = new JsonObject { ["from_broadcaster_id"] = from, ["to_broadcaster_id"] = to, ["created_at"] = DateTime.UtcNow.ToString("o"), ["is_mature"] = false };
                 store.Table("raids").Add(raid);
                 return Data(new[] { new JsonObject { ["created_at"] = (string)raid["created_at"], ["is_mature"] = false } });
@@ -145,11 +145,11 @@ public static partial class HelixRoutes
         {
             if (!Authorized(request, store)) return Unauthorized();
             var from = (string)request.Query["broadcaster_id"];
-            if (from != UserOfToken(request, store)) return Error2(401, "Unauthorized", "broadcaster_id must match the token's user");
+            if (from != UserOfToken(request, store)) return Error(401, "broadcaster_id must match the token's user");
             lock (store.Lock)
             {
                 var raid = store.Where("raids", "from_broadcaster_id", new[] { from }).FirstOrDefault();
-                if (raid == null) return Error2(404, "Not Found", "The broadcaster doesn't have a pending raid to cancel.");
+                if (raid == null) return Error(404, "The broadcaster doesn't have a pending raid to cancel.");
                 store.Table("raids").Remove(raid);
             }
             return Results.NoContent();
@@ -171,10 +171,10 @@ public static partial class HelixRoutes
         if (!Authorized(request, store)) return Unauthorized();
         var broadcaster = (string)request.Query["broadcaster_id"];
         var moderator = (string)request.Query["moderator_id"];
-        if (moderator != UserOfToken(request, store)) return Error2(401, "Unauthorized", "moderator_id must match the token's user");
+        if (moderator != UserOfToken(request, store)) return Error(401, "moderator_id must match the token's user");
         lock (store.Lock)
             if (moderator != broadcaster && !store.Where("moderators", "broadcaster_id", new[] { broadcaster }).Any(m => (string)m["user_id"] == moderator))
-                return Error2(403, "Forbidden", "the user is not one of the broadcaster's moderators");
+                return Error(403, "the user is not one of the broadcaster's moderators");
         return null;
     }
 
@@ -200,7 +200,7 @@ public static partial class HelixRoutes
     }
 
     /// <summary>The request body as an object: JSON, or the fields of a form.</summary>
-    static async Task<JsonObject> Body2(HttpRequest request)
+    static async Task<JsonObject> Body(HttpRequest request)
     {
         if (request.HasFormContentType)
         {
@@ -213,8 +213,6 @@ public static partial class HelixRoutes
         return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text) as JsonObject ?? new JsonObject();
     }
 
-    static IResult Error2(int status, string error, string message) =>
-        Results.Text(new JsonObject { ["error"] = error, ["status"] = status, ["message"] = message }.ToJsonString(), "application/json", statusCode: status);
 }
 
 public static partial class HelixRoutes
@@ -225,21 +223,21 @@ public static partial class HelixRoutes
         // as the Exec helpers of Twitch/ClientApi/ApiClient.cs send them.
         app.MapPost("/helix/moderation/bans", async (HttpRequest request) =>
         {
-            var body = await Body2(request);
+            var body = await Body(request);
             var broadcaster = (string)request.Query["broadcaster_id"] ?? (string)body["broadcaster_id"];
             var denied = Moderating4(request, store, broadcaster, (string)request.Query["moderator_id"] ?? (string)body["moderator_id"]);
             if (denied != null) return denied;
             var data = body["data"] as JsonObject;
             var user = (string)data?["user_id"];
-            if (string.IsNullOrEmpty(user)) return Error2(400, "Bad Request", "data.user_id is required");
-            if (user == broadcaster) return Error2(400, "Bad Request", "The broadcaster may not be banned");
+            if (string.IsNullOrEmpty(user)) return Error(400, "data.user_id is required");
+            if (user == broadcaster) return Error(400, "The broadcaster may not be banned");
             var duration = int.TryParse(data["duration"]?.ToString(), out var d) ? d : 0;
-            if (data["duration"] != null && (duration < 1 || duration > 1209600)) return Error2(400, "Bad Request", "duration must be 1 to 1209600 seconds");
+            if (data["duration"] != null && (duration < 1 || duration > 1209600)) return Error(400, "duration must be 1 to 1209600 seconds");
             lock (store.Lock)
             {
                 var bans = store.Table("bans");
                 var old = store.Where("bans", "broadcaster_id", new[] { broadcaster }).FirstOrDefault(b => (string)b["user_id"] == user);
-                if (old != null && !Expired4(old)) return Error2(400, "Bad Request", "The user specified in the user_id field is already banned");
+                if (old != null && !Expired4(old)) return Error(400, "The user specified in the user_id field is already banned");
                 if (old != null) bans.Remove(old);
                 var now = DateTime.UtcNow;
                 var ban = new JsonObject
@@ -258,7 +256,7 @@ public static partial class HelixRoutes
             lock (store.Lock)
             {
                 var ban = store.Where("bans", "broadcaster_id", new[] { (string)request.Query["broadcaster_id"] }).FirstOrDefault(b => (string)b["user_id"] == request.Query["user_id"] && !Expired4(b));
-                if (ban == null) return Error2(400, "Bad Request", "The user specified in the user_id field is not banned");
+                if (ban == null) return Error(400, "The user specified in the user_id field is not banned");
                 store.Table("bans").Remove(ban);
             }
             return Results.NoContent();
@@ -272,22 +270,22 @@ public static partial class HelixRoutes
                 if (!Authorized(request, store)) return Unauthorized();
                 var broadcaster = (string)request.Query["broadcaster_id"];
                 var user = (string)request.Query["user_id"];
-                if (broadcaster != UserOfToken(request, store)) return Error2(401, "Unauthorized", "broadcaster_id must match the token's user");
+                if (broadcaster != UserOfToken(request, store)) return Error(401, "broadcaster_id must match the token's user");
                 lock (store.Lock)
                 {
-                    if (!store.Where("users", "id", new[] { user }).Any()) return Error2(400, "Bad Request", "unknown user_id");
+                    if (!store.Where("users", "id", new[] { user }).Any()) return Error(400, "unknown user_id");
                     var entry = store.Where(table, "broadcaster_id", new[] { broadcaster }).FirstOrDefault(m => (string)m["user_id"] == user);
                     if (request.Method == "POST")
                     {
-                        if (entry != null) return Error2(400, "Bad Request", "The user is already in the " + table);
+                        if (entry != null) return Error(400, "The user is already in the " + table);
                         if (table == "vips" && store.Where("moderators", "broadcaster_id", new[] { broadcaster }).Any(m => (string)m["user_id"] == user))
-                            return Error2(422, "Unprocessable Entity", "The user is a moderator; remove the moderator role first");
+                            return Error(422, "The user is a moderator; remove the moderator role first");
                         var u = store.Where("users", "id", new[] { user }).First();
                         store.Table(table).Add(new JsonObject { ["broadcaster_id"] = broadcaster, ["user_id"] = user, ["user_login"] = (string)u["login"], ["user_name"] = (string)u["display_name"] });
                     }
                     else
                     {
-                        if (entry == null) return Error2(400, "Bad Request", "The user is not in the " + table);
+                        if (entry == null) return Error(400, "The user is not in the " + table);
                         store.Table(table).Remove(entry);
                     }
                 }
@@ -316,8 +314,8 @@ public static partial class HelixRoutes
         {
             var denied = Moderating2(request, store);
             if (denied != null) return denied;
-            var text = (string)(await Body2(request))["text"];
-            if (text == null || text.Length < 2 || text.Length > 500) return Error2(400, "Bad Request", "text must be 2 to 500 characters");
+            var text = (string)(await Body(request))["text"];
+            if (text == null || text.Length < 2 || text.Length > 500) return Error(400, "text must be 2 to 500 characters");
             var broadcaster = (string)request.Query["broadcaster_id"];
             lock (store.Lock)
             {
@@ -361,7 +359,7 @@ public static partial class HelixRoutes
                 if (request.Query.ContainsKey("message_id"))
                 {
                     messages = messages.Where(m => (string)m["message_id"] == request.Query["message_id"]).ToList();
-                    if (messages.Count == 0) return Error2(404, "Not Found", "The message was not found");
+                    if (messages.Count == 0) return Error(404, "The message was not found");
                 }
                 foreach (var message in messages) store.Table("chat_messages").Remove(message);
             }
@@ -393,17 +391,17 @@ public static partial class HelixRoutes
         {
             var denied = Owner4(request, store);
             if (denied != null) return denied;
-            var body = await Body2(request);
+            var body = await Body(request);
             var broadcaster = (string)request.Query["broadcaster_id"];
             lock (store.Lock)
             {
                 var rewards = store.Where("custom_rewards", "broadcaster_id", new[] { broadcaster });
                 var reward = request.Method == "POST" ? new JsonObject { ["broadcaster_id"] = broadcaster, ["id"] = Guid.NewGuid().ToString(), ["is_enabled"] = true, ["is_paused"] = false }
                     : rewards.FirstOrDefault(r => (string)r["id"] == request.Query["id"]);
-                if (reward == null) return Error2(404, "Not Found", "The custom reward was not found");
+                if (reward == null) return Error(404, "The custom reward was not found");
                 var title = (string)body["title"] ?? (string)reward["title"];
-                if (string.IsNullOrEmpty(title) || rewards.Any(r => r != reward && (string)r["title"] == title)) return Error2(400, "Bad Request", "title is required and must be unique in the channel");
-                if (body["cost"] != null && (int)body["cost"] < 1 || request.Method == "POST" && body["cost"] == null) return Error2(400, "Bad Request", "cost must be at least 1");
+                if (string.IsNullOrEmpty(title) || rewards.Any(r => r != reward && (string)r["title"] == title)) return Error(400, "title is required and must be unique in the channel");
+                if (body["cost"] != null && (int)body["cost"] < 1 || request.Method == "POST" && body["cost"] == null) return Error(400, "cost must be at least 1");
                 foreach (var field in body)
                 {
                     var key = field.Key.StartsWith("is_max_per_stream") || field.Key == "max_per_stream" ? "max_per_stream_setting"
@@ -423,7 +421,7 @@ public static partial class HelixRoutes
             lock (store.Lock)
             {
                 var reward = store.Where("custom_rewards", "broadcaster_id", new[] { (string)request.Query["broadcaster_id"] }).FirstOrDefault(r => (string)r["id"] == request.Query["id"]);
-                if (reward == null) return Error2(404, "Not Found", "The custom reward was not found");
+                if (reward == null) return Error(404, "The custom reward was not found");
                 store.Table("custom_rewards").Remove(reward);
             }
             return Results.NoContent();
@@ -434,16 +432,16 @@ public static partial class HelixRoutes
         {
             var denied = Owner4(request, store);
             if (denied != null) return denied;
-            var status = request.Method == "PATCH" ? (string)(await Body2(request))["status"] : (string)request.Query["status"];
-            if (request.Method == "PATCH" && status != "FULFILLED" && status != "CANCELED") return Error2(400, "Bad Request", "status must be FULFILLED or CANCELED");
+            var status = request.Method == "PATCH" ? (string)(await Body(request))["status"] : (string)request.Query["status"];
+            if (request.Method == "PATCH" && status != "FULFILLED" && status != "CANCELED") return Error(400, "status must be FULFILLED or CANCELED");
             lock (store.Lock)
             {
                 var found = store.Where("redemptions", "broadcaster_id", new[] { (string)request.Query["broadcaster_id"] })
                     .Where(r => (string)r["reward_id"] == request.Query["reward_id"] && (!request.Query.ContainsKey("id") || request.Query["id"].Contains((string)r["id"]))).ToList();
                 if (request.Method == "GET")
                     return Data(found.Where(r => status == null || (string)r["status"] == status).Select(r => r.DeepClone()));
-                if (found.Count == 0) return Error2(404, "Not Found", "No redemption matches the ids");
-                if (found.Any(r => (string)r["status"] != "UNFULFILLED")) return Error2(400, "Bad Request", "Only UNFULFILLED redemptions can be changed");
+                if (found.Count == 0) return Error(404, "No redemption matches the ids");
+                if (found.Any(r => (string)r["status"] != "UNFULFILLED")) return Error(400, "Only UNFULFILLED redemptions can be changed");
                 foreach (var r in found) r["status"] = status;
                 return Data(found.Select(r => r.DeepClone()));
             }
@@ -454,10 +452,10 @@ public static partial class HelixRoutes
     static IResult Moderating4(HttpRequest request, Store store, string broadcaster, string moderator)
     {
         if (!Authorized(request, store)) return Unauthorized();
-        if (moderator != UserOfToken(request, store)) return Error2(401, "Unauthorized", "moderator_id must match the token's user");
+        if (moderator != UserOfToken(request, store)) return Error(401, "moderator_id must match the token's user");
         lock (store.Lock)
             if (moderator != broadcaster && !store.Where("moderators", "broadcaster_id", new[] { broadcaster }).Any(m => (string)m["user_id"] == moderator))
-                return Error2(403, "Forbidden", "the user is not one of the broadcaster's moderators");
+                return Error(403, "the user is not one of the broadcaster's moderators");
         return null;
     }
 
@@ -465,7 +463,7 @@ public static partial class HelixRoutes
     static IResult Owner4(HttpRequest request, Store store)
     {
         if (!Authorized(request, store)) return Unauthorized();
-        return (string)request.Query["broadcaster_id"] == UserOfToken(request, store) ? null : Error2(403, "Forbidden", "broadcaster_id must match the token's user");
+        return (string)request.Query["broadcaster_id"] == UserOfToken(request, store) ? null : Error(403, "broadcaster_id must match the token's user");
     }
 
     /// <summary>A timeout whose expires_at has passed.</summary>

@@ -18,7 +18,7 @@ public static partial class HelixRoutes
         // Polls: created ACTIVE; TERMINATED stays listed, ARCHIVED is no longer returned.
         app.MapPost("/helix/polls", async (HttpRequest request) =>
         {
-            var body = await Body3(request);
+            var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
             var choices = body["choices"] as JsonArray ?? new JsonArray();
             var poll = new JsonObject
@@ -31,22 +31,22 @@ public static partial class HelixRoutes
                 ["status"] = "ACTIVE",
                 ["started_at"] = DateTime.UtcNow.ToString("o"),
             };
-            if (string.IsNullOrEmpty((string)poll["title"]) || choices.Count < 2) return BadRequest3("a poll needs a title and at least two choices");
+            if (string.IsNullOrEmpty((string)poll["title"]) || choices.Count < 2) return Error(400, "a poll needs a title and at least two choices");
             lock (store.Lock) store.Table("polls").Add(poll);
             return Data(new[] { poll.DeepClone() });
         });
         app.MapGet("/helix/polls", (HttpRequest request) => ListOwned3(request, store, "polls", "ARCHIVED"));
         app.MapMethods("/helix/polls", new[] { "PATCH", "PUT" }, async (HttpRequest request) =>
         {
-            var body = await Body3(request);
+            var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
             var status = (string)body["status"];
-            if (status != "TERMINATED" && status != "ARCHIVED") return BadRequest3("status must be TERMINATED or ARCHIVED");
+            if (status != "TERMINATED" && status != "ARCHIVED") return Error(400, "status must be TERMINATED or ARCHIVED");
             lock (store.Lock)
             {
                 var poll = store.Where("polls", "id", new[] { (string)body["id"] }).FirstOrDefault(p => (string)p["broadcaster_id"] == (string)body["broadcaster_id"]);
-                if (poll == null) return NotFound3("poll not found");
-                if ((string)poll["status"] != "ACTIVE") return BadRequest3("the poll has already ended");
+                if (poll == null) return Error(404, "poll not found");
+                if ((string)poll["status"] != "ACTIVE") return Error(400, "the poll has already ended");
                 poll["status"] = status;
                 poll["ended_at"] = DateTime.UtcNow.ToString("o");
                 return Data(new[] { poll.DeepClone() });
@@ -57,10 +57,10 @@ public static partial class HelixRoutes
         // outcomes as the winner) or CANCELED.
         app.MapPost("/helix/predictions", async (HttpRequest request) =>
         {
-            var body = await Body3(request);
+            var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
             var outcomes = body["outcomes"] as JsonArray ?? new JsonArray();
-            if (string.IsNullOrEmpty((string)body["title"]) || outcomes.Count < 2) return BadRequest3("a prediction needs a title and at least two outcomes");
+            if (string.IsNullOrEmpty((string)body["title"]) || outcomes.Count < 2) return Error(400, "a prediction needs a title and at least two outcomes");
             var prediction = new JsonObject
             {
                 ["id"] = Guid.NewGuid().ToString(),
@@ -78,23 +78,23 @@ public static partial class HelixRoutes
         app.MapGet("/helix/predictions", (HttpRequest request) => ListOwned3(request, store, "predictions", null));
         app.MapMethods("/helix/predictions", new[] { "PATCH", "PUT" }, async (HttpRequest request) =>
         {
-            var body = await Body3(request);
+            var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
             var status = (string)body["status"];
             lock (store.Lock)
             {
                 var prediction = store.Where("predictions", "id", new[] { (string)body["id"] }).FirstOrDefault(p => (string)p["broadcaster_id"] == (string)body["broadcaster_id"]);
-                if (prediction == null) return NotFound3("prediction not found");
+                if (prediction == null) return Error(404, "prediction not found");
                 var current = (string)prediction["status"];
-                if (current == "RESOLVED" || current == "CANCELED") return BadRequest3("the prediction has already ended");
-                if (status == "LOCKED" && current != "ACTIVE") return BadRequest3("only an active prediction can be locked");
+                if (current == "RESOLVED" || current == "CANCELED") return Error(400, "the prediction has already ended");
+                if (status == "LOCKED" && current != "ACTIVE") return Error(400, "only an active prediction can be locked");
                 if (status == "RESOLVED")
                 {
                     var winner = (string)body["winning_outcome_id"];
-                    if (!prediction["outcomes"].AsArray().Any(o => (string)o["id"] == winner)) return BadRequest3("winning_outcome_id is not an outcome of this prediction");
+                    if (!prediction["outcomes"].AsArray().Any(o => (string)o["id"] == winner)) return Error(400, "winning_outcome_id is not an outcome of this prediction");
                     prediction["winning_outcome_id"] = winner;
                 }
-                else if (status != "LOCKED" && status != "CANCELED") return BadRequest3("status must be RESOLVED, CANCELED or LOCKED");
+                else if (status != "LOCKED" && status != "CANCELED") return Error(400, "status must be RESOLVED, CANCELED or LOCKED");
                 prediction["status"] = status;
                 return Data(new[] { prediction.DeepClone() });
             }
@@ -115,7 +115,7 @@ public static partial class HelixRoutes
         // Stream markers: added for the token's own user.
         app.MapPost("/helix/streams/markers", async (HttpRequest request) =>
         {
-            var body = await Body3(request);
+            var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["user_id"])) return Unauthorized();
             var marker = new JsonObject
             {
@@ -138,8 +138,8 @@ public static partial class HelixRoutes
 
         app.MapPost("/gql", async (HttpRequest request) =>
         {
-            if (!request.Headers.ContainsKey("Client-Id")) return BadRequest3("missing Client-Id");
-            var body = await Body3(request);
+            if (!request.Headers.ContainsKey("Client-Id")) return Error(400, "missing Client-Id");
+            var body = await Body(request);
             var query = (string)body["query"] ?? "";
             var variables = body["variables"] as JsonObject ?? new JsonObject();
             lock (store.Lock)
@@ -170,7 +170,7 @@ public static partial class HelixRoutes
                     store.Table("integrity_tokens").Add(token);
                     return Gql3(new JsonObject { ["integrity"] = new JsonObject { ["token"] = (string)token["token"], ["expiration"] = (long)token["expiration"] } });
                 }
-                return BadRequest3("unknown operation");
+                return Error(400, "unknown operation");
             }
         });
 
@@ -208,17 +208,5 @@ public static partial class HelixRoutes
         }
     }
 
-    static async Task<JsonObject> Body3(HttpRequest request)
-    {
-        var text = await new StreamReader(request.Body).ReadToEndAsync();
-        return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text) as JsonObject ?? new JsonObject();
-    }
-
     static IResult Gql3(JsonNode data) => Results.Text(new JsonObject { ["data"] = data }.ToJsonString(), "application/json");
-
-    static IResult BadRequest3(string message) =>
-        Results.Text(new JsonObject { ["error"] = "Bad Request", ["status"] = 400, ["message"] = message }.ToJsonString(), "application/json", statusCode: 400);
-
-    static IResult NotFound3(string message) =>
-        Results.Text(new JsonObject { ["error"] = "Not Found", ["status"] = 404, ["message"] = message }.ToJsonString(), "application/json", statusCode: 404);
 }

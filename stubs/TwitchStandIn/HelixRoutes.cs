@@ -66,6 +66,10 @@ public static partial class HelixRoutes
     public static IResult Data(System.Collections.Generic.IEnumerable<JsonNode> items) =>
         Results.Text(new JsonObject { ["data"] = new JsonArray(items.ToArray()), ["pagination"] = new JsonObject() }.ToJsonString(), "application/json");
 
+    /// <summary>A Helix error reply: {"error": the status's reason, "status", "message"}.</summary>
+    public static IResult Error(int status, string message) =>
+        Results.Text(new JsonObject { ["error"] = Microsoft.AspNetCore.WebUtilities.ReasonPhrases.GetReasonPhrase(status), ["status"] = status, ["message"] = message }.ToJsonString(), "application/json", statusCode: status);
+
     public static IResult Unauthorized() =>
         Results.Text("{\"error\":\"Unauthorized\",\"status\":401,\"message\":\"Invalid OAuth token\"}", "application/json", statusCode: 401);
 }
