@@ -4,8 +4,8 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// The request helpers under the other names that the built fragments call them by; each hands
-/// on to the one built in TwitchApiClient.38.cs.
+/// The request helpers and calls under the other names and forms that the built fragments call
+/// them by; each hands on to a built member (mostly the core's, TwitchApiClient.38.cs).
 /// </summary>
 public partial class TwitchApiClient
 {

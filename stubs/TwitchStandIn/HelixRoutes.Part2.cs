@@ -166,17 +166,8 @@ public static partial class HelixRoutes
     }
 
     /// <summary>Null when the token's user is moderator_id and is the broadcaster or one of its moderators.</summary>
-    static IResult Moderating2(HttpRequest request, Store store)
-    {
-        if (!Authorized(request, store)) return Unauthorized();
-        var broadcaster = (string)request.Query["broadcaster_id"];
-        var moderator = (string)request.Query["moderator_id"];
-        if (moderator != UserOfToken(request, store)) return Error(401, "moderator_id must match the token's user");
-        lock (store.Lock)
-            if (moderator != broadcaster && !store.Where("moderators", "broadcaster_id", new[] { broadcaster }).Any(m => (string)m["user_id"] == moderator))
-                return Error(403, "the user is not one of the broadcaster's moderators");
-        return null;
-    }
+    static IResult Moderating2(HttpRequest request, Store store) =>
+        Moderating4(request, store, request.Query["broadcaster_id"], request.Query["moderator_id"]);
 
     static JsonObject Shield2(Store store, string broadcaster)
     {
