@@ -165,13 +165,8 @@ public class ChatClientTests
         Assert.False(client.IsSocketAlive);
     }
     // The built client, TwitchChatClient (TwitchChatClient*.cs over TwitchChatClientBase.4).
-    private static TwitchChatClient ChatClient(string login, string token)
-    {
-        _ = StandInFixture.Address;
-        var api = new TwitchApiClient("standin-client");
-        api.SetOauth(token);
-        return new TwitchChatClient(api, login);
-    }
+    private static TwitchChatClient ChatClient(string login, string token) =>
+        new TwitchChatClient(ApiClientTests.Client(token), login);
 
     [Fact]
     public async Task JoinChannelLoadsTheUserThroughTheApiAndLogsInWithThePlaceholderLines()

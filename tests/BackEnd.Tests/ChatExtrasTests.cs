@@ -31,10 +31,7 @@ public class ChatExtrasTests
 
     private static async Task<Joined> JoinedAsync()
     {
-        _ = StandInFixture.Address;
-        var api = new TwitchApiClient("standin-client");
-        api.SetOauth("token-1001");
-        var client = new Joined(api);
+        var client = new Joined(ApiClientTests.Client());
         await client.JoinChannelAsync("streamer", "1001");
         return client;
     }
