@@ -9,6 +9,7 @@ public static class ApiPart
     {
         Environment.SetEnvironmentVariable("TWITCH_HELIX_URL", standIn + "/helix/");
         Environment.SetEnvironmentVariable("TWITCH_BADGES_URL", standIn + "/badges/");
+        Environment.SetEnvironmentVariable("TWITCH_GQL_URL", standIn + "/gql");
         var api = new TwitchApiClient("standin-client");
         api.SetOauth("token-1001");
         var me = await api.GetCurrentUserAsync();

@@ -12,7 +12,7 @@ public partial class TwitchApiClient
         // ARCHIVED.
         var status = pollEndType == BroadcastEndState.Terminated ? "TERMINATED" : "ARCHIVED";
 
-        var response = await SendJsonAsync<ApiResponse3<Poll>>(TwitchApiHelixUrl + "polls", new JObject
+        var response = await SendPayloadAsync<ApiResponse3<Poll>>(TwitchApiHelixUrl + "polls", new JObject
         {
             {"broadcaster_id", broadcasterid},
             {"id", pollid},
@@ -42,7 +42,7 @@ public partial class TwitchApiClient
         if (predictionEndType == PredictionEndType.Resolved)
             jo["winning_outcome_id"] = (winningOutcomeId ?? Guid.Empty).ToString("D");
 
-        var response = await SendJsonAsync<ApiResponse3<Prediction>>(TwitchApiHelixUrl + "predictions", jo).ConfigureAwait(false);
+        var response = await SendPayloadAsync<ApiResponse3<Prediction>>(TwitchApiHelixUrl + "predictions", jo).ConfigureAwait(false);
 
         if (response.Data.Count > 0)
             return response.Data[0];

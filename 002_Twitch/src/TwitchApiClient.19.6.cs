@@ -24,11 +24,11 @@ public partial class TwitchApiClient
             do
             {
                 var queryResult = await GetApiCall<ApiResponse2<List<T>>>(query);
-                if (queryResult.Data != null && queryResult.Data.TryGetValue("cursor", out cursor) && queryResult.Result != null)
+                if (queryResult.Result != null)
                 {
                     result.AddRange(queryResult.Result);
-                    // An empty page ends paging even if a cursor came back.
-                    hasNext = queryResult.Result.Count != 0;
+                    // An empty page ends paging even if a cursor came back; a page without a cursor is the last.
+                    hasNext = queryResult.Result.Count != 0 && queryResult.Data != null && queryResult.Data.TryGetValue("cursor", out cursor);
                 }
                 else
                 {

@@ -31,7 +31,7 @@ public partial class TwitchApiClient
         // calls (100, 100, 50); a batch that returns null is skipped and those users are dropped.
         foreach (var partitionedUsers in BatchExtensions.Batch(distinctUsers, 100))
         {
-            var response = await GetUsersAsync(partitionedUsers).ConfigureAwait(false);
+            var response = (await GetAsync<GetUsersResponse>("users?login=" + string.Join("&login=", partitionedUsers)).ConfigureAwait(false))?.Data;
             if (response == null)
                 continue;
             chatters.AddRange(response);

@@ -180,7 +180,7 @@ public partial class TwitchApiClient
         ValidateParameters(UserID);
 
         var content = $"{{\"query\": \"query {{ user(login: \\\"{UserID}\\\") {{ ...UserTeams_user }} }} fragment UserTeams_user on User {{ id login primaryTeamMemberships(first: 1) {{ edges {{ node {{ team {{ logoURL name }} }} }} }} }}\"}}";
-        var data = await PostAuthRequest("https://gql.twitch.tv/gql", content);
+        var data = await PostAuthRequest(GqlUrl, content);
         if (data == null || ApiHelper.CheckForError(data, "No such team"))
             return new List<TeamInfo>();
 

@@ -1,6 +1,7 @@
 #region
 
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Twitch.Common.Exceptions;
@@ -83,7 +84,7 @@ public partial class TwitchApiClient
         // without one.
         if (!string.IsNullOrEmpty(secondPart)) body.Add("description", secondPart);
 
-        return await MakeRequestAsync<bool>(requestUrl, Headers, RequestMethod.POST, body).ConfigureAwait(false);
+        return await PostAsync(requestUrl, body).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -98,20 +99,17 @@ public partial class TwitchApiClient
     {
         try
         {
-            var requestUrl = BaseUrl + "streams/markers";
-
-            var body = new JObject();
             // A null login is sent as an empty user_id rather than leaving the field out.
-            body.Add("user_id", login ?? "");
+            var requestUrl = BaseUrl + "streams/markers?user_id=" + (login ?? "");
 
             if (!string.IsNullOrEmpty(videoId))
-                body["video_id"] = videoId;
+                requestUrl += "&video_id=" + videoId;
 
             // A TwitchApiError from this call is caught below and turned into null, so callers
             // cannot tell a failed request from an empty list.
-            var list = await MakeRequestAsync<ApiResponse<StreamMarker>>(requestUrl, body).ConfigureAwait(false);
-            // Only the first marker in the response is returned; an empty list gives null.
-            return list.Data.Count > 0 ? list.Data[0] : null;
+            var list = await GetAsync<JObject>(requestUrl).ConfigureAwait(false);
+            // Only the first marker of the first video in the response is returned; none gives null.
+            return list["data"]?.FirstOrDefault()?["videos"]?.FirstOrDefault()?["markers"]?.FirstOrDefault()?.ToObject<StreamMarker>();
         }
         catch (TwitchApiError)
         {
@@ -128,6 +126,6 @@ public partial class TwitchApiClient
     /// </returns>
     public async Task<bool> CheckExists(string login)
     {
-        return await MakeUserRequestAsync<bool>(login, "users", null, "GET").ConfigureAwait(false);
+        return await ExistsAsync("users?login=" + login).ConfigureAwait(false);
     }
 }

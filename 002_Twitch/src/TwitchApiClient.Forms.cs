@@ -104,7 +104,6 @@ public partial class TwitchApiClient
     private Dictionary<string, string> Headers => null; // the shared client already sends the Client-ID and the token
     protected Task<T> MakeRequestAsync<T>(string url, Dictionary<string, string> headers, RequestMethod method, JObject body) => SendRequestAsync<T>(url, method.ToString(), body);
     protected Task<T> MakeRequestAsync<T>(string url, JObject body) => MakeRequestAsync<T>(url, Headers, RequestMethod.PATCH, body);
-    protected Task<T> MakeUserRequestAsync<T>(string login, string route, JObject body, string method) => SendRequestAsync<T>(route + "?login=" + login, method, body);
     protected Task<T> Patch<T>(string url, JObject body) => SendPayloadAsync<T>(url, body);
     protected Task<T> Send<T>(string url, JObject body) => PostAsync<T>(url, body);
     protected Task<PageItem> UpdateReward(string route, string name, JObject body) => SendPayloadAsync<PageItem>(route + name, body);

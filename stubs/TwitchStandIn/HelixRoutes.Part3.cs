@@ -1,7 +1,8 @@
 // Stands in for Helix's polls, predictions, clips and stream markers, the older (kraken) team
-// list on the same host, and the GraphQL endpoint (/gql): the integrity token and Guest Star
-// invite links. Polls, predictions and markers live in the store's tables; clips, teams and
-// Guest Star invites are seeded from Data/clips.json, teams.json and guest_invites.json. Also the
+// list on the same host, and the GraphQL endpoint (/gql): the integrity token, Guest Star
+// invite links and a user's primary team. Polls, predictions and markers live in the store's
+// tables; clips, markers, teams (members in team_members.json) and Guest Star invites are seeded
+// from Data/clips.json, markers.json, teams.json and guest_invites.json. Also the
 // session host's cookie check and session refresh (/passport/sessions/...), from Data/sessions.json.
 using System;
 using System.IO;
@@ -36,7 +37,7 @@ public static partial class HelixRoutes
             return Data(new[] { poll.DeepClone() });
         });
         app.MapGet("/helix/polls", (HttpRequest request) => ListOwned3(request, store, "polls", "ARCHIVED"));
-        app.MapMethods("/helix/polls", new[] { "PATCH", "PUT" }, async (HttpRequest request) =>
+        app.MapMethods("/helix/polls", new[] { "PATCH" }, async (HttpRequest request) =>
         {
             var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
@@ -76,7 +77,7 @@ public static partial class HelixRoutes
             return Data(new[] { prediction.DeepClone() });
         });
         app.MapGet("/helix/predictions", (HttpRequest request) => ListOwned3(request, store, "predictions", null));
-        app.MapMethods("/helix/predictions", new[] { "PATCH", "PUT" }, async (HttpRequest request) =>
+        app.MapMethods("/helix/predictions", new[] { "PATCH" }, async (HttpRequest request) =>
         {
             var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["broadcaster_id"])) return Unauthorized();
@@ -112,7 +113,8 @@ public static partial class HelixRoutes
             }
         });
 
-        // Stream markers: added for the token's own user.
+        // Stream markers: added for the token's own user, on the video of its live stream (the
+        // stand-in keeps a stream's recording under the stream's id).
         app.MapPost("/helix/streams/markers", async (HttpRequest request) =>
         {
             var body = await Body(request);
@@ -121,12 +123,41 @@ public static partial class HelixRoutes
             {
                 ["id"] = Guid.NewGuid().ToString(),
                 ["user_id"] = (string)body["user_id"],
+                ["video_id"] = (string)store.Where("streams", "user_id", new[] { (string)body["user_id"] }).FirstOrDefault()?["id"],
                 ["created_at"] = DateTime.UtcNow.ToString("o"),
                 ["description"] = (string)body["description"] ?? "",
                 ["position_seconds"] = 0,
             };
             lock (store.Lock) store.Table("markers").Add(marker);
             return Data(new[] { marker.DeepClone() });
+        });
+
+        // A user's markers (of one video, if video_id is given; else of its latest video), newest first.
+        app.MapGet("/helix/streams/markers", (HttpRequest request) =>
+        {
+            if (!Authorized(request, store)) return Unauthorized();
+            string userId = request.Query["user_id"], videoId = request.Query["video_id"];
+            if (string.IsNullOrEmpty(userId) && string.IsNullOrEmpty(videoId)) return Error(400, "missing user_id or video_id");
+            lock (store.Lock)
+            {
+                var videos = store.Table("markers").OfType<JsonObject>()
+                    .Where(m => (string.IsNullOrEmpty(userId) || (string)m["user_id"] == userId) && (string.IsNullOrEmpty(videoId) || (string)m["video_id"] == videoId))
+                    .OrderByDescending(m => (string)m["created_at"]).GroupBy(m => (string)m["user_id"]).Select(user =>
+                    {
+                        var record = store.Where("users", "id", new[] { user.Key }).FirstOrDefault();
+                        var latest = user.GroupBy(m => (string)m["video_id"]).Take(string.IsNullOrEmpty(videoId) ? 1 : int.MaxValue);
+                        return (JsonNode)new JsonObject
+                        {
+                            ["user_id"] = user.Key, ["user_name"] = (string)record?["display_name"], ["user_login"] = (string)record?["login"],
+                            ["videos"] = new JsonArray(latest.Select(v => (JsonNode)new JsonObject
+                            {
+                                ["video_id"] = v.Key,
+                                ["markers"] = new JsonArray(v.Select(m => (JsonNode)new JsonObject { ["id"] = (string)m["id"], ["created_at"] = (string)m["created_at"], ["description"] = (string)m["description"], ["position_seconds"] = (int)m["position_seconds"], ["url"] = "http://127.0.0.1/videos/" + v.Key }).ToArray()),
+                            }).ToArray()),
+                        };
+                    });
+                return Data(videos.ToList());
+            }
         });
 
         // The older API's team list on the same host.
@@ -169,6 +200,17 @@ public static partial class HelixRoutes
                     var token = new JsonObject { ["token"] = "integrity-" + Guid.NewGuid(), ["user_id"] = user, ["expiration"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeMilliseconds() };
                     store.Table("integrity_tokens").Add(token);
                     return Gql3(new JsonObject { ["integrity"] = new JsonObject { ["token"] = (string)token["token"], ["expiration"] = (long)token["expiration"] } });
+                }
+                if (query.Contains("UserTeams_user"))
+                {
+                    // The user named in the query and its first team (its primary membership).
+                    var login = System.Text.RegularExpressions.Regex.Match(query, "user\\(login: \"([^\"]*)\"\\)").Groups[1].Value;
+                    var user = store.Where("users", "login", new[] { login }).FirstOrDefault();
+                    if (user == null) return Gql3(new JsonObject { ["user"] = null });
+                    var teams = store.Where("team_members", "user_id", new[] { (string)user["id"] }).Take(1)
+                        .SelectMany(m => store.Where("teams", "name", new[] { (string)m["team"] }))
+                        .Select(t => (JsonNode)new JsonObject { ["node"] = new JsonObject { ["team"] = new JsonObject { ["logoURL"] = (string)t["logo"], ["name"] = (string)t["name"] } } });
+                    return Gql3(new JsonObject { ["user"] = new JsonObject { ["id"] = (string)user["id"], ["login"] = login, ["primaryTeamMemberships"] = new JsonObject { ["edges"] = new JsonArray(teams.ToArray()) } } });
                 }
                 return Error(400, "unknown operation");
             }

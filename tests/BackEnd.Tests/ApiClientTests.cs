@@ -25,6 +25,15 @@ public class ApiClientTests
     }
 
     [Fact]
+    public async Task AUserIsFoundByIdAndAnUnknownLoginIsNullAfterOneLookUpEachWay()
+    {
+        var api = Client();
+        Assert.Equal("Viewer", (await api.GetItemAsync("1002", null)).DisplayName);
+        Assert.Null(await api.FetchItemAsync("nobody-here", null).WaitAsync(System.TimeSpan.FromSeconds(10)));
+        Assert.True(await api.CheckExists("viewer"));
+    }
+
+    [Fact]
     public async Task AnUnknownTokenIsMappedToTwitchApiUnauthorized()
     {
         await Assert.ThrowsAsync<TwitchApiUnauthorized>(() => Client("bad-token").GetCurrentUserAsync());
@@ -38,6 +47,12 @@ public class ApiClientTests
         Assert.Equal(105, games.Count);
         Assert.Equal("Just Chatting", games[0].Name);
         Assert.Equal("Game 105", games[104].Name);
+    }
+
+    [Fact]
+    public async Task CollectedItemsKeepTheLastPageThatHasNoCursor()
+    {
+        Assert.Equal(105, (await Client().CollectItems<Newtonsoft.Json.Linq.JObject>("games/top?first=20")).Count);
     }
 
     [Fact]
@@ -58,6 +73,8 @@ public class ApiClientTests
         Assert.Equal(new[] { "streamer", "viewer", "moderator" }, chatters.Select(c => c.Name));
         Assert.All(chatters, c => Assert.Equal(ViewerRole.Viewer, c.Role));
         Assert.Empty(await Client().GetChatters("9999"));
+        var grouped = await Client().GetGroupedUsersAsync("1001");
+        Assert.Equal(new[] { "1001", "1002", "1003" }, grouped.Select(u => u.Id).OrderBy(i => i));
     }
 
     [Fact]

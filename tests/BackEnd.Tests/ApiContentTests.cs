@@ -70,10 +70,22 @@ public class ApiContentTests
     }
 
     [Fact]
+    public async Task TheLatestStreamMarkerIsReadForTheStreamOrTheVideoGiven()
+    {
+        var api = ApiClientTests.Client();
+        Assert.True(await api.CreateStreamMarker("1001", "just now"));
+        Assert.Equal("just now", (await api.GetLatestStreamVideo("1001")).Description);
+        Assert.Equal("Boss fight", (await api.GetLatestStreamVideo("1001", "50001")).Description);
+        Assert.Null(await api.GetLatestStreamVideo("1002"));
+    }
+
+    [Fact]
     public async Task TeamsComeFromTheOlderApi()
     {
         var teams = await ApiClientTests.Client().GetTeams();
         Assert.Equal(new[] { "standin", "speedrunners" }, teams.Select(t => t.Name));
+        Assert.Single(await ApiClientTests.Client().GetTeamsAsync("streamer"));
+        Assert.Empty(await ApiClientTests.Client().GetTeamsAsync("viewer"));
     }
 
     [Fact]

@@ -41,9 +41,10 @@ using Twitch.Common.Models;
             // Failures in this user lookup are not caught here; only the name lookup below is
             // guarded, and its failure gives null.
             var json = await ExecUsersGet(data);
-            // An empty "data" array gives an empty name rather than null, so the lookup below
-            // still runs with "".
-            var userName = json["data"].Value<JArray>().Values<string>().FirstOrDefault() ?? "";
+            // An empty "data" array gives null without a name lookup.
+            var userName = json["data"].Value<JArray>().Select(x => x["login"].Value<string>()).FirstOrDefault();
+            if (userName == null)
+                return null;
             try
             {
                 var res = await FetchItemAsync(channel: userName, botName: botName);
@@ -70,9 +71,7 @@ using Twitch.Common.Models;
                 }).FirstOrDefault();
             if (chan == null)
             {
-                // When no user matches the login, the value is retried as a user id; that path
-                // looks the name up again by login, so a name matched by neither can keep calling
-                // back and forth.
+                // When no user matches the login, the value is retried as a user id.
                 chan = await GetItemAsync(channel, botName);
             }
 
