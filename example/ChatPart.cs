@@ -10,7 +10,7 @@ public static class ChatPart
         Environment.SetEnvironmentVariable("BTTV_API_URL", standIn + "/bttv/");
         Environment.SetEnvironmentVariable("FFZ_API_URL", standIn + "/ffz/");
         Environment.SetEnvironmentVariable("SEVENTV_API_URL", standIn + "/7tv/");
-        var chat = new TwitchChatClient(api, "streamer");
+        var chat = new TwitchChatClient(api, "streamer", "token-1001");
         chat.MessageReceived += (s, line) => Console.WriteLine("[chat] <- " + line);
         chat.MessageSent += (s, line) => Console.WriteLine("[chat] -> " + line);
         chat.Connected += (s, e) => Console.WriteLine($"[chat] message {e.Message.DisplayName}: {e.Message.MessageText}");

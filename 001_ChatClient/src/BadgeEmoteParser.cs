@@ -56,6 +56,9 @@ public partial class BadgeEmoteParser : ChatViewer {
         if (Metadata.ContainsKey("system-msg"))
             Title = Metadata["system-msg"];
 
+        if (Metadata.ContainsKey("user-id"))
+            UserId = Metadata["user-id"];
+
         if (Metadata.ContainsKey("display-name"))
             Locale = Metadata["display-name"];
 

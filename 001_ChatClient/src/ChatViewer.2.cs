@@ -98,6 +98,11 @@ public partial class ChatViewer
 
     public string Title { get; internal set; }
 
+    /// <summary>
+    /// The sender's user id.
+    /// </summary>
+    public string UserId { get; internal set; }
+
     public string Description { get; internal set; }
 
     /// <summary>

@@ -45,11 +45,11 @@ public partial class TwitchChatClient : TwitchChatClientBase
     public async void HandleUserState(ChatViewer message)
     {
         if (_reconnected != null)
-            _reconnected(this, new PlainNotice { UserId = message.Title, Channel = message.Description });
+            _reconnected(this, new PlainNotice { UserId = message.UserId, Channel = message.Description });
 
         // The event above fires for every user state, but emotes and tags are only loaded for the
         // signed-in user.
-        if (message.Title != User.Id)
+        if (message.UserId != User.Id)
             return;
 
         if (message.Metadata.TryGetValue("emote-sets", out string emotesets))

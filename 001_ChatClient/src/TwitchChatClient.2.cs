@@ -125,7 +125,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         {
             IsInternal = b.IsSubscriber,
             MessageId = channelName,
-            UserId = b.Title,
+            UserId = b.UserId,
             Username = b.Bio,
             Role = b.Role,
             IsSubscriber = (b.IsPartner || b.IsFounder),
@@ -136,9 +136,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
             IsHighlighted = b.IsBanned,
             IsMe = b.IsLive,
             IsCustomReward = b.IsMuted,
-            IsAnonymous = b.Title == Username,
-            IsReply = b.IsVerified,
-            ReplyTo = b.Status,
+            IsAnonymous = b.UserId == Username,
+            IsReply = b.Metadata.ContainsKey("reply-parent-msg-id"),
+            ReplyTo = GetTagValue(b.Metadata, "reply-parent-msg-id"),
             Bits = b.Bits,
             FirstMessage = b.IsHidden,
             Emotes = b.Emotes,
@@ -162,7 +162,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         DisconnectEventArgs e = new DisconnectEventArgs(new ChatMessage2
         {
             MessageId = channelName,
-            UserId = b.Title,
+            UserId = b.UserId,
             UserName = b.Bio,
             DisplayName = b.Locale,
             Message = b.ColorHex,
@@ -187,11 +187,11 @@ public partial class TwitchChatClient : TwitchChatClientBase
         string displayName = b.Metadata[Module.q<string>(1350620194)];
         ViewerStatus e = new ViewerStatus
         {
-            UserId = b.Title,
+            UserId = b.UserId,
             UserName = b.Bio,
             DisplayName = b.Locale,
             ViewerCount = msgId,
-            ProfileImage = channelName,
+            ProfileImage = displayName,
             IsTest = b.IsPinned
         };
         this._messageReceived2(this, e);

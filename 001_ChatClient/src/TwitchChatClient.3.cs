@@ -115,7 +115,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         int senderCount = ParseInt(GetTagValue(ircMessage.Metadata, Module.p<string>(-1366249002)));
         string channel_name = ircMessage.Metadata[Module.o<string>(-233892777)];
         // A gift whose sender id matches the bot's own user name is treated as anonymous.
-        bool is_closed = EqualsText(ircMessage.Title, Username);
+        bool is_closed = EqualsText(ircMessage.UserId, Username);
 
         #endregion
 
@@ -133,7 +133,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         ircChannel.EnqueueMessage(new SubscriptionGift
         {
-            UserId = ircMessage.Title,
+            UserId = ircMessage.UserId,
             UserName = ircMessage.Bio,
             DisplayName = ircMessage.Locale,
             SubTier = ToSubscriptionTier(id),
@@ -153,7 +153,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     {
         // The anonymity rule is the same as for individual gifts: a sender matching the bot's user
         // name.
-        bool is_closed = EqualsText(message.Title, Username);
+        bool is_closed = EqualsText(message.UserId, Username);
         string channelName = message.Metadata[Module.r<string>(2068004365)];
         int giftCount = ParseInt(GetTagValue(message.Metadata, Module.q<string>(-2105382430)));
         int totalGifts = ParseInt(GetTagValue(message.Metadata, Module.p<string>(-805891724)));
@@ -169,7 +169,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         ircChannel.SetSession(new GiftSubscriptionInfo
         {
-            UserId = message.Title,
+            UserId = message.UserId,
             UserName = message.Bio,
             DisplayName = message.Locale,
             IsAnonymous = is_closed,
@@ -194,7 +194,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         ResubscriptionInfo info = new ResubscriptionInfo
         {
-            UserId = message.Title,
+            UserId = message.UserId,
             UserName = message.Bio,
             DisplayName = message.Locale,
             Role = message.Role,
@@ -225,7 +225,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
         SubscriptionMessage ub = new SubscriptionMessage
         {
-            UserId = message.Title,
+            UserId = message.UserId,
             UserName = message.Bio,
             DisplayName = message.Locale,
             Role = message.Role,
@@ -253,7 +253,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
             SubscriptionMessage2 ub = new SubscriptionMessage2
             {
                 MessageId = messageId,
-                UserId = message.Title,
+                UserId = message.UserId,
                 UserName = message.Bio,
                 DisplayName = message.Locale,
                 Role = message.Role,
@@ -286,7 +286,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
             CharityDonation donation = new CharityDonation
             {
                 MessageId = messageId,
-                UserId = message.Title,
+                UserId = message.UserId,
                 UserName = message.Bio,
                 DisplayName = message.Locale,
                 Role = message.Role,

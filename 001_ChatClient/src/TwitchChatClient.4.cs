@@ -28,7 +28,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         var message = new ChatMessage
         {
             MessageId = messageId,
-            UserId = b.Title,
+            UserId = b.UserId,
             UserName = b.Bio,
             DisplayName = b.Locale,
             Role = b.Role,
@@ -177,7 +177,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     private void MergeHeaders(ChatViewer b)
     {
         // Only state for the current user is merged; events about other users are ignored.
-        if (IsNotEqualText(b.Title, GetUserId(User)))
+        if (IsNotEqualText(b.UserId, GetUserId(User)))
             return;
 
         // This key is removed from the event's own metadata before copying, so later readers of b

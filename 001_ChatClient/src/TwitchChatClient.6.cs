@@ -16,9 +16,9 @@ async void StartPollAsync(ChatViewer context) {
 // Only the text before the first space of Region is used as the channel name, while the queued
 // request keeps the full Region.
 var channel = context.Description.Split(new[] { ' ' })[0];
-// When the user name matches, the room is joined and nothing is queued.
+// When the user name matches, the channel leaves the joined list and nothing is queued.
 if (string.Equals(context.Bio, Domain, StringComparison.OrdinalIgnoreCase)) {
-await PartChannelAsync(channel);
+await JoinRoomAsync(channel);
 return;
 }
 // Requests are queued only while itemsRemovedHandler is set.

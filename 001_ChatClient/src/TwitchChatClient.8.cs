@@ -17,18 +17,17 @@ public partial class TwitchChatClient : TwitchChatClientBase
 		}
 		Log.Debug(Module.q<string>(717814857) + Username + Module.p<string>(683973676));
 		await SendLoggedAsync(Module.r<string>(-1119177805));
-		// With a previous channel, an extra message naming it goes first, before the new channel's
-		// messages.
-		if (!string.IsNullOrEmpty(currentChannel))
+		// With a password, the password line goes first, before the nick and user lines.
+		if (!string.IsNullOrEmpty(Password))
 		{
-			await SendLoggedAsync(Module.q<string>(-1169855655) + currentChannel);
-			await SendLoggedAsync(Module.r<string>(-1168917122) + channelName);
-			await SendLoggedAsync(Module.s<string>(108861162) + channelName + Module.s<string>(84117977) + channelName);
+			await SendLoggedAsync(Module.q<string>(-1169855655) + Password);
+			await SendLoggedAsync(Module.r<string>(-1168917122) + Username);
+			await SendLoggedAsync(Module.s<string>(108861162) + Username + Module.s<string>(84117977) + Username);
 		}
 		else
 		{
-			await SendLoggedAsync(Module.s<string>(744236199) + channelName);
-			await SendLoggedAsync(Module.s<string>(108861162) + channelName + Module.r<string>(1901400380) + channelName);
+			await SendLoggedAsync(Module.s<string>(744236199) + Username);
+			await SendLoggedAsync(Module.s<string>(108861162) + Username + Module.r<string>(1901400380) + Username);
 		}
 		// Removes HandleEvent from Ready only after every message above has been awaited.
 		Ready -= new EventHandler(HandleEvent);

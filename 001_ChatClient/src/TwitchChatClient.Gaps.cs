@@ -12,17 +12,20 @@ using WebSocketCloseStatus = System.Net.WebSockets.WebSocketCloseStatus;
 /// </summary>
 public partial class TwitchChatClient : TwitchChatClientBase
 {
-    /// <summary>The constructor takes the API client the connect path (JoinChannelAsync) loads through.</summary>
-    public TwitchChatClient(TwitchApiClient api, string username) : base(username)
+    /// <summary>
+    /// The constructor takes the API client the connect path (JoinChannelAsync) loads through, and
+    /// the account's login and token that HandleEvent (.8) logs in with.
+    /// </summary>
+    public TwitchChatClient(TwitchApiClient api, string username, string password) : base(username)
     {
         SessionState = api;
+        Password = password;
     }
 
-    // The channel joined by JoinChannelAsync (.4.2) and logged in to by HandleEvent (.8);
-    // currentChannel is the one joined before (.8).
+    // The channel joined by JoinChannelAsync (.4.2); the token HandleEvent (.8) sends.
     private string channelName;
     private string channelId;
-    private string currentChannel;
+    private readonly string Password;
     // Set while JoinChannelAsync runs (.4.2).
     private bool isSubscribed;
     // Joined channels: RegisterViewer (.2) adds, SendMessageAsync (.7) sends to the first,
@@ -50,6 +53,13 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
     private bool IsInChannel(string channel) => Tags.Contains(channel);
 
+    /// <summary>The own PART's bookkeeping (.6 StartPollAsync): the channel leaves the joined list.</summary>
+    private Task JoinRoomAsync(string channel)
+    {
+        Tags.Remove(channel);
+        return Task.CompletedTask;
+    }
+
     /// <summary>Undoes JoinChannelAsync's handlers when the socket closes (as CharityClient.3 does for its copy).</summary>
     private void OnSocketClosed(object sender, WebSocketCloseStatus status)
     {
@@ -75,7 +85,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     // Dispatcher (.2 HandleMessage) targets no file defines; each raises the one event left
     // without a raiser whose payload fits the line (the PART target is .6's StartPollAsync).
     private void HandleEventMessage(ChatViewer b) =>
-        _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = b.Status, Message = b.ColorHex });
+        _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = GetTagValue(b.Metadata, "target-msg-id"), Message = b.ColorHex });
 
     /// <summary>
     /// The delayed flush .4 ThrottleRequest runs (its closure class is missing): once the delay

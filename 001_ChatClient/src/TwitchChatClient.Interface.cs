@@ -23,7 +23,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
     public async Task<ShieldModeStatus?> GetShieldModeStatus(string token)
     {
         // Unlike the charity lookup, no IsSocketAlive check guards this call.
-        return await SessionState.FetchShieldModeStatus(token, channelId);
+        return await SessionState.FetchShieldModeStatus(channelId, User.Id);
     }
 
 

@@ -1,4 +1,5 @@
-// Stand-in for Twitch's IRC chat over websocket (irc-ws.chat.twitch.tv): a relay at /irc.
+// Stand-in for Twitch's IRC chat over websocket (irc-ws.chat.twitch.tv): a relay at /irc that
+// logs each line it receives to the console.
 // It takes the login (CAP REQ, PASS oauth:<token>, NICK; the token is checked against
 // Data/tokens.json), answers with the 001 welcome and GLOBALUSERSTATE, takes JOIN and PART
 // (echoed to the channel, with USERSTATE and ROOMSTATE to the joiner), relays PRIVMSG with its
@@ -107,6 +108,7 @@ public static class IrcRelay
 
     private static async Task HandleLineAsync(Connection connection, string line, Store store)
     {
+        Console.WriteLine("[irc] <- " + line);
         // Client tags (such as reply-parent-msg-id) come first, as on the real server.
         var clientTags = "";
         if (line.StartsWith("@"))

@@ -166,22 +166,26 @@ public class ChatClientTests
     }
     // The built client, TwitchChatClient (TwitchChatClient*.cs over TwitchChatClientBase.4).
     private static TwitchChatClient ChatClient(string login, string token) =>
-        new TwitchChatClient(ApiClientTests.Client(token), login);
+        new TwitchChatClient(ApiClientTests.Client(token), login, token);
 
     [Fact]
-    public async Task JoinChannelLoadsTheUserThroughTheApiAndLogsInWithThePlaceholderLines()
+    public async Task JoinChannelLoadsTheUserThroughTheApiAndLogsInWithTheTokenAndTheLogin()
     {
         var client = ChatClient("streamer", "token-1001");
         var received = new BlockingCollection<string>();
+        var sent = new BlockingCollection<string>();
         client.MessageReceived += (s, line) => received.Add(line);
+        client.MessageSent += (s, line) => sent.Add(line);
 
-        await client.JoinChannelAsync("streamer", "1001");
+        await client.JoinChannelAsync("somechannel", "1002");
 
         Assert.Equal("1001", client.User.Id);
-        // The login lines are hidden strings (TwitchChatClient.8 HandleEvent): the relay refuses them.
+        // The login lines' command words are hidden strings (TwitchChatClient.8 HandleEvent): the relay refuses them.
         string answer = null;
         while (received.TryTake(out var line, 5000) && !(answer = line).Contains(" 451 ")) { }
         Assert.Contains(" 451 ", answer);
+        Assert.Equal(Module.q<string>(-1169855655) + "token-1001", NextSent(sent, "token-1001"));
+        Assert.Equal(Module.r<string>(-1168917122) + "streamer", NextSent(sent, "streamer"));
         client.Disconnect();
     }
 
@@ -203,14 +207,40 @@ public class ChatClientTests
         client.Connected += (s, e) => raised.TrySetResult(e);
 
         // The dispatcher's PRIVMSG case is a hidden string: the line carries its placeholder.
-        client.QueueMessage("@display-name=Viewer;emotes=25:0-4;id=m-1 :viewer!viewer@viewer.tmi.twitch.tv " + Module.p<string>(1383038375) + " #streamer :Kappa hi");
+        client.QueueMessage("@display-name=Viewer;emotes=25:0-4;id=m-1;user-id=1002 :viewer!viewer@viewer.tmi.twitch.tv " + Module.p<string>(1383038375) + " #streamer :Kappa hi");
         var m = (await raised.Task.WaitAsync(TimeSpan.FromSeconds(5))).Message;
 
+        Assert.Equal("1002", m.UserId);
+        Assert.False(m.IsReply);
         Assert.Equal("Kappa hi", m.MessageText);
         Assert.Equal("Viewer", m.DisplayName);
         Assert.Equal("viewer", m.Username);
         Assert.Equal("streamer", m.Channel);
         Assert.Equal("Kappa", Assert.IsType<TwitchEmote>(Assert.Single(m.Emotes)).Name);
+        client.Disconnect();
+    }
+
+    [Fact]
+    public async Task DispatcherReadsTheReplyTheDeletedMessageAndTheRaidFromTheirTags()
+    {
+        var client = await OpenAsync();
+        var message = new TaskCompletionSource<ChatMessage3>(TaskCreationOptions.RunContinuationsAsynchronously);
+        var deleted = new TaskCompletionSource<ReplyMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
+        var raid = new TaskCompletionSource<ViewerStatus>(TaskCreationOptions.RunContinuationsAsynchronously);
+        client.Connected += (s, e) => message.TrySetResult(e.Message);
+        client.MessageDeleted += (s, e) => deleted.TrySetResult(e);
+        client.MessageReceived2 += (s, e) => raid.TrySetResult(e);
+
+        client.QueueMessage("@id=m-2;reply-parent-msg-id=m-1;user-id=1002 :viewer!viewer@viewer.tmi.twitch.tv " + Module.p<string>(1383038375) + " #streamer :@streamer yes");
+        client.QueueMessage("@login=viewer;target-msg-id=m-1;id=x :tmi.twitch.tv " + Module.q<string>(1058644255) + " #streamer :bad");
+        client.QueueMessage("@" + Module.s<string>(1037405499) + "=5;" + Module.q<string>(1350620194) + "=http://img/raider;user-id=1002 :tmi.twitch.tv " + Module.q<string>(927556025) + " #streamer");
+
+        var reply = await message.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.True(reply.IsReply);
+        Assert.Equal("m-1", reply.ReplyTo);
+        Assert.Equal("m-1", (await deleted.Task.WaitAsync(TimeSpan.FromSeconds(5))).TargetMessageId);
+        var raider = await raid.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(("1002", "http://img/raider", 5), (raider.UserId, raider.ProfileImage, raider.ViewerCount));
         client.Disconnect();
     }
 
@@ -295,11 +325,25 @@ public class ChatClientTests
         client.ViewersLeft += (s, e) => left.TrySetResult(e);
         client.MessageSent += (s, line) => sent.Add(line);
 
+        await client.PartChannelAsync("streamer");
         client.QueueMessage(":v1!v1@v1.tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
         client.QueueMessage(":streamer!streamer@streamer.tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
 
         Assert.Equal("v1", Assert.Single(await left.Task.WaitAsync(TimeSpan.FromSeconds(5))).User.Name);
-        Assert.Equal("PART #streamer", NextSent(sent, "PART"));
+        await client.JoinChannelAsync("streamer");
+        // One PART (the call's), then the JOIN of the later join: the own PART sent nothing.
+        Assert.Equal("PART #streamer", NextSent(sent, "#streamer"));
+        Assert.Equal("JOIN #streamer", NextSent(sent, "#streamer"));
+        client.Disconnect();
+    }
+
+    [Fact]
+    public async Task TheShieldCheckAsksAboutTheChannelWithTheAccountAsModerator()
+    {
+        // The stand-in answers only a moderator of the channel asking as itself.
+        var client = ChatClient("moderator", "token-1003");
+        await client.JoinChannelAsync("streamer", "1001");
+        Assert.False((await client.GetShieldModeStatus("token-1003")).IsActive);
         client.Disconnect();
     }
 

@@ -20,7 +20,7 @@ public class ChatExtrasTests
     {
         public readonly BlockingCollection<ChatViewer> Parsed = new BlockingCollection<ChatViewer>();
 
-        public Joined(TwitchApiClient api) : base(api, "streamer") { }
+        public Joined(TwitchApiClient api) : base(api, "streamer", "token-1001") { }
 
         protected override void HandleMessage(ChatViewer b)
         {
@@ -71,13 +71,13 @@ public class ChatExtrasTests
 
         client.QueueMessage("@" + MsgId + "=" + Module.q<string>(1987007364) + ";" + Module.r<string>(2068004365) + "=gifter;" + Module.q<string>(-2105382430) + "=3;" + Module.p<string>(-805891724) + "=10;" + Module.r<string>(2117743682) + "=1000 :tmi.twitch.tv" + UserNotice);
         foreach (var n in new[] { "1", "2", "3" })
-            client.QueueMessage("@" + MsgId + "=" + Module.s<string>(100913389) + ";" + Module.r<string>(-1530612493) + "=R" + n + ";" + Module.o<string>(1263432546) + "=" + n + ";" + Module.o<string>(1378611417) + "=r" + n + ";" + Module.q<string>(-1341488863) + "=1000;" + Module.o<string>(-233892777) + "=gifter :tmi.twitch.tv" + UserNotice);
+            client.QueueMessage("@" + MsgId + "=" + Module.s<string>(100913389) + ";" + Module.r<string>(-1530612493) + "=R" + n + ";" + Module.o<string>(1263432546) + "=" + n + ";" + Module.o<string>(1378611417) + "=r" + n + ";" + Module.q<string>(-1341488863) + "=1000;" + Module.o<string>(-233892777) + "=gifter;user-id=1003 :tmi.twitch.tv" + UserNotice);
         await Task.Delay(1000);
         client.Disconnect();
 
         Assert.Equal(3, Assert.Single(bombs).Gifts);
         Assert.Equal(new[] { "r1", "r2", "r3" }, gifts.Select(g => g.RecipientUsername));
-        Assert.All(gifts, g => Assert.True(g.FromSubBomb && g.SubBombCount == 3));
+        Assert.All(gifts, g => Assert.True(g.FromSubBomb && g.SubBombCount == 3 && g.UserId == "1003"));
     }
 
     [Fact]
