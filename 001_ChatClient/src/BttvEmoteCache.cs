@@ -44,7 +44,7 @@ public class BttvEmoteCache : IMessageParser
 
 	public async Task RunAsync()
 	{
-		var response = await _client.GetAsync($"global.json");
+		var response = await _client.GetAsync($"emotes/global");
 		if (response.IsSuccessStatusCode)
 		{
 			var content = await (response.Content.ReadAsStringAsync());
@@ -77,8 +77,8 @@ public class BttvEmoteCache : IMessageParser
 		}
 
 		// This runs even when the global request failed. If ProcessMessage has not set _channelId,
-		// the path becomes "channels/".
-		response = await (_client.GetAsync($"channels/{_channelId}"));
+		// the path becomes "users/twitch/".
+		response = await (_client.GetAsync($"users/twitch/{_channelId}"));
 		if (response.IsSuccessStatusCode)
 		{
 			var content = await (response.Content.ReadAsStringAsync());

@@ -2,8 +2,8 @@
 // (/ffz/...) and 7TV (/7tv/...). Each provider's global and per-channel emotes come from its own
 // table (Data/bttv_emotes.json, Data/ffz_emotes.json, Data/seventv_emotes.json): a record with no
 // "channel" is global, one with "channel": "<user id>" belongs to that channel ("shared": true marks
-// a BTTV shared emote). A channel is named by its user id or login (Data/users.json); an unknown
-// channel answers 404 as the real APIs do.
+// a BTTV shared emote). A channel is named by its user id or login (Data/users.json; BTTV by
+// its Twitch user id only); an unknown channel answers 404 as the real APIs do.
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -14,16 +14,16 @@ public static class EmoteRoutes
     public static void Map(WebApplication app, Store store)
     {
         // BTTV: the global emotes as a list, a channel as {id, channelEmotes, sharedEmotes}.
-        app.MapGet("/bttv/global.json", () =>
+        app.MapGet("/bttv/emotes/global", () =>
         {
             lock (store.Lock)
                 return Json(new JsonArray(Emotes(store, "bttv_emotes", null).Select(BttvEmote).ToArray()));
         });
-        app.MapGet("/bttv/channels/{channel}", (string channel) =>
+        app.MapGet("/bttv/users/twitch/{id}", (string id) =>
         {
             lock (store.Lock)
             {
-                var user = User(store, channel);
+                var user = store.Where("users", "id", new[] { id }).FirstOrDefault();
                 if (user == null) return NotFound();
                 var emotes = Emotes(store, "bttv_emotes", (string)user["id"]);
                 return Json(new JsonObject

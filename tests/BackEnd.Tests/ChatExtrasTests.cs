@@ -93,9 +93,11 @@ public class ChatExtrasTests
             client.QueueMessage(":" + login + "!" + login + "@" + login + ".tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
         foreach (var login in new[] { "v1", "v2" })
             client.QueueMessage(":" + login + "!" + login + "@" + login + ".tmi.twitch.tv " + Module.r<string>(-125838562) + " #streamer");
-        await Task.Delay(500);
+        // The next join comes once the burst has been raised (50 ms after its last line).
+        for (var waited = 0; joined.IsEmpty && waited < 5000; waited += 50) await Task.Delay(50);
         client.QueueMessage(":v4!v4@v4.tmi.twitch.tv " + Module.r<string>(501939428) + " #streamer");
-        await Task.Delay(500);
+        for (var waited = 0; (joined.Count < 2 || left.IsEmpty) && waited < 5000; waited += 50) await Task.Delay(50);
+        await Task.Delay(200);
         client.Disconnect();
 
         Assert.Equal(new[] { "v1,v2,v3", "v4" }, joined.Select(b => string.Join(",", b.Select(v => v.User.Name))));
