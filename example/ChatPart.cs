@@ -21,8 +21,9 @@ public static class ChatPart
         chat.UserLeft += (s, e) => Console.WriteLine($"[chat] gift bomb of {e.Gifts} by {e.DisplayName}");
 
         // Loads the user, cheermotes, badges and the BTTV/FFZ/7TV emotes (EmotesEnabled is on)
-        // through the API and the providers, then opens the socket; the login lines are hidden
-        // strings, so the relay answers them with 451 (not registered).
+        // through the API and the providers, then opens the socket; the login lines carry the token
+        // and the login, but their command words are hidden strings, so the relay answers them with
+        // 451 (not registered).
         await chat.JoinChannelAsync("streamer", "1001");
         await Task.Delay(1000);
         Console.WriteLine("[chat] user loaded through the API: " + chat.User?.Login + ", " + chat.Cheermotes.Count + " cheermotes loaded");
