@@ -10,7 +10,7 @@ public static class ChatPart
         Environment.SetEnvironmentVariable("BTTV_API_URL", standIn + "/bttv/");
         Environment.SetEnvironmentVariable("FFZ_API_URL", standIn + "/ffz/");
         Environment.SetEnvironmentVariable("SEVENTV_API_URL", standIn + "/7tv/");
-        var chat = new TwitchChatClient(api, "streamer");
+        var chat = new TwitchChatClient(api, "streamer", "token-1001");
         chat.MessageReceived += (s, line) => Console.WriteLine("[chat] <- " + line);
         chat.MessageSent += (s, line) => Console.WriteLine("[chat] -> " + line);
         chat.Connected += (s, e) => Console.WriteLine($"[chat] message {e.Message.DisplayName}: {e.Message.MessageText}");
@@ -21,8 +21,9 @@ public static class ChatPart
         chat.UserLeft += (s, e) => Console.WriteLine($"[chat] gift bomb of {e.Gifts} by {e.DisplayName}");
 
         // Loads the user, cheermotes, badges and the BTTV/FFZ/7TV emotes (EmotesEnabled is on)
-        // through the API and the providers, then opens the socket; the login lines are hidden
-        // strings, so the relay answers them with 451 (not registered).
+        // through the API and the providers, then opens the socket; the login lines carry the token
+        // and the login, but their command words are hidden strings, so the relay answers them with
+        // 451 (not registered).
         await chat.JoinChannelAsync("streamer", "1001");
         await Task.Delay(1000);
         Console.WriteLine("[chat] user loaded through the API: " + chat.User?.Login + ", " + chat.Cheermotes.Count + " cheermotes loaded");
