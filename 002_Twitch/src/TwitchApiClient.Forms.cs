@@ -134,3 +134,13 @@ public partial class TwitchApiClient
     public Task<bool> CheckFollowingAsync(string channelId, string userId) => IsFollowingAsync(userId, channelId);
     public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }
+
+// issue 15: the helper forms of the fragments brought in by it (TwitchApiClient.27.3, .2, .15.2, PageLoader.2.2, Twitch.ClientApi.6).
+public partial class TwitchApiClient
+{
+    protected Task<List<T>> GetResultListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
+    protected Task<T> PostCallAsync<T>(string url, JObject body) => PostAsync<T>(url, body);
+    private async Task<bool> UpdateChannelGame(string channelId, string gameId) => (await SendRequest("channels?broadcaster_id=" + channelId, "PATCH", new JObject { ["game_id"] = gameId })).IsSuccessStatusCode;
+    // The name check of the other copies of the name-list post (ApiClient.27, Twitch.ClientApi.7 IsLongName): longer than 25.
+    private static bool IsInvalidName(string name) => name.Length > 25;
+}

@@ -1,0 +1,17 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+/// <summary>The jobs of the fragments brought in by issue 15: game by name, follows and blocks, drops, suspicious users, analytics, Guest Star.</summary>
+public class ApiExtrasTests
+{
+    [Fact]
+    public async Task AGameFoundByNameIsSetOnTheChannelAndAnUnknownNameChangesNothing()
+    {
+        var api = ApiClientTests.Client("token-1003");
+        Assert.Equal("33214", (await api.GetGameInfo("Fortnite", "1003")).Id);
+        Assert.Equal("Fortnite", (string)(await api.GetChannelAsync("1003")).Data.Single()["game_name"]);
+        Assert.Null(await api.GetGameInfo("No Such Game", "1003"));
+        Assert.Null(await api.GetGameInfo("Minecraft", "1001")); // not the token's channel
+    }
+}
