@@ -5,4 +5,7 @@ public class PagedResponse<T>
 {
     [JsonProperty("data")]
     public T Data { get; set; }
+
+    [JsonProperty("total")]
+    public int? Total { get; set; }
 }

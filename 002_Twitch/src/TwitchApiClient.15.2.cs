@@ -24,7 +24,7 @@ public partial class TwitchApiClient
             var payloadEmoteString = string.Join("&", emoteChunk);
             var payloadEmote = payloadEmoteString.TrimStart('&');
             // The base ends in "/" and the path starts with "/", so the URL holds "helix//chat".
-            var requestEmotes = $"{"https://api.twitch.tv/helix/" + "/chat/emotes?emote_set_id="}{payloadEmote}";
+            var requestEmotes = $"{BaseUrl + "/chat/emotes?emote_set_id="}{payloadEmote}";
 
             var apiEmoteSegment = await GetAsync<DataResponse<TwitchApiEmote>>(requestEmotes).ConfigureAwait(false);
 
@@ -39,14 +39,14 @@ public partial class TwitchApiClient
 
     public async Task<EventSubResponse> Block()
     {
-        var request = "https://api.twitch.tv/helix/users/blocks";
+        var request = BaseUrl + "users/blocks";
 
         return await GetAsync<EventSubResponse>(request).ConfigureAwait(false);
     }
 
     public async Task<int> GetTotalCount(string endpoint)
     {
-        var request = "https://api.twitch.tv/helix/" + endpoint + "";
+        var request = BaseUrl + endpoint + "";
 
         var response = await GetAsync<PagedResponse<List<ApiItem>>>(request).ConfigureAwait(false);
 
@@ -57,7 +57,7 @@ public partial class TwitchApiClient
     public async Task<ApiResult> GetDropsEntitlement(string id)
     {
         var parameter = $"id={id}";
-        var request = $"https://api.twitch.tv/helix/{"entitlements/drops?"}{parameter}";
+        var request = $"{BaseUrl}{"entitlements/drops?"}{parameter}";
 
         var entitlement = await GetAsync<ApiResult>(request).ConfigureAwait(false);
 
@@ -66,7 +66,7 @@ public partial class TwitchApiClient
 
     public async Task<List<ApiItem2>> GetFollowers(string authToken, string broadcasterId, string clientId)
     {
-        var request = "https://api.twitch.tv/helix/" + "users/follows?";
+        var request = BaseUrl + "users/follows?";
 
         var result = await GetAsyncChange(authToken, broadcasterId, clientId, request).ConfigureAwait(false);
 

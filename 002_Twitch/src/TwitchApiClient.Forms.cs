@@ -143,4 +143,6 @@ public partial class TwitchApiClient
     private async Task<bool> UpdateChannelGame(string channelId, string gameId) => (await SendRequest("channels?broadcaster_id=" + channelId, "PATCH", new JObject { ["game_id"] = gameId })).IsSuccessStatusCode;
     // The name check of the other copies of the name-list post (ApiClient.27, Twitch.ClientApi.7 IsLongName): longer than 25.
     private static bool IsInvalidName(string name) => name.Length > 25;
+    // TwitchApiClient.15.2's follower list: the shared client already sends the client id and token; the broadcaster is the followed one.
+    protected Task<List<ApiItem2>> GetAsyncChange(string authToken, string broadcasterId, string clientId, string url) => FetchListAsync<ApiItem2>(url + "to_id=" + broadcasterId);
 }

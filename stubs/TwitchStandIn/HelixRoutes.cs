@@ -49,6 +49,7 @@ public static partial class HelixRoutes
         MapPart3(app, store);
         MapPart1(app, store);
         MapPart2(app, store);
+        MapPart4(app, store);
     }
 
     /// <summary>A request carries a client id and a token that Data/tokens.json issued.</summary>

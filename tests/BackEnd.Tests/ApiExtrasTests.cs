@@ -14,4 +14,13 @@ public class ApiExtrasTests
         Assert.Null(await api.GetGameInfo("No Such Game", "1003"));
         Assert.Null(await api.GetGameInfo("Minecraft", "1001")); // not the token's channel
     }
+
+    [Fact]
+    public async Task ADropsEntitlementIsFoundByIdAmongTheTokensOwnOnly()
+    {
+        var api = ApiClientTests.Client();
+        var own = Assert.Single((await api.GetDropsEntitlement("fb78259e-fb81-4d1b-8333-34a06ffc24c0")).Datas);
+        Assert.Equal("CLAIMED", (string)own["fulfillment_status"]);
+        Assert.Empty((await api.GetDropsEntitlement("862750a5-265e-4ab6-9f0a-c64df3d54dd0")).Datas); // another user's
+    }
 }
