@@ -7,25 +7,26 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Twitch.Common.Models;
 using Twitch.Common.Models.Api;
+using ChannelEntry = FollowStatus;
 
 public partial class TwitchApiClient
 {
 	public async Task<IEnumerable<TwitchUser>> GetUsersByLoginAsync(IEnumerable<string> logins)
 	{
 		// Each login becomes its own query parameter, e.g. ["a","b"] gives "login=a&login=b".
-		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users?login=" + string.Join("&login=", logins));
+		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users?login=" + string.Join("&login=", logins));
 		return twitchUserResponse.Data;
 	}
 
 	private async Task<ApiResult> GetStreamTagAsync(string broadcasterId)
 	{
-		IEnumerable<ApiResult> enumerable = await this.GetAsync<IEnumerable<ApiResult>>("helix/streams/tags?broadcaster_id=" + broadcasterId);
+		IEnumerable<ApiResult> enumerable = await this.GetAsync<IEnumerable<ApiResult>>("streams/tags?broadcaster_id=" + broadcasterId);
 		return enumerable.FirstOrDefault();
 	}
 
 	private async Task<IEnumerable<TwitchUser>> GetFollowingAsync(string userId)
 	{
-		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users/follows?from_id=" + userId + "&first=100");
+		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?from_id=" + userId + "&first=100");
 		TwitchUserResponse e = twitchUserResponse;
 		IEnumerable<TwitchUser> data = e.Data;
 		// Keeps requesting while the last page was full; the after value comes from the previous
@@ -34,7 +35,7 @@ public partial class TwitchApiClient
 		{
 			TwitchUserResponse twitchUserResponse2 = await this.GetAsync<TwitchUserResponse>(string.Concat(new object[]
 			{
-				"helix/users/follows?from_id=",
+				"users/follows?from_id=",
 				userId,
 				"&first=100&after=",
 				e.Pagination.Count
@@ -47,14 +48,14 @@ public partial class TwitchApiClient
 
 	public async Task<IEnumerable<TwitchUser>> GetFollowersAsync(string userId)
 	{
-		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users/follows?to_id=" + userId + "&first=100");
+		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?to_id=" + userId + "&first=100");
 		TwitchUserResponse e = twitchUserResponse;
 		IEnumerable<TwitchUser> data = e.Data;
 		while ((from i in e.Data select i.fromId).Count() == 100)
 		{
 			TwitchUserResponse twitchUserResponse2 = await this.GetAsync<TwitchUserResponse>(string.Concat(new object[]
 			{
-				"helix/users/follows?to_id=",
+				"users/follows?to_id=",
 				userId,
 				"&first=100&after=",
 				e.Pagination.Count
@@ -68,18 +69,18 @@ public partial class TwitchApiClient
 	public async Task<IEnumerable<TwitchUser>> GetBlockedUsersAsync(string broadcasterId)
 	{
 		// Only one page of up to 100 entries is fetched.
-		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users/blocks?broadcaster_id=" + broadcasterId + "&first=100");
+		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/blocks?broadcaster_id=" + broadcasterId + "&first=100");
 		return twitchUserResponse.Data;
 	}
 
 	public async Task<IEnumerable<string>> GetLiveFollowedGamesAsync(string userId)
 	{
-		return (await this.GetAsync<IdResponse>("kraken/users/" + userId + "/follows/games/live")).Games;
+		return (await this.GetAsync<IdResponse>("../kraken/users/" + userId + "/follows/games/live")).Games;
 	}
 
 	public async Task<StreamData> GetStreamAsync(string login)
 	{
-		TwitchStreamData twitchStreamData = await this.GetAsync<TwitchStreamData>("helix/streams?user_login=" + login);
+		TwitchStreamData twitchStreamData = await this.GetAsync<TwitchStreamData>("streams?user_login=" + login);
 		// Null when Data is empty.
 		return twitchStreamData.Data.FirstOrDefault();
 	}
@@ -102,7 +103,7 @@ public partial class TwitchApiClient
 		// and 200.
 		do
 		{
-			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users/follows?from_id=" + user.Id + "&first=100&offset=" + i);
+			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?from_id=" + user.Id + "&first=100&offset=" + i);
 			IEnumerable<TwitchUser> enumerable = twitchUserResponse.Data;
 			list.AddRange(enumerable);
 			i += 100;
@@ -114,7 +115,7 @@ public partial class TwitchApiClient
 
 	public async Task<bool> FollowsGameAsync(string game, int userId)
 	{
-		IdResponse idResponse = await this.GetAsync<IdResponse>("kraken/users/" + userId.ToString() + "/follows/games/" + game);
+		IdResponse idResponse = await this.GetAsync<IdResponse>("../kraken/users/" + userId.ToString() + "/follows/games/" + game);
 		IdResponse c = idResponse;
 		JToken user = c.Games as JToken;
 		int? count;
@@ -193,7 +194,7 @@ public partial class TwitchApiClient
 		// Same paging rule as GetFollowingListAsync, using to_id instead of from_id.
 		do
 		{
-			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users/follows?to_id=" + userId + "&first=100&offset=" + i);
+			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?to_id=" + userId + "&first=100&offset=" + i);
 			TwitchUserResponse x = twitchUserResponse;
 			list.AddRange(x.Data);
 			i += 100;
@@ -205,11 +206,11 @@ public partial class TwitchApiClient
 
 	public async Task<ChannelEntry> GetFollowStatusAsync(string login)
 	{
-		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users?login=" + login);
+		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users?login=" + login);
 		TwitchUser twitchUser = twitchUserResponse.Data.FirstOrDefault();
 		if (twitchUser != null)
 		{
-			twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users/follows?from_id=" + twitchUser.Id + "&to_id=" + this.MyId);
+			twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?from_id=" + twitchUser.Id + "&to_id=" + this.MyId);
 			if (twitchUserResponse.Data.Any<TwitchUser>())
 			{
 				return ChannelEntry.Follows;
@@ -221,7 +222,7 @@ public partial class TwitchApiClient
 
 	public async Task<Tuple<int, int>> GetFollowCountsAsync(string login)
 	{
-		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("helix/users?login=" + login);
+		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users?login=" + login);
 		TwitchUser twitchUser = twitchUserResponse.Data.FirstOrDefault();
 		Tuple<int, int> result;
 		if (twitchUser == null)
@@ -239,9 +240,5 @@ public partial class TwitchApiClient
 		return result;
 	}
 
-	public async Task<List<Cheermote>> GetCheermotesAsync()
-	{
-		CheermoteResponse cheermoteResponse = await this.GetAsync<CheermoteResponse>("helix/bits/cheermotes?broadcaster_id=" + this.MyId + "&first=100");
-		return cheermoteResponse.Cheermotes;
-	}
+	// GetCheermotesAsync: a repeat of the one built in Twitch.ClientApi.3.3.cs, left out here.
 }

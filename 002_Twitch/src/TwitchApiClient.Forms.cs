@@ -145,4 +145,8 @@ public partial class TwitchApiClient
     private static bool IsInvalidName(string name) => name.Length > 25;
     // TwitchApiClient.15.2's follower list: the shared client already sends the client id and token; the broadcaster is the followed one.
     protected Task<List<ApiItem2>> GetAsyncChange(string authToken, string broadcasterId, string clientId, string url) => FetchListAsync<ApiItem2>(url + "to_id=" + broadcasterId);
+    // TwitchApiClient.2: the client's own user (the token's), and the follow counts as the follow list's total.
+    private string MyId => GetCurrentUserAsync().GetAwaiter().GetResult()?.Id;
+    private Task<int> GetFollowersAmount(string userId) => GetTotalCount("users/follows?to_id=" + userId);
+    private Task<int> GetFollowingAmount(string userId) => GetTotalCount("users/follows?from_id=" + userId);
 }

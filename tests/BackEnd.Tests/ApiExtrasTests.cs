@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Twitch.Common.Exceptions;
+using Twitch.Common.Models;
 using Xunit;
 
 /// <summary>The jobs of the fragments brought in by issue 15: game by name, follows and blocks, drops, suspicious users, analytics, Guest Star.</summary>
@@ -22,5 +25,24 @@ public class ApiExtrasTests
         var own = Assert.Single((await api.GetDropsEntitlement("fb78259e-fb81-4d1b-8333-34a06ffc24c0")).Datas);
         Assert.Equal("CLAIMED", (string)own["fulfillment_status"]);
         Assert.Empty((await api.GetDropsEntitlement("862750a5-265e-4ab6-9f0a-c64df3d54dd0")).Datas); // another user's
+    }
+
+    [Fact]
+    public async Task FollowerAndFollowingListsCountsAndStatusComeFromTheFollowRecords()
+    {
+        var api = ApiClientTests.Client();
+        Assert.Equal(new[] { "1002", "1003" }, (await api.GetFollowerListAsync("1001")).Select(f => f.fromId));
+        Assert.Equal(new[] { "1003" }, (await api.GetFollowingListAsync(new TwitchUser { Id = "1001" })).Select(f => f.toId));
+        Assert.Equal(Tuple.Create(2, 1), await api.GetFollowCountsAsync("streamer"));
+        Assert.Equal(Tuple.Create(-1, -1), await api.GetFollowCountsAsync("nobody-here"));
+        Assert.Equal(FollowStatus.Follows, await api.GetFollowStatusAsync("viewer"));
+        Assert.Equal(FollowStatus.NotFound, await api.GetFollowStatusAsync("streamer"));
+    }
+
+    [Fact]
+    public async Task TheBlockListIsTheTokensOwnUsers()
+    {
+        var api = ApiClientTests.Client();
+        Assert.Equal("Viewer", Assert.Single(await api.GetBlockedUsersAsync("1001")).DisplayName);
     }
 }

@@ -11,6 +11,13 @@ namespace Twitch.Common.Models
         [JsonProperty("login")]
         public string Login { get; set; }
 
+        /// <summary>The followed and the following user of a follow record (users/follows).</summary>
+        [JsonProperty("to_id")]
+        public string toId { get; set; }
+
+        [JsonProperty("from_id")]
+        public string fromId { get; set; }
+
         [JsonProperty("display_name")]
         public string DisplayName { get; set; }
 

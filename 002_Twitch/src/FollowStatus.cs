@@ -1,0 +1,6 @@
+/// <summary>Whether a user follows the client's own user (TwitchApiClient.2 names it ChannelEntry, a name the built subscription record holds).</summary>
+public enum FollowStatus
+{
+    NotFound,
+    Follows,
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+/// <summary>The older API's followed-games reply as TwitchApiClient.2 reads it.</summary>
+public class IdResponse
+{
+    public IEnumerable<string> Games { get; set; }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+/// <summary>A Helix stream list as TwitchApiClient.2 reads it.</summary>
+public class TwitchStreamData
+{
+    [JsonProperty("data")]
+    public IEnumerable<StreamData> Data { get; set; }
+}
