@@ -135,7 +135,7 @@ public partial class TwitchApiClient
     public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }
 
-// issue 15: the helper forms of the fragments brought in by it (TwitchApiClient.27.3, .2, .15.2, PageLoader.2.2, Twitch.ClientApi.6).
+// issue 15: the helper forms of the fragments brought in by it (TwitchApiClient.27.3, .15.2, .2).
 public partial class TwitchApiClient
 {
     protected Task<List<T>> GetResultListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
