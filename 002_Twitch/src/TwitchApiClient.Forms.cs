@@ -133,3 +133,19 @@ public partial class TwitchApiClient
     public Task<bool> CheckFollowingAsync(string channelId, string userId) => IsFollowingAsync(userId, channelId);
     public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }
+
+// issue 15: the helper forms of the fragments brought in by it (TwitchApiClient.27.3, .15.2, .2).
+public partial class TwitchApiClient
+{
+    protected Task<List<T>> GetResultListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
+    protected Task<T> PostCallAsync<T>(string url, JObject body) => PostAsync<T>(url, body);
+    private async Task<bool> UpdateChannelGame(string channelId, string gameId) => (await SendRequest("channels?broadcaster_id=" + channelId, "PATCH", new JObject { ["game_id"] = gameId })).IsSuccessStatusCode;
+    // The name check of the other copies of the name-list post (ApiClient.27, Twitch.ClientApi.7 IsLongName): longer than 25.
+    private static bool IsInvalidName(string name) => name.Length > 25;
+    // TwitchApiClient.15.2's follower list: the shared client already sends the client id and token; the broadcaster is the followed one.
+    protected Task<List<ApiItem2>> GetAsyncChange(string authToken, string broadcasterId, string clientId, string url) => FetchListAsync<ApiItem2>(url + "to_id=" + broadcasterId);
+    // TwitchApiClient.2: the client's own user (the token's), and the follow counts as the follow list's total.
+    private string MyId => GetCurrentUserAsync().GetAwaiter().GetResult()?.Id;
+    private Task<int> GetFollowersAmount(string userId) => GetTotalCount("users/follows?to_id=" + userId);
+    private Task<int> GetFollowingAmount(string userId) => GetTotalCount("users/follows?from_id=" + userId);
+}
