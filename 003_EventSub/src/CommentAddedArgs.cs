@@ -1,13 +1,13 @@
 using System;
 
 /// <summary>
-/// What the TwitchEventSubClient event of this type carries: the notification's event body.
+/// What the TwitchEventSubClient event of this type carries: the notification's event body, and its fields as PredictionProgressEvent copies them.
 /// </summary>
-public class CommentAddedArgs : EventArgs
+public class CommentAddedArgs : PredictionProgressEvent
 {
     public TagGroup Event { get; }
 
-    public CommentAddedArgs(TagGroup e)
+    public CommentAddedArgs(TagGroup e) : base(e)
     {
         Event = e;
     }

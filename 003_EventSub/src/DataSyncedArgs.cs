@@ -1,13 +1,13 @@
 using System;
 
 /// <summary>
-/// What the TwitchEventSubClient event of this type carries: the notification's event body.
+/// What the TwitchEventSubClient event of this type carries: the notification's event body, and its fields as PollClosedEvent copies them.
 /// </summary>
-public class DataSyncedArgs : EventArgs
+public class DataSyncedArgs : PollClosedEvent
 {
     public LoginAttempt Event { get; }
 
-    public DataSyncedArgs(LoginAttempt e)
+    public DataSyncedArgs(LoginAttempt e) : base(e)
     {
         Event = e;
     }

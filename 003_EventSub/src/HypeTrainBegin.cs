@@ -67,7 +67,7 @@ public class PollBeginEvent : PollBase
 	/// <summary>
 	/// Base fills the shared poll fields before EndsAt is set here.
 	/// </summary>
-	public PollBeginEvent(PollBeginPayload Event) : base(Event)
+	public PollBeginEvent(ProfileChange Event) : base(Event)
 	{
 		EndsAt = Event.EndsAt;
 	}

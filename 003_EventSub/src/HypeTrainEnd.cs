@@ -9,7 +9,7 @@ public class PollEndedEvent : PollEnd
 {
 	public PollEndedEvent() { }
 
-	public PollEndedEvent(PollEndPayload Event) : base(Event)
+	public PollEndedEvent(LoginAttempt Event) : base(Event)
 	{
 	}
 }
@@ -19,7 +19,7 @@ public class PollClosedEvent : PollEnd
 {
 	public PollClosedEvent() { }
 
-	public PollClosedEvent(PollEndPayload Event) : base(Event)
+	public PollClosedEvent(LoginAttempt Event) : base(Event)
 	{
 	}
 }

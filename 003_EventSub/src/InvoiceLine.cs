@@ -6,5 +6,8 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.poll.progress")]
-public class InvoiceLine
-{}
+public class InvoiceLine : PollPayload
+{
+    [JsonProperty("ends_at")]
+    public DateTime EndsAt { get; set; }
+}

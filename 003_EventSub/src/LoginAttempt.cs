@@ -6,8 +6,11 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.poll.end")]
-public class LoginAttempt
+public class LoginAttempt : PollPayload
 {
     [JsonProperty("status")]
     public string Status { get; set; }
+
+    [JsonProperty("ended_at")]
+    public DateTime EndedAt { get; set; }
 }

@@ -20,4 +20,4 @@ public string ModeratorUserLogin{get{return moderatorUserLogin;}set{moderatorUse
 /// Copies all six fields from source; a null source throws NullReferenceException.
 /// </summary>
 [Newtonsoft.Json.JsonPropertyAttribute("moderator_user_name")]
-public string ModeratorUserName{get{return moderatorUserName;}set{moderatorUserName=value;}}public ModerationEventArgs(ModerationSource source){UserId=source.UserId;UserLogin=source.UserLogin;UserName=source.UserName;ModeratorUserId=source.ModeratorUserId;ModeratorUserLogin=source.ModeratorUserLogin;ModeratorUserName=source.ModeratorUserName;}}
+public string ModeratorUserName{get{return moderatorUserName;}set{moderatorUserName=value;}}public ModerationEventArgs(FileEntry source){UserId=source.UserId;UserLogin=source.UserLogin;UserName=source.UserName;ModeratorUserId=source.ModeratorUserId;ModeratorUserLogin=source.ModeratorUserLogin;ModeratorUserName=source.ModeratorUserName;}}

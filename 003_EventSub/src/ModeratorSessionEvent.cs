@@ -34,7 +34,7 @@ public class ModeratorSessionEvent : EventArgs
 	/// </summary>
 	public ModeratorSessionEvent() { }
 
-	public ModeratorSessionEvent(ModeratorSessionPayload Event)
+	public ModeratorSessionEvent(Vendor Event)
 	{
 		ModeratorUserId = Event.ModeratorUserId;
 		ModeratorUserName = Event.ModeratorUserName;

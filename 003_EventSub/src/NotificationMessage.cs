@@ -6,5 +6,8 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.prediction.lock")]
-public class NotificationMessage
-{}
+public class NotificationMessage : PredictionPayload
+{
+    [JsonProperty("locked_at")]
+    public DateTime LockedAt { get; set; }
+}

@@ -19,7 +19,7 @@ public class PollEnd : PollBase
 	/// <summary>
 	/// Event.Choices must be non-null and non-empty, or First throws.
 	/// </summary>
-	public PollEnd(PollEndPayload Event) : base(Event)
+	public PollEnd(LoginAttempt Event) : base(Event)
 	{
 		Status = Event.Status;
 		EndedAt = Event.EndedAt;

@@ -15,7 +15,7 @@ public class PollProgressEvent : PollBase
 	/// <summary>
 	/// Shared poll fields come from the base constructor before EndsAt is set.
 	/// </summary>
-	public PollProgressEvent(ConfigSection Event) : base(Event)
+	public PollProgressEvent(InvoiceLine Event) : base(Event)
 	{
 		EndsAt = Event.EndsAt;
 	}

@@ -19,7 +19,7 @@ public class PredictionEnd : PredictionBase
 
 	public PredictionEnd() : base() { }
 
-	public PredictionEnd(PredictionEndPayload Event) : base(Event)
+	public PredictionEnd(ProductReview Event) : base(Event)
 	{
 		Status = Event.Status;
 		EndedAt = Event.EndedAt;

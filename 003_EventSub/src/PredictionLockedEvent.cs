@@ -12,7 +12,7 @@ public class PredictionLockedEvent : PredictionBase
 	/// <summary>
 	/// LockedAt is the only field added beyond the shared prediction fields.
 	/// </summary>
-	public PredictionLockedEvent(PredictionLockedPayload Event) : base(Event)
+	public PredictionLockedEvent(NotificationMessage Event) : base(Event)
 	{
 		LockedAt = Event.LockedAt;
 	}

@@ -45,7 +45,7 @@ public class PredictionLockScheduledEvent : PredictionBase
 	{
 	}
 
-	public PredictionLockScheduledEvent(PredictionLockPayload Event) : base(Event)
+	public PredictionLockScheduledEvent(SessionToken Event) : base(Event)
 	{
 		LocksAt = Event.LocksAt;
 	}

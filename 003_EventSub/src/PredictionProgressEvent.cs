@@ -14,7 +14,7 @@ public class PredictionProgressEvent : PredictionBase
 	/// <summary>
 	/// Base copies the shared prediction fields; only LocksAt is added here.
 	/// </summary>
-	public PredictionProgressEvent(PredictionProgressPayload Event) : base(Event)
+	public PredictionProgressEvent(TagGroup Event) : base(Event)
 	{
 		LocksAt = Event.LocksAt;
 	}

@@ -6,5 +6,14 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.prediction.end")]
-public class ProductReview
-{}
+public class ProductReview : PredictionPayload
+{
+    [JsonProperty("status")]
+    public string Status { get; set; }
+
+    [JsonProperty("ended_at")]
+    public DateTime EndedAt { get; set; }
+
+    [JsonProperty("winning_outcome_id")]
+    public string WinningOutcomeId { get; set; }
+}

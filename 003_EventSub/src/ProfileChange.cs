@@ -6,5 +6,8 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.poll.begin")]
-public class ProfileChange
-{}
+public class ProfileChange : PollPayload
+{
+    [JsonProperty("ends_at")]
+    public DateTime EndsAt { get; set; }
+}

@@ -1,13 +1,13 @@
 using System;
 
 /// <summary>
-/// What the TwitchEventSubClient event of this type carries: the notification's event body.
+/// What the TwitchEventSubClient event of this type carries: the notification's event body, and its fields as PollBeginEvent copies them.
 /// </summary>
-public class ProfileUpdatedArgs : EventArgs
+public class ProfileUpdatedArgs : PollBeginEvent
 {
     public ProfileChange Event { get; }
 
-    public ProfileUpdatedArgs(ProfileChange e)
+    public ProfileUpdatedArgs(ProfileChange e) : base(e)
     {
         Event = e;
     }

@@ -34,7 +34,7 @@ public class RaidEvent : EventArgs
 	/// </summary>
 	public RaidEvent() { }
 
-	public RaidEvent(RaidPayload Event)
+	public RaidEvent(ErrorReport Event)
 	{
 		FromBroadcasterUserId = Event.FromBroadcasterUserId;
 		FromBroadcasterUserLogin = Event.FromBroadcasterUserLogin;

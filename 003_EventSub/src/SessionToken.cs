@@ -6,5 +6,8 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.prediction.begin")]
-public class SessionToken
-{}
+public class SessionToken : PredictionPayload
+{
+    [JsonProperty("locks_at")]
+    public DateTime LocksAt { get; set; }
+}

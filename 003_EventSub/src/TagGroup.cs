@@ -6,5 +6,8 @@ using Newtonsoft.Json;
 /// the type registry finds it by its Tag).
 /// </summary>
 [Tag(Label = "channel.prediction.progress")]
-public class TagGroup
-{}
+public class TagGroup : PredictionPayload
+{
+    [JsonProperty("locks_at")]
+    public DateTime LocksAt { get; set; }
+}

@@ -1,13 +1,13 @@
 using System;
 
 /// <summary>
-/// What the TwitchEventSubClient event of this type carries: the notification's event body.
+/// What the TwitchEventSubClient event of this type carries: the notification's event body, and its fields as PollEndedEvent copies them.
 /// </summary>
-public class TicketClosedArgs : EventArgs
+public class TicketClosedArgs : PollEndedEvent
 {
     public LoginAttempt Event { get; }
 
-    public TicketClosedArgs(LoginAttempt e)
+    public TicketClosedArgs(LoginAttempt e) : base(e)
     {
         Event = e;
     }

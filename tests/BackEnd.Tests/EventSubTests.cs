@@ -70,6 +70,35 @@ public class EventSubTests
     }
 
     [Fact]
+    public async Task TriggeredRaidBanPollAndPredictionEventsComeBackCarryingTheirFields()
+    {
+        var client = await ConnectedAsync();
+        Assert.True(await client.SubscribeAsync(new List<NodeBase> { new Definition("channel.raid", "1001"), new Definition("channel.ban", "1001"),
+            new Definition("channel.poll.begin", "1001"), new Definition("channel.prediction.lock", "1001") }));
+        var raid = new TaskCompletionSource<ListRefreshedArgs>();
+        var ban = new TaskCompletionSource<PlaylistUpdatedArgs>();
+        var poll = new TaskCompletionSource<ProfileUpdatedArgs>();
+        var locked = new TaskCompletionSource<StockChangedArgs>();
+        client.Loaded += (s, e) => raid.TrySetResult(e);
+        client.Saved3 += (s, e) => ban.TrySetResult(e);
+        client.Saved += (s, e) => poll.TrySetResult(e);
+        client.Expired += (s, e) => locked.TrySetResult(e);
+        await TriggerAsync("channel.raid", "{\"from_broadcaster_user_login\":\"raider\",\"to_broadcaster_user_id\":\"1001\",\"viewers\":9}");
+        await TriggerAsync("channel.ban", "{\"user_login\":\"spammer\",\"moderator_user_id\":\"1002\",\"reason\":\"spam\",\"ends_at\":null,\"is_permanent\":true}");
+        await TriggerAsync("channel.poll.begin", "{\"id\":\"p1\",\"title\":\"Next?\",\"choices\":[{\"id\":\"c1\",\"title\":\"A\"}],\"channel_points_voting\":{\"is_enabled\":true,\"amount_per_vote\":10},\"ends_at\":\"2026-01-01T00:01:00Z\"}");
+        await TriggerAsync("channel.prediction.lock", "{\"id\":\"r1\",\"outcomes\":[{\"id\":\"o1\",\"users\":3,\"channel_points\":300}],\"locked_at\":\"2026-01-01T00:02:00Z\"}");
+        var raided = await Within(raid);
+        Assert.Equal(("raider", "1001", 9), (raided.FromBroadcasterUserLogin, raided.ToBroadcasterUserId, raided.Viewers));
+        var banned = (await Within(ban)).Event;
+        Assert.Equal(("spammer", "1002", "spam", true, (DateTime?)null), (banned.UserLogin, banned.ModeratorUserId, banned.Reason, banned.IsPermanent, banned.EndsAt));
+        var begun = await Within(poll);
+        Assert.Equal(("p1", "Next?", "A", 10, 1), (begun.Id, begun.Title, begun.Choices[0].Title, begun.ChannelPointsVoting.AmountPerVote, begun.EndsAt.Minute));
+        var prediction = await Within(locked);
+        Assert.Equal(("r1", 300, 2), (prediction.Id, prediction.Outcomes[0].ChannelPoints, prediction.LockedAt.Minute));
+        client.Disconnect();
+    }
+
+    [Fact]
     public async Task APollEndRaisesTheEventOfItsStatusAndAnotherStatusRaisesNone()
     {
         // The three end statuses are hidden strings: the branch is reached with the placeholder.
@@ -80,9 +109,11 @@ public class EventSubTests
         client.Changed += (s, e) => ended.TrySetResult(e);
         client.Reset += (s, e) => others++;
         client.Failed2 += (s, e) => others++;
-        await TriggerAsync("channel.poll.end", "{\"status\":\"not-an-end-state\"}");
-        await TriggerAsync("channel.poll.end", "{\"status\":\"" + Module.r<string>(202339426) + "\"}");
-        Assert.Equal(Module.r<string>(202339426), ((LoginAttempt)(await Within(ended)).Event).Status);
+        const string choices = ",\"choices\":[{\"id\":\"c1\",\"votes\":1},{\"id\":\"c2\",\"votes\":4}]}";
+        await TriggerAsync("channel.poll.end", "{\"status\":\"not-an-end-state\"" + choices);
+        await TriggerAsync("channel.poll.end", "{\"status\":\"" + Module.r<string>(202339426) + "\"" + choices);
+        var end = await Within(ended);
+        Assert.Equal((Module.r<string>(202339426), "c2"), (end.Status, end.WinningChoice.Id));
         Assert.Equal(0, others);
         client.Disconnect();
     }

@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+
+/// <summary>
+/// The Channel Points voting settings of a poll event.
+/// </summary>
+public class ChannelPointsVotingInfo
+{
+    [JsonProperty("is_enabled")]
+    public bool IsEnabled { get; set; }
+
+    [JsonProperty("amount_per_vote")]
+    public int AmountPerVote { get; set; }
+}
