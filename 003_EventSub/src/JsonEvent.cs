@@ -59,6 +59,9 @@ internal class EventSubMessage
             case "session_reconnect":
                 Payload = p.ToObject<ReconnectPayload>();
                 break;
+            case "revocation":
+                Payload = p.ToObject<RevocationPayload>();
+                break;
         }
     }
 }

@@ -16,7 +16,7 @@ public class SessionInfo
 	private DateTime _connectedAt;
 
 	/// <summary>
-	/// Defaults to 0 when the field is absent.
+	/// Defaults to 0 when the field is absent, or null as in a reconnect message.
 	/// </summary>
 	private int _keepaliveTimeoutSeconds;
 
@@ -64,7 +64,7 @@ public class SessionInfo
 		}
 	}
 
-	[JsonProperty("keepalive_timeout_seconds")]
+	[JsonProperty("keepalive_timeout_seconds", NullValueHandling = NullValueHandling.Ignore)]
 	public int KeepaliveTimeoutSeconds
 	{
 		get

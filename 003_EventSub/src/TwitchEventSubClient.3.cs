@@ -46,6 +46,19 @@ public partial class TwitchEventSubClient
         {
             ScheduleReconnect();
         }
+        else if (payload is RevocationPayload revocation)
+        {
+            // A revocation is only logged with the subscription's type and status. Reconnect
+            // timing is left unchanged.
+            Logger.Error(string.Concat(new string[]
+            {
+                Module.o<string>(-1614972592),
+                revocation.Subscription.Type,
+                Module.p<string>(-609432766),
+                revocation.Subscription.Status,
+                Module.s<string>(551036083)
+            }));
+        }
         else if (payload is NotificationPayload notification)
         {
             Type eventType;

@@ -8,8 +8,10 @@
 // notifications for the subscriptions that the Helix route made for that session. When a session
 // closes, its subscriptions turn "websocket_disconnected", as Twitch marks them.
 // POST /trigger with {"type": ..., "event": {...}} sends that event to every connected session
-// holding an enabled subscription of the type; POST /ws/reconnect[?session_id=] sends
-// session_reconnect.
+// holding an enabled subscription of the type; with {"type": ..., "status": reason} instead, those
+// subscriptions turn to that status and their sessions get a revocation message, as Twitch sends when
+// it revokes one. POST /ws/reconnect[?session_id=] sends session_reconnect (keepalive_timeout_seconds
+// null, as Twitch sends it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +31,7 @@ public static class EventSubRoutes
     private sealed class Session
     {
         public string Id;
+        public string ConnectedAt = DateTime.UtcNow.ToString("o");
         public WebSocket Socket;
         public readonly SemaphoreSlim SendLock = new SemaphoreSlim(1);
     }
@@ -122,7 +125,7 @@ public static class EventSubRoutes
                     {
                         ["id"] = session.Id,
                         ["status"] = "connected",
-                        ["connected_at"] = DateTime.UtcNow.ToString("o"),
+                        ["connected_at"] = session.ConnectedAt,
                         ["keepalive_timeout_seconds"] = keepalive,
                         ["reconnect_url"] = null,
                     }
@@ -164,6 +167,7 @@ public static class EventSubRoutes
         {
             var body = JsonNode.Parse(await new StreamReader(request.Body).ReadToEndAsync()).AsObject();
             var type = (string)body["type"];
+            var revoked = (string)body["status"];
             List<JsonObject> targets;
             lock (store.Lock)
                 targets = store.Table(Table).OfType<JsonObject>().Where(s => (string)s["type"] == type && (string)s["status"] == "enabled")
@@ -174,7 +178,14 @@ public static class EventSubRoutes
                 Session session;
                 lock (sessions) sessions.TryGetValue((string)subscription["transport"]["session_id"], out session);
                 if (session == null) continue;
-                await SendAsync(session, "notification", new JsonObject { ["subscription"] = subscription, ["event"] = body["event"]?.DeepClone() ?? new JsonObject() },
+                if (revoked != null)
+                {
+                    subscription["status"] = revoked;
+                    lock (store.Lock)
+                        store.Table(Table).OfType<JsonObject>().First(s => (string)s["id"] == (string)subscription["id"])["status"] = revoked;
+                }
+                await SendAsync(session, revoked != null ? "revocation" : "notification", revoked != null ? new JsonObject { ["subscription"] = subscription }
+                    : new JsonObject { ["subscription"] = subscription, ["event"] = body["event"]?.DeepClone() ?? new JsonObject() },
                     (string)subscription["type"], (string)subscription["version"]);
                 sent++;
             }
@@ -192,7 +203,9 @@ public static class EventSubRoutes
                     {
                         ["id"] = session.Id,
                         ["status"] = "reconnecting",
+                        ["keepalive_timeout_seconds"] = null,
                         ["reconnect_url"] = $"ws://{request.Host}/ws",
+                        ["connected_at"] = session.ConnectedAt,
                     }
                 });
             return Results.Ok(new { sent = targets.Count });

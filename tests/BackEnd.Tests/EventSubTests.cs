@@ -30,10 +30,11 @@ public class EventSubTests
         return client;
     }
 
-    private static async Task<int> TriggerAsync(string type, string eventJson)
+    /// <summary>Sends the event to the type's subscriptions, or with <paramref name="field"/> "status" revokes them for that reason.</summary>
+    private static async Task<int> TriggerAsync(string type, string eventJson, string field = "event")
     {
         using var http = new HttpClient();
-        var reply = await http.PostAsync(StandInFixture.Address + "/trigger", new StringContent("{\"type\":\"" + type + "\",\"event\":" + eventJson + "}", Encoding.UTF8, "application/json"));
+        var reply = await http.PostAsync(StandInFixture.Address + "/trigger", new StringContent("{\"type\":\"" + type + "\",\"" + field + "\":" + eventJson + "}", Encoding.UTF8, "application/json"));
         return int.Parse(System.Text.Json.JsonDocument.Parse(await reply.Content.ReadAsStringAsync()).RootElement.GetProperty("sent").ToString());
     }
 
@@ -178,6 +179,34 @@ public class EventSubTests
         await http.PostAsync(StandInFixture.Address + "/ws/reconnect", null);
         Assert.Equal(WebSocketCloseStatus.NormalClosure, await Within(closed));
         Assert.False(client.IsSocketOpen);
+    }
+
+    private class Errors : Serilog.Core.ILogEventSink
+    {
+        public readonly TaskCompletionSource<string> Logged = new TaskCompletionSource<string>();
+        public void Emit(Serilog.Events.LogEvent e) { if (e.Level == Serilog.Events.LogEventLevel.Error && e.RenderMessage().Contains("channel.raid")) Logged.TrySetResult(e.RenderMessage()); }
+    }
+
+    [Fact]
+    public async Task ARevocationIsLoggedWithItsTypeAndStatusAndTheSessionGoesOn()
+    {
+        var client = await ConnectedAsync();
+        Assert.True(await client.SubscribeAsync(new List<NodeBase> { new Definition("channel.raid", "1001") }));
+        var errors = new Errors();
+        var previous = Serilog.Log.Logger;
+        Serilog.Log.Logger = new Serilog.LoggerConfiguration().WriteTo.Sink(errors).CreateLogger();
+        try
+        {
+            Assert.Equal(1, await TriggerAsync("channel.raid", "\"authorization_revoked\"", "status"));
+            Assert.Contains("authorization_revoked", await Within(errors.Logged));
+        }
+        finally
+        {
+            Serilog.Log.Logger = previous;
+        }
+        Assert.True(client.IsSocketOpen);
+        Assert.Contains((await ApiClientTests.Client().GetEventSubsAsync()).Data, s => s.Type == "channel.raid" && s.Status == "authorization_revoked");
+        client.Disconnect();
     }
 
     [Fact]
