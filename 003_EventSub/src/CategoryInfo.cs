@@ -7,4 +7,13 @@ using Newtonsoft.Json;
 /// </summary>
 [Tag(Label = "channel.chat.clear")]
 public class CategoryInfo
-{}
+{
+    [JsonProperty("broadcaster_user_id")]
+    public string BroadcasterUserId { get; set; }
+
+    [JsonProperty("broadcaster_user_login")]
+    public string BroadcasterUserLogin { get; set; }
+
+    [JsonProperty("broadcaster_user_name")]
+    public string BroadcasterUserName { get; set; }
+}

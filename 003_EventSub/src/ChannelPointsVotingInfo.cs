@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 
 /// <summary>
-/// The Channel Points voting settings of a poll event.
+/// The Channel Points (or Bits) voting settings of a poll event.
 /// </summary>
 public class ChannelPointsVotingInfo
 {

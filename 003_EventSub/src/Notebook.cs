@@ -8,6 +8,15 @@ using Newtonsoft.Json;
 [Tag(Label = "channel.shoutout.create")]
 public class Notebook
 {
+    [JsonProperty("broadcaster_user_id")]
+    public string BroadcasterUserId { get; set; }
+
+    [JsonProperty("broadcaster_user_login")]
+    public string BroadcasterUserLogin { get; set; }
+
+    [JsonProperty("broadcaster_user_name")]
+    public string BroadcasterUserName { get; set; }
+
     [JsonProperty("moderator_user_id")]
     public string ModeratorUserId { get; set; }
 

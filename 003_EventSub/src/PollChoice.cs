@@ -13,4 +13,10 @@ public class PollChoice
 
     [JsonProperty("votes")]
     public int Votes { get; set; }
+
+    [JsonProperty("bits_votes")]
+    public int BitsVotes { get; set; }
+
+    [JsonProperty("channel_points_votes")]
+    public int ChannelPointsVotes { get; set; }
 }

@@ -25,6 +25,9 @@ public class PollPayload
     [JsonProperty("choices")]
     public List<PollChoice> Choices { get; set; }
 
+    [JsonProperty("bits_voting")]
+    public ChannelPointsVotingInfo BitsVoting { get; set; }
+
     [JsonProperty("channel_points_voting")]
     public ChannelPointsVotingInfo ChannelPointsVoting { get; set; }
 

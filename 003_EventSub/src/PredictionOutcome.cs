@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// One outcome of a prediction event (PredictionEnd picks the winning one by its id).
@@ -19,4 +20,7 @@ public class PredictionOutcome
 
     [JsonProperty("channel_points")]
     public int ChannelPoints { get; set; }
+
+    [JsonProperty("top_predictors")]
+    public JArray TopPredictors { get; set; }
 }

@@ -7,4 +7,25 @@ using Newtonsoft.Json;
 /// </summary>
 [Tag(Label = "channel.shield_mode.end")]
 public class Reminder
-{}
+{
+    [JsonProperty("broadcaster_user_id")]
+    public string BroadcasterUserId { get; set; }
+
+    [JsonProperty("broadcaster_user_login")]
+    public string BroadcasterUserLogin { get; set; }
+
+    [JsonProperty("broadcaster_user_name")]
+    public string BroadcasterUserName { get; set; }
+
+    [JsonProperty("moderator_user_id")]
+    public string ModeratorUserId { get; set; }
+
+    [JsonProperty("moderator_user_login")]
+    public string ModeratorUserLogin { get; set; }
+
+    [JsonProperty("moderator_user_name")]
+    public string ModeratorUserName { get; set; }
+
+    [JsonProperty("ended_at")]
+    public DateTime EndedAt { get; set; }
+}

@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// The event body of a channel.hype_train.end notification (TwitchEventSubClient.ProcessMessage switches on it;
@@ -7,4 +8,34 @@ using Newtonsoft.Json;
 /// </summary>
 [Tag(Label = "channel.hype_train.end")]
 public class UploadJob
-{}
+{
+    [JsonProperty("id")]
+    public string Id { get; set; }
+
+    [JsonProperty("broadcaster_user_id")]
+    public string BroadcasterUserId { get; set; }
+
+    [JsonProperty("broadcaster_user_login")]
+    public string BroadcasterUserLogin { get; set; }
+
+    [JsonProperty("broadcaster_user_name")]
+    public string BroadcasterUserName { get; set; }
+
+    [JsonProperty("level")]
+    public int Level { get; set; }
+
+    [JsonProperty("total")]
+    public int Total { get; set; }
+
+    [JsonProperty("top_contributions")]
+    public JArray TopContributions { get; set; }
+
+    [JsonProperty("started_at")]
+    public DateTime StartedAt { get; set; }
+
+    [JsonProperty("ended_at")]
+    public DateTime EndedAt { get; set; }
+
+    [JsonProperty("cooldown_ends_at")]
+    public DateTime CooldownEndsAt { get; set; }
+}

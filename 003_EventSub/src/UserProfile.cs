@@ -7,4 +7,25 @@ using Newtonsoft.Json;
 /// </summary>
 [Tag(Label = "channel.follow")]
 public class UserProfile
-{}
+{
+    [JsonProperty("user_id")]
+    public string UserId { get; set; }
+
+    [JsonProperty("user_login")]
+    public string UserLogin { get; set; }
+
+    [JsonProperty("user_name")]
+    public string UserName { get; set; }
+
+    [JsonProperty("broadcaster_user_id")]
+    public string BroadcasterUserId { get; set; }
+
+    [JsonProperty("broadcaster_user_login")]
+    public string BroadcasterUserLogin { get; set; }
+
+    [JsonProperty("broadcaster_user_name")]
+    public string BroadcasterUserName { get; set; }
+
+    [JsonProperty("followed_at")]
+    public DateTime FollowedAt { get; set; }
+}
