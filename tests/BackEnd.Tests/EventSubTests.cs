@@ -184,20 +184,20 @@ public class EventSubTests
     private class Errors : Serilog.Core.ILogEventSink
     {
         public readonly TaskCompletionSource<string> Logged = new TaskCompletionSource<string>();
-        public void Emit(Serilog.Events.LogEvent e) { if (e.Level == Serilog.Events.LogEventLevel.Error && e.RenderMessage().Contains("channel.raid")) Logged.TrySetResult(e.RenderMessage()); }
+        public void Emit(Serilog.Events.LogEvent e) { if (e.Level == Serilog.Events.LogEventLevel.Error && e.RenderMessage().Contains("channel.vip.add")) Logged.TrySetResult(e.RenderMessage()); }
     }
 
     [Fact]
     public async Task ARevocationIsLoggedWithItsTypeAndStatusAndTheSessionGoesOn()
     {
         var client = await ConnectedAsync();
-        Assert.True(await client.SubscribeAsync(new List<NodeBase> { new Definition("channel.raid", "1001") }));
+        Assert.True(await client.SubscribeAsync(new List<NodeBase> { new Definition("channel.vip.add", "1001") }));
         var errors = new Errors();
         var previous = Serilog.Log.Logger;
         Serilog.Log.Logger = new Serilog.LoggerConfiguration().WriteTo.Sink(errors).CreateLogger();
         try
         {
-            Assert.Equal(1, await TriggerAsync("channel.raid", "\"authorization_revoked\"", "status"));
+            Assert.Equal(1, await TriggerAsync("channel.vip.add", "\"authorization_revoked\"", "status"));
             Assert.Contains("authorization_revoked", await Within(errors.Logged));
         }
         finally
@@ -205,7 +205,7 @@ public class EventSubTests
             Serilog.Log.Logger = previous;
         }
         Assert.True(client.IsSocketOpen);
-        Assert.Contains((await ApiClientTests.Client().GetEventSubsAsync()).Data, s => s.Type == "channel.raid" && s.Status == "authorization_revoked");
+        Assert.Contains((await ApiClientTests.Client().GetEventSubsAsync()).Data, s => s.Type == "channel.vip.add" && s.Status == "authorization_revoked");
         client.Disconnect();
     }
 
@@ -244,12 +244,14 @@ public class EventSubTests
         var live = await ConnectedAsync();
         Assert.True(await live.SubscribeAsync(new List<NodeBase> { new Definition("channel.ban", "1001") }));
         await Task.Delay(200);
-        Assert.Contains((await api.GetEventSubsAsync()).Data, s => s.Type == "channel.raid" && s.Status == "websocket_disconnected");
+        var listed = (await api.GetEventSubsAsync()).Data;
+        Assert.Contains(listed, s => s.Type == "channel.raid" && s.Status == "websocket_disconnected");
+        var stale = listed.Where(s => s.Status == "websocket_disconnected").Select(s => s.Id).ToList();
 
         await live.ProcessEventsAsync();
 
         var left = (await api.GetEventSubsAsync()).Data;
-        Assert.DoesNotContain(left, s => s.Status == "websocket_disconnected");
+        Assert.DoesNotContain(left, s => stale.Contains(s.Id));
         Assert.Contains(left, s => s.Id == "sub-webhook-1");
         Assert.Contains(left, s => s.Type == "channel.ban" && s.Status == "enabled");
         live.Disconnect();
