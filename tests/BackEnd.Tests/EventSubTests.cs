@@ -30,10 +30,11 @@ public class EventSubTests
         return client;
     }
 
-    private static async Task<int> TriggerAsync(string type, string eventJson)
+    /// <summary>Sends the event to the type's subscriptions, or with <paramref name="field"/> "status" revokes them for that reason.</summary>
+    private static async Task<int> TriggerAsync(string type, string eventJson, string field = "event")
     {
         using var http = new HttpClient();
-        var reply = await http.PostAsync(StandInFixture.Address + "/trigger", new StringContent("{\"type\":\"" + type + "\",\"event\":" + eventJson + "}", Encoding.UTF8, "application/json"));
+        var reply = await http.PostAsync(StandInFixture.Address + "/trigger", new StringContent("{\"type\":\"" + type + "\",\"" + field + "\":" + eventJson + "}", Encoding.UTF8, "application/json"));
         return int.Parse(System.Text.Json.JsonDocument.Parse(await reply.Content.ReadAsStringAsync()).RootElement.GetProperty("sent").ToString());
     }
 
@@ -70,6 +71,35 @@ public class EventSubTests
     }
 
     [Fact]
+    public async Task TriggeredRaidBanPollAndPredictionEventsComeBackCarryingTheirFields()
+    {
+        var client = await ConnectedAsync();
+        Assert.True(await client.SubscribeAsync(new List<NodeBase> { new Definition("channel.raid", "1001"), new Definition("channel.ban", "1001"),
+            new Definition("channel.poll.begin", "1001"), new Definition("channel.prediction.lock", "1001") }));
+        var raid = new TaskCompletionSource<ListRefreshedArgs>();
+        var ban = new TaskCompletionSource<PlaylistUpdatedArgs>();
+        var poll = new TaskCompletionSource<ProfileUpdatedArgs>();
+        var locked = new TaskCompletionSource<StockChangedArgs>();
+        client.Loaded += (s, e) => raid.TrySetResult(e);
+        client.Saved3 += (s, e) => ban.TrySetResult(e);
+        client.Saved += (s, e) => poll.TrySetResult(e);
+        client.Expired += (s, e) => locked.TrySetResult(e);
+        await TriggerAsync("channel.raid", "{\"from_broadcaster_user_login\":\"raider\",\"to_broadcaster_user_id\":\"1001\",\"viewers\":9}");
+        await TriggerAsync("channel.ban", "{\"user_login\":\"spammer\",\"moderator_user_id\":\"1002\",\"reason\":\"spam\",\"ends_at\":null,\"is_permanent\":true}");
+        await TriggerAsync("channel.poll.begin", "{\"id\":\"p1\",\"title\":\"Next?\",\"choices\":[{\"id\":\"c1\",\"title\":\"A\"}],\"channel_points_voting\":{\"is_enabled\":true,\"amount_per_vote\":10},\"ends_at\":\"2026-01-01T00:01:00Z\"}");
+        await TriggerAsync("channel.prediction.lock", "{\"id\":\"r1\",\"outcomes\":[{\"id\":\"o1\",\"users\":3,\"channel_points\":300}],\"locked_at\":\"2026-01-01T00:02:00Z\"}");
+        var raided = await Within(raid);
+        Assert.Equal(("raider", "1001", 9), (raided.FromBroadcasterUserLogin, raided.ToBroadcasterUserId, raided.Viewers));
+        var banned = (await Within(ban)).Event;
+        Assert.Equal(("spammer", "1002", "spam", true, (DateTime?)null), (banned.UserLogin, banned.ModeratorUserId, banned.Reason, banned.IsPermanent, banned.EndsAt));
+        var begun = await Within(poll);
+        Assert.Equal(("p1", "Next?", "A", 10, 1), (begun.Id, begun.Title, begun.Choices[0].Title, begun.ChannelPointsVoting.AmountPerVote, begun.EndsAt.Minute));
+        var prediction = await Within(locked);
+        Assert.Equal(("r1", 300, 2), (prediction.Id, prediction.Outcomes[0].ChannelPoints, prediction.LockedAt.Minute));
+        client.Disconnect();
+    }
+
+    [Fact]
     public async Task APollEndRaisesTheEventOfItsStatusAndAnotherStatusRaisesNone()
     {
         // The three end statuses are hidden strings: the branch is reached with the placeholder.
@@ -80,9 +110,11 @@ public class EventSubTests
         client.Changed += (s, e) => ended.TrySetResult(e);
         client.Reset += (s, e) => others++;
         client.Failed2 += (s, e) => others++;
-        await TriggerAsync("channel.poll.end", "{\"status\":\"not-an-end-state\"}");
-        await TriggerAsync("channel.poll.end", "{\"status\":\"" + Module.r<string>(202339426) + "\"}");
-        Assert.Equal(Module.r<string>(202339426), ((LoginAttempt)(await Within(ended)).Event).Status);
+        const string choices = ",\"choices\":[{\"id\":\"c1\",\"votes\":1},{\"id\":\"c2\",\"votes\":4}]}";
+        await TriggerAsync("channel.poll.end", "{\"status\":\"not-an-end-state\"" + choices);
+        await TriggerAsync("channel.poll.end", "{\"status\":\"" + Module.r<string>(202339426) + "\"" + choices);
+        var end = await Within(ended);
+        Assert.Equal((Module.r<string>(202339426), "c2"), (end.Status, end.WinningChoice.Id));
         Assert.Equal(0, others);
         client.Disconnect();
     }
@@ -149,6 +181,34 @@ public class EventSubTests
         Assert.False(client.IsSocketOpen);
     }
 
+    private class Errors : Serilog.Core.ILogEventSink
+    {
+        public readonly TaskCompletionSource<string> Logged = new TaskCompletionSource<string>();
+        public void Emit(Serilog.Events.LogEvent e) { if (e.Level == Serilog.Events.LogEventLevel.Error && e.RenderMessage().Contains("channel.vip.add")) Logged.TrySetResult(e.RenderMessage()); }
+    }
+
+    [Fact]
+    public async Task ARevocationIsLoggedWithItsTypeAndStatusAndTheSessionGoesOn()
+    {
+        var client = await ConnectedAsync();
+        Assert.True(await client.SubscribeAsync(new List<NodeBase> { new Definition("channel.vip.add", "1001") }));
+        var errors = new Errors();
+        var previous = Serilog.Log.Logger;
+        Serilog.Log.Logger = new Serilog.LoggerConfiguration().WriteTo.Sink(errors).CreateLogger();
+        try
+        {
+            Assert.Equal(1, await TriggerAsync("channel.vip.add", "\"authorization_revoked\"", "status"));
+            Assert.Contains("authorization_revoked", await Within(errors.Logged));
+        }
+        finally
+        {
+            Serilog.Log.Logger = previous;
+        }
+        Assert.True(client.IsSocketOpen);
+        Assert.Contains((await ApiClientTests.Client().GetEventSubsAsync()).Data, s => s.Type == "channel.vip.add" && s.Status == "authorization_revoked");
+        client.Disconnect();
+    }
+
     [Fact]
     public async Task WithoutKeepalivesTheWatchdogClosesTheSessionAfterTheTimeoutPlusFiveSeconds()
     {
@@ -184,12 +244,14 @@ public class EventSubTests
         var live = await ConnectedAsync();
         Assert.True(await live.SubscribeAsync(new List<NodeBase> { new Definition("channel.ban", "1001") }));
         await Task.Delay(200);
-        Assert.Contains((await api.GetEventSubsAsync()).Data, s => s.Type == "channel.raid" && s.Status == "websocket_disconnected");
+        var listed = (await api.GetEventSubsAsync()).Data;
+        Assert.Contains(listed, s => s.Type == "channel.raid" && s.Status == "websocket_disconnected");
+        var stale = listed.Where(s => s.Status == "websocket_disconnected").Select(s => s.Id).ToList();
 
         await live.ProcessEventsAsync();
 
         var left = (await api.GetEventSubsAsync()).Data;
-        Assert.DoesNotContain(left, s => s.Status == "websocket_disconnected");
+        Assert.DoesNotContain(left, s => stale.Contains(s.Id));
         Assert.Contains(left, s => s.Id == "sub-webhook-1");
         Assert.Contains(left, s => s.Type == "channel.ban" && s.Status == "enabled");
         live.Disconnect();
