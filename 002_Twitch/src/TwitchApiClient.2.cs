@@ -29,9 +29,9 @@ public partial class TwitchApiClient
 		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?from_id=" + userId + "&first=100");
 		TwitchUserResponse e = twitchUserResponse;
 		IEnumerable<TwitchUser> data = e.Data;
-		// Keeps requesting while the last page was full; the after value comes from the previous
-		// page's Pagination.
-		while ((from i in e.Data select i.toId).Count() == 100)
+		// Keeps requesting while the last page was full and names a next page; the after value
+		// comes from the previous page's Pagination.
+		while (e.Pagination?.Count != null && (from i in e.Data select i.toId).Count() == 100)
 		{
 			TwitchUserResponse twitchUserResponse2 = await this.GetAsync<TwitchUserResponse>(string.Concat(new object[]
 			{
@@ -51,7 +51,7 @@ public partial class TwitchApiClient
 		TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?to_id=" + userId + "&first=100");
 		TwitchUserResponse e = twitchUserResponse;
 		IEnumerable<TwitchUser> data = e.Data;
-		while ((from i in e.Data select i.fromId).Count() == 100)
+		while (e.Pagination?.Count != null && (from i in e.Data select i.fromId).Count() == 100)
 		{
 			TwitchUserResponse twitchUserResponse2 = await this.GetAsync<TwitchUserResponse>(string.Concat(new object[]
 			{
@@ -96,20 +96,19 @@ public partial class TwitchApiClient
 	public async Task<List<TwitchUser>> GetFollowingListAsync(TwitchUser user)
 	{
 		List<TwitchUser> list = new List<TwitchUser>();
-		int i = 0;
+		string after = null;
 		int count;
-		// A page shorter than 100 ends the loop. When the total is an exact multiple of 100, one
-		// extra request returns an empty page, e.g. 200 follows take three calls at offsets 0, 100
-		// and 200.
+		// A page shorter than 100, or one that names no next page, ends the loop; each next page
+		// is asked after the previous page's cursor.
 		do
 		{
-			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?from_id=" + user.Id + "&first=100&offset=" + i);
+			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?from_id=" + user.Id + "&first=100" + (after == null ? "" : "&after=" + after));
 			IEnumerable<TwitchUser> enumerable = twitchUserResponse.Data;
 			list.AddRange(enumerable);
-			i += 100;
+			after = twitchUserResponse.Pagination?.Count;
 			count = enumerable.Count<TwitchUser>();
 		}
-		while (count == 100);
+		while (count == 100 && after != null);
 		return list;
 	}
 
@@ -189,18 +188,18 @@ public partial class TwitchApiClient
 	public async Task<List<TwitchUser>> GetFollowerListAsync(string userId)
 	{
 		List<TwitchUser> list = new List<TwitchUser>();
-		int i = 0;
+		string after = null;
 		int count;
 		// Same paging rule as GetFollowingListAsync, using to_id instead of from_id.
 		do
 		{
-			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?to_id=" + userId + "&first=100&offset=" + i);
+			TwitchUserResponse twitchUserResponse = await this.GetAsync<TwitchUserResponse>("users/follows?to_id=" + userId + "&first=100" + (after == null ? "" : "&after=" + after));
 			TwitchUserResponse x = twitchUserResponse;
 			list.AddRange(x.Data);
-			i += 100;
+			after = x.Pagination?.Count;
 			count = x.Data.Count<TwitchUser>();
 		}
-		while (count == 100);
+		while (count == 100 && after != null);
 		return list;
 	}
 

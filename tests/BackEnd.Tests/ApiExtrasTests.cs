@@ -5,7 +5,7 @@ using Twitch.Common.Exceptions;
 using Twitch.Common.Models;
 using Xunit;
 
-/// <summary>The jobs of the fragments brought in by issue 15: game by name, follows and blocks, drops, suspicious users, analytics, Guest Star.</summary>
+/// <summary>The jobs of the fragments brought in by issue 15: game by name, follows and blocks, drops.</summary>
 public class ApiExtrasTests
 {
     [Fact]
@@ -37,6 +37,14 @@ public class ApiExtrasTests
         Assert.Equal(Tuple.Create(-1, -1), await api.GetFollowCountsAsync("nobody-here"));
         Assert.Equal(FollowStatus.Follows, await api.GetFollowStatusAsync("viewer"));
         Assert.Equal(FollowStatus.NotFound, await api.GetFollowStatusAsync("streamer"));
+    }
+
+    [Fact]
+    public async Task AFullLastPageOfFollowersEndsThePaging()
+    {
+        var api = ApiClientTests.Client();
+        Assert.Equal(100, (await api.GetFollowerListAsync("1099").WaitAsync(TimeSpan.FromSeconds(10))).Count);
+        Assert.Equal(100, (await api.GetFollowersAsync("1099").WaitAsync(TimeSpan.FromSeconds(10))).Count());
     }
 
     [Fact]
