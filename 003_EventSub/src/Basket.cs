@@ -50,4 +50,22 @@ public class Basket
 
     [JsonProperty("channel_points_custom_reward_id")]
     public string ChannelPointsCustomRewardId { get; set; }
+
+    [JsonProperty("source_broadcaster_user_id")]
+    public string SourceBroadcasterUserId { get; set; }
+
+    [JsonProperty("source_broadcaster_user_login")]
+    public string SourceBroadcasterUserLogin { get; set; }
+
+    [JsonProperty("source_broadcaster_user_name")]
+    public string SourceBroadcasterUserName { get; set; }
+
+    [JsonProperty("source_message_id")]
+    public string SourceMessageId { get; set; }
+
+    [JsonProperty("source_badges")]
+    public JArray SourceBadges { get; set; }
+
+    [JsonProperty("channel_points_animation_id")]
+    public string ChannelPointsAnimationId { get; set; }
 }

@@ -44,4 +44,7 @@ public class ReportFilter
 
     [JsonProperty("expires_at")]
     public DateTime ExpiresAt { get; set; }
+
+    [JsonProperty("is_golden_kappa_train")]
+    public bool IsGoldenKappaTrain { get; set; }
 }

@@ -83,4 +83,46 @@ public class Ticket
 
     [JsonProperty("bits_badge_tier")]
     public JObject BitsBadgeTier { get; set; }
+
+    [JsonProperty("source_broadcaster_user_id")]
+    public string SourceBroadcasterUserId { get; set; }
+
+    [JsonProperty("source_broadcaster_user_login")]
+    public string SourceBroadcasterUserLogin { get; set; }
+
+    [JsonProperty("source_broadcaster_user_name")]
+    public string SourceBroadcasterUserName { get; set; }
+
+    [JsonProperty("source_message_id")]
+    public string SourceMessageId { get; set; }
+
+    [JsonProperty("source_badges")]
+    public JArray SourceBadges { get; set; }
+
+    [JsonProperty("shared_chat_sub")]
+    public JObject SharedChatSub { get; set; }
+
+    [JsonProperty("shared_chat_resub")]
+    public JObject SharedChatResub { get; set; }
+
+    [JsonProperty("shared_chat_sub_gift")]
+    public JObject SharedChatSubGift { get; set; }
+
+    [JsonProperty("shared_chat_community_sub_gift")]
+    public JObject SharedChatCommunitySubGift { get; set; }
+
+    [JsonProperty("shared_chat_gift_paid_upgrade")]
+    public JObject SharedChatGiftPaidUpgrade { get; set; }
+
+    [JsonProperty("shared_chat_prime_paid_upgrade")]
+    public JObject SharedChatPrimePaidUpgrade { get; set; }
+
+    [JsonProperty("shared_chat_raid")]
+    public JObject SharedChatRaid { get; set; }
+
+    [JsonProperty("shared_chat_pay_it_forward")]
+    public JObject SharedChatPayItForward { get; set; }
+
+    [JsonProperty("shared_chat_announcement")]
+    public JObject SharedChatAnnouncement { get; set; }
 }

@@ -38,4 +38,7 @@ public class UploadJob
 
     [JsonProperty("cooldown_ends_at")]
     public DateTime CooldownEndsAt { get; set; }
+
+    [JsonProperty("is_golden_kappa_train")]
+    public bool IsGoldenKappaTrain { get; set; }
 }

@@ -128,6 +128,7 @@ public static class EventSubRoutes
                         ["connected_at"] = session.ConnectedAt,
                         ["keepalive_timeout_seconds"] = keepalive,
                         ["reconnect_url"] = null,
+                        ["recovery_url"] = null,
                     }
                 });
                 _ = Task.Run(async () =>
@@ -178,6 +179,7 @@ public static class EventSubRoutes
                 Session session;
                 lock (sessions) sessions.TryGetValue((string)subscription["transport"]["session_id"], out session);
                 if (session == null) continue;
+                subscription["transport"].AsObject().Remove("connected_at"); // a message's transport has the method and session id only
                 if (revoked != null)
                 {
                     subscription["status"] = revoked;
@@ -205,6 +207,7 @@ public static class EventSubRoutes
                         ["status"] = "reconnecting",
                         ["keepalive_timeout_seconds"] = null,
                         ["reconnect_url"] = $"ws://{request.Host}/ws",
+                        ["recovery_url"] = null,
                         ["connected_at"] = session.ConnectedAt,
                     }
                 });
