@@ -136,6 +136,9 @@ public partial class BadgeEmoteParser : ChatViewer {
         #region BITS
         if (Metadata.ContainsKey("bits"))
             Bits = Convert.ToInt32(Metadata["bits"]);
+
+        if (Metadata.ContainsKey(Module.q<string>(-254675063)))
+            IsPinned = true;
         #endregion
 
         #region BADGES

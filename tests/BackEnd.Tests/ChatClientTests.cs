@@ -233,14 +233,14 @@ public class ChatClientTests
 
         client.QueueMessage("@id=m-2;reply-parent-msg-id=m-1;user-id=1002 :viewer!viewer@viewer.tmi.twitch.tv " + Module.p<string>(1383038375) + " #streamer :@streamer yes");
         client.QueueMessage("@login=viewer;target-msg-id=m-1;id=x :tmi.twitch.tv " + Module.q<string>(1058644255) + " #streamer :bad");
-        client.QueueMessage("@" + Module.s<string>(1037405499) + "=5;" + Module.q<string>(1350620194) + "=http://img/raider;user-id=1002 :tmi.twitch.tv " + Module.q<string>(927556025) + " #streamer");
+        client.QueueMessage("@" + Module.s<string>(1037405499) + "=5;" + Module.q<string>(1350620194) + "=http://img/raider;user-id=1002;" + Module.q<string>(-254675063) + "=1 :tmi.twitch.tv " + Module.q<string>(927556025) + " #streamer");
 
         var reply = await message.Task.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.True(reply.IsReply);
         Assert.Equal("m-1", reply.ReplyTo);
         Assert.Equal("m-1", (await deleted.Task.WaitAsync(TimeSpan.FromSeconds(5))).TargetMessageId);
         var raider = await raid.Task.WaitAsync(TimeSpan.FromSeconds(5));
-        Assert.Equal(("1002", "http://img/raider", 5), (raider.UserId, raider.ProfileImage, raider.ViewerCount));
+        Assert.Equal(("1002", "http://img/raider", 5, true), (raider.UserId, raider.ProfileImage, raider.ViewerCount, raider.IsTest));
         client.Disconnect();
     }
 
