@@ -99,11 +99,9 @@ public partial class TwitchApiClient
     {
         try
         {
-            // A null login is sent as an empty user_id rather than leaving the field out.
-            var requestUrl = BaseUrl + "streams/markers?user_id=" + (login ?? "");
-
-            if (!string.IsNullOrEmpty(videoId))
-                requestUrl += "&video_id=" + videoId;
+            // A video given is asked for instead of the user (the service takes one of the two); else a
+            // null login is sent as an empty user_id rather than leaving the field out.
+            var requestUrl = BaseUrl + "streams/markers?" + (string.IsNullOrEmpty(videoId) ? "user_id=" + (login ?? "") : "video_id=" + videoId);
 
             // A TwitchApiError from this call is caught below and turned into null, so callers
             // cannot tell a failed request from an empty list.
@@ -126,6 +124,7 @@ public partial class TwitchApiClient
     /// </returns>
     public async Task<bool> CheckExists(string login)
     {
-        return await ExistsAsync("users?login=" + login).ConfigureAwait(false);
+        // The service answers an unknown login with an empty list, not an error status.
+        return await GetUserByLoginAsync(login).ConfigureAwait(false) != null;
     }
 }

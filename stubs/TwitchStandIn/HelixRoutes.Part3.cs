@@ -119,11 +119,13 @@ public static partial class HelixRoutes
         {
             var body = await Body(request);
             if (!OwnsChannel3(request, store, (string)body["user_id"])) return Unauthorized();
+            var stream = store.Where("streams", "user_id", new[] { (string)body["user_id"] }).FirstOrDefault();
+            if (stream == null) return Error(404, "the user is not live");
             var marker = new JsonObject
             {
                 ["id"] = Guid.NewGuid().ToString(),
                 ["user_id"] = (string)body["user_id"],
-                ["video_id"] = (string)store.Where("streams", "user_id", new[] { (string)body["user_id"] }).FirstOrDefault()?["id"],
+                ["video_id"] = (string)stream["id"],
                 ["created_at"] = DateTime.UtcNow.ToString("o"),
                 ["description"] = (string)body["description"] ?? "",
                 ["position_seconds"] = 0,
@@ -132,14 +134,17 @@ public static partial class HelixRoutes
             return Data(new[] { marker.DeepClone() });
         });
 
-        // A user's markers (of one video, if video_id is given; else of its latest video), newest first.
+        // The markers of one video (video_id) or of a user's latest video (user_id), newest first,
+        // to the token of the user or of the video's owner.
         app.MapGet("/helix/streams/markers", (HttpRequest request) =>
         {
-            if (!Authorized(request, store)) return Unauthorized();
             string userId = request.Query["user_id"], videoId = request.Query["video_id"];
-            if (string.IsNullOrEmpty(userId) && string.IsNullOrEmpty(videoId)) return Error(400, "missing user_id or video_id");
+            if (string.IsNullOrEmpty(userId) == string.IsNullOrEmpty(videoId)) return Error(400, "the request must give user_id or video_id, not both");
             lock (store.Lock)
             {
+                var owner = string.IsNullOrEmpty(videoId) ? userId : (string)store.Where("videos", "id", new[] { videoId }).Concat(store.Where("markers", "video_id", new[] { videoId })).FirstOrDefault()?["user_id"];
+                if (owner == null) return Error(404, "video not found");
+                if (!OwnsChannel3(request, store, owner)) return Unauthorized();
                 var videos = store.Table("markers").OfType<JsonObject>()
                     .Where(m => (string.IsNullOrEmpty(userId) || (string)m["user_id"] == userId) && (string.IsNullOrEmpty(videoId) || (string)m["video_id"] == videoId))
                     .OrderByDescending(m => (string)m["created_at"]).GroupBy(m => (string)m["user_id"]).Select(user =>

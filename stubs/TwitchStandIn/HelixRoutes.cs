@@ -41,7 +41,7 @@ public static partial class HelixRoutes
             lock (store.Lock)
             {
                 var users = request.Query.ContainsKey("id") ? store.Where("users", "id", request.Query["id"])
-                    : request.Query.ContainsKey("login") ? store.Where("users", "login", request.Query["login"])
+                    : request.Query.ContainsKey("login") ? store.Where("users", "login", request.Query["login"].Select(l => l.ToLowerInvariant()))
                     : store.Where("users", "id", new[] { UserOfToken(request, store) });
                 return Data(users.Select(u => u.DeepClone()));
             }

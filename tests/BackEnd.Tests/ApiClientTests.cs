@@ -31,6 +31,7 @@ public class ApiClientTests
         Assert.Equal("Viewer", (await api.GetItemAsync("1002", null)).DisplayName);
         Assert.Null(await api.FetchItemAsync("nobody-here", null).WaitAsync(System.TimeSpan.FromSeconds(10)));
         Assert.True(await api.CheckExists("viewer"));
+        Assert.False(await api.CheckExists("nobody-here"));
     }
 
     [Fact]
