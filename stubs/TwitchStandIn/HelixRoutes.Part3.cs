@@ -131,7 +131,7 @@ public static partial class HelixRoutes
                 ["position_seconds"] = 0,
             };
             lock (store.Lock) store.Table("markers").Add(marker);
-            return Data(new[] { marker.DeepClone() });
+            return Data(new[] { new JsonObject { ["id"] = (string)marker["id"], ["created_at"] = (string)marker["created_at"], ["position_seconds"] = 0, ["description"] = (string)marker["description"] } });
         });
 
         // The markers of one video (video_id) or of a user's latest video (user_id), newest first,
