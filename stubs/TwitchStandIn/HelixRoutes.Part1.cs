@@ -142,11 +142,11 @@ public static partial class HelixRoutes
             }
         });
 
-        // Chatters of a channel, up to 1000 a page.
+        // Chatters of a channel, up to 1000 a page, for the broadcaster or one of its moderators.
         app.MapGet("/helix/chat/chatters", (HttpRequest request) =>
         {
-            if (!Authorized(request, store)) return Unauthorized();
-            if (!request.Query.ContainsKey("broadcaster_id")) return Error(400, "missing broadcaster_id");
+            if (!request.Query.ContainsKey("broadcaster_id") || !request.Query.ContainsKey("moderator_id")) return Error(400, "missing broadcaster_id or moderator_id");
+            if (Moderating2(request, store) is IResult denied) return denied;
             lock (store.Lock)
                 return Page1(request, store.Where("chatters", "broadcaster_id", request.Query["broadcaster_id"]), 1000);
         });

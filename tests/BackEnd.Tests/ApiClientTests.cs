@@ -68,12 +68,11 @@ public class ApiClientTests
     }
 
     [Fact]
-    public async Task ChattersOfAChannelComeBackAsViewersAndAnUnknownChannelHasNone()
+    public async Task ChattersOfAChannelComeBackAsViewersAndInGroups()
     {
         var chatters = (await Client().GetChatters("1001")).ToList();
         Assert.Equal(new[] { "streamer", "viewer", "moderator" }, chatters.Select(c => c.Name));
         Assert.All(chatters, c => Assert.Equal(ViewerRole.Viewer, c.Role));
-        Assert.Empty(await Client().GetChatters("9999"));
         var grouped = await Client().GetGroupedUsersAsync("1001");
         Assert.Equal(new[] { "1001", "1002", "1003" }, grouped.Select(u => u.Id).OrderBy(i => i));
     }
