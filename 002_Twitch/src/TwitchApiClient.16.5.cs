@@ -24,10 +24,11 @@ public partial class TwitchApiClient
                 continue;
             }
 
-            // Each id after the first gets its own id= key, so ids a, b, c become "a&id=b&id=c"
-            // after the fixed "?id=".
-            var parameters = string.Join("&id=", chunk).TrimStart('&');
-            var url = baseUrl + "/chat/emotes?id=" + parameters;
+            // The ids are emote sets (its callers pass emoteSetIds; Helix takes up to 25 a call):
+            // each id after the first gets its own emote_set_id= key, so ids a, b, c become
+            // "a&emote_set_id=b&emote_set_id=c" after the fixed "?emote_set_id=".
+            var parameters = string.Join("&emote_set_id=", chunk).TrimStart('&');
+            var url = baseUrl + "/chat/emotes/set?emote_set_id=" + parameters;
 
             var response = await GetResourceAsync<ApiResponse<TwitchApiEmote>>(url).ConfigureAwait(false);
 

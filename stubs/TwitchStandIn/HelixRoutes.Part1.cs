@@ -187,12 +187,13 @@ public static partial class HelixRoutes
                     .Where(c => c["broadcaster_id"] == null || (string)c["broadcaster_id"] == channel).Select(Strip1));
         });
 
-        // Emotes: by emote id, by emote set, or the global set.
+        // Emotes: a channel's own (broadcaster_id required), by emote set, or the global set.
         app.MapGet("/helix/chat/emotes", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
+            if (!request.Query.ContainsKey("broadcaster_id")) return Error(400, "missing broadcaster_id");
             lock (store.Lock)
-                return Data(store.Where("emotes", "id", request.Query["id"]).Select(e => e.DeepClone()));
+                return Data(store.Where("emotes", "owner_id", request.Query["broadcaster_id"]).Select(e => e.DeepClone()));
         });
         app.MapGet("/helix/chat/emotes/set", (HttpRequest request) =>
         {

@@ -107,11 +107,11 @@ public class ApiClientTests
     }
 
     [Fact]
-    public async Task EmotesAreLookedUpByIdAndByEmoteSet()
+    public async Task EmotesAreLookedUpByEmoteSet()
     {
         var api = Client();
-        var emotes = await api.GetEmotesAsync(new System.Collections.Generic.List<string> { "25", "300001", "no-such-emote" });
-        Assert.Equal(new[] { "Kappa", "streamerHype" }, emotes.Select(e => e.Name));
+        var emotes = await api.GetEmotesAsync(new System.Collections.Generic.List<string> { "0", "1001001", "no-such-set" });
+        Assert.Equal(new[] { "Kappa", "PogChamp", "streamerHype" }, emotes.Select(e => e.Name));
         var set = await api.GetEmoteSetAsync(new System.Collections.Generic.List<string> { "0" });
         Assert.Equal(new[] { "25", "88" }, set.Select(e => e.Id));
     }
