@@ -116,7 +116,7 @@ public static partial class HelixRoutes
                 var follows = store.Table("follows").OfType<JsonObject>()
                     .Where(f => !request.Query.ContainsKey("from_id") || (string)f["from_id"] == (string)request.Query["from_id"])
                     .Where(f => !request.Query.ContainsKey("to_id") || (string)f["to_id"] == (string)request.Query["to_id"]).ToList();
-                return Page1(request, follows, 100);
+                return Page1(request, follows, 100, true);
             }
         });
         app.MapGet("/helix/channels/followers", (HttpRequest request) =>
@@ -127,7 +127,7 @@ public static partial class HelixRoutes
                 var follows = store.Where("follows", "to_id", request.Query["broadcaster_id"])
                     .Where(f => !request.Query.ContainsKey("user_id") || (string)f["from_id"] == (string)request.Query["user_id"])
                     .Select(f => new JsonObject { ["user_id"] = (string)f["from_id"], ["user_login"] = (string)f["from_login"], ["user_name"] = (string)f["from_name"], ["followed_at"] = (string)f["followed_at"] }).ToList();
-                return Page1(request, follows, 100);
+                return Page1(request, follows, 100, true);
             }
         });
         app.MapGet("/helix/channels/followed", (HttpRequest request) =>
@@ -138,7 +138,7 @@ public static partial class HelixRoutes
                 var follows = store.Where("follows", "from_id", request.Query["user_id"])
                     .Where(f => !request.Query.ContainsKey("broadcaster_id") || (string)f["to_id"] == (string)request.Query["broadcaster_id"])
                     .Select(f => new JsonObject { ["broadcaster_id"] = (string)f["to_id"], ["broadcaster_login"] = (string)f["to_login"], ["broadcaster_name"] = (string)f["to_name"], ["followed_at"] = (string)f["followed_at"] }).ToList();
-                return Page1(request, follows, 100);
+                return Page1(request, follows, 100, true);
             }
         });
 
@@ -148,7 +148,7 @@ public static partial class HelixRoutes
             if (!request.Query.ContainsKey("broadcaster_id") || !request.Query.ContainsKey("moderator_id")) return Error(400, "missing broadcaster_id or moderator_id");
             if (Moderating2(request, store) is IResult denied) return denied;
             lock (store.Lock)
-                return Page1(request, store.Where("chatters", "broadcaster_id", request.Query["broadcaster_id"]), 1000);
+                return Page1(request, store.Where("chatters", "broadcaster_id", request.Query["broadcaster_id"]), 1000, true);
         });
 
         // Badges: a record without broadcaster_id is global.
@@ -211,16 +211,19 @@ public static partial class HelixRoutes
 
     /// <summary>
     /// One Helix page of the records: "first" (capped at max, 20 when missing) from the offset in
-    /// "after"; pagination.cursor names the next page's offset while records remain.
+    /// "after"; pagination.cursor names the next page's offset while records remain. Follows and
+    /// chatters also carry the total, as Helix sends it there.
     /// </summary>
-    static IResult Page1(HttpRequest request, List<JsonObject> records, int max)
+    static IResult Page1(HttpRequest request, List<JsonObject> records, int max, bool total = false)
     {
         var first = Math.Min(int.TryParse(request.Query["first"].LastOrDefault(), out var f) ? f : 20, max);
         var after = int.TryParse(request.Query["after"].LastOrDefault(), out var a) ? a : 0;
         var page = records.Skip(after).Take(first).Select(r => r.DeepClone()).ToArray();
         var pagination = new JsonObject();
         if (after + first < records.Count) pagination["cursor"] = (after + first).ToString();
-        return Results.Text(new JsonObject { ["data"] = new JsonArray(page), ["pagination"] = pagination, ["total"] = records.Count }.ToJsonString(), "application/json");
+        var reply = new JsonObject { ["data"] = new JsonArray(page), ["pagination"] = pagination };
+        if (total) reply["total"] = records.Count;
+        return Results.Text(reply.ToJsonString(), "application/json");
     }
 
     /// <summary>A record without the broadcaster_id the store keys it by.</summary>
