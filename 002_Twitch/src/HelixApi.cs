@@ -1,5 +1,5 @@
 /// <summary>The API host TwitchApiClient.2 reads the older API's address from: the host of the Helix setting (TWITCH_HELIX_URL).</summary>
 public static class HelixApi
 {
-    public static string TwitchUrl => new System.Uri(new System.Uri(System.Environment.GetEnvironmentVariable("TWITCH_HELIX_URL") ?? "https://api.twitch.tv/helix/"), "/").ToString().TrimEnd('/');
+    public static string TwitchUrl => new System.Uri(new System.Uri(Twitch.Common.Api.Constants.API_URL), "/").ToString().TrimEnd('/');
 }

@@ -186,9 +186,9 @@ public static class EventSubRoutes
                     lock (store.Lock)
                         store.Table(Table).OfType<JsonObject>().First(s => (string)s["id"] == (string)subscription["id"])["status"] = revoked;
                 }
-                await SendAsync(session, revoked != null ? "revocation" : "notification", revoked != null ? new JsonObject { ["subscription"] = subscription }
-                    : new JsonObject { ["subscription"] = subscription, ["event"] = body["event"]?.DeepClone() ?? new JsonObject() },
-                    (string)subscription["type"], (string)subscription["version"]);
+                var payload = new JsonObject { ["subscription"] = subscription };
+                if (revoked == null) payload["event"] = body["event"]?.DeepClone() ?? new JsonObject();
+                await SendAsync(session, revoked != null ? "revocation" : "notification", payload, (string)subscription["type"], (string)subscription["version"]);
                 sent++;
             }
             return Results.Ok(new { sent });

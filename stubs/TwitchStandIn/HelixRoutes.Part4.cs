@@ -18,7 +18,7 @@ public static partial class HelixRoutes
             if (string.IsNullOrEmpty(id)) return Error(400, "Missing required parameter \"broadcaster_id\"");
             if (id != UserOfToken(request, store)) return Error(400, "The ID in broadcaster_id must match the user ID found in the request's OAuth token.");
             lock (store.Lock)
-                return Page4(request, store.Where("blocks", "broadcaster_id", new[] { id }).Select(b => (JsonObject)Strip1(b)).ToList(), 100);
+                return Page1(request, store.Where("blocks", "broadcaster_id", new[] { id }).Select(b => (JsonObject)Strip1(b)).ToList(), 100);
         });
 
         // A user token sees its own user's entitlements, narrowed by id (repeatable) and game_id.
@@ -31,18 +31,8 @@ public static partial class HelixRoutes
                 var drops = store.Where("drops_entitlements", "user_id", new[] { UserOfToken(request, store) })
                     .Where(d => !request.Query.ContainsKey("id") || request.Query["id"].Contains((string)d["id"]))
                     .Where(d => !request.Query.ContainsKey("game_id") || (string)d["game_id"] == (string)request.Query["game_id"]).ToList();
-                return Page4(request, drops, 1000);
+                return Page1(request, drops, 1000);
             }
         });
-    }
-
-    /// <summary>One page as Page1 pages it, without the "total" these two replies don't carry.</summary>
-    static IResult Page4(HttpRequest request, System.Collections.Generic.List<JsonObject> records, int max)
-    {
-        var first = System.Math.Min(int.TryParse(request.Query["first"].LastOrDefault(), out var f) ? f : 20, max);
-        var after = int.TryParse(request.Query["after"].LastOrDefault(), out var a) ? a : 0;
-        var pagination = new JsonObject();
-        if (after + first < records.Count) pagination["cursor"] = (after + first).ToString();
-        return Results.Text(new JsonObject { ["data"] = new JsonArray(records.Skip(after).Take(first).Select(r => r.DeepClone()).ToArray()), ["pagination"] = pagination }.ToJsonString(), "application/json");
     }
 }
