@@ -28,7 +28,7 @@ public static class ApiPart
         Console.WriteLine($"[api] global badges: {string.Join(", ", (await api.GetBadgesAsync()).Select(b => b.Id))}");
         Console.WriteLine($"[api] cheermotes: {string.Join(", ", (await api.GetCheermotesAsync()).Select(c => c.Prefix))}");
         Console.WriteLine($"[api] emotes of sets 0, 1001001: {string.Join(", ", (await api.GetEmotesAsync(new System.Collections.Generic.List<string> { "0", "1001001" })).Select(e => e.Name))}");
-        Console.WriteLine($"[api] videos of {me?.Login}: {(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=" + me?.Id })).Count}");
+        Console.WriteLine($"[api] videos of {me?.Login}: {string.Join(", ", (await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=" + me?.Id })).Select(v => v.Title + " (" + v.Duration + ")"))}");
         return api;
     }
 }

@@ -1,4 +1,4 @@
 /// <summary>A Helix game record (games?name=), read by BuildQueryAsync.</summary>
-public class Entry
+public class Entry : Twitch.Common.Models.GameInfo
 {
 }

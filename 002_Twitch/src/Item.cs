@@ -1,4 +1,4 @@
 /// <summary>A Helix user record (users?), read by ComposeQueryAsync.</summary>
-public class Item
+public class Item : Twitch.Common.Models.TwitchUser
 {
 }

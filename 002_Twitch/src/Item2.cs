@@ -1,4 +1,4 @@
 /// <summary>A Helix stream record (streams), read by FetchAllAsync.</summary>
-public class Item2
+public class Item2 : StreamData
 {
 }

@@ -1,4 +1,4 @@
-/// <summary>A record of the Helix users reply; no member of it is read.</summary>
-public class PageSummary
+/// <summary>A record of the Helix users reply (users?login=), read by GetChannelIdAsync.</summary>
+public class PageSummary : Twitch.Common.Models.TwitchUser
 {
 }

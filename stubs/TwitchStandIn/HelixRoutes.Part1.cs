@@ -94,13 +94,19 @@ public static partial class HelixRoutes
             var query = ((string)request.Query["query"] ?? "").ToLowerInvariant();
             lock (store.Lock)
             {
+                // A hit carries the search record's fields: started_at is empty when the channel is not live.
                 var found = store.Table("channels").OfType<JsonObject>().Where(c => ((string)c["broadcaster_login"]).Contains(query)).Select(c =>
                 {
-                    var hit = (JsonObject)c.DeepClone();
-                    hit["id"] = (string)c["broadcaster_id"];
-                    hit["display_name"] = (string)c["broadcaster_name"];
-                    hit["is_live"] = store.Where("streams", "user_id", new[] { (string)c["broadcaster_id"] }).Any();
-                    return hit;
+                    var id = (string)c["broadcaster_id"];
+                    var stream = store.Where("streams", "user_id", new[] { id }).FirstOrDefault();
+                    return new JsonObject
+                    {
+                        ["broadcaster_language"] = (string)c["broadcaster_language"], ["broadcaster_login"] = (string)c["broadcaster_login"],
+                        ["display_name"] = (string)c["broadcaster_name"], ["game_id"] = (string)c["game_id"], ["game_name"] = (string)c["game_name"],
+                        ["id"] = id, ["is_live"] = stream != null, ["tags"] = c["tags"]?.DeepClone(),
+                        ["thumbnail_url"] = (string)store.Where("users", "id", new[] { id }).FirstOrDefault()?["profile_image_url"],
+                        ["title"] = (string)c["title"], ["started_at"] = (string)stream?["started_at"] ?? ""
+                    };
                 }).ToList();
                 return Page1(request, found, 100);
             }

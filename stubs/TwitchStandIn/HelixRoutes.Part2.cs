@@ -312,7 +312,7 @@ public static partial class HelixRoutes
             {
                 var term = store.Where("blocked_terms", "broadcaster_id", new[] { broadcaster }).FirstOrDefault(t => string.Equals((string)t["text"], text, StringComparison.OrdinalIgnoreCase));
                 if (term == null)
-                    store.Table("blocked_terms").Add(term = new JsonObject { ["broadcaster_id"] = broadcaster, ["moderator_id"] = (string)request.Query["moderator_id"], ["id"] = Guid.NewGuid().ToString(), ["text"] = text, ["created_at"] = DateTime.UtcNow.ToString("o") });
+                    store.Table("blocked_terms").Add(term = new JsonObject { ["broadcaster_id"] = broadcaster, ["moderator_id"] = (string)request.Query["moderator_id"], ["id"] = Guid.NewGuid().ToString(), ["text"] = text, ["created_at"] = DateTime.UtcNow.ToString("o"), ["updated_at"] = DateTime.UtcNow.ToString("o"), ["expires_at"] = null });
                 return Data(new[] { term.DeepClone() });
             }
         });

@@ -132,7 +132,7 @@ public class ApiClientTests
     public async Task VideosAreListedByTheQueryKeysGiven()
     {
         var api = Client();
-        Assert.Equal(2, (await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=1001" })).Count);
+        Assert.Equal(new[] { "3h2m1s", "5m0s" }, (await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=1001" })).Select(v => v.Duration));
         Assert.Single(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "&id=50002" }));
         Assert.Empty(await api.LoadPagesAsync(new System.Collections.Generic.List<string> { "user_id=9999" }));
     }
@@ -157,7 +157,21 @@ public class ApiClientTests
     [Fact]
     public async Task ChannelSearchReturnsTheFirstHitOrNullWhenNothingMatches()
     {
-        Assert.NotNull(await Client().GetStreamInfoAsync("stream"));
+        var hit = await Client().GetStreamInfoAsync("stream");
+        Assert.Equal(("1001", "streamer", true), (hit.Id, hit.BroadcasterLogin, hit.IsLive));
+        // A channel that is not live is sent with an empty started_at.
+        Assert.Null((await Client().GetStreamInfoAsync("viewer")).StartedAt);
         Assert.Null(await Client().GetStreamInfoAsync("no-such-channel"));
+    }
+
+    [Fact]
+    public async Task UserAndFollowRecordsCarryTheirFields()
+    {
+        var api = Client();
+        var user = await api.GetChannelIdAsync("streamer");
+        Assert.Equal(("1001", "streamer", "partner"), (user.Id, user.Login, user.BroadcasterType));
+        var followers = await api.GetFollowers("token-1001", "1001", "standin-client");
+        Assert.Equal(new[] { "1002", "1003" }, followers.Select(f => f.fromId));
+        Assert.Equal(42, (await api.GetStreamAsync("streamer")).ViewerCount);
     }
 }

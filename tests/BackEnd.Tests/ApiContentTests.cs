@@ -84,7 +84,8 @@ public class ApiContentTests
     {
         var teams = await ApiClientTests.Client().GetTeams();
         Assert.Equal(new[] { "standin", "speedrunners" }, teams.Select(t => t.Name));
-        Assert.Single(await ApiClientTests.Client().GetTeamsAsync("streamer"));
+        var team = Assert.Single(await ApiClientTests.Client().GetTeamsAsync("streamer"));
+        Assert.Equal(("standin", "http://127.0.0.1/teams/standin.png"), (team.Name, team.LogoUrl));
         Assert.Empty(await ApiClientTests.Client().GetTeamsAsync("viewer"));
     }
 

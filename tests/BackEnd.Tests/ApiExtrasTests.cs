@@ -51,6 +51,7 @@ public class ApiExtrasTests
     public async Task TheBlockListIsTheTokensOwnUsers()
     {
         var api = ApiClientTests.Client();
-        Assert.Equal("Viewer", Assert.Single(await api.GetBlockedUsersAsync("1001")).DisplayName);
+        var blocked = Assert.Single(await api.GetBlockedUsersAsync("1001"));
+        Assert.Equal(("1002", "Viewer"), (blocked.UserId, blocked.DisplayName));
     }
 }

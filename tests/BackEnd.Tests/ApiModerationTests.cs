@@ -143,7 +143,7 @@ public class ApiModerationTests
         var api = ApiClientTests.Client();
         Assert.True(await api.AddBlockedTermsAsync("1001", new List<string> { "spoiler", "leak" }));
         Assert.Contains("\"text\":\"leak\"", await Get("/helix/moderation/blocked_terms?broadcaster_id=1001&moderator_id=1001"));
-        Assert.Equal(3, (await api.GetBlockedTermsAsync("token-1001")).Count);
+        Assert.Equal(new[] { "badword", "spoiler", "leak" }, (await api.GetBlockedTermsAsync("token-1001")).Select(t => t.Text));
         await Assert.ThrowsAsync<TwitchApiUnauthorized>(() => api.GetBlockedTermsAsync("bad-token"));
         Assert.False(await api.AddBlockedTermsAsync("1001", null));
         await Assert.ThrowsAsync<ArgumentException>(() => api.AddBlockedTermsAsync("", new List<string> { "x" }));

@@ -11,6 +11,12 @@ namespace Twitch.Common.Models
         [JsonProperty("name")]
         public string Name { get; set; }
 
+        [JsonProperty("box_art_url")]
+        public string BoxArtUrl { get; set; }
+
+        [JsonProperty("igdb_id")]
+        public string IgdbId { get; set; }
+
         public GameInfo() { }
 
         /// <summary>The game of a channel as TwitchApiClient.4.5's GetGameInfoAsync builds it from its streams reply and live flag.</summary>

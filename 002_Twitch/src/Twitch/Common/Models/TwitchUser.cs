@@ -21,6 +21,50 @@ namespace Twitch.Common.Models
         [JsonProperty("display_name")]
         public string DisplayName { get; set; }
 
+        [JsonProperty("type")]
+        public string Type { get; set; }
+
+        [JsonProperty("broadcaster_type")]
+        public string BroadcasterType { get; set; }
+
+        [JsonProperty("description")]
+        public string Description { get; set; }
+
+        [JsonProperty("profile_image_url")]
+        public string ProfileImageUrl { get; set; }
+
+        [JsonProperty("offline_image_url")]
+        public string OfflineImageUrl { get; set; }
+
+        [JsonProperty("view_count")]
+        public int ViewCount { get; set; }
+
+        [JsonProperty("created_at")]
+        public System.DateTime? CreatedAt { get; set; }
+
+        /// <summary>The rest of a follow record (users/follows).</summary>
+        [JsonProperty("from_login")]
+        public string FromLogin { get; set; }
+
+        [JsonProperty("from_name")]
+        public string FromName { get; set; }
+
+        [JsonProperty("to_login")]
+        public string ToLogin { get; set; }
+
+        [JsonProperty("to_name")]
+        public string ToName { get; set; }
+
+        [JsonProperty("followed_at")]
+        public System.DateTime? FollowedAt { get; set; }
+
+        /// <summary>The blocked user of a block-list record (users/blocks).</summary>
+        [JsonProperty("user_id")]
+        public string UserId { get; set; }
+
+        [JsonProperty("user_login")]
+        public string UserLogin { get; set; }
+
         /// <summary>The login, as the chatter lists fill it; a Helix user record (Login) reads its login here.</summary>
         public string Name { get => name ?? Login; set => name = value; }
 

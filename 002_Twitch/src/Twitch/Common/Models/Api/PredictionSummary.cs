@@ -1,7 +1,7 @@
 namespace Twitch.Common.Models.Api
 {
-    /// <summary>A record Twitch.ClientApi.10 reads from a list reply; no field of it is read.</summary>
-    public class PredictionSummary
+    /// <summary>A blocked term, as Twitch.ClientApi.10's GetBlockedTermsAsync reads it; ModeratorNote holds that record's fields.</summary>
+    public class PredictionSummary : ModeratorNote
     {
     }
 }

@@ -1,7 +1,14 @@
+using Newtonsoft.Json;
+
 namespace Twitch.Common.Models.Api
 {
-    /// <summary>A team of a user (TwitchApiClient.4.5's GetTeamsAsync); no field of it is read.</summary>
+    /// <summary>A team of a user (TwitchApiClient.4.5's GetTeamsAsync), as the GraphQL team query names its fields.</summary>
     public class TeamInfo
     {
+        [JsonProperty("logoURL")]
+        public string LogoUrl { get; set; }
+
+        [JsonProperty("name")]
+        public string Name { get; set; }
     }
 }
