@@ -311,8 +311,9 @@ public static partial class HelixRoutes
             lock (store.Lock)
             {
                 var term = store.Where("blocked_terms", "broadcaster_id", new[] { broadcaster }).FirstOrDefault(t => string.Equals((string)t["text"], text, StringComparison.OrdinalIgnoreCase));
+                var now = DateTime.UtcNow.ToString("o");
                 if (term == null)
-                    store.Table("blocked_terms").Add(term = new JsonObject { ["broadcaster_id"] = broadcaster, ["moderator_id"] = (string)request.Query["moderator_id"], ["id"] = Guid.NewGuid().ToString(), ["text"] = text, ["created_at"] = DateTime.UtcNow.ToString("o"), ["updated_at"] = DateTime.UtcNow.ToString("o"), ["expires_at"] = null });
+                    store.Table("blocked_terms").Add(term = new JsonObject { ["broadcaster_id"] = broadcaster, ["moderator_id"] = (string)request.Query["moderator_id"], ["id"] = Guid.NewGuid().ToString(), ["text"] = text, ["created_at"] = now, ["updated_at"] = now, ["expires_at"] = null });
                 return Data(new[] { term.DeepClone() });
             }
         });
