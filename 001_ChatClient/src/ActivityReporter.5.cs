@@ -21,8 +21,8 @@ public partial class ActivityReporter : TwitchChatClientBase
         Ready -= OnPollElapsed;
         Closed -= OnSocketClosed;
 
-        this.accessToken = channelName;
-        currentChannel = accessToken;
+        this.accessToken = accessToken;
+        currentChannel = channelName;
         cachedEntries.Clear();
 
         try
@@ -32,12 +32,13 @@ public partial class ActivityReporter : TwitchChatClientBase
         catch (TwitchApiUnauthorized)
         {
             Log.Debug(Module.q<string>(-157751078) + Username + Module.q<string>(-1377797776));
+            isConnecting = false;
             Disconnect();
             OnDisconnected();
             return false;
         }
 
-        if (loggedInUser == null)
+        if (loggedInUser != null)
         {
             Log.Debug(Module.p<string>(1351125572) + Username + Module.q<string>(1936171391));
             // Badge loading, emote sync and every plugin's initialization run concurrently;
