@@ -298,6 +298,10 @@ public class BadgeEmoteParser : IrcMessage
                     // or out-of-range positions are skipped.
                     if (_0yjzXDRBMShHmLDQpqgdkssgIZ == null || startIdx < 0 || endIdx < startIdx
                         || endIdx >= _0yjzXDRBMShHmLDQpqgdkssgIZ.Length) continue;
+                    // The tag counts code points, so the positions are mapped to UTF-16 indexes.
+                    startIdx = CodePointToCharIndex(_0yjzXDRBMShHmLDQpqgdkssgIZ, startIdx);
+                    endIdx = CodePointToCharIndex(_0yjzXDRBMShHmLDQpqgdkssgIZ, endIdx + 1) - 1;
+                    if (startIdx < 0 || endIdx < startIdx) continue;
 
                     var emoteText = _0yjzXDRBMShHmLDQpqgdkssgIZ.Substring(startIdx, endIdx - startIdx + 1);
                     var constructed = new TwitchEmote(emoteId.ToString(), emoteText, startIdx, endIdx);
@@ -418,6 +422,17 @@ public class BadgeEmoteParser : IrcMessage
 
         haveCheers = parsed;
         return true;
+    }
+
+    private static int CodePointToCharIndex(string s, int codePoint)
+    {
+        var i = 0;
+        for (var n = 0; n < codePoint; n++)
+        {
+            if (i >= s.Length) return -1;
+            i += char.IsSurrogatePair(s, i) ? 2 : 1;
+        }
+        return i;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

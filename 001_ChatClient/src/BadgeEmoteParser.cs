@@ -214,6 +214,11 @@ public partial class BadgeEmoteParser : ChatViewer {
 
                     if (ColorHex == null || start < 0 || end < start || end >= ColorHex.Length)
                         continue;
+                    // The tag counts code points, so the positions are mapped to UTF-16 indexes.
+                    start = CodePointToCharIndex(ColorHex, start);
+                    end = CodePointToCharIndex(ColorHex, end + 1) - 1;
+                    if (start < 0 || end < start)
+                        continue;
 
                     var emoteName = ColorHex.Substring(start, end - start + 1);
                     var twitchEmote = new TwitchEmote(emoteId.ToString(), emoteName, start, end);
@@ -370,5 +375,14 @@ public partial class BadgeEmoteParser : ChatViewer {
             Tags.Add(line.Slice(0, parameterEnd).ToString());
             line = line.Slice(parameterEnd + 1);
         }
+    }
+
+    private static int CodePointToCharIndex(string s, int codePoint) {
+        var i = 0;
+        for (var n = 0; n < codePoint; n++) {
+            if (i >= s.Length) return -1;
+            i += char.IsSurrogatePair(s, i) ? 2 : 1;
+        }
+        return i;
     }
 }

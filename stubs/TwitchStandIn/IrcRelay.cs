@@ -288,7 +288,8 @@ public static class IrcRelay
         return string.Join(",", badges);
     }
 
-    /// <summary>The emotes tag: the words of the text found by name in the emotes table.</summary>
+    /// <summary>The emotes tag: the words of the text found by name in the emotes table, at
+    /// positions counted in code points, as Twitch counts them.</summary>
     private static string Emotes(string text, Store store)
     {
         var ranges = new Dictionary<string, List<string>>();
@@ -298,12 +299,13 @@ public static class IrcRelay
             var offset = 0;
             foreach (var word in text.Split(' '))
             {
+                var length = word.EnumerateRunes().Count();
                 if (byName.TryGetValue(word, out var id))
                 {
                     if (!ranges.ContainsKey(id)) ranges[id] = new List<string>();
-                    ranges[id].Add(offset + "-" + (offset + word.Length - 1));
+                    ranges[id].Add(offset + "-" + (offset + length - 1));
                 }
-                offset += word.Length + 1;
+                offset += length + 1;
             }
         }
         return string.Join("/", ranges.Select(r => r.Key + ":" + string.Join(",", r.Value)));

@@ -59,6 +59,9 @@ public class ChatClientTests
         Assert.Equal(new[] { "Kappa", "Kappa", "hello" }, emotes.Select(e => e.Name));
         Assert.Equal(new[] { "25", "25", "88" }, emotes.Select(e => e.Id));
         Assert.Equal(12, emotes.Last(e => e.Id == "25").StartIndex);
+        // Positions count code points, so an emoji before the emote takes one place, not two.
+        var afterEmoji = Parse("@emotes=25:2-6 :viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #streamer :\U0001F600 Kappa");
+        Assert.Equal("Kappa", Assert.IsType<TwitchEmote>(Assert.Single(afterEmoji.Emotes)).Name);
     }
 
     [Fact]
