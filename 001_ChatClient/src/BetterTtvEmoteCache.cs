@@ -68,7 +68,7 @@ public class BetterTtvEmoteCache : IEmoteService
         }
 
         // Runs even when the global request failed, so channel emotes can still load.
-        var channelEmotesResponse = await _client.GetAsync("users/" + _channelId);
+        var channelEmotesResponse = await _client.GetAsync("users/twitch/" + _channelId);
 
         if (channelEmotesResponse.IsSuccessStatusCode)
         {
