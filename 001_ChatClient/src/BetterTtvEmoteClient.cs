@@ -28,7 +28,7 @@ public class BetterTtvEmoteClient : IEmoteProvider {
 
     public async Task LoadEmotesAsync() {
         // An absolute URL, so the client's BaseAddress is not applied to this request.
-        var response = await _httpClient.GetAsync(CachedApiBase + "badges");
+        var response = await _httpClient.GetAsync(CachedApiBase + "emotes/global");
         if (response.IsSuccessStatusCode) {
             var contents = await response.Content.ReadAsStringAsync();
             var jsonObject = JsonConvert.DeserializeObject<List<Emote>>(contents);
