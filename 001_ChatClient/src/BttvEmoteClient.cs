@@ -47,7 +47,7 @@ public class BttvEmoteClient : IChatClient
 
     public async Task ConnectAsync()
     {
-        HttpResponseMessage globalEmotesHttpResponse = await _httpClient.GetAsync(_globalBttvEmoteEndpointUrl);
+        HttpResponseMessage globalEmotesHttpResponse = await _httpClient.GetAsync(_globalBttvEmoteEndpointUrl + "emotes/global");
         if (globalEmotesHttpResponse.IsSuccessStatusCode)
         {
             string globalEmotesResponseJson = await globalEmotesHttpResponse.Content.ReadAsStringAsync();
