@@ -404,6 +404,8 @@ public abstract class CacheBase
         catch (Exception exception)
         {
             Logger.Debug(exception, Constants.LogMessages.FATAL_EXCEPTION, Username);
+            _messageQueue.Writer.TryComplete();
+            OnDisconnected();
             throw;
         }
         finally
@@ -436,7 +438,6 @@ public abstract class CacheBase
         while (await _messageQueue.Reader.WaitToReadAsync())
             while (_messageQueue.Reader.TryRead(out var item))
             {
-                MessageReceived?.Invoke(this, item.Message);
                 await HandleMessageAsync(item);
             }
     }
