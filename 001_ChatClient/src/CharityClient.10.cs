@@ -36,8 +36,8 @@ public partial class CharityClient : IrcClientBase
         catch (TwitchApiUnauthorized)
         {
             Log.Debug("Chat client " + UserName + ": the request was not authorized.");
-            // Unlike the null-user path, this path does not reset isConnecting, so later calls
-            // keep returning false.
+            // Like the null-user path, this path resets isConnecting, so later calls can connect again.
+            isConnecting = false;
             CloseSocket();
             HandleDisconnect();
             return false;
@@ -60,8 +60,16 @@ public partial class CharityClient : IrcClientBase
             tasks.Add(Task.Run(() => RunKeepAliveAsync()));
             tasks.AddRange(Extensions.Select(LoadEmotesAsync));
             // Every loader must finish before the socket connects; a loader that throws ends this
-            // call and leaves isConnecting set.
-            await Task.WhenAll(tasks);
+            // call after isConnecting is cleared.
+            try
+            {
+                await Task.WhenAll(tasks);
+            }
+            catch
+            {
+                isConnecting = false;
+                throw;
+            }
         }
 
         // Handlers are attached only after the user is known, so the message loop cannot start for

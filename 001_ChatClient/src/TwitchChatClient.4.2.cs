@@ -31,6 +31,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         } catch (TwitchApiUnauthorized)
         {
             Log.Debug("[" + Username + Module.Resolve<string>(-1671253389));
+            isSubscribed = false;
             Disconnect();
             RaiseDisconnected();
             return false;
@@ -51,8 +52,16 @@ public partial class TwitchChatClient : TwitchChatClientBase
                 tasks.AddRange(Plugins.Select(s => LoadEmoteSetsAsync(s)));
 
                 // Connection starts only after every preload finishes. A faulted preload makes
-                // this await throw, so the connect step is skipped.
-                await Task.WhenAll(tasks);
+                // this await throw, so the connect step is skipped and a later join is allowed.
+                try
+                {
+                    await Task.WhenAll(tasks);
+                }
+                catch
+                {
+                    isSubscribed = false;
+                    throw;
+                }
             }
 
             Ready += HandleEvent;
