@@ -65,7 +65,6 @@ public partial class CharityClient : IrcClientBase
 
     public void SendMessage(string message)
     {
-        channelName = message;
         if (ConnectionOptions != null)
             Send(ConnectionOptions, message);
     }
