@@ -36,6 +36,7 @@ public partial class ChatClient : IrcClientBase2
         catch (SessionRequestException)
         {
             Log.Debug("<unreadable>" + username + "<unreadable>");
+            isConnecting = false;
             Disconnect();
             HandleClosed();
             return false;
