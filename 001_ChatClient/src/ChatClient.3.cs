@@ -293,6 +293,19 @@ public class ChatClient : ChatViewer
                         continue;
                     }
 
+                    // Positions are given in code points; map them to UTF-16 indices
+                    start = CodePointToCharIndex(Token, start);
+                    end = CodePointToCharIndex(Token, end);
+                    if (start < 0 || end < 0)
+                    {
+                        continue;
+                    }
+
+                    if (char.IsHighSurrogate(Token[end]) && end + 1 < Token.Length)
+                    {
+                        end++;
+                    }
+
                     var emoteName = Token.Substring(start, end - start + 1);
                     var twitchEmote = new TwitchEmote(emoteKey.ToString(), emoteName, start, end);
                     playedEmotes.Add(twitchEmote.Name);
@@ -394,6 +407,17 @@ public class ChatClient : ChatViewer
 
         bits = amount;
         return _cheermotes.TryGetValue(word.Slice(0, digitIndex).ToString(), out cheermote);
+    }
+
+    private static int CodePointToCharIndex(string text, int codePoint)
+    {
+        var index = 0;
+        for (var i = 0; i < codePoint && index < text.Length; i++)
+        {
+            index += char.IsSurrogatePair(text, index) ? 2 : 1;
+        }
+
+        return index < text.Length ? index : -1;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
