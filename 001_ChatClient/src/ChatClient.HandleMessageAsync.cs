@@ -36,6 +36,7 @@ public partial class PageCache : IrcClientBase
                 break;
             case "PING":
                 Log.Information("PING received. Sending PONG...");
+                await WriteRawLineAsync($"PONG :{message}");
                 break;
             case "PONG":
                 CheckConnection();
