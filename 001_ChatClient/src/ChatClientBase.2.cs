@@ -262,9 +262,8 @@ public abstract class ChatClientBase
 
     public void Disconnect()
     {
-        // Does nothing once the socket is gone or already closed, so repeated calls from the loops
-        // are harmless.
-        if (socket == null || !IsConnected)
+        // Does nothing once the socket is gone, so repeated calls from the loops are harmless.
+        if (socket == null)
         {
             return;
         }
@@ -389,15 +388,14 @@ public abstract class ChatClientBase
         }
         finally
         {
-            // Runs on every exit path, including the rethrow, which then skips the completion
-            // below.
+            // Runs on every exit path, including the rethrow.
             Disconnect();
-        }
 
-        // Completing the writer lets DispatchLoopAsync drain remaining lines and finish.
-        lineChannel.Writer.Complete();
-        Log.Debug("Done Reading " + ChannelName + " Loop");
-        OnDisconnected();
+            // Completing the writer lets DispatchLoopAsync drain remaining lines and finish.
+            lineChannel.Writer.Complete();
+            Log.Debug("Done Reading " + ChannelName + " Loop");
+            OnDisconnected();
+        }
     }
 
     /// <summary>
@@ -413,7 +411,6 @@ public abstract class ChatClientBase
             // Lines are processed strictly in order, each awaited before the next.
             while (lineChannel.Reader.TryRead(out var line))
             {
-                RawLineReceived?.Invoke(this, line.Text);
                 await ProcessMessageAsync(line);
             }
         }
