@@ -196,7 +196,7 @@ public abstract class ChatClientBase
         {
             try
             {
-                if (IsConnected)
+                if (IsConnected || (socket != null && socket.ReadyState == WebSocketState.Connecting))
                     return true;
                 Logger.Debug(Module.r<string>(-1811008786) + Username + Module.q<string>(1085448821));
                 reconnectCancellation = new CancellationTokenSource();
@@ -262,13 +262,23 @@ public abstract class ChatClientBase
     public void QueueMessage(string message) => messageQueue.Writer.TryWrite(new QueuedMessage(message));
     private async Task ProcessMessagesAsync()
     {
+        var reader = messageQueue.Reader;
         while (true)
         {
             // Drains ready items without awaiting. The loop waits only when the queue is empty,
             // and it returns once the queue is completed.
-            if (messageQueue.Reader.TryRead(out var message))
-                await DispatchMessageAsync(message);
-            else if (!await messageQueue.Reader.WaitToReadAsync())
+            if (reader.TryRead(out var message))
+            {
+                try
+                {
+                    await DispatchMessageAsync(message);
+                }
+                catch (Exception e)
+                {
+                    RaiseError(e);
+                }
+            }
+            else if (!await reader.WaitToReadAsync())
                 return;
         }
     }
@@ -306,7 +316,7 @@ public abstract class ChatClientBase
         lastMessageReceived = Clock._LNRktJfIo4lQ87RbQ5ywTtvGID();
         // One frame may carry several lines. Empty pieces are dropped, so a frame ending in a
         // newline yields no blank message.
-        string[] replyLines = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        string[] replyLines = text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         for (var i = 0; i < replyLines.Length; i++)
         {
             string line = replyLines[i];
@@ -337,11 +347,11 @@ public abstract class ChatClientBase
             {
                 Logger.Debug(Module.p<string>(570597578) + Username + Module.o<string>(270970690) + e.Message);
                 RaiseError(e);
+                RaiseMessageSendFailed(message);
             }
         }
         finally
         {
-            RaiseMessageSendFailed(message);
             sendLock.Release();
         }
     }
@@ -417,11 +427,11 @@ public abstract class ChatClientBase
             {
                 Logger.Debug(Module.r<string>(-1811008786) + Username + Module.r<string>(1685836131) + e.Message);
                 RaiseError(e);
+                RaiseMessageSendFailed(message);
             }
         }
         finally
         {
-            RaiseMessageSendFailed(message);
             sendLock.Release();
         }
     }

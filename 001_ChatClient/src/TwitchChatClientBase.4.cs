@@ -119,7 +119,7 @@ public abstract partial class TwitchChatClientBase {
 		// second caller sees IsSocketAlive and returns true.
 		await _connectLock.WaitAsync();
 		try {
-			if (IsSocketAlive)
+			if (IsSocketAlive || _socket?.ReadyState == WebSocketState.Connecting)
 				return true;
 
 			Logger.Debug($"{Username}.{nameof(ConnectAsync)} | Opening websocket connection.");
