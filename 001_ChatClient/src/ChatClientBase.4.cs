@@ -371,12 +371,12 @@ public abstract class ChatClientBase
     }
 
     /// <summary>
-    /// Does nothing when there is no socket or it is no longer connected. Otherwise it cancels the
+    /// Does nothing when there is no socket. Otherwise it cancels the
     /// session token before closing so the loops see cancellation and do not keep reading.
     /// </summary>
     public void CloseConnection()
     {
-        if (_socket == null || !IsConnected)
+        if (_socket == null)
         {
             return;
         }
@@ -511,6 +511,12 @@ public abstract class ChatClientBase
         {
             Log.Debug(ex, "Connection to {Channel} was terminated; will reconnect...", Channel);
 
+            CloseConnection();
+
+            _lineChannel.Writer.TryComplete();
+
+            OnDisconnected();
+
             throw;
         }
         finally
@@ -518,8 +524,8 @@ public abstract class ChatClientBase
             CloseConnection();
         }
 
-        // Not reached when an exception other than IOException is rethrown, so in that case the
-        // channel stays open.
+        // Not reached when an exception other than IOException is rethrown; that catch completes
+        // the channel itself.
         _lineChannel.Writer.Complete();
 
         Log.Debug("Stopped reading from " + Channel);
@@ -542,10 +548,6 @@ public abstract class ChatClientBase
         {
             if (_lineChannel.Reader.TryRead(out var line))
             {
-                // LineReceived fires here and again from OnDataReceived in ProcessLineAsync, so
-                // subscribers see each line twice.
-                LineReceived?.Invoke(this, line.Text);
-
                 await ProcessLineAsync(line);
             }
         }
