@@ -209,7 +209,7 @@ public abstract class ChatClientBase
 
         try
         {
-            if (IsConnected)
+            if (IsConnected || _bot != null)
             {
                 return true;
             }
