@@ -43,6 +43,7 @@ public partial class ChatIrcPubSubBot : TwitchChatClientBase
         }
         catch (TwitchApiUnauthorized)
         {
+            isConnecting = false;
             Log.Debug("" + UserName + "");
             Shutdown();
             HandleClosed();
@@ -68,7 +69,15 @@ public partial class ChatIrcPubSubBot : TwitchChatClientBase
             tasks.Add(Task.Run(() => LoadCheermotesAsync()));
             tasks.Add(Task.Run(() => LoadBadgesAsync()));
             tasks.AddRange(Handlers.Select<IEmoteResolver, Task>(ProcessAsync));
-            await Task.WhenAll(tasks);
+            try
+            {
+                await Task.WhenAll(tasks);
+            }
+            catch
+            {
+                isConnecting = false;
+                throw;
+            }
         }
 
         // Events are attached only after loading completes, just before connecting.
