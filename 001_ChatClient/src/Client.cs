@@ -28,7 +28,8 @@ public partial class Client : TwitchChatClientBase
         if (!e.Metadata.TryGetValue("display-name", out message))
             return;
 
-        string userName = e.Metadata["display-name"];
+        string userName = message;
+        e.Metadata.TryGetValue("target-msg-id", out message);
         ReplyMessage reply = new ReplyMessage { UserName = userName, TargetMessageId = message, AvatarUrl = e.AvatarUrl };
         dataChanged(this, reply);
     }
