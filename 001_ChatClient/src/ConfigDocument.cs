@@ -143,14 +143,17 @@ public class ConfigDocument : ViewerProfile {
             Signature = signature;
         }
 
-        if (MessageText != null && MessageText.StartsWith("@")) {
+        if (MessageText != null && MessageText.StartsWith("\u0001ACTION ", StringComparison.Ordinal)) {
             IsBanned = true;
             MessageText = MessageText.Trim('\u0001');
             MessageText = MessageText.Substring(7).Trim();
         }
 
         if (Attributes.ContainsKey("badge-info")) {
-            Score = Convert.ToInt32(Attributes["badge-info"]);
+            int score;
+            if (int.TryParse(Attributes["badge-info"], out score)) {
+                Score = score;
+            }
         }
 
         //channel badges in form set/version,set/version,...
