@@ -40,7 +40,8 @@ public class ConfigParser : ChatViewer
         ChannelName = match.Groups[Module.q<string>(-954663479)].Value;
 
         foreach (Match tagMatch in _TagRegex.Matches(b))
-            Metadata.Add(tagMatch.Groups[Module.o<string>(1815471452)].Value, tagMatch.Groups[Module.o<string>(-2129260874)].Value);
+            if (!Metadata.ContainsKey(tagMatch.Groups[Module.o<string>(1815471452)].Value))
+                Metadata.Add(tagMatch.Groups[Module.o<string>(1815471452)].Value, tagMatch.Groups[Module.o<string>(-2129260874)].Value);
 
         if (match.Groups[Module.s<string>(-1646326051)].Success)
             ColorHex = match.Groups[Module.s<string>(-1646326051)].Value;
