@@ -90,6 +90,10 @@ public class EmoteApiClient : IEmoteService
                 }
             }
         }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "FFZ HttpRequestException");
+        }
         catch (WebException ex)
         {
             Log.Error(ex, "FFZ WebException");
@@ -131,6 +135,10 @@ public class EmoteApiClient : IEmoteService
                     }
                 }
             }
+        }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "FFZ HttpRequestException");
         }
         catch (WebException ex)
         {
