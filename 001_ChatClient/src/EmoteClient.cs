@@ -91,6 +91,10 @@ public class EmoteClient : ChatClient
                 }
             }
         }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "FFZ:get Asserts");
+        }
         catch (WebException ex)
         {
             Log.Error(ex, "FFZ:get Asserts");
@@ -137,6 +141,10 @@ public class EmoteClient : ChatClient
                     }
                 }
             }
+        }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "FFZ:get Asserts");
         }
         catch (WebException ex)
         {
