@@ -73,7 +73,7 @@ public class FfzApiClient : IEmoteResolver
 							globalEmote.Name = emote.Name;
 							// Takes the last entry of Urls and prefixes a scheme, so the stored
 							// address depends on the order the JSON gives the URL entries.
-							globalEmote.ImageUrl = "https://" + System.Linq.Enumerable.Last<KeyValuePair<string, string>>(emote.Urls).Value;
+							globalEmote.ImageUrl = "https://" + System.Linq.Enumerable.Last<KeyValuePair<string, string>>(emote.Urls).Value.TrimStart('/');
 							globalEmote.ItemType = "global";
 							
 							// The first emote with a given name wins; later duplicates are logged
@@ -92,6 +92,10 @@ public class FfzApiClient : IEmoteResolver
 			Log.Error(ex, "WebClient error");
 		}
 		catch (TaskCanceledException ex)
+		{
+			Log.Error(ex, "WebClient error");
+		}
+		catch (HttpRequestException ex)
 		{
 			Log.Error(ex, "WebClient error");
 		}
@@ -116,7 +120,7 @@ public class FfzApiClient : IEmoteResolver
 						{
 							Emote channelEmote = new Emote();
 							channelEmote.Name = emote.Name;
-							channelEmote.ImageUrl = "https://" + System.Linq.Enumerable.Last<KeyValuePair<string, string>>(emote.Urls) .Value;
+							channelEmote.ImageUrl = "https://" + System.Linq.Enumerable.Last<KeyValuePair<string, string>>(emote.Urls) .Value.TrimStart('/');
 							channelEmote.ItemType = "channel";
 							if (!_channelEmotes.ContainsKey(emote.Name))
 								_channelEmotes.Add(emote.Name, channelEmote);
