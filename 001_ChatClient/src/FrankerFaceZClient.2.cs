@@ -91,6 +91,10 @@ public class FrankerFaceZClient : IEmoteService
         {
             Log.Error(ex, "Error fetching ffz emotes");
         }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "Error fetching ffz emotes");
+        }
 
         // Runs even if the global request failed, so each map fills independently.
         try
