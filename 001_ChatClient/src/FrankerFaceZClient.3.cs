@@ -60,8 +60,8 @@ public class FrankerFaceZClient : IChatClient
         _emotesById.Clear();
         _emotesByName.Clear();
         // Each request has its own try block, so a failed global fetch still lets the room fetch
-        // run. Only WebException and TaskCanceledException are caught; other exceptions reach the
-        // caller.
+        // run. Only WebException, HttpRequestException (global fetch) and TaskCanceledException are
+        // caught; other exceptions reach the caller.
         try
         {
             var response = await _httpClient.GetAsync("set/global");
@@ -105,14 +105,18 @@ public class FrankerFaceZClient : IChatClient
         {
             Log.Error(ex, "Http Exception");
         }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "Http Exception");
+        }
         catch (TaskCanceledException ex)
         {
             Log.Error(ex, "Http Timeout");
         }
         try
         {
-            // The path is "set/global" followed by Hash; a null Hash gives just "set/global".
-            var response2 = await _httpClient.GetAsync("set/global" + Hash);
+            // The path is "room/" followed by Hash.
+            var response2 = await _httpClient.GetAsync("room/" + Hash);
 
             if (response2.IsSuccessStatusCode)
             {
