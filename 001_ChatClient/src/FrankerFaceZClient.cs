@@ -51,7 +51,7 @@ public class FrankerFaceZClient : ApiClientBase {
         mCachedGlobalEmotes.Clear();
         mCachedRoomEmotes.Clear();
 
-        // Only WebException and TaskCanceledException are caught here; any other exception, such
+        // Only WebException, HttpRequestException and TaskCanceledException are caught here; any other exception, such
         // as a parse error, leaves this method before the room emotes load.
         try {
             var response = await mHttpClient.GetAsync("set/global");
@@ -82,6 +82,8 @@ public class FrankerFaceZClient : ApiClientBase {
                 }
             }
         } catch (WebException e) {
+            Log.Error(e, "FfzEmoteService.PreloadGlobalEmotes");
+        } catch (HttpRequestException e) {
             Log.Error(e, "FfzEmoteService.PreloadGlobalEmotes");
         } catch (TaskCanceledException e) {
             Log.Error(e, "FfzEmoteService.PreloadStaticEmotes");
