@@ -99,6 +99,10 @@ public class FrankerFaceZEmoteClient : IMessageParser
         {
             Log.Error(ex, "FFZ global emote cache http error");
         }
+        catch (HttpRequestException ex)
+        {
+            Log.Error(ex, "FFZ global emote cache http error");
+        }
         catch (TaskCanceledException ex)
         {
             Log.Error(ex, "FFZ global emote cache http task timeout error");
@@ -141,6 +145,10 @@ public class FrankerFaceZEmoteClient : IMessageParser
             }
         }
         catch (WebException ex)
+        {
+            Log.Error(ex, "FFZ room emote cache http error");
+        }
+        catch (HttpRequestException ex)
         {
             Log.Error(ex, "FFZ room emote cache http error");
         }
