@@ -51,10 +51,9 @@ RegexOptions.Multiline | RegexOptions.Compiled);
 
         Nickname = allTagsMatch[i].Groups["all_tags"].Value;
 
-        // PerTag runs over the whole line, not just all_tags, so pairs from the prefix or text can
-        // also land in Attributes; Attributes.Add throws on a repeated key, including one left
+        // PerTag runs over all_tags only; Attributes.Add throws on a repeated key, including one left
         // from an earlier call on this instance.
-        var matches = PerTag.Matches(m);
+        var matches = PerTag.Matches(allTagsMatch[i].Groups["all_tags"].Value);
         foreach (Match match in matches)
         {
             Attributes.Add(match.Groups[1].Value, match.Groups[2].Value);
@@ -109,11 +108,10 @@ RegexOptions.Multiline | RegexOptions.Compiled);
         if (Attributes.ContainsKey("badges"))
         {
             IsBroadcaster = Attributes["badges"].Contains("broadcaster");
-            // These lookups index the keys directly, so a line with "badges" but without
-            // "moderator_key" or "partner_key" throws KeyNotFoundException.
-            IsModerator = Attributes["moderator_key"].Contains("moderator_value");
+            // A missing "moderator_key" or "partner_key" counts as not set.
+            IsModerator = Attributes.ContainsKey("moderator_key") && Attributes["moderator_key"].Contains("moderator_value");
             // A broadcaster always counts as a partner.
-            IsPartner = IsBroadcaster | Attributes["partner_key"].Contains("partner_value");
+            IsPartner = IsBroadcaster | (Attributes.ContainsKey("partner_key") && Attributes["partner_key"].Contains("partner_value"));
             IsVip = Attributes["badges"].Contains("vip_badge");
         }
 
@@ -124,12 +122,12 @@ RegexOptions.Multiline | RegexOptions.Compiled);
 
         if (Attributes.ContainsKey("type_key"))
         {
-            IsMuted = Attributes["note_key"].Contains("note_value");
+            IsMuted = Attributes.ContainsKey("note_key") && Attributes["note_key"].Contains("note_value");
             if (string.Equals(Attributes["type_key"], "type_value", StringComparison.OrdinalIgnoreCase))
             {
                 Nickname = "type_message";
             }
-            else if (string.Equals(Attributes["alt_type_key"], "type_value", StringComparison.OrdinalIgnoreCase))
+            else if (Attributes.ContainsKey("alt_type_key") && string.Equals(Attributes["alt_type_key"], "type_value", StringComparison.OrdinalIgnoreCase))
             {
                 Nickname = "alt_type_message";
             }
@@ -154,13 +152,13 @@ RegexOptions.Multiline | RegexOptions.Compiled);
         }
 
         // Text wrapped in \x0001 is an action line: after stripping the markers, the first 7
-        // characters are dropped, e.g. "ACTION waves" becomes "waves". Shorter text makes
-        // Substring throw.
+        // characters are dropped, e.g. "ACTION waves" becomes "waves". Shorter text is only
+        // trimmed.
         if (Contents.StartsWith("\x0001"))
         {
             IsBlocked = true;
             Contents = Contents.Trim('\x0001');
-            Contents = Contents.Substring(7).Trim();
+            Contents = Contents.Length >= 7 ? Contents.Substring(7).Trim() : Contents.Trim();
         }
     }
 }
