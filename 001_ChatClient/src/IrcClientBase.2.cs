@@ -299,9 +299,9 @@ public abstract class IrcClientBase
                 // Cancelling first makes the read and keep-alive loops stop at their next check
                 // instead of treating the close as a new error.
                 _loopCancellation?.Cancel();
-                _socket?.Close();
             }
 
+            _socket.Close();
             _socket = null;
             CurrentState = ConnectionState.Disconnected;
         }
@@ -412,12 +412,12 @@ public abstract class IrcClientBase
         catch (Exception e)
         {
             Logger.Debug(e, "{Context}: Network Failure", UserName);
-            throw;
+            ErrorOccurred?.Invoke(this, e);
         }
         finally
         {
-            // The socket is closed on every exit path, including unexpected exceptions that are
-            // rethrown.
+            // The socket is closed on every exit path, including unexpected exceptions, which are
+            // reported.
             CloseSocket();
         }
 
@@ -443,7 +443,6 @@ public abstract class IrcClientBase
         {
             if (_writes.Reader.TryRead(out QueuedMessage message))
             {
-                MessageReceived?.Invoke(this, message.Text);
                 await HandleMessageAsync(message);
             }
         }
