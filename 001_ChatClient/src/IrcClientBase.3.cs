@@ -504,12 +504,11 @@ public abstract class IrcClientBase
 		catch (Exception exception)
 		{
 			Log.Debug(exception, Module.o<string>(-2101161929), Username);
-			throw;
 		}
 		finally
 		{
-			// Runs on every exit, including rethrown errors; the completion and disconnect below
-			// run only when no exception escapes.
+			// Runs on every exit; every error is caught above, so the completion and disconnect
+			// below always run.
 			CloseConnection();
 		}
 
@@ -538,9 +537,6 @@ public abstract class IrcClientBase
 		{
 			while (lineChannel.Reader.TryRead(out var line))
 			{
-				// Together with RaiseMessageReceived below, MessageReceived fires twice for each
-				// line.
-				MessageReceived?.Invoke(this, line.Text);
 				await HandleLineAsync(line);
 			}
 		}
