@@ -105,12 +105,12 @@ public abstract partial class IrcClientBase
     }
 
     /// <summary>
-    /// Does nothing unless the socket is still connected, so calling it from several tasks after
+    /// Does nothing once the socket has been released, so calling it from several tasks after
     /// the link drops is harmless.
     /// </summary>
     public void Teardown()
     {
-        if (_tcpSocket != null && IsConnected)
+        if (_tcpSocket != null)
         {
             // Cancels the read token first so the reader and keep-alive loops stop rather than
             // working on a closed socket.
