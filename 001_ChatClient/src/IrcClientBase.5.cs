@@ -142,13 +142,14 @@ public abstract class IrcClientBase
         await connectSemaphore.WaitAsync();
         try
         {
-            if (IsSocketAlive)
+            if (IsSocketAlive || websocket?.ReadyState == WebSocketState.Connecting)
             {
                 return true;
             }
 
             Logger.Debug($"Connecting to Twitch websocket... {channel}");
 
+            cancellationTokenSource?.Cancel();
             cancellationTokenSource = new();
 
             // A new channel per connection, because the previous one was completed when its socket
@@ -279,7 +280,8 @@ public abstract class IrcClientBase
     {
         if (!IsSocketAlive)
         {
-            Logger.Error(channel + " - cannot send while disconnected: " + text, text);
+            var logged = text.StartsWith(PasswordCommand, StringComparison.OrdinalIgnoreCase) ? PasswordCommand : text;
+            Logger.Error(channel + " - cannot send while disconnected: " + logged, logged);
             return;
         }
 
@@ -314,7 +316,8 @@ public abstract class IrcClientBase
     {
         if (!IsSocketAlive)
         {
-            Logger.Error(channel + " - cannot send while disconnected: " + text, text);
+            var logged = text.StartsWith(PasswordCommand, StringComparison.OrdinalIgnoreCase) ? PasswordCommand : text;
+            Logger.Error(channel + " - cannot send while disconnected: " + logged, logged);
             return;
         }
 

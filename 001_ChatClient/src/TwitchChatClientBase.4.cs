@@ -238,7 +238,8 @@ public abstract partial class TwitchChatClientBase {
 	}
 	public async Task SendLoggedAsync(string b) {
 		if (!IsSocketAlive) {
-			Logger.Error($"{Username}.{nameof(SendLoggedAsync)} | (Error)(Websocket is not alive): {b}", b);
+			var logged = b.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) ? "PASS" : b;
+			Logger.Error($"{Username}.{nameof(SendLoggedAsync)} | (Error)(Websocket is not alive): {logged}", logged);
 			return;
 		}
 
