@@ -258,7 +258,7 @@ public abstract class IrcClientBase
 			// The NetworkStream owns the socket, so disposing the stream also closes the socket.
 			_stream = new NetworkStream(_socket, true);
 			SslStream sslStream = new SslStream(_stream, true, ValidateServerCertificate);
-			await sslStream.AuthenticateAsClientAsync(Module.o<string>(1999347022), null, SslProtocols.Default | SslProtocols.Tls11 | SslProtocols.Tls12, true).ConfigureAwait(false);
+			await sslStream.AuthenticateAsClientAsync(Module.o<string>(1999347022), null, SslProtocols.Tls11 | SslProtocols.Tls12, true).ConfigureAwait(false);
 			_stream = sslStream;
 			_reader = new StreamReader(_stream, Encoding.UTF8);
 			_writer = new StreamWriter(_stream)
@@ -449,13 +449,15 @@ public abstract class IrcClientBase
 			catch (Exception ex)
 			{
 				Logger.Debug<string>(ex, Module.ResolveKeyed<string>(1560489156), Nickname);
+				_incoming.Writer.TryComplete();
+				RaiseDisconnected();
 				throw;
 			}
 		}
 		finally
 		{
-			// The finally runs on the rethrow path too, but the channel completion and the
-			// Disconnected event below run only when the loop ends without rethrowing.
+			// The finally runs on the rethrow path too; that path completes the channel and raises
+			// Disconnected in its catch, and the lines below run only when the loop ends without rethrowing.
 			Disconnect();
 		}
 		// Completing the writer lets ProcessQueueAsync drain any remaining lines and then exit.
@@ -477,9 +479,7 @@ public abstract class IrcClientBase
 		{
 			while (_incoming.Reader.TryRead(out QueuedLine line))
 			{
-				// RawMessageReceived fires here and again in ProcessLineAsync, so subscribers see
-				// each line twice.
-				RawMessageReceived?.Invoke(this, line.Text);
+				// RawMessageReceived fires once per line, from ProcessLineAsync.
 				await ProcessLineAsync(line);
 			}
 		}
