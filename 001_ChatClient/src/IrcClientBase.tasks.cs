@@ -10,6 +10,8 @@ public partial class IrcClientBase
     {
         // Read once at start, so a later reconnect's new token source does not affect this loop.
         CancellationToken cancellationToken = _readCancellation.Token;
+        var linesWriter = _incomingLinesChannel.Writer;
+        var messagesWriter = _incomingMessagesChannel.Writer;
 
         try
         {
@@ -44,15 +46,16 @@ public partial class IrcClientBase
             // Runs on every exit, including rethrown errors, so the socket is always closed when
             // reading stops.
             Teardown();
+
+            // Completing the channels lets the parse and dispatch tasks drain what is left and then
+            // end.
+            linesWriter.Complete();
+            messagesWriter.Complete();
+
+            Logger.Debug(UserName + " - disconnected.");
+            if (ReferenceEquals(_incomingLinesChannel.Writer, linesWriter))
+                RaiseDisconnected();
         }
-
-        // Completing the channels lets the parse and dispatch tasks drain what is left and then
-        // end.
-        _incomingLinesChannel.Writer.Complete();
-        _incomingMessagesChannel.Writer.Complete();
-
-        Logger.Debug(UserName + " - disconnected.");
-        RaiseDisconnected();
     }
 
     private async Task KeepAliveTask()
@@ -194,10 +197,11 @@ public partial class IrcClientBase
         }
         else if (command == "PONG")
         {
-            if (_pingCompleteCompletionSource == null)
+            var pingSource = _pingCompleteCompletionSource;
+            if (pingSource == null)
                 Logger.Debug(UserName + " - unexpected PONG received.");
             else
-                _pingCompleteCompletionSource.SetResult(true);
+                pingSource.TrySetResult(true);
         }
         else if (command == "RECONNECT")
         {

@@ -306,7 +306,7 @@ public abstract partial class TwitchChatClientBase {
 		}
 		else if (command == "PONG") {
 			if (_pongSource != null)
-				_pongSource.SetResult(true);
+				_pongSource.TrySetResult(true);
 			else
 				Logger.Debug($"{Username}.{nameof(HandleIncomingAsync)} | Received PONG without a pending ping.");
 		}
