@@ -448,6 +448,8 @@ public abstract class IrcClientBase2
     async Task TcpReadLoop()
     {
         var cancellationToken = Cancellation.Token;
+        var inChannel = InNetworkChannel;
+        var outChannel = OutNetworkChannel;
         try
         {
             try
@@ -480,14 +482,14 @@ public abstract class IrcClientBase2
             // Runs even when an unexpected exception is rethrown, so the socket is closed and the
             // ping loop is cancelled on every exit path.
             Disconnect();
+            // The channel writers are completed only after the read loop ends; that lets ProcessLoop
+            // and ReceiveLoop drain what is queued and then leave their WaitToReadAsync loops instead
+            // of waiting forever.
+            inChannel.Writer.Complete();
+            outChannel.Writer.Complete();
+            Log.Debug("[" + username + "] Stopped network channels for the IRC connection.");
+            HandleClosed();
         }
-        // The channel writers are completed only after the read loop ends; that lets ProcessLoop
-        // and ReceiveLoop drain what is queued and then leave their WaitToReadAsync loops instead
-        // of waiting forever.
-        InNetworkChannel.Writer.Complete();
-        OutNetworkChannel.Writer.Complete();
-        Log.Debug("[" + username + "] Stopped network channels for the IRC connection.");
-        HandleClosed();
     }
 
     /// <summary>
