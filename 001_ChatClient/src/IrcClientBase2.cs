@@ -172,12 +172,13 @@ public abstract class IrcClientBase2
 
         try
         {
-            if (IsConnected)
+            if (IsConnected || (_webSocket != null && State == ConnectionState.Connecting))
             {
                 return true;
             }
 
             Log.Debug("[" + UserName + "] Connecting to chat");
+            _keepAliveCancellation?.Cancel();
             _keepAliveCancellation = new CancellationTokenSource();
 
             // A new channel per connection, because OnSocketClose completes the writer and a
@@ -284,9 +285,9 @@ public abstract class IrcClientBase2
         // Any incoming frame counts as activity, which holds off the 30-second silence ping.
         _lastMessageReceived = SystemClock.UtcNow2();
 
-        // One frame can carry several lines; they are split on Environment.NewLine and queued in
+        // One frame can carry several lines; they are split on CRLF or LF and queued in
         // order, and empty lines are dropped.
-        var lines = data.Split(new string[] { Environment.NewLine },
+        var lines = data.Split(new string[] { "\r\n", "\n" },
             StringSplitOptions.RemoveEmptyEntries);
 
         for (var i = 0; i < lines.Length; i++)
@@ -383,11 +384,19 @@ public abstract class IrcClientBase2
 
     private async Task ProcessMessagesAsync()
     {
-        while (await _messageChannel.Reader.WaitToReadAsync())
+        var reader = _messageChannel.Reader;
+        while (await reader.WaitToReadAsync())
         {
-            while (_messageChannel.Reader.TryRead(out var message))
+            while (reader.TryRead(out var message))
             {
-                await DispatchMessageAsync(message);
+                try
+                {
+                    await DispatchMessageAsync(message);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, "[" + UserName + "] Handling message failed");
+                }
             }
         }
     }
