@@ -12,6 +12,8 @@ public partial class IrcWebSocketClient : IrcClientBase
     /// </summary>
     private async void HandleViewerProfile(ViewerProfile profile)
     {
+        try
+        {
         // Only the text before the first space of Language is used as the channel; the full
         // Language value goes into the queued event.
         var channel = profile.Language.Split(' ')[0];
@@ -33,6 +35,11 @@ public partial class IrcWebSocketClient : IrcClientBase
             User = new TwitchUser { Name = profile.Bio },
             Channel = profile.Language
         });
+        }
+        catch (Exception ex)
+        {
+            Log.Error(ex, "Failed to handle viewer profile");
+        }
     }
 
     public async Task<bool> UserExistsAsync(string channel, string userLogin)
