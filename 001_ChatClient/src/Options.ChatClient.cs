@@ -42,13 +42,13 @@ public class ProfileParser : ViewerProfile
             return;
         }
         ChannelName = line.Groups[GetString(1644276375)].Value;
-        // Tags are read from the whole line, not only the matched part, and each one is added to
-        // Metadata, so a tag key that is already present there can make Add throw.
+        // Tags are read from the whole line, not only the matched part, and each one is stored in
+        // Metadata, so a tag key that is already present there takes the newer value.
         MatchCollection matchCollection2 = TagRegex.Matches(b);
         foreach (Match match in matchCollection2)
         {
-            Metadata.Add(match.Groups[GetString(1797848203)].Value,
-                match.Groups[GetString(-2005238494)].Value);
+            Metadata[match.Groups[GetString(1797848203)].Value] =
+                match.Groups[GetString(-2005238494)].Value;
         }
         if (line.Groups[GetString(338877499)].Success)
         {
