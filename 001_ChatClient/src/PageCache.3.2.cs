@@ -48,7 +48,7 @@ public partial class PageCache : IrcClientBase
 	public async Task<bool> ConnectAsync(string reason = "", string value = "")
 	{
 		var result = await OpenAsync(reason, value);
-		var connected = result != null;
+		var connected = result;
 		if (connected)
 		{
 			// Handlers are attached only after a successful open. OnSocketClosed detaches them
