@@ -158,6 +158,7 @@ public partial class PageCache : IrcClientBase
 			{
 				this.emit(ChatEvent.ERROR, "CHANNEL", ex);
 			}
+			return;
 		}
 		await this.SendRawAsync(message);
 	}
@@ -191,7 +192,7 @@ public partial class PageCache : IrcClientBase
 
 			switch (commandKey)
 			{
-				case ":tmi.twitch.tv CAP * ACK :twitch.tv/membership twitch.tv/tags twitch.tv/commands":
+				case ":tmi.twitch.tv CAP" when line == ":tmi.twitch.tv CAP * ACK :twitch.tv/membership twitch.tv/tags twitch.tv/commands":
 					this.CapabilitiesAcknowledged = true;
 					this.Capabilities.Add(" CAP * ACK :twitch.tv/membership twitch.tv/tags twitch.tv/commands");
 					break;
@@ -273,7 +274,7 @@ public partial class PageCache : IrcClientBase
 					this.Tags.TryGetValue(Module.s<string>(1773317530), out this.Nonce);
 					foreach (var tag in this.Tags)
 						userstateMsg.Tags.Add(tag.Key, tag.Value);
-					userstateMsg.Emotes = this.ParseEmotes(normalized);
+					userstateMsg.Emotes = this.ParseEmotes(line);
 
 					this.emit(ChatEvent.USERSTATE, ReadName(normalized), userstateMsg);
 					this.emit(ChatEvent.NamesList, ReadName(normalized), null);
@@ -349,9 +350,10 @@ public partial class PageCache : IrcClientBase
 						// each pattern must capture a prefix of that length.
 						if (this.togelFilter(React_Match.Groups[1].Value.Substring(6), new[] { Module.q<string>(-1446238431) }))
 						{
-							this.emit(ChatEvent.REACTION_INITIAL,
+							var rn = this.ParseUserNotice(normalized);
+							if (rn != null) this.emit(ChatEvent.REACTION_INITIAL,
 								StringUtils.GetRegexMatch(normalized, ChatPatterns.EMOTEONLYONECHAR),
-								new ReactionData(this.ParseUserNotice(normalized).Reaction.Value));
+								new ReactionData(rn.Reaction.Value));
 						}
 						break;
 					}
@@ -528,8 +530,8 @@ public partial class PageCache : IrcClientBase
 		//find and process emotes in message
 		//get position of blank space in message to parse emotecodes
 		var subMsg = AsCharSpan(message);
-		// The offset is counted in chars of the message as passed in, which is the lowercased line
-		// when called from ProcessMessageAsync.
+		// The offset is counted in chars of the message as passed in, which is the raw line for
+		// USERSTATE and the lowercased line for commands parsed from ProcessMessageAsync.
 		var pos = subMsg.IndexOf(' ');
 		int count = 0;
 
