@@ -244,12 +244,12 @@ public partial class PageCache : IrcClientBase
         EventHandler<RaidInfo> eventHandler = this.errorHandler;
         if (eventHandler != null)
         {
-            // A missing "msg-param-sub-plan" tag yields null here rather than an exception, so
+            // A missing "msg-param-viewerCount" tag yields null here rather than an exception, so
             // ParseInt decides what an absent value becomes.
-            int viewerCount = ParseInt(this.GetValueOrEmpty(context.Tags, "msg-param-sub-plan"));
+            int viewerCount = ParseInt(this.GetValueOrEmpty(context.Tags, "msg-param-viewerCount"));
             // Unlike the tag above, this uses the indexer, so a message without
-            // "msg-param-sub-plan-name" throws KeyNotFoundException before the event is raised.
-            string profileImage = context.Tags["msg-param-sub-plan-name"];
+            // "msg-param-profileImageURL" throws KeyNotFoundException before the event is raised.
+            string profileImage = context.Tags["msg-param-profileImageURL"];
             RaidInfo raid = new RaidInfo
             {
                 UserId = context.UserId,
