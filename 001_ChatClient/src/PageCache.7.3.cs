@@ -33,6 +33,7 @@ public partial class PageCache : IrcClientBase
 		catch (WebSocketFailure)
 		{
 			Log.Debug(UserName + "Invalid URI passed to IrcClientBase websocket");
+			isConnecting = false;
 			Teardown();
 			RaiseDisconnected();
 			return false;
