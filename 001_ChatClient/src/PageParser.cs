@@ -48,7 +48,7 @@ public class PageParser : CacheOptions
         }
         if (matchCollection[0].Groups[Module.q<string>(948189879)].Success)
         {
-            Prefix = matchCollection[0].Groups["channel"].Value;
+            Prefix = matchCollection[0].Groups[Module.q<string>(948189879)].Value;
         }
         if (matchCollection[0].Groups[Module.o<string>(1220519860)].Success)
         {
