@@ -7,10 +7,10 @@ public class QueryStringParser : ChatViewer
 {
     private static readonly Regex _ircMatch = new Regex(@"^(?:@\S+\s)?(?::(?<source>\S+)\s)?(?<command>\S+)(?:\s(?<channel>#\S+))?(?:\s:(?<message>.*))?", RegexOptions.Compiled | RegexOptions.Multiline);
     /// <summary>
-    /// Tags start after a leading "@" or a ";", so a key in the message body after ";" is picked up
-    /// too.
+    /// Tags start after the leading "@" of the line and continue through each directly following ";",
+    /// so only the tag prefix is read.
     /// </summary>
-    private static readonly Regex _ircTagMatch = new Regex(@"(?:^@|;)(?<k>[^=;\s]+)=(?<v>[^;\s]*)", RegexOptions.Compiled | RegexOptions.Multiline);
+    private static readonly Regex _ircTagMatch = new Regex(@"(?:^@|\G;)(?<k>[^=;\s]+)=(?<v>[^;\s]*)", RegexOptions.Compiled);
 
     public override void ApplyUpdate(string message)
     {
@@ -42,9 +42,9 @@ public class QueryStringParser : ChatViewer
         // The name of the field to be taken out by the regular expression, specify it
         foreach (Match tagMatch in _ircTagMatch.Matches(msg))
         {
-            // Metadata.Add throws on a repeated key, whether from a tag sent twice or a second
+            // A repeated key keeps the last value, whether from a tag sent twice or a second
             // call on the same object.
-            Metadata.Add(tagMatch.Groups["k"].Value, tagMatch.Groups["v"].Value);
+            Metadata[tagMatch.Groups["k"].Value] = tagMatch.Groups["v"].Value;
         }
 
         if (match.Groups["message"].Success)
