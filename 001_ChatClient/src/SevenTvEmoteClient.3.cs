@@ -10,7 +10,7 @@ using Serilog;
 
 public class SevenTvEmoteClient : IChatClient
 {
-	private const string BaseUrl = "https://api.7tv.app/v2/";
+	private const string BaseUrl = "https://api.7tv.app/";
 
 	private static readonly JsonSerializer _serializer = new JsonSerializer();
 
@@ -62,7 +62,7 @@ public class SevenTvEmoteClient : IChatClient
 		_channelEmotes.Clear();
 		try
 		{
-			HttpResponseMessage httpResponseMessage = await _httpClient.GetAsync("v2/emote_sets/global");
+			HttpResponseMessage httpResponseMessage = await _httpClient.GetAsync("v2/emotes/global");
 			if (httpResponseMessage.IsSuccessStatusCode)
 			{
 				using Stream stream = await httpResponseMessage.Content.ReadAsStreamAsync().ConfigureAwait(continueOnCapturedContext: false);
