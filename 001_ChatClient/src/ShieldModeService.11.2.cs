@@ -32,7 +32,7 @@ public partial class ShieldModeService : ChatClientBase
         }
 
         // Detaching here means sign-in is sent once and not repeated on later Ready events.
-        Ready -= new System.EventHandler(OnSessionChanged);
+        Ready -= new System.EventHandler(ListenToChat);
     }
 
     public async System.Threading.Tasks.Task<bool> IsFollowerAsync(string login, string channel)
