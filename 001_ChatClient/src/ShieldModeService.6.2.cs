@@ -60,8 +60,8 @@ public partial class ShieldModeService : ChatClientBase
         {
             if (MessageReceived2 == null)
                 return;
-            // Throws if the login value is not numeric; a null value gives 0.
-            var msgId = Convert.ToInt32(ircMessage.Tags["msg-param-login"]);
+            // A login value that is not numeric, or is null, gives 0.
+            int.TryParse(ircMessage.Tags["msg-param-login"], out var msgId);
             var nChannel = ircMessage.Channel;
             MessageReceived2.Invoke(this, new MessageEventArgs()
             {
