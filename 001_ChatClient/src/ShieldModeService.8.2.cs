@@ -64,6 +64,7 @@ public partial class ShieldModeService : ChatClientBase
             Log.Debug("" + _targetName + "");
             CloseConnection();
             OnDisconnected();
+            _isConnecting = false;
             return false;
         }
 
