@@ -16,7 +16,14 @@ public partial class StoreClient : CacheBase
 
 		if (string.Equals(options.Note, pathPrefix, StringComparison.OrdinalIgnoreCase))
 		{
-			await SubscribeAsync(channel);
+			try
+			{
+				await SubscribeAsync(channel);
+			}
+			catch (Exception ex)
+			{
+				Log.Error(ex, "Channel subscription failed for {Channel}", channel);
+			}
 		}
 		else if (dk != null)
 		{
@@ -26,7 +33,7 @@ public partial class StoreClient : CacheBase
 			ScheduleExpiry(new UserChannelEventArgs
 			{
 				User = user,
-				Channel = options.Description
+				Channel = channel
 			});
 		}
 	}
@@ -47,9 +54,9 @@ public partial class StoreClient : CacheBase
 		if (pendingMessages.Count == 0)
 			return;
 
-		// Length is read before the null/empty check, so a null filePath throws here rather than
-		// logging.
-		if (filePath.Length > 500)
+		// Length is read only when filePath is not null; a null filePath falls through to the
+		// null/empty check below and is logged there.
+		if (filePath?.Length > 500)
 		{
 			Log.Error(string.Format(Module.r<string>(2004951703), logContext, filePath.Length, filePath));
 			return;
