@@ -278,7 +278,7 @@ public partial class StoreClient : CacheBase
     private void RaiseUserNoticeReceived(ViewerProfile b)
     {
         // If the key is absent, TryGetValue leaves MessageId null.
-        b.Attributes.TryGetValue("room-id", out string roomId);
+        b.Attributes.TryGetValue(MessageIdTag, out string roomId);
 
         var baseAmount = ParseInt(b.Attributes[BaseAmountTag]);
         var currencyCode = b.Attributes[CurrencyCodeTag];
