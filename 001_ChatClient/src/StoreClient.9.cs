@@ -111,18 +111,19 @@ public partial class StoreClient : CacheBase
 				// A connection failure is logged and the link torn down, and the call returns
 				// false instead of faulting.
 				LogDebug(JoinParts(Module.o<string>(1786758362), owner.logContext, Module.s<string>(532367831)));
+				owner.isConnected = false;
 				owner.ResetConnection();
 				owner.CloseConnection();
 				return false;
 			}
 			owner.credentials = info;
-			// Missing connection info is handled like a failed connect, but isConnected is also
+			// Missing connection info is handled like a failed connect, and isConnected is
 			// cleared so a later call can try again.
 			if (AreEqual(owner.credentials, null))
 			{
 				LogDebug(JoinParts(Module.s<string>(-1079817210), owner.logContext, Module.q<string>(-89452529)));
-				// The ConnectionException path leaves isConnected true, so after such a failure
-				// Begin returns false until the flag is reset elsewhere.
+				// As on the ConnectionException path, clearing the flag lets Begin start a new
+				// session on the next call.
 				owner.isConnected = false;
 				owner.ResetConnection();
 				owner.CloseConnection();
