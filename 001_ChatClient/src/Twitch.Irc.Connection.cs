@@ -137,9 +137,9 @@ public partial class ShieldModeService : ChatClientBase
         {
             var json = t.Data;
 
-            // Any text frame containing "PING" anywhere is answered here and returns early, so it
-            // is never parsed and raises no Message callback.
-            if (json.Contains("PING"))
+            // A text frame that starts with "PING" is answered here and returns early, so it is
+            // never parsed and raises no Message callback.
+            if (json.StartsWith("PING", StringComparison.Ordinal))
             {
                 MessageLogger.Debug("<IRC PING <<<");
                 var pingController = new PingController();
@@ -190,11 +190,13 @@ public partial class ShieldModeService : ChatClientBase
         // Cancellation is checked after all handlers are attached but before any connect attempt.
         Cancellation.CheckCanceled();
 
-        // ConnectAsync returns without waiting for the handshake, so IsAlive read next may still
-        // be false, while ConnectionState is set to Connected either way.
-        Connection.ConnectAsync();
+        // The connect is awaited so IsAlive reflects the handshake result; on failure false is
+        // returned and ConnectionState is not set to Connected.
+        await Task.Run(() => Connection.Connect());
         IsOnline = SocketAlive =
             Connection.IsAlive;
+        if (!SocketAlive)
+            return false;
 
         ConnectionState = EConnectionState.Connected;
         EmitConnectionUpdated();
