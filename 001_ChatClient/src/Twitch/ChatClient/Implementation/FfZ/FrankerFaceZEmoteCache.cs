@@ -98,6 +98,10 @@ namespace Twitch.ChatClient.Implementation.FfZ
 			{
 				Log.Error(webException, Module.s<string>(1789387380));
 			}
+			catch (HttpRequestException httpRequestException)
+			{
+				Log.Error(httpRequestException, Module.s<string>(1789387380));
+			}
 			catch (TaskCanceledException canceledException)
 			{
 				Log.Error(canceledException, Module.o<string>(157472340));
@@ -156,6 +160,10 @@ namespace Twitch.ChatClient.Implementation.FfZ
 			catch (WebException webException)
 			{
 				Log.Error(webException, Module.r<string>(-385174392));
+			}
+			catch (HttpRequestException httpRequestException)
+			{
+				Log.Error(httpRequestException, Module.r<string>(-385174392));
 			}
 			catch (TaskCanceledException canceledException)
 			{
