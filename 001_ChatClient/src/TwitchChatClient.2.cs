@@ -182,9 +182,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
         // GetTagValue returns null for a missing tag, and Convert.ToInt32(null) gives 0. A tag
         // that is present but not numeric throws FormatException.
         int msgId = Convert.ToInt32(this.GetTagValue(b.Metadata, Module.s<string>(1037405499)));
-        // The indexer throws KeyNotFoundException when this tag is missing, unlike the TryGetValue
+        // GetTagValue returns null when this tag is missing, like the TryGetValue
         // lookups used elsewhere.
-        string displayName = b.Metadata[Module.q<string>(1350620194)];
+        string displayName = this.GetTagValue(b.Metadata, Module.q<string>(1350620194));
         ViewerStatus e = new ViewerStatus
         {
             UserId = b.UserId,
