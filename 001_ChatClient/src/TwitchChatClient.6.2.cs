@@ -4,7 +4,7 @@ public partial class TwitchChatClient : IrcClientBase
 {
 	public override async Task ExistsAsync(string key, bool force, int count)
 	{
-		await api.QueryExistsAsync(key, true, count);
+		await api.QueryExistsAsync(key, force, count);
 	}
 
 	public override async Task FetchAsync(string key)
