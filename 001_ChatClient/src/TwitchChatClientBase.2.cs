@@ -197,6 +197,27 @@ public abstract class TwitchChatClientBase
 
             Log.Debug("[" + UserName + "] connecting");
 
+            if (_socket != null)
+            {
+                var oldSocket = _socket;
+                oldSocket.OnOpen -= _onWebsocketOpened;
+                oldSocket.OnClose -= _websocket_OnClose;
+                oldSocket.OnError -= _onWebsocketError;
+                oldSocket.OnMessage -= _onWebsocketMessageReceived;
+                _socket = null;
+                _chatMessageChannel?.Writer.TryComplete();
+
+                try
+                {
+                    ((IDisposable) oldSocket).Dispose();
+                    // ReSharper disable once EmptyGeneralCatchClause
+                }
+                catch
+                {
+                }
+            }
+
+            _pingCancellationToken?.Cancel();
             _pingCancellationToken = new CancellationTokenSource();
 
             State = ConnectionState.Connecting;
