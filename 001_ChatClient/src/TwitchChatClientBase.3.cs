@@ -535,11 +535,11 @@ public abstract class TwitchChatClientBase
             while (this._connection != null && this._connection.Connected && !token.IsCancellationRequested)
             {
                 var line = await this._inputReader.ReadLineAsync();
-                // A null line means end of stream. The loop then re-checks Connected instead of
+                // A null line means end of stream. The loop then ends instead of
                 // queueing anything.
                 if (line == null)
                 {
-                    continue;
+                    break;
                 }
 
                 // Every received line counts as traffic for the monitor's 30 second check, even
@@ -569,14 +569,14 @@ public abstract class TwitchChatClientBase
             // Any end of the loop, whether normal or through an exception, closes the socket. The
             // monitor then stops because the token is cancelled.
             this.Disconnect();
+
+            // Completing the writer lets ProcessQueueAsync drain what is left and then return. Any
+            // later TryWrite returns false and the line is dropped.
+            this._incomingMessage.Writer.Complete();
+            Log.Debug("[" + this.Username + "] Inbound loop completed");
+
+            this.OnDisconnected();
         }
-
-        // Completing the writer lets ProcessQueueAsync drain what is left and then return. Any
-        // later TryWrite returns false and the line is dropped.
-        this._incomingMessage.Writer.Complete();
-        Log.Debug("[" + this.Username + "] Inbound loop completed");
-
-        this.OnDisconnected();
     }
 
     /// <summary>
@@ -600,7 +600,6 @@ public abstract class TwitchChatClientBase
         {
             while (this._incomingMessage.Reader.TryRead(out var items))
             {
-                this.MessageReceived?.Invoke(this, items.Text);
                 await this.ProcessMessageAsync(items);
             }
         }
