@@ -123,6 +123,7 @@ public abstract partial class TwitchChatClientBase {
 				return true;
 
 			Logger.Debug($"{Username}.{nameof(ConnectAsync)} | Opening websocket connection.");
+			_connectionCancellation?.Cancel();
 			_connectionCancellation = new CancellationTokenSource();
 			// Each connection gets its own channel and cancellation source. They must be created
 			// before the socket handlers run, because OnSocketMessage and OnSocketClose write to
@@ -215,8 +216,8 @@ public abstract partial class TwitchChatClientBase {
 			return;
 		}
 
-		// USER lines can carry credentials, so they are never written to the log.
-		if (!b.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
+		// USER and PASS lines can carry credentials, so they are never written to the log.
+		if (!b.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && !b.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
 			Logger.Verbose($"{Username}.{nameof(SendMessageAsync)} | Sending TWITCH IRC socket message: {b}");
 
 		await _sendLock.WaitAsync(); //Synchronous sending.
@@ -243,7 +244,7 @@ public abstract partial class TwitchChatClientBase {
 			return;
 		}
 
-		if (!b.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
+		if (!b.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && !b.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
 			Logger.Verbose($"{Username}.{nameof(SendLoggedAsync)} | Sending TWITCH IRC socket message: {b}");
 
 		await _sendLock.WaitAsync(); //Synchronous sending.
