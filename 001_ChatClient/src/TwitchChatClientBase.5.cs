@@ -72,7 +72,7 @@ public abstract class TwitchChatClientBase
         this.Username = username;
         IEnumerable<Type> pluginTypes = AppDomain.CurrentDomain.GetAssemblies()
             .SelectMany(assembly => assembly.GetTypes())
-            .Where(type => pluginType.IsAssignableFrom(type) && type.IsClass);
+            .Where(type => pluginType.IsAssignableFrom(type) && type.IsClass && !type.IsAbstract);
         foreach (Type type in pluginTypes)
         {
             this.Plugins.Add((IEmoteService)Activator.CreateInstance(type));
@@ -159,11 +159,11 @@ public abstract class TwitchChatClientBase
     public async Task<bool> ConnectAsync()
     {
         // The lock serialises connect attempts so two callers cannot each build a socket and
-        // queue; the second one sees IsConnected and returns true.
+        // queue; the second one sees a live or still-opening socket and returns true.
         await this._connectLock.WaitAsync();
         try
         {
-            if (this.IsConnected)
+            if (this.IsConnected || (this._socket != null && this.State == _dA8LeJ2Cze2hLgTijEUeIIeypYE.Connecting))
             {
                 return true;
             }
