@@ -345,11 +345,11 @@ public abstract class TwitchChatClientBase
 	{
 		if (_socket != null)
 		{
-			// Does nothing if the socket exists but is no longer connected, so the socket field is
-			// not cleared and State is not reset in that case.
-			if (IsConnected)
+			// Runs whether or not the socket is still connected, so a dropped or failed socket is
+			// closed as well and the field is cleared.
 			{
 				_sessionCancellation?.Cancel();
+				_stream?.Dispose();
 				_socket?.Close();
 				_socket = null;
 				State = ConnectionState.Disconnected;
@@ -479,9 +479,7 @@ public abstract class TwitchChatClientBase
 		{
 			while (_lineChannel.Reader.TryRead(out TimestampedLine line))
 			{
-				// Together with RaiseLineReceived in ProcessLineAsync, subscribers receive each
-				// line twice.
-				LineReceived?.Invoke(this, line.Line);
+				// ProcessLineAsync raises LineReceived once per line.
 				await ProcessLineAsync(line);
 			}
 		}
