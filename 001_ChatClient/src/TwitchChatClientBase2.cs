@@ -161,6 +161,7 @@ public abstract class TwitchChatClientBase2
                 if (IsConnected)
                     return true;
                 Logger.Debug(Module.s<string>(-147120945) + Username + Module.o<string>(2109258543));
+                _keepAliveCancellation?.Cancel();
                 _keepAliveCancellation = new CancellationTokenSource();
                 // Each connection gets a fresh channel because OnSocketClosed completes the
                 // writer, and a completed channel cannot take lines again. Lines are never dropped
@@ -252,8 +253,8 @@ public abstract class TwitchChatClientBase2
         }
         // Any frame counts as activity, even one that splits into no lines.
         _lastActivity = Clock.Now();
-        // The split uses the newline of the platform running this code.
-        string[] lines = message.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        // The split accepts both CRLF and bare LF line endings.
+        string[] lines = message.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         foreach (string line in lines) {
             if (line.Length > 0)
                 _incomingLines.Writer.TryWrite(new OutgoingLine(line));
@@ -326,11 +327,19 @@ public abstract class TwitchChatClientBase2
 
     private async Task PumpIncoming()
     {
-        while (await _incomingLines.Reader.WaitToReadAsync(default(CancellationToken)))
+        ChannelReader<OutgoingLine> reader = _incomingLines.Reader;
+        while (await reader.WaitToReadAsync(default(CancellationToken)))
         {
-            while (_incomingLines.Reader.TryRead(out OutgoingLine line))
+            while (reader.TryRead(out OutgoingLine line))
             {
-                await ProcessLine(line);
+                try
+                {
+                    await ProcessLine(line);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "{Message}", ex.Message);
+                }
             }
         }
     }
