@@ -269,9 +269,16 @@ public abstract partial class TwitchChatClientBase {
 		// Single reader (the channel is created with SingleReader = true): lines are handled one
 		// at a time in arrival order, and each handler is awaited before the next is read. The
 		// loop ends once the writer is completed on socket close and the queue has drained.
-		while (await _incoming.Reader.WaitToReadAsync()) {
-			while (_incoming.Reader.TryRead(out var b))
-				await HandleIncomingAsync(b);
+		var reader = _incoming.Reader;
+		while (await reader.WaitToReadAsync()) {
+			while (reader.TryRead(out var b)) {
+				try {
+					await HandleIncomingAsync(b);
+				}
+				catch (Exception ex) {
+					Logger.Error(ex, $"{Username}.{nameof(ReadIncomingAsync)} | Failed to handle message.");
+				}
+			}
 		}
 	}
 	private async Task HandleIncomingAsync(ChannelMessage b) {

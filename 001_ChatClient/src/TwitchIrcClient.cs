@@ -197,6 +197,18 @@ public abstract class TwitchIrcClient
             {
                 if (IsConnected) return true;
 
+                // A socket still connecting from an earlier attempt is detached and closed so it
+                // cannot touch the new socket or queue.
+                if (_pipe != null)
+                {
+                    _pipe.OnOpen -= PipeOnOnOpen;
+                    _pipe.OnClose -= PipeOnClosed;
+                    _pipe.OnError -= PipeOnOnError;
+                    _pipe.OnMessage -= PipeOnMessage;
+                    _ircChannel?.Writer.TryComplete();
+                    Disconnect();
+                }
+
                 Log.Debug($"[{channel}] Connecting");
 
                 _channelCancelationToken = new CancellationTokenSource();
@@ -404,9 +416,19 @@ public abstract class TwitchIrcClient
     {
         // Lines are handled strictly one after another in arrival order. A PONG reply is awaited
         // before the next line is read.
-        while (await _ircChannel.Reader.WaitToReadAsync())
-            while (_ircChannel.Reader.TryRead(out var item))
-                await HandleTwitchMessage(item);
+        var reader = _ircChannel.Reader;
+        while (await reader.WaitToReadAsync())
+            while (reader.TryRead(out var item))
+            {
+                try
+                {
+                    await HandleTwitchMessage(item);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, $"[{channel}] Failed to handle message");
+                }
+            }
     }
 
     private async Task HandleTwitchMessage(IRCMessage message)
