@@ -56,7 +56,16 @@ public partial class TwitchChatClient : TwitchChatClientBase
         {
             // Collect api information for emote set ids
             var emotesetIds = emotesets.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            var emoteData = await SessionState.GetEmoteSetAsync(emotesetIds).ConfigureAwait(false);
+            List<TwitchApiEmote> emoteData;
+            try
+            {
+                emoteData = await SessionState.GetEmoteSetAsync(emotesetIds).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "[Irc] " + Username + " failed to load emotes");
+                return;
+            }
 
             if (IsVerbose)
                 Log.Verbose(string.Format("[Irc] {0} loaded emotes for [{1}] -> {2}", Username, channelName, emoteData.Count));

@@ -58,7 +58,16 @@ public partial class ShieldModeService : ChatClientBase
                 {
                     ','
                 }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            	List<TwitchApiEmote> apiEmotes = await this.Context.GetEmotesAsync(emoteSetIds).ConfigureAwait(false);
+            	List<TwitchApiEmote> apiEmotes;
+            	try
+            	{
+            		apiEmotes = await this.Context.GetEmotesAsync(emoteSetIds).ConfigureAwait(false);
+            	}
+            	catch (Exception ex)
+            	{
+            		Serilog.Log.Error(ex, "Failed to load emotes for {ClientName}", this.ClientName);
+            		return;
+            	}
             	if (this.BadgesEnabled)
             	{
             		Serilog.Log.Verbose(string.Format("34c47cbe353a25027893f27971f266f0cdd47ebf6659df7d569d5c170994955b 24cc97d88e67410aa8c6b37650e9c43ebf0f0c45f4f9c6a8fec73bad8efa0e88 5adb821e52fd84b6a1ad0ada74394fe6131c0ada148f987c283617c794a4b12a 9164ed331ac388e80fa28d5b4819d3553b358424dced7e516f554b5bf64fa1b7 555e66d59ded306e2eba20f821cdd280a9b4e29d3934117d88d8de56c6ee8785", this.ClientName, this.DisplayName, apiEmotes.Count));
