@@ -99,8 +99,8 @@ public partial class Api
             }
             else if (current.FifthFlag2 != fifth2)
             {
-                json[Module.o<string>(783240199)] = fifth2;
-                json[Module.o<string>(783240199)] = fifth2 ? Rank : null;
+                json[Module.r<string>(-1644853975)] = fifth2;
+                json[Module.p<string>(1786140669)] = fifth2 ? Rank : null;
             }
         }
 
