@@ -53,7 +53,7 @@ public partial class ApiClient
             {
                 requestUrl = baseUrl + Module.q<string>(490700506) + nextCursor;
                 // An empty page stops paging even when the server still sends a cursor.
-                hasMore = response.Data.Count != 0;
+                hasMore = response.Data != null && response.Data.Count != 0;
             }
             else
             {

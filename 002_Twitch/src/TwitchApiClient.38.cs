@@ -158,7 +158,8 @@ public partial class TwitchApiClient
 
             var resultResponses = JsonConvert
                                     .DeserializeObject<List<T>>((string)result.data.ToString());
-            responses.AddRange(resultResponses);
+            if (resultResponses != null)
+                responses.AddRange(resultResponses);
         }
         while (url != null && (limit < 0 || responses.Count < limit));
 
