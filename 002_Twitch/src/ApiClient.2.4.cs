@@ -16,7 +16,7 @@ public partial class ApiClient
 			record.UserId = entry.UserId;
 			// A null expiry converts to DateTime.MinValue, so entries without an expiry still get
 			// a record.
-			record.ExpiresAt = System.Convert.ToDateTime(entry.ExpiresAt);
+			record.ExpiresAt = string.IsNullOrEmpty(entry.ExpiresAt) ? DateTime.MinValue : System.Convert.ToDateTime(entry.ExpiresAt);
 			// Banned is true only when the entry has no expiry text.
 			record.Banned = string.IsNullOrEmpty(entry.ExpiresAt);
 			// When a user appears more than once, the first entry is kept and later ones are
