@@ -64,7 +64,7 @@ public partial class ApiClient
 
     public async Task<List<Viewer>> LoadItemsAsync( string channelName)
     {
-        var viewers = await FindItemsAsync( Strings.DefaultChannel());
+        var viewers = await FindItemsAsync( channelName);
         return viewers.ToList();
     }
 
