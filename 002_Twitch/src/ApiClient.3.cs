@@ -17,7 +17,7 @@ public partial class ApiClient {
 
             // This is the server-reported total, while viewerCount sums only the streams in this
             // one response, so the two can cover different sets of streams.
-            int activeStreamsCount = pageRootObjectKraken.total;
+            int activeStreamsCount = pageRootObjectKraken._total;
             int viewerCount = 0;
 
             foreach (PageEntry stream in pageRootObjectKraken.streams) {
@@ -92,13 +92,11 @@ public partial class ApiClient {
     
     public async Task<List<Record2>> ListAllRecordsAsync() {
         var gameMatchers = new List<Record2>();
-        int offset = 0;
-        int total = 0;
+        string cursor = null;
 
         do {
             const int itemsPerRequest = 100;
-            string url = $"{BASE_URL}/helix/games/top?offset={offset}&first={itemsPerRequest}";
-            offset += itemsPerRequest;
+            string url = $"{BASE_URL}/helix/games/top?first={itemsPerRequest}" + (cursor != null ? $"&after={cursor}" : "");
 
             pageRootObjectHelix pageRootObjectHelix;
 
@@ -106,11 +104,11 @@ public partial class ApiClient {
                 var request = await ApiWrapper.Request(url).ConfigureAwait(false);
                 pageRootObjectHelix = JsonConvert.DeserializeObject<pageRootObjectHelix>(request);
 
-                // Paging is controlled by pagination.cursor, not by how many items arrived. A
-                // failed request leaves total from the previous page.
-                total = pageRootObjectHelix.pagination.cursor;
+                // Paging follows pagination.cursor, as Helix pages. A failed request ends it.
+                cursor = pageRootObjectHelix.pagination.cursor;
             } catch (Exception ex) {
                 Log.Error(ex, "Bad API response weblink: {url}", url);
+                cursor = null;
                 continue;
             }
 
@@ -131,7 +129,7 @@ public partial class ApiClient {
             // Spaces out consecutive page requests by 200 ms.
             await Task.Delay(200).ConfigureAwait(false);
 
-        } while (total == 100);
+        } while (cursor != null);
 
         Log.Information("Proceeding with a total of {GameCount} games", gameMatchers.Count);
 
