@@ -419,7 +419,11 @@ public partial class ApiClient
         var body = await response.Content.ReadAsStringAsync();
 
         var twitchUsers = JsonConvert.DeserializeObject<CallResult>(body);
-        // An empty or missing Users array throws here instead of returning null.
+        // An empty or missing Users array returns null.
+        if (twitchUsers?.Users == null || twitchUsers.Users.Length == 0)
+        {
+            return null;
+        }
         twitchUser = twitchUsers.Users[0];
 
         return new CallResult
