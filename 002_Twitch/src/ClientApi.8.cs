@@ -31,7 +31,7 @@ public partial class ClientApi
                     // Each next request is built from the original key plus the token, not from
                     // the previous cursor, so parameters never pile up.
                     cursor = key + Module.p<string>(-641913014) + pageToken;
-                    hasMore = result.Data.Count != 0;
+                    hasMore = result.Data != null && result.Data.Count != 0;
                 }
 
                 if (result.Data != null)
