@@ -63,7 +63,7 @@ public partial class PageLoader
             {
                 viewer.SetRole(ViewerRole.Broadcaster);
             }
-            else if (group == "moobot")
+            else if (group == "moderators")
             {
                 viewer.SetRole(ViewerRole.Moderator);
             }
