@@ -23,9 +23,9 @@
 				{
 					continue;
 				}
-				// Joining with "&id=" puts the separator only between ids, so the first id lacks
-				// its "id=" prefix; for "a","b" this gives "a&id=b".
-				string arg = string.Join("&id=", chunk).TrimStart(new char[] { '&' });
+				// Joining with "&id=" puts the separator only between ids, so the first id gets
+				// its "id=" prefix added; for "a","b" this gives "id=a&id=b".
+				string arg = "id=" + string.Join("&id=", chunk).TrimStart(new char[] { '&' });
 				var response = await SendTwitchRequest<TwitchResponse<TwitchApiEmote>>($"https://api.twitch.tv/helix/chat/emotes?{arg}").ConfigureAwait(false);
 				// Batches with no returned emotes add nothing.
 				if (response.Data.Count > 0)

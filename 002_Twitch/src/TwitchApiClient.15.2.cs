@@ -19,12 +19,10 @@ public partial class TwitchApiClient
             // Skips empty chunks so no request is sent with a blank id list.
             if (!emoteChunk.Any()) continue;
 
-            // Ids are joined with bare "&" and no "emote_set_id=" before each, so only the first
-            // id in a chunk follows the parameter name.
-            var payloadEmoteString = string.Join("&", emoteChunk);
+            // Ids are joined with "&emote_set_id=", so each id in a chunk follows the parameter name.
+            var payloadEmoteString = string.Join("&emote_set_id=", emoteChunk);
             var payloadEmote = payloadEmoteString.TrimStart('&');
-            // The base ends in "/" and the path starts with "/", so the URL holds "helix//chat".
-            var requestEmotes = $"{BaseUrl + "/chat/emotes?emote_set_id="}{payloadEmote}";
+            var requestEmotes = $"{BaseUrl + "chat/emotes/set?emote_set_id="}{payloadEmote}";
 
             var apiEmoteSegment = await GetAsync<DataResponse<TwitchApiEmote>>(requestEmotes).ConfigureAwait(false);
 
