@@ -48,7 +48,7 @@ public partial class TwitchApiClient
             }
 
             var id = responseIDs.Data[0];
-            var clipUrl = $"{ApiUrls.CLIPS_PATCH_URL}?broadcaster_id={id.Id}";
+            var clipUrl = $"{ApiUrls.CLIPS_PATCH_URL}?id={id.Id}";
 
             var response = await SendRequest<ApiResponse<ClipData>>(clipUrl);
 
