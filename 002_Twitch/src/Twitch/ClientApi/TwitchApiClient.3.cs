@@ -11,10 +11,10 @@ namespace Twitch.ClientApi
     {
         public async Task<IEnumerable<TwitchUser>> GetUsers(IEnumerable<string> userIds)
         {
-            // The ids are joined with "&", and any leading '&' left by empty first entries is
+            // Each id becomes its own login parameter, joined with "&", and any leading '&' is
             // trimmed so the query does not start with an empty value.
-            var concatenatedUserIds = string.Join("&", userIds).TrimStart('&');
-            var endpoint = $"users?login={concatenatedUserIds}";
+            var concatenatedUserIds = string.Join("&", userIds.Select(id => "login=" + id)).TrimStart('&');
+            var endpoint = $"users?{concatenatedUserIds}";
             return await GetUsersByUrl(endpoint).ConfigureAwait(false);
         }
 
