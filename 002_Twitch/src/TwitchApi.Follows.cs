@@ -172,13 +172,13 @@ public partial class TwitchApi
 		{
 			bool modifyAction;
 			// Off with on requested gives true. Already on gives !on: false to keep it on, true to
-			// turn it off. Off with off requested throws InvalidOperationException.
+			// turn it off. Off with off requested returns true without sending a request.
 			if (!follow.Notifications && on)
 				modifyAction = true;
 			else if (follow.Notifications)
 				modifyAction = !on;
 			else
-				throw new InvalidOperationException();
+				return true;
 
 			result = await ModifyNotificationsAsync(
 					follow.Name,
