@@ -24,8 +24,8 @@ public partial class TwitchApiClient
         // ignored.
         if (startedAt != default(DateTime) && endedAt != default(DateTime))
         {
-            values.Add("started_at", startedAt.ToString("d"));
-            values.Add("ended_at", endedAt.ToString("d"));
+            values.Add("started_at", startedAt.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture));
+            values.Add("ended_at", endedAt.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture));
         }
 
         int pageSize;
@@ -74,9 +74,9 @@ public partial class TwitchApiClient
 
         if (startedAt != default(DateTime) && endedAt != default(DateTime))
         {
-            // The invariant short date pattern gives MM/dd/yyyy, whatever the machine culture.
-            values.Add("started_at", startedAt.ToString("d", CultureInfo.InvariantCulture));
-            values.Add("ended_at", endedAt.ToString("d", CultureInfo.InvariantCulture));
+            // RFC3339, as Helix takes it, whatever the machine culture.
+            values.Add("started_at", startedAt.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture));
+            values.Add("ended_at", endedAt.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture));
         }
 
         int pageSize;

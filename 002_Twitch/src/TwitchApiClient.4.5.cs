@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
@@ -85,11 +86,11 @@ public partial class TwitchApiClient
 
         if (startDate != default(DateTime))
         {
-            url += $"&started_at={startDate.ToString("yyyy-MM-ddTHH:mm:ssK")}";
+            url += $"&started_at={startDate.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture)}";
         }
         if(endDate != default(DateTime))
         {
-            url += $"&ended_at={endDate.ToString("yyyy-MM-ddTHH:mm:ssK")}";
+            url += $"&ended_at={endDate.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture)}";
         }
 
         var clipResult = await GetRequest(url);
@@ -154,11 +155,11 @@ public partial class TwitchApiClient
         }
         if (startDate != default(DateTime))
         {
-            url += $"&started_at={startDate.ToString("yyyy-MM-ddTHH:mm:ssK")}";
+            url += $"&started_at={startDate.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture)}";
         }
         if (endDate != default(DateTime))
         {
-            url += $"&ended_at={endDate.ToString("yyyy-MM-ddTHH:mm:ssK")}";
+            url += $"&ended_at={endDate.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture)}";
         }
 
         var data = await GetRequest(url);

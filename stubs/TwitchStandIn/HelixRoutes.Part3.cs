@@ -5,6 +5,7 @@
 // from Data/clips.json, markers.json, teams.json and guest_invites.json. Also the
 // session host's cookie check and session refresh (/passport/sessions/...), from Data/sessions.json.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -101,14 +102,20 @@ public static partial class HelixRoutes
             }
         });
 
-        // Clips: filtered by each of broadcaster_id, game_id and id that the request gives.
+        // Clips: filtered by each of broadcaster_id, game_id and id that the request gives, and
+        // by creation time between started_at and ended_at, which must be RFC3339.
         app.MapGet("/helix/clips", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
+            DateTimeOffset from = DateTimeOffset.MinValue, to = DateTimeOffset.MaxValue;
+            if ((request.Query.ContainsKey("started_at") && !Rfc3339(request.Query["started_at"], out from))
+                || (request.Query.ContainsKey("ended_at") && !Rfc3339(request.Query["ended_at"], out to)))
+                return Error(400, "started_at and ended_at must be RFC3339");
             lock (store.Lock)
             {
                 var clips = store.Table("clips").OfType<JsonObject>().Where(c =>
-                    new[] { "broadcaster_id", "game_id", "id" }.All(f => !request.Query.ContainsKey(f) || request.Query[f].Contains((string)c[f])));
+                    new[] { "broadcaster_id", "game_id", "id" }.All(f => !request.Query.ContainsKey(f) || request.Query[f].Contains((string)c[f]))
+                    && DateTimeOffset.Parse((string)c["created_at"], CultureInfo.InvariantCulture) is var created && created >= from && created <= to);
                 return Data(clips.Select(c => c.DeepClone()).ToList());
             }
         });
@@ -254,6 +261,9 @@ public static partial class HelixRoutes
             return Data(records.Select(r => r.DeepClone()).ToList());
         }
     }
+
+    static bool Rfc3339(string text, out DateTimeOffset at) =>
+        DateTimeOffset.TryParseExact(text, "yyyy-MM-dd'T'HH:mm:ssK", CultureInfo.InvariantCulture, DateTimeStyles.None, out at);
 
     static IResult Gql3(JsonNode data) => Results.Text(new JsonObject { ["data"] = data }.ToJsonString(), "application/json");
 }

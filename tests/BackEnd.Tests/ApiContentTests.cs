@@ -59,6 +59,9 @@ public class ApiContentTests
         var clips = await ApiClientTests.Client().GetTopClipsAsync("1001", "509658");
         Assert.Equal("AwkwardHelplessSalamander", Assert.Single(clips).Id);
         Assert.Empty(await ApiClientTests.Client().GetTopClipsAsync("1001", "1", limit: 0));
+        var march = new DateTime(2024, 3, 1, 0, 0, 0, DateTimeKind.Utc);
+        Assert.Single(await ApiClientTests.Client().GetTopClipsAsync("1001", "509658", march, march.AddDays(1)));
+        Assert.Empty(await ApiClientTests.Client().GetTopClipsAsync("1001", "509658", march.AddDays(1), march.AddDays(2)));
     }
 
     [Fact]
