@@ -63,10 +63,10 @@ public partial class TwitchApiClient
 		query.Add(Module.s<string>(-566316801), endCursor);
 		if (fromDate != default(DateTime) && toDate != default(DateTime))
 		{
-			// Unlike GetClipsAsync, these dates are formatted with the current culture, not the
-			// invariant one.
-			query.Add(Module.s<string>(1711777728), fromDate.ToString(Module.o<string>(-998603166)));
-			query.Add(Module.r<string>(700693222), toDate.ToString(Module.o<string>(-998603166)));
+			// Like GetClipsAsync, these dates are formatted with the invariant culture, not the
+			// current one.
+			query.Add(Module.s<string>(1711777728), fromDate.ToString(Module.o<string>(-998603166), DateTimeFormatInfo.InvariantInfo));
+			query.Add(Module.r<string>(700693222), toDate.ToString(Module.o<string>(-998603166), DateTimeFormatInfo.InvariantInfo));
 		}
 		int first = maxCount <= -1 || maxCount >= 90 ? 100 : maxCount + 10;
 		query.Add(Module.q<string>(1666104863), first.ToString());
