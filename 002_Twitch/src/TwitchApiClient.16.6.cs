@@ -33,12 +33,12 @@ public partial class TwitchApiClient
         parameters.Add(Module.r<string>(-1528304124), broadcasterId);
         parameters.Add(Module.q<string>(799509691), cursor);
 
-        // The date pair is added only when both bounds are set; both query values are formatted
-        // from startedAfter.
+        // The date pair is added only when both bounds are set; each query value is formatted
+        // from its own bound.
         if (startedAfter != DateTime.MinValue && endedAt != DateTime.MinValue)
         {
             parameters.Add(Module.p<string>(-88730960), startedAfter.ToString(Module.p<string>(2070407208)));
-            parameters.Add(Module.o<string>(441811506), startedAfter.ToString(Module.p<string>(2070407208)));
+            parameters.Add(Module.o<string>(441811506), endedAt.ToString(Module.p<string>(2070407208)));
         }
 
         // Page size sent to the API: limit -1 or 90 and above requests 100, otherwise limit plus
