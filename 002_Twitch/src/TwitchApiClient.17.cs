@@ -35,8 +35,8 @@ public partial class TwitchApiClient
         {
             while (enumerator.MoveNext())
             {
-                // An empty chunk is skipped and does not end the loop; only an empty response
-                // below stops further requests.
+                // An empty chunk is skipped and does not end the loop; an empty response below
+                // does not stop further requests either.
                 if (!enumerator.Current.Any())
                     continue;
                 // A leading '&' is trimmed from the joined ids before they are appended to the
@@ -46,16 +46,15 @@ public partial class TwitchApiClient
 
                 var response =
                     await SendGetAsync<ApiResponse3<TwitchApiEmote>>(uri).ConfigureAwait(false);
-                // The first batch that returns no data ends the loop, so later ids are never
-                // requested. For 60 ids, chunks of 25, 25 and 10 are sent only while each returns
-                // data.
+                // A batch that returns no data does not end the loop, so later ids are still
+                // requested. For 60 ids, chunks of 25, 25 and 10 are all sent.
                 if (response.Data.Count > 0)
                 {
                     emotes.AddRange(response.Data);
                     continue;
                 }
 
-                break;
+                continue;
             }
         }
 
