@@ -53,7 +53,7 @@ public partial class TwitchApiClient
                 res.Pagination.TryGetValue(Module.p<string>(-257762225), out cursor);
                 url = path + Module.p<string>(-157970008) + cursor;
                 // A page with pagination but no items ends the loop even when a cursor came back.
-                hasMore = res.Data.Count != 0;
+                hasMore = res.Data != null && res.Data.Count != 0;
             }
             else
             {

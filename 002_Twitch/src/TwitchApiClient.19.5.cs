@@ -46,7 +46,7 @@ public partial class TwitchApiClient
                 // The cursor is appended with "&", so the URL must already carry a query string.
                 currentUrl = url + "&after=" + after;
                 // An empty page ends paging even when the server still sends a cursor.
-                hasMore = resp.Data.Count != 0;
+                hasMore = resp.Data != null && resp.Data.Count != 0;
             }
             else
             {
