@@ -50,8 +50,9 @@ public partial class TwitchApiClient
         var response = JObject.Parse(result);
 
         // A present but null field is held by JObject.Parse as a JValue token, not a C# null, so
-        // this test is true for any reply carrying the key.
-        return response["data"]["enableAllContentNotifications"] != null;
+        // the token type is checked as well.
+        var token = response["data"]["enableAllContentNotifications"];
+        return token != null && token.Type != JTokenType.Null;
     }
 
     public async Task<bool> SetAllowStrangerGifts(string userLogin, bool isOptedIn)
