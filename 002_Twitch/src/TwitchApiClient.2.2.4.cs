@@ -9,7 +9,7 @@ public partial class TwitchApiClient
 {
     public async Task<Prediction> GetChannelPredictionAsync(string channelName, string clientId)
     {
-        var url = $"channels?login={channelName}{clientId}";
+        var url = $"predictions?broadcaster_id={channelName}&id={clientId}";
         var predictions = await GetListAsync<Prediction>(url, -1).ConfigureAwait(false);
         // An empty list yields null rather than an error; with several entries only the first is
         // returned.
