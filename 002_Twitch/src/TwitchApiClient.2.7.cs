@@ -122,7 +122,7 @@ public partial class TwitchApiClient
             // The body is empty because both user ids travel in the query string.
             StringContent s = new StringContent("",Encoding.UTF8,"application/x-www-form-urlencoded");
             HttpResponseMessage response = await httpClient.PutAsync($"https://api.twitch.tv/helix/users/follows?from_id={myId}&to_id={broadcasterId}", s);
-            return true;
+            return response.IsSuccessStatusCode;
         }
     }
 
