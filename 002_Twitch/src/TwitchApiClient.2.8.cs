@@ -123,7 +123,7 @@ public partial class TwitchApiClient
     public async Task<List<Cheermote>> GetCheermotes()
     {
         List<Cheermote> globalCheermotes = await Http.GetJson<List<Cheermote>>("https://api.twitch.tv/kraken/bits/actions?api_version=5");
-        return globalCheermotes.Select(t=>t).Where(x=>!x.Scales.Any()).ToList();
+        return globalCheermotes.Select(t=>t).Where(x=>x.Scales.Any()).ToList();
     }
 
     public async Task<List<TwitchApiEmote>> GetEmotes()
