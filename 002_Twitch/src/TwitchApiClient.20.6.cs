@@ -46,7 +46,7 @@ public partial class TwitchApiClient
 
     public async Task<List<TwitchUser>> GetAllFollowersObjAsync(string channelName)
     {
-        var endpoint = $"{TwitchApiUrls.GetFollowersV5}{channelName}?limit=100";
+        var endpoint = $"{TwitchApiUrls.GetFollowersV5}{channelName}/follows?limit=100";
 
         var response = await ExecuteRequest<PageRecord>(endpoint, -1).ConfigureAwait(false);
 
