@@ -67,8 +67,7 @@ public partial class TwitchApiClient
 					}
 					bool hasMore;
 					// The cursor is read before the null check on Resource, so a page with a
-					// cursor but a null Resource would fail on Count; the catch then faults the
-					// whole task and drops the items gathered so far.
+					// cursor but a null Resource ends paging like an empty page.
 					if (response.ResourceCustom != null && response.ResourceCustom.TryGetValue(Module.p<string>(-138579277), out cursor))
 					{
 						// The next query is always built from Endpoint and never from the current
@@ -76,7 +75,7 @@ public partial class TwitchApiClient
 						query = BuildUrl(Endpoint, Module.o<string>(480970977), cursor);
 						// An empty page ends paging even if the server still sends a cursor, which
 						// keeps a cursor that never runs out from looping forever.
-						hasMore = response.Resource.Count != 0;
+						hasMore = response.Resource != null && response.Resource.Count != 0;
 					}
 					else
 					{
