@@ -29,7 +29,7 @@ public partial class TwitchApiClient
     var url = "" + channel + "";
     List<ChannelRecord> apiAnswer = await GetPagedList<ChannelRecord>(url, -1).ConfigureAwait(false);
     // Repeated names across records appear once.
-    return apiAnswer.Select(x => x.Params[3].As<string>()).Distinct().ToList();
+    return apiAnswer.Where(x => x.Params != null && x.Params[3] != null).Select(x => x.Params[3].As<string>()).Distinct().ToList();
   }
 
   public virtual async Task<List<TwitchUser>> GetVirtualChannelEditors(string channel)
