@@ -37,15 +37,15 @@ public partial class TwitchApiClient
 
     public async Task<IEnumerable<TwitchUser>> GetUsers(IEnumerable<string> names)
     {
-        var logins = string.Join("&", names);
-        // Drops leading separators left by empty first names; an empty sequence still gives
+        var logins = string.Join("&", names.Select(n => "login=" + n));
+        // Drops any leading separators; an empty sequence still gives
         // "users?".
         logins = logins.TrimStart('&');
 
         var endpoint = $"users?{logins}";
 
         // Resolves to the string overload, which treats its argument as the endpoint, e.g.
-        // ["a","b"] requests "users?a&b".
+        // ["a","b"] requests "users?login=a&login=b".
         var users = await GetUsers(endpoint).ConfigureAwait(false);
 
         return users;
