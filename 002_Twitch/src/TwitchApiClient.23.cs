@@ -45,7 +45,8 @@ public partial class TwitchApiClient
         var fullUrl = string.Concat("/users?login=", userName);
 
         // Returns null when no user matches the login.
-        var result = await GetFirstApiResultAsync(fullUrl).ConfigureAwait(false);
+        var apiResult = await GetApiResponseAsync<ApiResponse3<TwitchUser>>(fullUrl).ConfigureAwait(false);
+        var result = apiResult.Data.Count > 0 ? apiResult.Data[0] : null;
 
         return result;
     }
@@ -54,7 +55,8 @@ public partial class TwitchApiClient
     {
         var fullUrl = string.Concat("/users?id=", id);
 
-        var result = await GetFirstApiResultAsync(fullUrl).ConfigureAwait(false);
+        var apiResult = await GetApiResponseAsync<ApiResponse3<TwitchUser>>(fullUrl).ConfigureAwait(false);
+        var result = apiResult.Data.Count > 0 ? apiResult.Data[0] : null;
 
         return result;
     }
