@@ -38,12 +38,25 @@ public partial class TwitchApiClient
     {
         // The login is looked up through the users endpoint's login query parameter.
         string url = $"https://api.twitch.tv/helix/users?login={username}";
-        return await GetFirstResult(url).ConfigureAwait(false);
+        return await GetFirstUser(url).ConfigureAwait(false);
     }
 
     public async Task<TwitchUser> GetUserByName(string userName)
     {
         string url = "" + userName;
-        return await GetFirstResult(url).ConfigureAwait(false);
+        return await GetFirstUser(url).ConfigureAwait(false);
+    }
+
+    private async Task<TwitchUser> GetFirstUser(string url)
+    {
+        Log.Debug("Getting data for {url}", url);
+        DataResponse<TwitchUser> response =
+            await GetJsonAsync<DataResponse<TwitchUser>>(url).ConfigureAwait(false);
+        if (response.Data.Count > 0)
+        {
+            return response.Data[0];
+        }
+
+        return null;
     }
 }
