@@ -13,11 +13,11 @@ public partial class TwitchApiClient
     private async Task<bool> PerformIrcActionNoOutputAsync(string actionName, string integrityToken, string token,
         int version, JObject jsonBody)
     {
-        var queryStringData = $"action_name={actionName}&integrity_token={integrityToken}&token={token}&version={version}";
+        var queryStringData = $"action_name={Uri.EscapeDataString(actionName ?? string.Empty)}&integrity_token={Uri.EscapeDataString(integrityToken ?? string.Empty)}&token={Uri.EscapeDataString(token ?? string.Empty)}&version={version}";
         // Each extra body property becomes one query pair after the fixed four, e.g. {"a":1}
         // appends "&a=1".
         foreach (var property in jsonBody)
-            queryStringData += $"&{property.Key}={property.Value}";
+            queryStringData += $"&{property.Key}={Uri.EscapeDataString($"{property.Value}")}";
         return await PerformGraphQLAction(queryStringData, null).ConfigureAwait(false);
     }
 
