@@ -6,6 +6,7 @@ using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Twitch.Common.Models;
 using Twitch.Common.Models.Api;
 
@@ -154,15 +155,15 @@ public partial class TwitchApiClient
         // out, the same as not passing it.
         if (startDated != default)
         {
-            // ToShortDateString formats with the current culture, so the text sent depends on the
-            // machine's settings.
-            var startDatesStr = startDated.ToShortDateString();
+            // The date is sent as a full UTC timestamp in invariant culture, so the text sent does
+            // not depend on the machine's settings.
+            var startDatesStr = startDated.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
             parameters.Add(new KeyValuePair<string, string>("startedAt", startDatesStr));
         }
 
         if (endDate != default)
         {
-            var endDatesStr = endDate.ToShortDateString();
+            var endDatesStr = endDate.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
             parameters.Add(new KeyValuePair<string, string>("endedAt", endDatesStr));
         }
 
@@ -193,13 +194,13 @@ public partial class TwitchApiClient
 
         if (startDated != default)
         {
-            var startDatesStr = startDated.ToShortDateString();
+            var startDatesStr = startDated.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
             parameters.Add(new KeyValuePair<string, string>("startedAt", startDatesStr));
         }
 
         if (endDate != default)
         {
-            var endDatesStr = endDate.ToShortDateString();
+            var endDatesStr = endDate.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
             parameters.Add(new KeyValuePair<string, string>("endedAt", endDatesStr));
         }
 
