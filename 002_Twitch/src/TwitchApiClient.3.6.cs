@@ -101,6 +101,7 @@ public partial class TwitchApiClient
                     user["created_at"],
                     user["_links"]
                 });
+                result3.Add(user.ToObject<SearchHit>());
             }
             return result3;
         }
@@ -201,7 +202,7 @@ public partial class TwitchApiClient
         RequestOptions options = default(RequestOptions);
         options.Method = RequestMethod.Get;
         options.AcceptTypes = new string[1] { "application/vnd.twitchtv.v5+json" };
-        options.Headers = new HeaderPair[1] { new HeaderPair("Client-ID", "YOUR_CLIENT_ID") };
+        options.Headers = new HeaderPair[1] { new HeaderPair("Client-ID", ClientId) };
         ApiRequest request = new ApiRequest(text, text2, options);
         TwitchResult intent = await SendAsync(request);
         return new JsonModelResult<List<GameInfo>>(intent, "games");
@@ -211,11 +212,11 @@ public partial class TwitchApiClient
     {
         string text = "https://api.twitch.tv/kraken/chat/emoticon_images";
         string text2 = string.Empty;
-        text2 += $"&emotesets={string.Empty}";
+        text2 += $"?emotesets={b}";
         RequestOptions options = default(RequestOptions);
         options.Method = RequestMethod.Get;
         options.AcceptTypes = new string[1] { "application/vnd.twitchtv.v5+json" };
-        options.Headers = new HeaderPair[1] { new HeaderPair("Client-ID", "YOUR_CLIENT_ID") };
+        options.Headers = new HeaderPair[1] { new HeaderPair("Client-ID", ClientId) };
         ApiRequest request = new ApiRequest(text, text2, options);
         TwitchResult intent = await SendAsync(request);
         return new JsonModelResult<List<GameInfo>>(intent, string.Empty);
@@ -224,11 +225,11 @@ public partial class TwitchApiClient
     public async Task<LeaderboardResponse> ReloadItemAsync(int b)
     {
         string text = "https://api.twitch.tv/api/bits/actions";
-        string text2 = "?channel=" + string.Empty;
+        string text2 = "?channel=" + b;
         RequestOptions options = default(RequestOptions);
         options.Method = RequestMethod.Get;
         options.AcceptTypes = new string[1] { "application/vnd.twitchtv.v5+json" };
-        options.Headers = new HeaderPair[1] { new HeaderPair("Client-ID", "YOUR_CLIENT_ID") };
+        options.Headers = new HeaderPair[1] { new HeaderPair("Client-ID", ClientId) };
         ApiRequest request = new ApiRequest(text, text2, options);
         TwitchResult intent = await SendAsync(request);
         return new JsonModelResult<List<GameInfo>>(intent, "actions");
@@ -327,6 +328,10 @@ public partial class TwitchApiClient
                     Formatting = Formatting.Indented
                 });
                 Logger.Verbose(response.ToString(), Array.Empty<object>());
+                if (!response.IsSuccessStatusCode)
+                {
+                    return null;
+                }
             }
         }
         catch (TaskCanceledException ex)
@@ -334,10 +339,12 @@ public partial class TwitchApiClient
             // This handler must stay above the general one, because C# rejects a catch clause that
             // follows a catch for its base type.
             Logger.Error($"CANCEL {{ message: {ex.Message} , call stack: {ex.StackTrace} }}", Array.Empty<object>());
+            return null;
         }
         catch (Exception ex)
         {
             Logger.Error($"EXCEPTION {{ message: {ex.Message}-{ex.InnerException} , call stack: {ex.StackTrace} }}", Array.Empty<object>());
+            return null;
         }
         finally
         {
@@ -345,8 +352,8 @@ public partial class TwitchApiClient
             // other exception.
             pendingRequest = null;
         }
-        // A new Poll is returned whether the post succeeded, was cancelled or threw; the response
-        // is only logged, never parsed.
+        // A new Poll is returned only when the post succeeded; the response is only logged, never
+        // parsed.
         return await Task.FromResult(new Poll());
     }
 
