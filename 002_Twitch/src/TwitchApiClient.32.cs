@@ -46,8 +46,6 @@ public partial class TwitchApiClient
 		var text = Module.o<string>(1732223033) + baseUrl + Module.p<string>(2111080124) + path;
 		var jsonDataArray = await this
 			.SendJsonAsync<ApiResponse<List<ApiListItem>>>(text, query).ConfigureAwait(false);
-		await HttpClientExtensions.SendJsonAsync(this._PZyi2IPCugzqn9zl98EFZOZLjhA, text, query,
-			Module.s<string>(841467652)).ConfigureAwait(false);
 		ApiListItem result;
 		// Zero entries and several entries both give null; only a single entry is returned.
 		if (jsonDataArray.Data.Count != 1)
