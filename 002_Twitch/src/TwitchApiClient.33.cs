@@ -37,7 +37,7 @@ public partial class TwitchApiClient
         if (!isActive && !shieldActive)
             return null;
 
-        var id = "broadcaster_id" + channelName + "moderator_id" + token;
+        var id = "broadcaster_id=" + channelName + "&moderator_id=" + token;
         var root = new JObject()
         {
             { "PLACEHOLDER_KEY", shieldActive },
