@@ -56,6 +56,10 @@ public partial class TwitchApiClient {
         }
 
         var responseBody = await response.Content.ReadAsStringAsync();
+        if (string.IsNullOrWhiteSpace(responseBody)) {
+            return default;
+        }
+
         var classelenmeyenHataBasarisizOldu = JObject.Parse(responseBody);
         // A body with no values, such as "{}", is logged as a failure and gives the default of T.
         if (classelenmeyenHataBasarisizOldu.HasValues) {
@@ -108,9 +112,10 @@ public partial class TwitchApiClient {
         }
 
         var hasNext = true;
+        string cursor = null;
         while (hasNext) {
             // The request must already hold a query string, since the offset is joined with "&".
-            var pageRequest = $"{request}&offset={offset}";
+            var pageRequest = string.IsNullOrEmpty(cursor) ? $"{request}&offset={offset}" : $"{request}&offset={offset}&after={cursor}";
             var data = await SendRequest<TwitchDataList<T>>(pageRequest);
             if (data != null && data.data.Count > 0) {
                 result.AddRange(data.data);
@@ -120,6 +125,7 @@ public partial class TwitchApiClient {
                 // Paging continues only while the response carries a non-empty cursor; a null or
                 // empty page also stops it.
                 hasNext = !string.IsNullOrEmpty(data.pagination?.cursor);
+                cursor = data.pagination?.cursor;
             }
             else {
                 hasNext = false;
@@ -140,7 +146,7 @@ public partial class TwitchApiClient {
     }
 
     protected Task<T> DeleteEntry<T>(string id) {
-        return SendRequest<T>($"{id}");
+        return SendRequest<T>($"{id}", "DELETE");
     }
 
     protected Task<T> QueryItems<T>(string request, JObject content) {
@@ -184,9 +190,9 @@ public partial class TwitchApiClient {
     }
 
     public async Task<TwitchUser> GetUserByIdAsync(string username) {
-        var user = await FetchResource<TwitchUser>($"users?id={username}");
+        var user = await FetchResource<TwitchDataList<TwitchUser>>($"users?id={username}");
 
-        return user;
+        return user?.data.Any() != true ? null : user.data[0];
     }
 
     public async Task<ApiResult> GetStreamAsync(string username) {
