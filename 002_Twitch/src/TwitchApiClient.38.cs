@@ -103,7 +103,7 @@ public partial class TwitchApiClient
 
     protected async Task<T> FetchAsync<T>(string url)
     {
-        var response = await SendRequest(url, HttpMethod.Delete.ToString(), null);
+        var response = await SendRequest(url, HttpMethod.Get.ToString(), null);
 
         return await ReadResponseAsync<T>(response);
     }
