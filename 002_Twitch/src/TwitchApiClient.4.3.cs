@@ -262,9 +262,9 @@ public partial class TwitchApiClient
         };
 
         var result = await GqlRequest(jObject);
-        var json = JObject.Parse(result);
+        var json = JArray.Parse(result);
 
-        // Always true once the reply parses; a malformed reply throws from JObject.Parse before
+        // Always true once the reply parses; a malformed reply throws from JArray.Parse before
         // this point.
         return true;
     }
@@ -296,7 +296,7 @@ public partial class TwitchApiClient
         // The team-name read is batched after the upsert in the same array, so it follows the
         // write.
         var result = await GqlRequest(jObject);
-        var json = JObject.Parse(result);
+        var json = JArray.Parse(result);
        
         return true;
     }
@@ -333,7 +333,7 @@ public partial class TwitchApiClient
 
         // Like the upsert, success means only that the batched reply parsed as a JSON array.
         var result = await GqlRequest(jObject);
-        var json = JObject.Parse(result);
+        var json = JArray.Parse(result);
 
         return true;
     }
