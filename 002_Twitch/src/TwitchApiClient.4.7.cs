@@ -9,6 +9,7 @@ using Twitch.Common.Models;
 using System.Linq;
 using Serilog;
 using Twitch.Common;
+using System.Globalization;
 
 public partial class TwitchApiClient
 {
@@ -45,6 +46,8 @@ public partial class TwitchApiClient
                 {
                     { "broadcaster_id", UserID },
                     { "first", 100.ToString() },
+                    { "started_at", startDateTime == default ? null : startDateTime.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture) },
+                    { "ended_at", endDateTime == default ? null : endDateTime.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture) },
                     {"after", nextpagetoken == "start" ? null : nextpagetoken }
                 });
             // An empty or missing page stops paging even if a cursor came back.
@@ -65,7 +68,7 @@ public partial class TwitchApiClient
     }
     public async Task<List<ClipData>> GetClipsByGame(string UserID, string GameID, int betaID = -1, DateTime startDateTime = default, DateTime endDateTime = default)
     {
-        // Paging here stops only when the response carries no cursor.
+        // Paging here stops when the response carries no cursor or an empty or missing page.
         string nextpagetoken = "start";
         var result = new List<ClipData>();
         while (nextpagetoken != null)
@@ -77,8 +80,12 @@ public partial class TwitchApiClient
                     { "broadcaster_id", UserID },
                     { "game_id", GameID },
                     { "first", 100.ToString() },
+                    { "started_at", startDateTime == default ? null : startDateTime.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture) },
+                    { "ended_at", endDateTime == default ? null : endDateTime.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture) },
                     {"after", nextpagetoken == "start" ? null : nextpagetoken }
                 });
+            if (res.Data == null || res.Data.Count == 0)
+                break;
             result.AddRange(res.Data);
             nextpagetoken = res.Pagination?.cursor;
         }
