@@ -274,8 +274,8 @@ public partial class TwitchApiClient
         {
             var client = HttpClientProvider.Current;
             var url = this._serviceUri.Get("shieldMode");
-            url = url.Replace("{UserId}", broadcasterUserId);
-            url = url.Replace("{BroadcasterId}", userId);
+            url = url.Replace("{UserId}", userId);
+            url = url.Replace("{BroadcasterId}", broadcasterUserId);
             // Appended with '&', so the configured template must already contain a query string.
             url += "&supports_source_info=true";
             // The status code is not checked; whatever body comes back is deserialized.
