@@ -103,10 +103,10 @@ public partial class TwitchApiClient
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Get, standardQuery);
         // The body is parsed whatever the status code is. If it has no "data" property, the cast
-        // yields null and Count throws. If "data" is not an array, the cast itself throws.
+        // yields null and the result is false. If "data" is not an array, the cast itself throws.
         JArray array = (JArray)JObject.Parse(await response.GetJsonString())["data"];
 
-        return (array.Count > 0) ? true : false;
+        return (array != null && array.Count > 0) ? true : false;
     }
 
     /// <summary>
