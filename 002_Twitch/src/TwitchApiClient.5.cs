@@ -56,15 +56,16 @@ public partial class TwitchApiClient
         var final = await CreateOnlineRequest(json, accessToken);
         return new RaidResponse()
         {
-            Success = final["data"]!["cancelRaid"]!["error"] is null or { Type: JTokenType.Null }
+            Success = final["data"]!["c0b501d4231520bff265ac0161758f40e9e37b34203bf769ec0ecb2bb7198d1e"]!["error"] is null or { Type: JTokenType.Null }
         };
     }
 
     public async Task<bool> BanUserAsync(string channelId)
     {
-        // IsChannelLiveAsync treats a null stream as offline, so for an offline channel
-        // stream.Login below throws.
+        // IsChannelLiveAsync treats a null stream as offline, so an offline channel
+        // returns false here.
         var stream = await GetStreamAsync(channelId);
+        if (stream == null) return false;
 
         // All three operations go out in one call. ChatHeaderSupportCTA takes its login under
         // "channelLogin", while the other two use "login".
@@ -211,8 +212,8 @@ public partial class TwitchApiClient
         {
             pairs = GetCategoryFromCookies(x);
         });
-        var data = (JObject?)final["data"]!["sessionById"];
-        // A missing sessionById gives a default GuestSession instead of null.
+        var data = (JObject?)final["data"]!["accept"];
+        // A missing accept result gives a default GuestSession instead of null.
         return data?.ToObject<GuestSession>() ?? new GuestSession();
     }
 
