@@ -20,7 +20,7 @@ public partial class TwitchApiClient
         // propagates to the caller.
         try
         {
-            string url = "https://clips.twitch.tv/api/v2/clips" + BroadcasterId;
+            string url = "https://clips.twitch.tv/api/v2/clips/" + BroadcasterId;
 
             ConfiguredTaskAwaitable<Profile<ClipCreated>> createClipProfiledTask =
                 PostAsync<Profile<ClipCreated>>(url, new JObject()).ConfigureAwait(false);
