@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
@@ -26,8 +27,15 @@ public partial class TwitchApiClient
 
 	public async Task<bool> CancelRaid(string sessionToken, string fromChannelName)
 	{
+		TwitchUser user = await GetUser(fromChannelName).ConfigureAwait(false);
+
+		if (user == null)
+		{
+			return false;
+		}
+
 		string query = @"mutation {
-		  raidCancel(input: {sourceID: " + fromChannelName + "}){\r\n" +
+		  raidCancel(input: {sourceID: " + JsonConvert.ToString(user.Id.ToString()) + "}){\r\n" +
 		  @"     clientMutationID
 			 }
 		}";
