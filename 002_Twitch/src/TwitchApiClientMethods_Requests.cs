@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using Serilog;
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -78,12 +79,12 @@ public partial class TwitchApiClient
 	// GRAPHQL REQUEST
 	internal async Task<string> GqlRequest(JObject parameters, bool handleRate = true)
 	{
-		using (HttpClient httpClient = new HttpClient())
+		using (HttpClient httpClient = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate }))
 		{
 			httpClient.DefaultRequestHeaders.Accept.Clear();
 			httpClient.DefaultRequestHeaders.Add("Client-Id", ClientId);
 			httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
-			// Advertises gzip and deflate even though the client sets up no decompression handler.
+			// Advertises gzip and deflate, which the client's handler decompresses automatically.
 			httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
 
 			string payloadString = parameters.ToString();
