@@ -51,7 +51,7 @@ public partial class TwitchChannelApi {
           "?limit=",
           message.Channels.Count,
           "&offset=",
-          1,
+          message.Channels.Count,
           "&on_site=",
           0,
           "&sortby=",
@@ -78,7 +78,7 @@ public partial class TwitchChannelApi {
     using (HttpClient httpClient = new HttpClient()) {
       httpClient.DefaultRequestHeaders.Add("Authorization", "OAuth " + TwitchClient.AccessToken);
       httpClient.DefaultRequestHeaders.Add("Client-ID", TwitchClient.ClientId);
-      HttpResponseMessage response = await httpClient.GetAsync("https://api.twitch.tv/kraken/channels/" + channelName);
+      HttpResponseMessage response = await httpClient.PutAsync("https://api.twitch.tv/kraken/users/" + userName.ToLower() + "/follows/channels/" + channelName, (HttpContent)null);
       if (!response.IsSuccessStatusCode)
         return false;
       logger.Information(string.Format("TWITCH API follow: {0}", response.Content.ReadAsStringAsync().Result)); return true;
@@ -118,7 +118,7 @@ public partial class TwitchChannelApi {
       if (string.IsNullOrEmpty(TwitchClient.AccessToken))
         logger.Error("Can't unfollow channel token missing");
       httpClient.DefaultRequestHeaders.Add("Authorization", "OAuth " + TwitchClient.AccessToken);
-      httpClient.DefaultRequestHeaders.Add("Client-ID", "YOUR_CLIENT_ID");
+      httpClient.DefaultRequestHeaders.Add("Client-ID", TwitchClient.ClientId);
       // The user segment is lowercased, while the channel name is sent as given.
       HttpResponseMessage response = await httpClient.DeleteAsync("https://api.twitch.tv/kraken/users/" + userName.ToLower() + "/follows/channels/" + channelName);
       if (!response.IsSuccessStatusCode) {
