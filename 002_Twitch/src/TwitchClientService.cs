@@ -90,7 +90,10 @@ public partial class TwitchClientService
 
 	protected async Task<bool> PostAsync(string endpoint, JObject payload)
 	{
-		return await PostAsync<bool>(endpoint, payload);
+		HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(BaseUrl + endpoint));
+		request.Content = new StringContent(payload.ToString(), Encoding.UTF8, "application/json");
+		HttpResponseMessage response = await httpClient.SendAsync(request).ConfigureAwait(continueOnCapturedContext: false);
+		return response.IsSuccessStatusCode;
 	}
 
 	protected async Task<T> PostAsync<T>(string endpoint, JObject payload)
@@ -130,9 +133,17 @@ public partial class TwitchClientService
 	protected async Task<bool> ExistsAsync(string key)
 	{
 		Debug.Assert(key != null);
-		Snapshot val = await GetStreamAsync(key);
-		// Only a reply that deserializes to null counts as absent. Any parsed Snapshot counts as
-		// existing.
+		HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, new Uri(BaseUrl + Module.o<string>(999270327)));
+		request.Headers.TryAddWithoutValidation(Module.o<string>(195211190), Module.o<string>(654960425) + key);
+		HttpResponseMessage response = await httpClient.SendAsync(request);
+		if (!response.IsSuccessStatusCode)
+		{
+			return false;
+		}
+
+		Snapshot val = await ReadResponse<Snapshot>(response);
+		// A failed status or a reply that deserializes to null counts as absent. Any other parsed
+		// Snapshot counts as existing.
 		if (val == null)
 		{
 			return false;
