@@ -28,7 +28,7 @@ public partial class TwitchHelper
         if (startedAt != default(DateTime)) {
             if (endedAt != default(DateTime)) {
                 request.Add(Module.o<string>(-2135808398), startedAt.ToString(Module.q<string>(-2128467756)));
-                request.Add(Module.o<string>(-1370010226), startedAt.ToString(Module.s<string>(-1759612654)));
+                request.Add(Module.o<string>(-1370010226), endedAt.ToString(Module.s<string>(-1759612654)));
             }
         }
 
