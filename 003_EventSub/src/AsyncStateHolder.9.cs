@@ -65,7 +65,14 @@ public partial class AsyncStateHolder
         {
             while (messageChannel.Reader.TryRead(out var message))
             {
-                RunStateMachine(message);
+                try
+                {
+                    RunStateMachine(message);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, "[ReceiveLoop] Failed to handle message.");
+                }
             }
         }
     }
@@ -131,6 +138,11 @@ public partial class AsyncStateHolder
                 IsListening = false;
                 ReAuthenticate();
                 return false;
+            }
+            catch
+            {
+                IsListening = false;
+                throw;
             }
         }
 

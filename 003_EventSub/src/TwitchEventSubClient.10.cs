@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Serilog;
@@ -64,6 +65,11 @@ public partial class TwitchEventSubClient
                 Disconnect();
                 return false;
             }
+            catch
+            {
+                isConnecting = false;
+                throw;
+            }
         }
 
         isConnecting = false;
@@ -84,7 +90,14 @@ public partial class TwitchEventSubClient
             // burst of messages.
             while (messageChannel.Reader.TryRead(out ChannelMessage message))
             {
-                ProcessMessage(message);
+                try
+                {
+                    ProcessMessage(message);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "[Twitch][EventSub] Failed to handle message");
+                }
             }
         }
     }
