@@ -257,10 +257,9 @@ public partial class AsyncStateHolder
                     reason: Module.p<string>(-1029855445)
                 );
 
-                // Loops until OnSocketClosed clears the field; Disconnect returns only once the
-                // close handler has run and set webSocket to null.
-                while (webSocket is not null)
-                    ((IDisposable)webSocket).Dispose();
+                // Disposes the socket once if OnSocketClosed has not already cleared the field;
+                // Disconnect does not wait for the close handler to run.
+                ((IDisposable)webSocket)?.Dispose();
             }
             catch { }
     }
