@@ -27,7 +27,7 @@ public partial class AsyncTaskRunner
                 // changed the list after the read, so the loop retries from that value rather than
                 // dropping the other thread's handler.
                 current = Interlocked.CompareExchange(ref openedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -43,7 +43,7 @@ public partial class AsyncTaskRunner
                 // Same publish-or-retry step as in add, so a concurrent add is never undone by
                 // this remove.
                 current = Interlocked.CompareExchange(ref openedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -60,7 +60,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<ClosedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref closedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -70,7 +70,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<ClosedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref closedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -87,7 +87,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<StartedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref startedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -97,7 +97,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<StartedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref startedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -114,7 +114,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<StoppedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref stoppedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -124,7 +124,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<StoppedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref stoppedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -141,7 +141,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<UpdatedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref updatedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -151,7 +151,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<UpdatedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref updatedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -168,7 +168,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<RefreshedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref refreshedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -178,7 +178,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<RefreshedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref refreshedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -195,7 +195,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<SavedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref savedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -205,7 +205,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<SavedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref savedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -222,7 +222,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<LoadedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref loadedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -232,7 +232,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<LoadedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref loadedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -249,7 +249,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<ResizedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref resizedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -259,7 +259,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<ResizedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref resizedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -276,7 +276,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<MovedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref movedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -286,7 +286,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<MovedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref movedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 
@@ -303,7 +303,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var combined = (EventHandler<RenamedEventArgs>)Delegate.Combine(previous, value);
                 current = Interlocked.CompareExchange(ref renamedHandlers, combined, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
         remove
         {
@@ -313,7 +313,7 @@ public partial class AsyncTaskRunner
                 previous = current;
                 var reduced = (EventHandler<RenamedEventArgs>)Delegate.Remove(previous, value);
                 current = Interlocked.CompareExchange(ref renamedHandlers, reduced, previous);
-            } while (current != previous);
+            } while (!ReferenceEquals(current, previous));
         }
     }
 }
