@@ -48,6 +48,10 @@ public partial class CacheWorker
         while (true)
         {
             RequestContext msg = await messageChannel.Reader.ReadAsync();
+            if (msg.Payload?.Subscription == null)
+            {
+                continue;
+            }
 
             // This stays null for types with no case above, which the background branch checks
             // for.
