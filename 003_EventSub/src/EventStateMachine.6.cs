@@ -28,7 +28,7 @@ public partial class EventStateMachine
                 // ending with L+b+a so that b is kept.
                 current = Interlocked.CompareExchange(ref stateChanged, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -45,7 +45,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<StateChangedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref stateChanged, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -65,7 +65,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<ErrorRaisedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref errorRaised, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -77,7 +77,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<ErrorRaisedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref errorRaised, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -96,7 +96,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<DataReceivedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref dataReceived, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -108,7 +108,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<DataReceivedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref dataReceived, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -127,7 +127,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<ConnectionClosedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref connectionClosed, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -139,7 +139,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<ConnectionClosedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref connectionClosed, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -158,7 +158,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<MessageSentArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref messageSent, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -170,7 +170,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<MessageSentArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref messageSent, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -190,7 +190,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<ProgressChangedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref hypeTrainHandler, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -202,7 +202,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<ProgressChangedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref hypeTrainHandler, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -221,7 +221,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<SessionStartedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref sessionStarted, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -233,7 +233,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<SessionStartedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref sessionStarted, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -253,7 +253,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<SessionEndedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref cheerHandler, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -265,7 +265,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<SessionEndedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref cheerHandler, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -285,7 +285,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<TimedOutArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref rewardHandler, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -297,7 +297,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<TimedOutArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref rewardHandler, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -317,7 +317,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<ResultReadyArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref moderationHandler, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -329,7 +329,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<ResultReadyArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref moderationHandler, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 
@@ -349,7 +349,7 @@ public partial class EventStateMachine
                 var combined = (EventHandler<ItemRemovedArgs>)CombineDelegates(original, value);
                 current = Interlocked.CompareExchange(ref chatHandler, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -361,7 +361,7 @@ public partial class EventStateMachine
                 var reduced = (EventHandler<ItemRemovedArgs>)RemoveDelegate(original, value);
                 current = Interlocked.CompareExchange(ref chatHandler, reduced, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 }
