@@ -79,6 +79,11 @@ public partial class EventStateMachine
                 CloseConnection();
                 return false;
             }
+            catch
+            {
+                _isSubscribing = false;
+                throw;
+            }
 
         // Reached only when no request threw, so OnSubscriptionsCreated never fires for a partial
         // set.
