@@ -28,7 +28,7 @@ public partial class EventSubClient
 				// stores X+a, B's exchange returns X+a, and B retries and stores X+a+b.
 				current = Interlocked.CompareExchange(ref openedHandler2, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -44,7 +44,7 @@ public partial class EventSubClient
 				// delegate still counts as changed and forces another pass.
 				current = Interlocked.CompareExchange(ref openedHandler2, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -63,7 +63,7 @@ public partial class EventSubClient
 				EventHandler<RefreshRequestedEventArgs> combined = (EventHandler<RefreshRequestedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref closedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -75,7 +75,7 @@ public partial class EventSubClient
 				EventHandler<RefreshRequestedEventArgs> remaining = (EventHandler<RefreshRequestedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref closedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -94,7 +94,7 @@ public partial class EventSubClient
 				EventHandler<UserSignedOutEventArgs> combined = (EventHandler<UserSignedOutEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref savedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -106,7 +106,7 @@ public partial class EventSubClient
 				EventHandler<UserSignedOutEventArgs> remaining = (EventHandler<UserSignedOutEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref savedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -125,7 +125,7 @@ public partial class EventSubClient
 				EventHandler<PageNavigatedEventArgs> combined = (EventHandler<PageNavigatedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref deletedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -137,7 +137,7 @@ public partial class EventSubClient
 				EventHandler<PageNavigatedEventArgs> remaining = (EventHandler<PageNavigatedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref deletedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -156,7 +156,7 @@ public partial class EventSubClient
 				EventHandler<StyleAppliedEventArgs> combined = (EventHandler<StyleAppliedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref loadedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -168,7 +168,7 @@ public partial class EventSubClient
 				EventHandler<StyleAppliedEventArgs> remaining = (EventHandler<StyleAppliedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref loadedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -187,7 +187,7 @@ public partial class EventSubClient
 				EventHandler<UserSignedInEventArgs> combined = (EventHandler<UserSignedInEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref startedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -199,7 +199,7 @@ public partial class EventSubClient
 				EventHandler<UserSignedInEventArgs> remaining = (EventHandler<UserSignedInEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref startedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -218,7 +218,7 @@ public partial class EventSubClient
 				EventHandler<StoppedEventArgs> combined = (EventHandler<StoppedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref stoppedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -230,7 +230,7 @@ public partial class EventSubClient
 				EventHandler<StoppedEventArgs> remaining = (EventHandler<StoppedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref stoppedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -249,7 +249,7 @@ public partial class EventSubClient
 				EventHandler<ChapterChangedEventArgs> combined = (EventHandler<ChapterChangedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref changedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -261,7 +261,7 @@ public partial class EventSubClient
 				EventHandler<ChapterChangedEventArgs> remaining = (EventHandler<ChapterChangedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref changedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -280,7 +280,7 @@ public partial class EventSubClient
 				EventHandler<ThemeChangedEventArgs> combined = (EventHandler<ThemeChangedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref refreshedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -292,7 +292,7 @@ public partial class EventSubClient
 				EventHandler<ThemeChangedEventArgs> remaining = (EventHandler<ThemeChangedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref refreshedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 
@@ -311,7 +311,7 @@ public partial class EventSubClient
 				EventHandler<SectionChangedEventArgs> combined = (EventHandler<SectionChangedEventArgs>)CombineDelegates(original, value);
 				current = Interlocked.CompareExchange(ref flushedHandler, combined, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 		remove
 		{
@@ -323,7 +323,7 @@ public partial class EventSubClient
 				EventHandler<SectionChangedEventArgs> remaining = (EventHandler<SectionChangedEventArgs>)RemoveDelegate(original, value);
 				current = Interlocked.CompareExchange(ref flushedHandler, remaining, original);
 			}
-			while (current != original);
+			while ((object)current != (object)original);
 		}
 	}
 }

@@ -26,7 +26,7 @@ public partial class TwitchEventSubClient
                 // finds a non-null value, so it retries CombineDelegates on that value and B, and
                 // neither handler is dropped.
                 current = System.Threading.Interlocked.CompareExchange(ref progressChangedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         // Removal uses the same loop as adding. An add and a remove racing on this field therefore
         // apply one after the other, instead of one overwriting the other's result.
@@ -39,7 +39,7 @@ public partial class TwitchEventSubClient
                 // thread after this read is kept once the retry picks it up.
                 System.EventHandler<ProgressChangedArgs> updated = (System.EventHandler<ProgressChangedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref progressChangedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     /// <summary>
@@ -55,7 +55,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<SessionExpiredArgs> updated = (System.EventHandler<SessionExpiredArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref sessionExpiredHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<SessionExpiredArgs> current = sessionExpiredHandler;
@@ -64,7 +64,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<SessionExpiredArgs> updated = (System.EventHandler<SessionExpiredArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref sessionExpiredHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<ShoutoutEventArgs> ThirdEvent {
@@ -75,7 +75,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<ShoutoutEventArgs> updated = (System.EventHandler<ShoutoutEventArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref shoutoutHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<ShoutoutEventArgs> current = shoutoutHandler;
@@ -84,7 +84,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<ShoutoutEventArgs> updated = (System.EventHandler<ShoutoutEventArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref shoutoutHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<ProfileViewedArgs> FourthEvent {
@@ -95,7 +95,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<ProfileViewedArgs> updated = (System.EventHandler<ProfileViewedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref profileViewedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<ProfileViewedArgs> current = profileViewedHandler;
@@ -104,7 +104,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<ProfileViewedArgs> updated = (System.EventHandler<ProfileViewedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref profileViewedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<DownloadFinishedArgs> FifthEvent {
@@ -115,7 +115,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<DownloadFinishedArgs> updated = (System.EventHandler<DownloadFinishedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref downloadFinishedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<DownloadFinishedArgs> current = downloadFinishedHandler;
@@ -124,7 +124,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<DownloadFinishedArgs> updated = (System.EventHandler<DownloadFinishedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref downloadFinishedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<CategoryChangedArgs> SixthEvent {
@@ -135,7 +135,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<CategoryChangedArgs> updated = (System.EventHandler<CategoryChangedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref categoryChangedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<CategoryChangedArgs> current = categoryChangedHandler;
@@ -144,7 +144,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<CategoryChangedArgs> updated = (System.EventHandler<CategoryChangedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref categoryChangedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<PhotoTaggedArgs> SeventhEvent {
@@ -155,7 +155,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<PhotoTaggedArgs> updated = (System.EventHandler<PhotoTaggedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref photoTaggedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<PhotoTaggedArgs> current = photoTaggedHandler;
@@ -164,7 +164,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<PhotoTaggedArgs> updated = (System.EventHandler<PhotoTaggedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref photoTaggedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<BasketChangedArgs> EighthEvent {
@@ -175,7 +175,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<BasketChangedArgs> updated = (System.EventHandler<BasketChangedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref otherHandler6, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<BasketChangedArgs> current = otherHandler6;
@@ -184,7 +184,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<BasketChangedArgs> updated = (System.EventHandler<BasketChangedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref otherHandler6, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<ReviewPostedArgs> NinthEvent {
@@ -195,7 +195,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<ReviewPostedArgs> updated = (System.EventHandler<ReviewPostedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref reviewPostedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<ReviewPostedArgs> current = reviewPostedHandler;
@@ -204,7 +204,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<ReviewPostedArgs> updated = (System.EventHandler<ReviewPostedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref reviewPostedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
     public event System.EventHandler<NoteSavedArgs> TenthEvent {
@@ -215,7 +215,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<NoteSavedArgs> updated = (System.EventHandler<NoteSavedArgs>)CombineDelegates(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref noteSavedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
         remove {
             System.EventHandler<NoteSavedArgs> current = noteSavedHandler;
@@ -224,7 +224,7 @@ public partial class TwitchEventSubClient
                 original = current;
                 System.EventHandler<NoteSavedArgs> updated = (System.EventHandler<NoteSavedArgs>)RemoveDelegate(original, value);
                 current = System.Threading.Interlocked.CompareExchange(ref noteSavedHandler, updated, original);
-            } while (current != original);
+            } while (!ReferenceEquals(current, original));
         }
     }
 }

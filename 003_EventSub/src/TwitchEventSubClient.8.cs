@@ -21,7 +21,7 @@ public partial class TwitchEventSubClient
                 var combined = (EventHandler<GalleryOpenedArgs>)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref messageReceivedHandler, combined, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
         remove
         {
@@ -34,7 +34,7 @@ public partial class TwitchEventSubClient
                 var remaining = (EventHandler<GalleryOpenedArgs>)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref messageReceivedHandler, remaining, original);
             }
-            while (current != original);
+            while (!ReferenceEquals(current, original));
         }
     }
 

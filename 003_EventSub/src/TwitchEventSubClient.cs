@@ -163,7 +163,7 @@ public partial class TwitchEventSubClient
 				EventHandler eventHandler = comparand;
 				EventHandler eventHandler2 = (EventHandler)CombineDelegates(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref connectedHandler, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -179,7 +179,7 @@ public partial class TwitchEventSubClient
 				EventHandler eventHandler = comparand;
 				EventHandler eventHandler2 = (EventHandler)RemoveDelegate(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref connectedHandler, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -197,7 +197,7 @@ public partial class TwitchEventSubClient
 				EventHandler eventHandler = comparand;
 				EventHandler eventHandler2 = (EventHandler)CombineDelegates(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref closed, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -211,7 +211,7 @@ public partial class TwitchEventSubClient
 				EventHandler eventHandler = comparand;
 				EventHandler eventHandler2 = (EventHandler)RemoveDelegate(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref closed, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -229,7 +229,7 @@ public partial class TwitchEventSubClient
 				EventHandler<WebSocketCloseStatus> eventHandler = comparand;
 				EventHandler<WebSocketCloseStatus> eventHandler2 = (EventHandler<WebSocketCloseStatus>)CombineDelegates(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref closedHandler, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -243,7 +243,7 @@ public partial class TwitchEventSubClient
 				EventHandler<WebSocketCloseStatus> eventHandler = comparand;
 				EventHandler<WebSocketCloseStatus> eventHandler2 = (EventHandler<WebSocketCloseStatus>)RemoveDelegate(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref closedHandler, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -261,7 +261,7 @@ public partial class TwitchEventSubClient
 				EventHandler<Exception> eventHandler = comparand;
 				EventHandler<Exception> eventHandler2 = (EventHandler<Exception>)CombineDelegates(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref errorHandler, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
@@ -275,7 +275,7 @@ public partial class TwitchEventSubClient
 				EventHandler<Exception> eventHandler = comparand;
 				EventHandler<Exception> eventHandler2 = (EventHandler<Exception>)RemoveDelegate(eventHandler, value);
 				comparand = Interlocked.CompareExchange(ref errorHandler, eventHandler2, eventHandler);
-				if (comparand == eventHandler)
+				if (ReferenceEquals(comparand, eventHandler))
 				{
 					break;
 				}
