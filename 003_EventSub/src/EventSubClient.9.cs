@@ -55,6 +55,10 @@ public partial class EventSubClient
         // read.
         while (await messageChannel2.Reader.WaitToReadAsync())
         {
+            while (messageChannel2.Reader.TryRead(out PayloadEnvelope n))
+            {
+                DispatchPayload(n);
+            }
         }
     }
 }
