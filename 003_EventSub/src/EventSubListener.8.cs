@@ -154,7 +154,7 @@ public partial class EventSubListener
 				{
 					result = true;
 				}
-				else if (owner.isRunning)
+				else if (owner.isRunning || (owner.socket != null && owner.socket.ReadyState == WebSocketState.Connecting))
 				{
 					result = false;
 				}

@@ -16,7 +16,7 @@ public partial class TwitchEventSubClient
             return true;
         }
 
-        if (isStopping)
+        if (isStopping || (socket != null && socket.ReadyState == WebSocketState.Connecting))
         {
             return false;
         }
