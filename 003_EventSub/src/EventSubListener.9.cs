@@ -38,6 +38,7 @@ public partial class EventSubListener
                 if (!isEnabled)
                 {
                     logger.Debug(Module.u<string>(-751392496));
+                    isActive = false;
                     return false;
                 }
 
@@ -45,6 +46,7 @@ public partial class EventSubListener
                 if (!isEnabled)
                 {
                     logger.Debug(Module.q<string>(1130160072));
+                    isActive = false;
                     return false;
                 }
 
