@@ -148,14 +148,15 @@ public partial class EventSubListener
         isRunning = false;
         options = new SessionInfo();
 
-        socket = new WebSocket(EventSubUrl);
+        var ws = new WebSocket(EventSubUrl);
+        socket = ws;
 
-        socket.Connect();
-        socket.WaitConnected(timeOut: 20000);
+        ws.OnError += OnError;
+        ws.OnClose += OnClose;
+        ws.OnMessage += OnMessageReceived;
 
-        socket.OnError += OnError;
-        socket.OnClose += OnClose;
-        socket.OnMessage += OnMessageReceived;
+        ws.Connect();
+        ws.WaitConnected(timeOut: 20000);
 
         // Cancels the token of an earlier receive loop before a fresh source replaces it.
         connectionCts?.Cancel();
@@ -165,7 +166,7 @@ public partial class EventSubListener
         // The receive loop runs on the thread pool and is not awaited here.
         receiveTask = Task.Run(new Func<Task>(ProcessEventsAsync));
 
-        return isRunning;
+        return IsConnected;
     }
 
     /// <summary>
