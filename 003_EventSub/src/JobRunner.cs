@@ -11,6 +11,7 @@ using Serilog;
 using Twitch.Common;
 using Twitch.Common.Interfaces;
 using WebSocketSharp;
+using WebSocket = WebSocketSharp.WebSocket;
 
 public partial class JobRunner
 {
