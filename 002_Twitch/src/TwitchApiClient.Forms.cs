@@ -13,11 +13,11 @@ public partial class TwitchApiClient
 
     protected Task<List<T>> FetchItemsAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
 
-    // api1: users, channels, streams, games, follows, chatters, emotes/badges/cheermotes, token
+    // users, channels, streams, games, follows, chatters, emotes/badges/cheermotes, token
     protected Task<List<T>> GetAllPagesAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
     protected Task<T> GetTwitchDataAsync<T>(string url) => GetAsync<T>(url);
     public Task<List<Twitch.Common.Models.Api.TwitchApiBadge>> GetGlobalBadgesAsync() => GetBadgesAsync();
-    // api5: emotes (TwitchApiClient.16.5), emote sets, cheermotes, token, search, streams, videos, ads, analytics, subscriptions
+    // emotes (TwitchApiClient.16.5), emote sets, cheermotes, token, search, streams, videos, ads, analytics, subscriptions
     protected Task<T> GetResourceAsync<T>(string url) => GetAsync<T>(url);
     protected Task<bool> UpdateAsync(string url, JObject body) => PostAsync(url, body);
     protected Task<T> UpdateAsync<T>(string url, JObject body) => PostAsync<T>(url, body);
@@ -40,7 +40,7 @@ public partial class TwitchApiClient
     // 001 (IRC.MessageHandler) loads the emotes of the USERSTATE emote-sets through this name; no 002 copy defines it.
     public async Task<List<Twitch.Common.Models.Api.TwitchApiEmote>> GetEmoteSetAsync(List<string> emoteSetIds) => (await GetAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.TwitchApiEmote>>("chat/emotes/set?emote_set_id=" + string.Join("&emote_set_id=", emoteSetIds))).Data;
 
-    // api3: polls, predictions, clips, markers, Guest Star, GraphQL
+    // polls, predictions, clips, markers, Guest Star, GraphQL
     private string ClientId => clientId;
     private string authToken => accessToken;
     private static string TwitchApiHelixUrl => BaseUrl;
@@ -59,15 +59,15 @@ public partial class TwitchApiClient
     protected Task<bool> PostRequestAsync(string url) => PostAsync(url, (JObject)null);
     protected Task<T> SendQueryAsync<T>(string query) => GqlRequest<T>(JObject.Parse(query));
 
-    // api2: the request helpers of TwitchApiClient.5.7 (a per-call token, a ready body or an object sent as JSON)
+    // the request helpers of TwitchApiClient.5.7 (a per-call token, a ready body or an object sent as JSON)
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, string token = null) => SendRequestAsync(method, url, (System.Net.Http.HttpContent)null, token);
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, object content, string token = null) => SendRequestAsync(method, url, new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(content), System.Text.Encoding.UTF8, "application/json"), token);
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, System.Net.Http.HttpContent content, string token) => httpClient.SendAsync(new System.Net.Http.HttpRequestMessage(method, url) { Content = content, Headers = { Authorization = token == null ? httpClient.DefaultRequestHeaders.Authorization : new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token) } });
     private static T DeserializeApiResponse<T>(System.IO.Stream json) => Newtonsoft.Json.JsonSerializer.CreateDefault().Deserialize<T>(new Newtonsoft.Json.JsonTextReader(new System.IO.StreamReader(json))) ?? System.Activator.CreateInstance<T>(); // an empty body (204) reads as an empty reply
-    // api2: the shield mode calls under the names 001 calls them by (GetShieldModeAsync of .5.7)
+    // the shield mode calls under the names 001 calls them by (GetShieldModeAsync of .5.7)
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> GetShieldModeStatusAsync(string channelId, string userId) => GetShieldModeAsync(channelId, userId);
     public async Task<bool> IsShieldModeActiveAsync(string channelId, string userId) => (await GetShieldModeAsync(channelId, userId))?.IsActive == true;
-    // api2: the request helpers of TwitchApiClient.6.2 (paths from the API host root, bodies as JSON text)
+    // the request helpers of TwitchApiClient.6.2 (paths from the API host root, bodies as JSON text)
     private static string ApiRoot(string path) => path.StartsWith("http") ? path : new System.Uri(new System.Uri(BaseUrl), "/" + path.TrimStart('/')).ToString();
     protected Task<bool> PostApiClient(string path, string body) => PostAsync(ApiRoot(path), string.IsNullOrEmpty(body) ? null : JObject.Parse(body));
     protected Task<T> PostObjectApi<T>(string path, string body, string authKey = null) => PostAsync<T>(ApiRoot(path), string.IsNullOrEmpty(body) ? null : JObject.Parse(body));
@@ -81,7 +81,7 @@ public partial class TwitchApiClient
     // The stale-subscription cleanup calls the delete under this name (TwitchEventSubClient.9.cs).
     public Task<bool> HasSubscriptionAsync(string subscriptionId) => DeleteEventSubSubscriptionAsync(subscriptionId);
     protected Task<T> StreamChatGqlPostOne<T>(string path, string body) => HttpRequest<T>(System.Net.Http.HttpMethod.Post, path, accessToken, body);
-    // api4: moderation, VIPs, blocked terms, clear chat, channel-point rewards
+    // moderation, VIPs, blocked terms, clear chat, channel-point rewards
     // No file names the PubSub address: the update goes to a placeholder, the way the project marks unreadable text.
     internal Task<bool> PubsubUpdate(string authToken, string pubsubToken, JObject data) => HttpRequest<bool>(System.Net.Http.HttpMethod.Post, "{unreadable-pubsub-address}", authToken, data.ToString());
     // The Exec* helpers of Twitch/ClientApi/ApiClient.cs: route and method from the name; the "json" entry is the body, the others the query.
@@ -124,17 +124,17 @@ public partial class TwitchApiClient
     // The request helpers of Twitch.ClientApi.10 (a list reply's records; the single form takes the first).
     protected Task<List<T>> DoTwitchGetRequestAsync<T>(string url, int apiV) => FetchListAsync<T>(url);
     protected async Task<Twitch.Common.Models.Api.ChannelInfo> DoTwitchGetSingleRequestAsync(string url) => (await FetchListAsync<Twitch.Common.Models.Api.ChannelInfo>(url)).FirstOrDefault();
-    // chat3: the chat client's API helpers (001 TwitchChatClient.9 / .Interface) under the names they call.
+    // the chat client's API helpers (001 TwitchChatClient.9 / .Interface) under the names they call.
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId, bool enabled) => UpdateShieldModeAsync(broadcasterId, moderatorId, enabled);
-    // chat5: TwitchChatClient.9's CheckModerator calls this form with (own id, recipient, text): the whisper send (IrcClient.2 WhisperAsync's form).
+    // TwitchChatClient.9's CheckModerator calls this form with (own id, recipient, text): the whisper send (IrcClient.2 WhisperAsync's form).
     public Task<bool> CheckModeratorAsync(string fromUserId, string toUserId, string message) => SendWhisperAsync(fromUserId, toUserId, message);
     public Task<Twitch.Common.Models.Api.CharityData> FetchCharityData(string channelId) => GetCharityAsync(channelId);
-    // chat5: the follow and moderator checks of 001 ShieldModeService.6 (channel, user), in the order of .5.7's IsFollowingAsync/CheckModeratorAsync.
+    // the follow and moderator checks of 001 ShieldModeService.6 (channel, user), in the order of .5.7's IsFollowingAsync/CheckModeratorAsync.
     public Task<bool> CheckFollowingAsync(string channelId, string userId) => IsFollowingAsync(userId, channelId);
     public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }
 
-// issue 15: the helper forms of the fragments brought in by it (TwitchApiClient.27.3, .15.2, .2).
+// The helper forms that the fragments TwitchApiClient.27.3, .15.2 and .2 call.
 public partial class TwitchApiClient
 {
     protected Task<List<T>> GetResultListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);

@@ -1,4 +1,4 @@
-// Stands in for the Helix routes of the fragments issue 15 brought in: the user's block list
+// Stands in for the Helix routes of the user's block list
 // (users/blocks, Data/blocks.json) and drops entitlements (entitlements/drops,
 // Data/drops_entitlements.json).
 using System.Linq;

@@ -5,7 +5,7 @@ using Twitch.Common.Exceptions;
 using Twitch.Common.Models;
 using Xunit;
 
-/// <summary>The jobs of the fragments brought in by issue 15: game by name, follows and blocks, drops.</summary>
+/// <summary>The game-by-name, follows and blocks, and drops jobs.</summary>
 public class ApiExtrasTests
 {
     [Fact]

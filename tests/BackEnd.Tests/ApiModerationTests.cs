@@ -90,7 +90,7 @@ public class ApiModerationTests
         Assert.False(await api.CheckBanStatusAsync("1002"));
     }
 
-    // api4: ban, timeout, unban (Twitch/ClientApi/ApiClient.cs), moderators, VIPs, blocked terms, clear chat, rewards.
+    // Ban, timeout, unban (Twitch/ClientApi/ApiClient.cs), moderators, VIPs, blocked terms, clear chat, rewards.
 
     [Fact]
     public async Task ABanShowsInTheBannedListUntilUnbanned()
