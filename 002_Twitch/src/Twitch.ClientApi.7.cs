@@ -224,11 +224,10 @@ public partial class TwitchApiClient
 			return b.UserId;
 		}
 
-		internal bool HasInvalidName(SubscriptionItem b)
+		internal bool HasCompleteNames(SubscriptionItem b)
 		{
 			// Returns true only when both the login name and the display name are non-empty; a
-			// null or empty value in either makes it false, so this passes users with complete
-			// names despite what its name says.
+			// null or empty value in either makes it false.
 			if (!IsNullOrEmptyString(b.UserName))
 			{
 				return !IsNullOrEmptyString(b.Display);

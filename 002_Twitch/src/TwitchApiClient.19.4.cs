@@ -41,7 +41,7 @@ public partial class TwitchApiClient
 	{
 		string url = Module.q<string>(-1109928243) + userName + Module.q<string>(322094537);
 		List<_FSG0ANB9t9A6qDbO10kAjUrwa0E> result = await _IXHrH8YB6VIB0WqGmCeFO2z0VEwA<_FSG0ANB9t9A6qDbO10kAjUrwa0E>(url, -1).ConfigureAwait(continueOnCapturedContext: false);
-		return result.Where(CachedDelegates.Instance.HasInvalidName)
+		return result.Where(CachedDelegates.Instance.HasCompleteNames)
 			.Select(CachedDelegates.Instance.ToUser)
 			.Distinct()
 			.ToList();
