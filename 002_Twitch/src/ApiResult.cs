@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-/// <summary>A Helix reply read whole (TwitchApiClient.15.2's drops entitlements; ApiClient.4 reads its records as Datas).</summary>
+/// <summary>A Helix reply read whole (TwitchApiClient.Emotes's drops entitlements; ApiClient.4 reads its records as Datas).</summary>
 public class ApiResult
 {
     [JsonProperty("data")]

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-/// <summary>The older API's emote-image reply as TwitchApiClient.2 reads it.</summary>
+/// <summary>The older API's emote-image reply as TwitchApiClient.Follows reads it.</summary>
 public class BadgeDataResponse
 {
     [JsonProperty("data")]

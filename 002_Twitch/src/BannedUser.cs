@@ -1,4 +1,4 @@
-/// <summary>A banned user record of the list PageLoader.6 reads.</summary>
+/// <summary>A banned user record of the list TwitchApiClient.AdsAndBans reads.</summary>
 public class BannedUser
 {
 }

@@ -1,4 +1,4 @@
-/// <summary>A record of the list PageLoader.6's GetBatchItemsAsync reads.</summary>
+/// <summary>A record of the list TwitchApiClient.AdsAndBans's GetBatchItemsAsync reads.</summary>
 public class BatchItem
 {
 }

@@ -1,4 +1,4 @@
-/// <summary>An entry of the older API's emote-image reply (TwitchApiClient.2); no member of it is read.</summary>
+/// <summary>An entry of the older API's emote-image reply (TwitchApiClient.Follows); no member of it is read.</summary>
 public class CacheEntry
 {
 }

@@ -1,4 +1,4 @@
-/// <summary>A page of the leaderboard PageLoader.6 reads.</summary>
+/// <summary>A page of the leaderboard TwitchApiClient.AdsAndBans reads.</summary>
 public class LeaderboardPage
 {
 }

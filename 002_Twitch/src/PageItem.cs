@@ -1,4 +1,4 @@
-/// <summary>The reward UpdateRewardFlags returns (Twitch.TwitchClientApi.cs); no field of it is read.</summary>
+/// <summary>The reward UpdateRewardFlags returns (TwitchApiClient.Redemptions.cs); no field of it is read.</summary>
 public class PageItem
 {
 }

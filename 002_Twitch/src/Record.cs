@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-/// <summary>A Helix video record (videos), read by PageLoader.13's LoadPagesAsync.</summary>
+/// <summary>A Helix video record (videos), read by TwitchApiClient.StreamsAndVideos's LoadPagesAsync.</summary>
 public class Record
 {
     [JsonProperty("id")]

@@ -1,4 +1,4 @@
-/// <summary>The HTTP method MakeRequestAsync sends (TwitchApiClient.9.6).</summary>
+/// <summary>The HTTP method MakeRequestAsync sends (TwitchApiClient.RewardsAndMarkers).</summary>
 public enum RequestMethod
 {
     GET,

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-/// <summary>A Helix stream list as TwitchApiClient.2 reads it.</summary>
+/// <summary>A Helix stream list as TwitchApiClient.Follows reads it.</summary>
 public class TwitchStreamData
 {
     [JsonProperty("data")]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Twitch.Common.Models;
 
-/// <summary>A Helix user or follow list as TwitchApiClient.2 reads it: the records and the next page's cursor.</summary>
+/// <summary>A Helix user or follow list as TwitchApiClient.Follows reads it: the records and the next page's cursor.</summary>
 public class TwitchUserResponse
 {
     [JsonProperty("data")]

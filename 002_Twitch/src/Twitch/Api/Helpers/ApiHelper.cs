@@ -2,7 +2,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Twitch.Api.Helpers
 {
-    /// <summary>The reply checks of TwitchApiClient.4.5.</summary>
+    /// <summary>The reply checks of TwitchApiClient.PredictionsAndClips.</summary>
     public static class ApiHelper
     {
         /// <summary>True when the reply is an error reply (it holds "error").</summary>

@@ -19,7 +19,7 @@ namespace Twitch.Common.Models
 
         public GameInfo() { }
 
-        /// <summary>The game of a channel as TwitchApiClient.4.5's GetGameInfoAsync builds it from its streams reply and live flag.</summary>
+        /// <summary>The game of a channel as TwitchApiClient.PredictionsAndClips's GetGameInfoAsync builds it from its streams reply and live flag.</summary>
         public GameInfo(Newtonsoft.Json.Linq.JToken streams, bool live) { }
     }
 }

@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 
 namespace Twitch.Common.Http.Extensions
 {
-    /// <summary>Reading replies and writing request bodies for the Helix calls of TwitchApiClient.5.7.</summary>
+    /// <summary>Reading replies and writing request bodies for the Helix calls of TwitchApiClient.Helix.</summary>
     public static class HttpExtensions
     {
         /// <summary>The body as a stream, unzipped when the reply says it is gzip.</summary>

@@ -1,6 +1,6 @@
 namespace Twitch.Common.Models.Api
 {
-    /// <summary>A record Twitch.ClientApi.10 reads from a list reply; no field of it is read.</summary>
+    /// <summary>A record TwitchApiClient.LegacyLookups reads from a list reply; no field of it is read.</summary>
     public class ChannelInfo
     {
     }

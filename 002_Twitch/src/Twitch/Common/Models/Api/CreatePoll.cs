@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace Twitch.Common.Models.Api
 {
-    /// <summary>The body of a poll create or change (TwitchApiClient.4.5's SetModifyPoll).</summary>
+    /// <summary>The body of a poll create or change (TwitchApiClient.PredictionsAndClips's SetModifyPoll).</summary>
     public class CreatePoll
     {
         [JsonProperty("broadcaster_id")]

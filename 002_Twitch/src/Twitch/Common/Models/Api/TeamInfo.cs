@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace Twitch.Common.Models.Api
 {
-    /// <summary>A team of a user (TwitchApiClient.4.5's GetTeamsAsync), as the GraphQL team query names its fields.</summary>
+    /// <summary>A team of a user (TwitchApiClient.PredictionsAndClips's GetTeamsAsync), as the GraphQL team query names its fields.</summary>
     public class TeamInfo
     {
         [JsonProperty("logoURL")]

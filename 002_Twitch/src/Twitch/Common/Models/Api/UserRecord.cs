@@ -14,7 +14,7 @@ namespace Twitch.Common.Models.Api
         [JsonProperty("user_name")]
         public string Display { get; set; }
 
-        /// <summary>The display name under the name Twitch.ClientApi.3.3 reads it by.</summary>
+        /// <summary>The display name under the name TwitchApiClient.ChattersAndCheermotes reads it by.</summary>
         [JsonIgnore]
         public string Name => Display;
     }

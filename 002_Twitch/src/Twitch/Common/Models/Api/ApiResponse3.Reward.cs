@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace Twitch.Common.Models.Api
 {
-    /// <summary>ApiResponse3 without a type argument: a Helix channel-points custom reward (TwitchApiClient.9.6).</summary>
+    /// <summary>ApiResponse3 without a type argument: a Helix channel-points custom reward (TwitchApiClient.RewardsAndMarkers).</summary>
     public class ApiResponse3
     {
         [JsonProperty("id")]

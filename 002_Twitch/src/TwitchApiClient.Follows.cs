@@ -239,5 +239,5 @@ public partial class TwitchApiClient
 		return result;
 	}
 
-	// GetCheermotesAsync: a repeat of the one built in Twitch.ClientApi.3.3.cs, left out here.
+	// GetCheermotesAsync: a repeat of the one built in TwitchApiClient.ChattersAndCheermotes.cs, left out here.
 }

@@ -78,7 +78,7 @@ public partial class TwitchApiClient
 
     public async Task<IEnumerable<TwitchUser>> GetChatters(string broadcasterId)
     {
-        // The same id serves as broadcaster and moderator, as in Twitch.ClientApi.3.3's chatters call.
+        // The same id serves as broadcaster and moderator, as in TwitchApiClient.ChattersAndCheermotes's chatters call.
         var url = BaseUrl + "chat/chatters?broadcaster_id=" + broadcasterId + "&moderator_id=" + broadcasterId + "&first=1000";
 
         var data = await GetTwitchDataPaginatedAsync<UserRecord>(url, -1).ConfigureAwait(false);
