@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Twitch.Common.Models;
 
 /// <summary>
-/// A charity donation notice as TwitchChatClient.3 (RaiseCompleted) raises it.
+/// A charity donation notice as TwitchChatClient.UserNotices (RaiseCompleted) raises it.
 /// </summary>
 public class CharityDonation : UserEventArgs
 {

@@ -1,7 +1,7 @@
 using Twitch.Common.Models;
 
 /// <summary>
-/// One viewer of a channel, as TwitchChatClient.2 (RegisterViewer) queues it for the batched
+/// One viewer of a channel, as TwitchChatClient.MessageDispatch (RegisterViewer) queues it for the batched
 /// viewer events.
 /// </summary>
 public class ChatEntry

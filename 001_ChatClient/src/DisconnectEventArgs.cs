@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The payload of TwitchChatClient.Disconnected as TwitchChatClient.2 (RaiseRoomState) raises it:
+/// The payload of TwitchChatClient.Disconnected as TwitchChatClient.MessageDispatch (RaiseRoomState) raises it:
 /// the message it wraps.
 /// </summary>
 public class DisconnectEventArgs : EventArgs

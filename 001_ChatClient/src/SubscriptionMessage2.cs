@@ -1,5 +1,5 @@
 /// <summary>
-/// An announcement notice as TwitchChatClient.3 (RaiseResponded) raises it.
+/// An announcement notice as TwitchChatClient.UserNotices (RaiseResponded) raises it.
 /// </summary>
 public class SubscriptionMessage2 : SubscriptionMessage
 {
