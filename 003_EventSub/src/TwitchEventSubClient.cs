@@ -298,7 +298,7 @@ public partial class TwitchEventSubClient
 
     public Task<bool> ConnectAsync()
     {
-        // The state machine behind this entry point is the plain async Connect (TwitchEventSubClient.9.cs).
+        // The state machine behind this entry point is the plain async Connect (TwitchEventSubClient.Connect.cs).
         return Connect();
     }
 

@@ -2,7 +2,7 @@ namespace Twitch.EventSub.Models
 {
     /// <summary>
     /// The metadata of an EventSub websocket message; its message_type picks the payload class
-    /// (EventSubMessage in JsonEvent.cs).
+    /// (EventSubMessage in EventSubMessage.Payloads.cs).
     /// </summary>
     public class Metadata
     {
