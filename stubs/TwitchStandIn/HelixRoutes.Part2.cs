@@ -211,7 +211,7 @@ public static partial class HelixRoutes
     static void MapModeration4(WebApplication app, Store store)
     {
         // Bans: a duration makes it a timeout. The ids come from the query, or from the body's top level
-        // as the Exec helpers of Twitch/ClientApi/ApiClient.cs send them.
+        // as the Exec helpers of Twitch/ClientApi/TwitchApiClient.ChannelsAndBans.cs send them.
         app.MapPost("/helix/moderation/bans", async (HttpRequest request) =>
         {
             var body = await Body(request);
@@ -329,7 +329,7 @@ public static partial class HelixRoutes
             return Results.NoContent();
         });
 
-        // The older list of blocked terms (Twitch.ClientApi.10): the token comes in the query; the token's own channel.
+        // The older list of blocked terms (TwitchApiClient.LegacyLookups): the token comes in the query; the token's own channel.
         app.MapGet("/v5/blocked_terms", (HttpRequest request) =>
         {
             lock (store.Lock)
@@ -357,7 +357,7 @@ public static partial class HelixRoutes
             }
             return Results.NoContent();
         });
-        // The older chat clear (Twitch.ClientApi.3.2's ClearChatAsync): a moderator clears the channel's messages.
+        // The older chat clear (TwitchApiClient.ChatModeration's ClearChatAsync): a moderator clears the channel's messages.
         app.MapPost("/api/chat/{channel}", (HttpRequest request, string channel) =>
         {
             var denied = Moderating4(request, store, channel, UserOfToken(request, store));

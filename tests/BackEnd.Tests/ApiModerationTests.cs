@@ -90,7 +90,7 @@ public class ApiModerationTests
         Assert.False(await api.CheckBanStatusAsync("1002"));
     }
 
-    // Ban, timeout, unban (Twitch/ClientApi/ApiClient.cs), moderators, VIPs, blocked terms, clear chat, rewards.
+    // Ban, timeout, unban (Twitch/ClientApi/TwitchApiClient.ChannelsAndBans.cs), moderators, VIPs, blocked terms, clear chat, rewards.
 
     [Fact]
     public async Task ABanShowsInTheBannedListUntilUnbanned()
@@ -178,7 +178,7 @@ public class ApiModerationTests
     [Fact]
     public async Task RedemptionAndVipCallsRunWithThePlaceholderPaths()
     {
-        // Their only copies hide the paths (Twitch.TwitchClientApi.cs "redemption_path_1"..., 26.5 Module.r): no route matches.
+        // Their only copies hide the paths (TwitchApiClient.Redemptions.cs "redemption_path_1"..., 26.5 Module.r): no route matches.
         var api = ApiClientTests.Client();
         Assert.Equal(HttpStatusCode.NotFound, (await Assert.ThrowsAsync<TwitchApiError>(() => api.MarkRedemption("1001", "reward-1", "redemption-1"))).ErrorCode);
         Assert.False(await api.AddItemAsync("1001", "1001")); // no grant in one's own channel: nothing sent

@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// The chat client's built pieces: the parser (BadgeEmoteParser over ChatViewer) and the websocket
-/// connection base (TwitchChatClientBase.4) against the stand-in's IRC relay. No concrete chat
+/// connection base (TwitchChatClientBase.Connection) against the stand-in's IRC relay. No concrete chat
 /// client is built yet (see notes/chat.md), so the connection tests drive the base through a
 /// minimal subclass that only collects what HandleMessage receives.
 /// </summary>
@@ -167,7 +167,7 @@ public class ChatClientTests
         await closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.False(client.IsSocketAlive);
     }
-    // The built client, TwitchChatClient (TwitchChatClient*.cs over TwitchChatClientBase.4).
+    // The built client, TwitchChatClient (TwitchChatClient*.cs over TwitchChatClientBase.Connection).
     private static TwitchChatClient ChatClient(string login, string token) =>
         new TwitchChatClient(ApiClientTests.Client(token), login, token);
 
@@ -183,7 +183,7 @@ public class ChatClientTests
         await client.JoinChannelAsync("somechannel", "1002");
 
         Assert.Equal("1001", client.User.Id);
-        // The login lines' command words are hidden strings (TwitchChatClient.8 HandleEvent): the relay refuses them.
+        // The login lines' command words are hidden strings (TwitchChatClient.Login HandleEvent): the relay refuses them.
         string answer = null;
         while (received.TryTake(out var line, 5000) && !(answer = line).Contains(" 451 ")) { }
         Assert.Contains(" 451 ", answer);
@@ -295,7 +295,7 @@ public class ChatClientTests
     [Fact]
     public async Task FollowAndModeratorChecksAskTheApi()
     {
-        // ShieldModeService.6's checks (channel, user), handed on to TwitchApiClient.5.7 by id.
+        // TwitchChatClient.UserChecks's checks (channel, user), handed on to TwitchApiClient.Helix by id.
         var client = ChatClient("streamer", "token-1001");
         Assert.True(await client.IsFollowingAsync("1001", "1002"));
         Assert.False(await client.IsFollowingAsync("1002", "1001"));
@@ -313,7 +313,7 @@ public class ChatClientTests
 
         await client.SendMessageAsync("hi there", "m-1");
 
-        // ChatClient.4: the reply tag with the parent id, then the chat line; its fixed parts are hidden.
+        // TwitchChatClient.SendReply: the reply tag with the parent id, then the chat line; its fixed parts are hidden.
         Assert.Equal(Module.o<string>(-2065695505) + "m-1" + Module.p<string>(-388687518) + Module.p<string>(-44937086) + "streamer" + Module.q<string>(-1317810363) + "hi there", NextSent(sent, "hi there"));
         client.Disconnect();
     }
@@ -353,7 +353,7 @@ public class ChatClientTests
     [Fact]
     public async Task AWhisperThroughTheClientReachesTheApi()
     {
-        // TwitchChatClient.9's CheckModerator is the whisper send: (own id, recipient, text) to /helix/whispers.
+        // TwitchChatClient.Moderation's CheckModerator is the whisper send: (own id, recipient, text) to /helix/whispers.
         var client = await JoinedAsync();
         Assert.True(await client.CheckModerator("1002", "psst"));
         await Assert.ThrowsAsync<Twitch.Common.Exceptions.TwitchApiError>(() => client.CheckModerator("9999", "psst")); // the stand-in refuses an unknown recipient (400)
