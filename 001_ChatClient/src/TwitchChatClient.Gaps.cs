@@ -14,7 +14,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 {
     /// <summary>
     /// The constructor takes the API client the connect path (JoinChannelAsync) loads through, and
-    /// the account's login and token that HandleEvent (.8) logs in with.
+    /// the account's login and token that HandleEvent (TwitchChatClient.Login) logs in with.
     /// </summary>
     public TwitchChatClient(TwitchApiClient api, string username, string password) : base(username)
     {
@@ -22,29 +22,29 @@ public partial class TwitchChatClient : TwitchChatClientBase
         Password = password;
     }
 
-    // The channel joined by JoinChannelAsync (.4.2); the token HandleEvent (.8) sends.
+    // The channel joined by JoinChannelAsync (TwitchChatClient.Connect); the token HandleEvent (TwitchChatClient.Login) sends.
     private string channelName;
     private string channelId;
     private readonly string Password;
-    // Set while JoinChannelAsync runs (.4.2).
+    // Set while JoinChannelAsync runs (TwitchChatClient.Connect).
     private bool isSubscribed;
-    // Joined channels: RegisterViewer (.2) adds, SendMessageAsync (.7) sends to the first,
-    // JoinChannelAsync (.4.2) clears, IRC.MessageHandler checks.
+    // Joined channels: RegisterViewer (TwitchChatClient.MessageDispatch) adds, SendMessageAsync (TwitchChatClient.SendMessage) sends to the first,
+    // JoinChannelAsync (TwitchChatClient.Connect) clears, TwitchChatClient.Channels checks.
     private readonly List<string> Tags = new List<string>();
-    // Gift grouping by channel (.3 RegisterEntry/LinkEntry).
+    // Gift grouping by channel (TwitchChatClient.UserNotices RegisterEntry/LinkEntry).
     private readonly Dictionary<string, ChannelSession> entries = new Dictionary<string, ChannelSession>();
-    // Viewer batching (.3 Enqueue).
+    // Viewer batching (TwitchChatClient.UserNotices Enqueue).
     private readonly List<ChatEntry> messageQueue = new List<ChatEntry>();
     private CancellationTokenSource cancellationSource = CreateCancellationSource();
     private DateTime lastPingTime = DateTime.UtcNow.AddYears(-1);
-    // Part batching (.4 ThrottleRequest).
+    // Part batching (TwitchChatClient.CommandHandlers ThrottleRequest).
     private readonly List<ChatEntry> outgoingQueue = new List<ChatEntry>();
     private CancellationTokenSource cancelSource = CreateCancellationSource();
     private DateTime lastActivity;
-    // USERSTATE tags (.4 MergeHeaders, IRC.MessageHandler) and the emote-set emotes (IRC.MessageHandler).
+    // USERSTATE tags (TwitchChatClient.CommandHandlers MergeHeaders, TwitchChatClient.Channels) and the emote-set emotes (TwitchChatClient.Channels).
     private readonly Dictionary<string, string> emoteSets = new Dictionary<string, string>();
     private readonly Dictionary<string, string> emoteUrls = new Dictionary<string, string>();
-    // Room state read by ParseHeaders (.4); set by Shutdown(ChatViewer) (.4).
+    // Room state read by ParseHeaders (TwitchChatClient.CommandHandlers); set by Shutdown(ChatViewer) (TwitchChatClient.CommandHandlers).
     public bool IsRestricted { get; private set; }
     public bool IsEnabled { get; private set; }
     public int ItemCount { get; private set; }
@@ -53,7 +53,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
     private bool IsInChannel(string channel) => Tags.Contains(channel);
 
-    /// <summary>The own PART's bookkeeping (.6 StartPollAsync): the channel leaves the joined list.</summary>
+    /// <summary>The own PART's bookkeeping (TwitchChatClient.ViewerLeft StartPollAsync): the channel leaves the joined list.</summary>
     private Task JoinRoomAsync(string channel)
     {
         Tags.Remove(channel);
@@ -68,11 +68,11 @@ public partial class TwitchChatClient : TwitchChatClientBase
         Tags.Clear();
     }
 
-    /// <summary>JoinChannelAsync (.4.2) reports a failed login with it.</summary>
+    /// <summary>JoinChannelAsync (TwitchChatClient.Connect) reports a failed login with it.</summary>
     private void RaiseDisconnected() => RaiseClosed(WebSocketCloseStatus.EndpointUnavailable);
 
     /// <summary>
-    /// The local echo of a sent message (.7 SendMessageAsync) read back by the built parser, in
+    /// The local echo of a sent message (TwitchChatClient.SendMessage SendMessageAsync) read back by the built parser, in
     /// the line form ChatViewer.ToString writes.
     /// </summary>
     private ChatViewer ParseMessage(string message)
@@ -82,14 +82,14 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return echo;
     }
 
-    // Dispatcher (.2 HandleMessage) targets no file defines; each raises the one event left
-    // without a raiser whose payload fits the line (the PART target is .6's StartPollAsync).
+    // Dispatcher (TwitchChatClient.MessageDispatch HandleMessage) targets no file defines; each raises the one event left
+    // without a raiser whose payload fits the line (the PART target is TwitchChatClient.ViewerLeft's StartPollAsync).
     private void HandleEventMessage(ChatViewer b) =>
         _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = GetTagValue(b.Metadata, "target-msg-id"), Message = b.ColorHex });
 
     /// <summary>
-    /// The delayed flush .4 ThrottleRequest runs (its closure class is missing): once the delay
-    /// passes uncancelled, the queued parts are raised as one list, as the join flush in .3 Enqueue.
+    /// The delayed flush TwitchChatClient.CommandHandlers ThrottleRequest runs (its closure class is missing): once the delay
+    /// passes uncancelled, the queued parts are raised as one list, as the join flush in TwitchChatClient.UserNotices Enqueue.
     /// </summary>
     private sealed class BadgeSyncer
     {

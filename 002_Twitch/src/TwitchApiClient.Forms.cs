@@ -37,7 +37,7 @@ public partial class TwitchApiClient
     public Task<IEnumerable<Twitch.Common.Models.TwitchUser>> GetModeratorsAsync(string broadcasterId) => GetModerators(broadcasterId);
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId) => GetShieldModeAsync(broadcasterId, moderatorId);
     protected Task<List<Twitch.Common.Models.Api.QueryRecord>> QueryAsync(string first, string second, string third, string fourth) => FetchListAsync<Twitch.Common.Models.Api.QueryRecord>(first + second + third + fourth);
-    // 001 (IRC.MessageHandler) loads the emotes of the USERSTATE emote-sets through this name; no 002 copy defines it.
+    // 001 (TwitchChatClient.Channels) loads the emotes of the USERSTATE emote-sets through this name; no 002 copy defines it.
     public async Task<List<Twitch.Common.Models.Api.TwitchApiEmote>> GetEmoteSetAsync(List<string> emoteSetIds) => (await GetAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.TwitchApiEmote>>("chat/emotes/set?emote_set_id=" + string.Join("&emote_set_id=", emoteSetIds))).Data;
 
     // polls, predictions, clips, markers, Guest Star, GraphQL
@@ -64,7 +64,7 @@ public partial class TwitchApiClient
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, object content, string token = null) => SendRequestAsync(method, url, new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(content), System.Text.Encoding.UTF8, "application/json"), token);
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, System.Net.Http.HttpContent content, string token) => httpClient.SendAsync(new System.Net.Http.HttpRequestMessage(method, url) { Content = content, Headers = { Authorization = token == null ? httpClient.DefaultRequestHeaders.Authorization : new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token) } });
     private static T DeserializeApiResponse<T>(System.IO.Stream json) => Newtonsoft.Json.JsonSerializer.CreateDefault().Deserialize<T>(new Newtonsoft.Json.JsonTextReader(new System.IO.StreamReader(json))) ?? System.Activator.CreateInstance<T>(); // an empty body (204) reads as an empty reply
-    // the shield mode calls under the names 001 calls them by (GetShieldModeAsync of .5.7)
+    // the shield mode calls under the names 001 calls them by (GetShieldModeAsync of TwitchApiClient.Helix)
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> GetShieldModeStatusAsync(string channelId, string userId) => GetShieldModeAsync(channelId, userId);
     public async Task<bool> IsShieldModeActiveAsync(string channelId, string userId) => (await GetShieldModeAsync(channelId, userId))?.IsActive == true;
     // the request helpers of TwitchApiClient.GuestStar (paths from the API host root, bodies as JSON text)
@@ -129,12 +129,12 @@ public partial class TwitchApiClient
     // TwitchChatClient.Moderation's CheckModerator calls this form with (own id, recipient, text): the whisper send (IrcClient.2 WhisperAsync's form).
     public Task<bool> CheckModeratorAsync(string fromUserId, string toUserId, string message) => SendWhisperAsync(fromUserId, toUserId, message);
     public Task<Twitch.Common.Models.Api.CharityData> FetchCharityData(string channelId) => GetCharityAsync(channelId);
-    // the follow and moderator checks of 001 TwitchChatClient.UserChecks (channel, user), in the order of .5.7's IsFollowingAsync/CheckModeratorAsync.
+    // the follow and moderator checks of 001 TwitchChatClient.UserChecks (channel, user), in the order of TwitchApiClient.Helix's IsFollowingAsync/CheckModeratorAsync.
     public Task<bool> CheckFollowingAsync(string channelId, string userId) => IsFollowingAsync(userId, channelId);
     public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }
 
-// The helper forms that the fragments TwitchApiClient.SetGameAndChat, .15.2 and .2 call.
+// The helper forms that the fragments TwitchApiClient.SetGameAndChat, TwitchApiClient.Emotes and TwitchApiClient.Follows call.
 public partial class TwitchApiClient
 {
     protected Task<List<T>> GetResultListAsync<T>(string url, int limit = -1) => FetchListAsync<T>(url, limit);
