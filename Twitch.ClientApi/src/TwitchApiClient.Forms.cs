@@ -37,7 +37,7 @@ public partial class TwitchApiClient
     public Task<IEnumerable<Twitch.Common.Models.TwitchUser>> GetModeratorsAsync(string broadcasterId) => GetModerators(broadcasterId);
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId) => GetShieldModeAsync(broadcasterId, moderatorId);
     protected Task<List<Twitch.Common.Models.Api.QueryRecord>> QueryAsync(string first, string second, string third, string fourth) => FetchListAsync<Twitch.Common.Models.Api.QueryRecord>(first + second + third + fourth);
-    // 001 (TwitchChatClient.Channels) loads the emotes of the USERSTATE emote-sets through this name; no 002 copy defines it.
+    // Twitch.ChatClient (TwitchChatClient.Channels) loads the emotes of the USERSTATE emote-sets through this name; no Twitch.ClientApi copy defines it.
     public async Task<List<Twitch.Common.Models.Api.TwitchApiEmote>> GetEmoteSetAsync(List<string> emoteSetIds) => (await GetAsync<Twitch.Common.Models.Api.ApiResponse<Twitch.Common.Models.Api.TwitchApiEmote>>("chat/emotes/set?emote_set_id=" + string.Join("&emote_set_id=", emoteSetIds))).Data;
 
     // polls, predictions, clips, markers, Guest Star, GraphQL
@@ -64,7 +64,7 @@ public partial class TwitchApiClient
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, object content, string token = null) => SendRequestAsync(method, url, new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(content), System.Text.Encoding.UTF8, "application/json"), token);
     protected Task<System.Net.Http.HttpResponseMessage> SendRequestAsync(System.Net.Http.HttpMethod method, string url, System.Net.Http.HttpContent content, string token) => httpClient.SendAsync(new System.Net.Http.HttpRequestMessage(method, url) { Content = content, Headers = { Authorization = token == null ? httpClient.DefaultRequestHeaders.Authorization : new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token) } });
     private static T DeserializeApiResponse<T>(System.IO.Stream json) => Newtonsoft.Json.JsonSerializer.CreateDefault().Deserialize<T>(new Newtonsoft.Json.JsonTextReader(new System.IO.StreamReader(json))) ?? System.Activator.CreateInstance<T>(); // an empty body (204) reads as an empty reply
-    // the shield mode calls under the names 001 calls them by (GetShieldModeAsync of TwitchApiClient.Helix)
+    // the shield mode calls under the names Twitch.ChatClient calls them by (GetShieldModeAsync of TwitchApiClient.Helix)
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> GetShieldModeStatusAsync(string channelId, string userId) => GetShieldModeAsync(channelId, userId);
     public async Task<bool> IsShieldModeActiveAsync(string channelId, string userId) => (await GetShieldModeAsync(channelId, userId))?.IsActive == true;
     // the request helpers of TwitchApiClient.GuestStar (paths from the API host root, bodies as JSON text)
@@ -75,7 +75,7 @@ public partial class TwitchApiClient
     protected async Task<bool> DeleteApi(string path) => (await SendRequest(ApiRoot(path), "DELETE", null)).IsSuccessStatusCode;
     protected async Task<bool> PatchApi(string path, string body) => (await SendRequest(ApiRoot(path), "PATCH", JObject.Parse(body))).IsSuccessStatusCode;
 
-    // eventsub: the EventSub subscription calls in the forms 003 (TwitchEventSubClient) calls them; built in TwitchApiClient.GuestStar.cs
+    // eventsub: the EventSub subscription calls in the forms Twitch.EventSub (TwitchEventSubClient) calls them; built in TwitchApiClient.GuestStar.cs
     // (its create goes through the core's error mapping, which the subscribe's failure paths catch) and TwitchApiClient.Helix.cs
     public Task<Twitch.Common.Models.Api.EventSubResponse> CreateEventSubSubscription(string type, string version, Dictionary<string, string> condition, string sessionId) => CreateEventSubAsync(type, sessionId, condition, version);
     // The stale-subscription cleanup calls the delete under this name (TwitchEventSubClient.Connect.cs).
@@ -124,12 +124,12 @@ public partial class TwitchApiClient
     // The request helpers of TwitchApiClient.LegacyLookups (a list reply's records; the single form takes the first).
     protected Task<List<T>> DoTwitchGetRequestAsync<T>(string url, int apiV) => FetchListAsync<T>(url);
     protected async Task<Twitch.Common.Models.Api.ChannelInfo> DoTwitchGetSingleRequestAsync(string url) => (await FetchListAsync<Twitch.Common.Models.Api.ChannelInfo>(url)).FirstOrDefault();
-    // the chat client's API helpers (001 TwitchChatClient.Moderation / .Interface) under the names they call.
+    // the chat client's API helpers (Twitch.ChatClient's TwitchChatClient.Moderation / .Interface) under the names they call.
     public Task<Twitch.Common.Models.Api.ShieldModeStatus> FetchShieldModeStatus(string broadcasterId, string moderatorId, bool enabled) => UpdateShieldModeAsync(broadcasterId, moderatorId, enabled);
     // TwitchChatClient.Moderation's CheckModerator calls this form with (own id, recipient, text): the whisper send (IrcClient.2 WhisperAsync's form).
     public Task<bool> CheckModeratorAsync(string fromUserId, string toUserId, string message) => SendWhisperAsync(fromUserId, toUserId, message);
     public Task<Twitch.Common.Models.Api.CharityData> FetchCharityData(string channelId) => GetCharityAsync(channelId);
-    // the follow and moderator checks of 001 TwitchChatClient.UserChecks (channel, user), in the order of TwitchApiClient.Helix's IsFollowingAsync/CheckModeratorAsync.
+    // the follow and moderator checks of Twitch.ChatClient's TwitchChatClient.UserChecks (channel, user), in the order of TwitchApiClient.Helix's IsFollowingAsync/CheckModeratorAsync.
     public Task<bool> CheckFollowingAsync(string channelId, string userId) => IsFollowingAsync(userId, channelId);
     public Task<bool> CheckModerationAsync(string channelId, string userId) => CheckModeratorAsync(channelId, userId);
 }
