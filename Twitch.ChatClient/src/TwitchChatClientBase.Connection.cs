@@ -47,8 +47,8 @@ public abstract partial class TwitchChatClientBase {
 	protected readonly Dictionary<string, TwitchApiBadge> BadgeMap = new Dictionary<string, TwitchApiBadge>();
 	private readonly SemaphoreSlim               _connectLock      = new SemaphoreSlim(1);
 
-	protected TwitchChatClientBase(string b) {
-		Username = b;              //Username of the bot.
+	protected TwitchChatClientBase(string username) {
+		Username = username;              //Username of the bot.
 
 		//Load message parsers.
 		foreach (var parserType in AppDomain.CurrentDomain.GetAssemblies().SelectMany(mc => mc.GetTypes()).Where(mc => typeof(IMessageParser).IsAssignableFrom(mc) && mc.IsClass))
@@ -169,13 +169,13 @@ public abstract partial class TwitchChatClientBase {
 			}
 		}
 	}
-	private void OnSocketOpen(object b, EventArgs a) {
+	private void OnSocketOpen(object sender, EventArgs e) {
 		_lastActivity = Clock.GetUtcNow();
 		Task.Run(KeepAliveAsync);
 		Task.Run(RaiseReady); // WebSocketSharp raises OnOpen before it receives; IsAlive (a ping) in a Ready handler would time out here
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnSocketClose(object b, CloseEventArgs a) {
+	private void OnSocketClose(object sender, CloseEventArgs e) {
 		// Completing the writer lets ReadIncomingAsync finish the lines already queued and then
 		// exit. Any later TryWrite on this channel returns false, so QueueMessage calls after
 		// close are dropped.
@@ -187,43 +187,43 @@ public abstract partial class TwitchChatClientBase {
 		Logger.Debug($"{Username}.{nameof(OnSocketClose)} | WebSocket closed.");
 		// A close that was not clean is reported as InternalServerError, whatever close code the
 		// server sent.
-		RaiseClosed(a.WasClean ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
+		RaiseClosed(e.WasClean ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
 		_socket = null;
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnSocketError(object b, ErrorEventArgs a) {
-		Logger.Error(a.Exception, $"{Username}.{nameof(OnSocketError)} | WebSocket error: {a.Exception?.Message ?? a.Message}" );
-		RaiseError(a.Exception);
+	private void OnSocketError(object sender, ErrorEventArgs e) {
+		Logger.Error(e.Exception, $"{Username}.{nameof(OnSocketError)} | WebSocket error: {e.Exception?.Message ?? e.Message}" );
+		RaiseError(e.Exception);
 	}
-	private void OnSocketMessage(object b, MessageEventArgs a) {
-		string         b1       = string.Empty;
-		if (a.IsText)
-			b1 = a.Data;
-		else if (a.IsBinary)
-			b1 = Encoding.UTF8.GetString(a.RawData);
+	private void OnSocketMessage(object sender, MessageEventArgs e) {
+		string         text       = string.Empty;
+		if (e.IsText)
+			text = e.Data;
+		else if (e.IsBinary)
+			text = Encoding.UTF8.GetString(e.RawData);
 
 		// One frame can carry several lines. Each non-empty line becomes its own queued message
 		// stamped with the receive time, and every line also refreshes _lastActivity for the idle
 		// check.
-		foreach (var s in b1.Split(new [] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries)) {
+		foreach (var s in text.Split(new [] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries)) {
 			_incoming.Writer.TryWrite(new ChannelMessage(s));
 			_lastActivity = Clock.GetUtcNow();
 		}
 	}
-	public async Task SendMessageAsync(string b) {
+	public async Task SendMessageAsync(string message) {
 		if (!IsSocketAlive) {
-			Logger.Error($"{Username}.{nameof(SendMessageAsync)} | (Error)(Websocket is not alive): {b}", b);
+			Logger.Error($"{Username}.{nameof(SendMessageAsync)} | (Error)(Websocket is not alive): {message}", message);
 			return;
 		}
 
 		// USER and PASS lines can carry credentials, so they are never written to the log.
-		if (!b.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && !b.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
-			Logger.Verbose($"{Username}.{nameof(SendMessageAsync)} | Sending TWITCH IRC socket message: {b}");
+		if (!message.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && !message.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
+			Logger.Verbose($"{Username}.{nameof(SendMessageAsync)} | Sending TWITCH IRC socket message: {message}");
 
 		await _sendLock.WaitAsync(); //Synchronous sending.
 		try {
 			try {
-				_socket.Send(b);
+				_socket.Send(message);
 			}
 			catch (Exception ex) {
 				Logger.Debug($"{Username}.{nameof(SendMessageAsync)} | (Failed to send): {ex.Message}");
@@ -233,24 +233,24 @@ public abstract partial class TwitchChatClientBase {
 		finally {
 			// MessageSent is raised even when Send threw, so subscribers also see messages that
 			// failed to go out.
-			RaiseMessageSent(b);
+			RaiseMessageSent(message);
 			_sendLock.Release();
 		}
 	}
-	public async Task SendLoggedAsync(string b) {
+	public async Task SendLoggedAsync(string message) {
 		if (!IsSocketAlive) {
-			var logged = b.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) ? "PASS" : b;
+			var logged = message.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) ? "PASS" : message;
 			Logger.Error($"{Username}.{nameof(SendLoggedAsync)} | (Error)(Websocket is not alive): {logged}", logged);
 			return;
 		}
 
-		if (!b.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && !b.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
-			Logger.Verbose($"{Username}.{nameof(SendLoggedAsync)} | Sending TWITCH IRC socket message: {b}");
+		if (!message.StartsWith("USER", StringComparison.OrdinalIgnoreCase) && !message.StartsWith("PASS", StringComparison.OrdinalIgnoreCase) && IsVerbose) //Don't show password.
+			Logger.Verbose($"{Username}.{nameof(SendLoggedAsync)} | Sending TWITCH IRC socket message: {message}");
 
 		await _sendLock.WaitAsync(); //Synchronous sending.
 		try {
 			try {
-				_socket.Send(b);
+				_socket.Send(message);
 			}
 			catch (Exception ex) {
 				Logger.Debug($"{Username}.{nameof(SendLoggedAsync)} | (Failed to send): {ex.Message}");
@@ -258,12 +258,12 @@ public abstract partial class TwitchChatClientBase {
 			}
 		}
 		finally {
-			RaiseMessageSent(b);
+			RaiseMessageSent(message);
 			_sendLock.Release();
 		}
 	}
-	public void QueueMessage(string b) {
-		_incoming.Writer.TryWrite(new ChannelMessage(b));
+	public void QueueMessage(string message) {
+		_incoming.Writer.TryWrite(new ChannelMessage(message));
 	}
 	private async Task ReadIncomingAsync() {
 		// Single reader (the channel is created with SingleReader = true): lines are handled one
@@ -281,31 +281,31 @@ public abstract partial class TwitchChatClientBase {
 			}
 		}
 	}
-	private async Task HandleIncomingAsync(ChannelMessage b) {
+	private async Task HandleIncomingAsync(ChannelMessage line) {
 		var stopwatch = Stopwatch.StartNew();
 		var startTime = Clock.GetUtcNow();
 		var message   = new BadgeEmoteParser(EmotesEnabled, Plugins, CheermoteMap, BadgeMap);
-		message.NotSupported(b.Text);
+		message.NotSupported(line.Text);
 		stopwatch.Stop();
 
 		if (IsVerbose) {
 			var parsedTime = Clock.GetUtcNow();
-			var queueTime  = parsedTime - b.Timestamp;
+			var queueTime  = parsedTime - line.Timestamp;
 			var timings    = string.Format("(Queue) {0:N}ms", queueTime.TotalMilliseconds);
 			// Server timings are added only when the parser filled LastSeen. The queue time is
 			// receive stamp to parse end, e.g. stamped at 12.000 s and parsed at 12.015 s gives 15
 			// ms.
 			if (message.LastSeen != default(DateTime)) {
-				message.CreatedAt = b.Timestamp;
-				var serverToReceived = b.Timestamp - message.LastSeen;
+				message.CreatedAt = line.Timestamp;
+				var serverToReceived = line.Timestamp - message.LastSeen;
 				var serverToStart    = startTime - message.LastSeen;
 				var serverToParsed   = parsedTime - message.LastSeen;
 				timings = string.Format("{0} (Server->Received) {1:N}ms (Server->Start) {2:N}ms (Server->Parsed) {3:N}ms", timings, serverToReceived.TotalMilliseconds, serverToStart.TotalMilliseconds, serverToParsed.TotalMilliseconds);
 			}
-			Logger.Verbose(string.Format("{0}." + nameof(HandleIncomingAsync) + " | (Parsed in {1:N}ms) {2} | {3}", Username, stopwatch.Elapsed.TotalMilliseconds, timings, b.Text));
+			Logger.Verbose(string.Format("{0}." + nameof(HandleIncomingAsync) + " | (Parsed in {1:N}ms) {2} | {3}", Username, stopwatch.Elapsed.TotalMilliseconds, timings, line.Text));
 		}
 
-		RaiseMessageReceived(b.Text);
+		RaiseMessageReceived(line.Text);
 		var command = message.ChannelName;
 		// PING, PONG and RECONNECT are handled here and never reach HandleMessage. MessageReceived
 		// above still fires for all of them.
@@ -323,8 +323,8 @@ public abstract partial class TwitchChatClientBase {
 		else
 			HandleMessage(message);
 	}
-	private void RaiseMessageReceived(string b) {
-		MessageReceived?.Invoke(this, b);
+	private void RaiseMessageReceived(string message) {
+		MessageReceived?.Invoke(this, message);
 	}
 	public void RaiseReady() {
 		Ready?.Invoke(this, EventArgs.Empty);
@@ -333,18 +333,18 @@ public abstract partial class TwitchChatClientBase {
 		Status = ConnectionState.Connected;
 		Connected?.Invoke(this, EventArgs.Empty);
 	}
-	protected void RaiseClosed(WebSocketCloseStatus b) {
+	protected void RaiseClosed(WebSocketCloseStatus status) {
 		// Every close resets ShouldReconnect and marks the client Disconnected before subscribers
 		// run.
 		ShouldReconnect = false;
 		Status = ConnectionState.Disconnected;
-		Closed?.Invoke(this, b);
+		Closed?.Invoke(this, status);
 	}
-	private void RaiseError(Exception b) {
-		ErrorOccurred?.Invoke(this, b);
+	private void RaiseError(Exception exception) {
+		ErrorOccurred?.Invoke(this, exception);
 	}
-	private void RaiseMessageSent(string b) {
-		MessageSent?.Invoke(this, b);
+	private void RaiseMessageSent(string message) {
+		MessageSent?.Invoke(this, message);
 	}
 	internal struct ChannelMessage {
 		public DateTime Timestamp;
@@ -354,9 +354,9 @@ public abstract partial class TwitchChatClientBase {
 		/// The timestamp is taken when the line is queued, which is the start of the (Queue)
 		/// timing.
 		/// </summary>
-		public ChannelMessage(string b) {
+		public ChannelMessage(string text) {
 			Timestamp = Clock.GetUtcNow();
-			Text      = b;
+			Text      = text;
 		}
 	}
 }
