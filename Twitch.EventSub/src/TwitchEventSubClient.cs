@@ -283,9 +283,9 @@ public partial class TwitchEventSubClient
 		}
 	}
 
-	public TwitchEventSubClient(TwitchApiClient a)
+	public TwitchEventSubClient(TwitchApiClient api)
 	{
-	    context = a;
+	    context = api;
 	    // Built once per client from every loaded assembly: types that carry the attribute are
 	    // keyed by its value. ToDictionary throws if two types carry the same value, so each value
 	    // must be unique across all loaded assemblies.
@@ -333,12 +333,12 @@ public partial class TwitchEventSubClient
 	/// Nothing is done on open; any connected notification has to come from elsewhere, not from
 	/// this socket callback.
 	/// </summary>
-	private void OnSocketOpened(object a, EventArgs b)
+	private void OnSocketOpened(object sender, EventArgs e)
 	{
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnSocketClosed(object a, CloseEventArgs b)
+	private void OnSocketClosed(object sender, CloseEventArgs e)
 	{
 		// Completing the writer first makes any reader of the message channel see the end of the
 		// stream before the socket reference goes away. A second close on the same channel would
@@ -357,16 +357,16 @@ public partial class TwitchEventSubClient
 		// Only two statuses reach subscribers here: a clean close maps to NormalClosure and every
 		// other close maps to InternalServerError, so the exact close code from the server is not
 		// passed on.
-		RaiseClosed(WasCleanClose(b) ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
+		RaiseClosed(WasCleanClose(e) ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void OnSocketError(object a, ErrorEventArgs b)
+	private void OnSocketError(object sender, ErrorEventArgs e)
 	{
 	    // The exception can be null; the log message then falls back to the error text from the
 	    // event args, while RaiseError still receives the null exception.
-	    Exception exception = GetErrorException(b);
-	    LogError(Logger, exception, ConcatThree(Module.p<string>(764986127), (exception == null ? null : GetExceptionMessage(exception)) ?? GetErrorMessage(b), Module.r<string>(-54444242)));
-	    RaiseError(GetErrorException(b));
+	    Exception exception = GetErrorException(e);
+	    LogError(Logger, exception, ConcatThree(Module.p<string>(764986127), (exception == null ? null : GetExceptionMessage(exception)) ?? GetErrorMessage(e), Module.r<string>(-54444242)));
+	    RaiseError(GetErrorException(e));
 	}
 }
