@@ -5,17 +5,17 @@ using System.Runtime.CompilerServices;
 public partial class TwitchChatClient : TwitchChatClientBase
 {
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void DispatchMessage(ChatViewer b)
+    private void DispatchMessage(ChatViewer viewer)
     {
         string messageId;
-        b.Metadata.TryGetValue(Module.p<string>(-1897870144), out messageId);
+        viewer.Metadata.TryGetValue(Module.p<string>(-1897870144), out messageId);
 
         // The amount, currency, emote and exponent tags are required; a missing one throws from
         // the indexer, unlike the optional message id above.
-        var amount = ParseInt(b.Metadata[Module.s<string>(1066347537)]);
-        var currency = b.Metadata[Module.r<string>(-542586229)];
-        var emote = b.Metadata[Module.q<string>(2006061344)];
-        var exponent = ParseInt(b.Metadata[Module.q<string>(-944642340)]);
+        var amount = ParseInt(viewer.Metadata[Module.s<string>(1066347537)]);
+        var currency = viewer.Metadata[Module.r<string>(-542586229)];
+        var emote = viewer.Metadata[Module.q<string>(2006061344)];
+        var exponent = ParseInt(viewer.Metadata[Module.q<string>(-944642340)]);
         // The base amount is in minor units scaled by the exponent, e.g. amount 500 with exponent
         // 2 gives 5.0.
         var value = amount / Power(10d, exponent);
@@ -28,49 +28,49 @@ public partial class TwitchChatClient : TwitchChatClientBase
         var message = new ChatMessage
         {
             MessageId = messageId,
-            UserId = b.UserId,
-            UserName = b.Bio,
-            DisplayName = b.Locale,
-            Role = b.Role,
-            IsSubscriber = b.IsPartner || b.IsVip || b.IsStaff,
-            Color = b.UserColor,
+            UserId = viewer.UserId,
+            UserName = viewer.Bio,
+            DisplayName = viewer.Locale,
+            Role = viewer.Role,
+            IsSubscriber = viewer.IsPartner || viewer.IsVip || viewer.IsStaff,
+            Color = viewer.UserColor,
             Emote = emote,
             BaseAmount = amount,
             CurrencyCode = currency,
             CurrencyExponent = exponent,
             CurrencyValue = value,
-            Emotes = b.Emotes,
-            Badges = b.Badges,
-            Message = b.ColorHex ?? string.Empty,
-            MonthsSubscribed = b.Points
+            Emotes = viewer.Emotes,
+            Badges = viewer.Badges,
+            Message = viewer.ColorHex ?? string.Empty,
+            MonthsSubscribed = viewer.Points
         };
 
         _chatMessageReceived.Invoke(this, message);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ProcessCommand(ChatViewer b)
+    private void ProcessCommand(ChatViewer viewer)
     {
         // Events without a command tag are ignored; the same key is read again below.
-        if (!b.Metadata.ContainsKey(Module.s<string>(-1017178722)))
+        if (!viewer.Metadata.ContainsKey(Module.s<string>(-1017178722)))
             return;
 
-        var command = b.Metadata[Module.s<string>(-1017178722)];
+        var command = viewer.Metadata[Module.s<string>(-1017178722)];
 
         if (EqualsText(command, Module.p<string>(-1415432509)))
-            RaiseRejected(b);
+            RaiseRejected(viewer);
         else if (EqualsText(command, Module.q<string>(-1596501657)))
-            RaiseRequested(b);
+            RaiseRequested(viewer);
         else if (EqualsText(command, Module.s<string>(100913389)))
-            RegisterEntry(b);
+            RegisterEntry(viewer);
         else if (EqualsText(command, Module.r<string>(458960187)))
-            RaiseResponded(b);
+            RaiseResponded(viewer);
         else if (EqualsText(command, Module.q<string>(-727737506)))
-            DispatchMessage(b);
+            DispatchMessage(viewer);
         else if (EqualsText(command, Module.q<string>(1987007364)))
-            LinkEntry(b);
+            LinkEntry(viewer);
         else if (EqualsText(command, Module.r<string>(1664776850)))
-            RaiseCompleted(b);
+            RaiseCompleted(viewer);
         else if (!EqualsText(command, Module.s<string>(1652236204))
                  && !EqualsText(command, Module.o<string>(-2133365075))
                  && !EqualsText(command, Module.o<string>(1624100823)))
@@ -78,52 +78,52 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ReportFault(ChatViewer b)
+    private void ReportFault(ChatViewer viewer)
     {
         string notice;
         // Notices without a command tag are dropped without logging.
-        if (!b.Metadata.TryGetValue(Module.s<string>(-1017178722), out notice))
+        if (!viewer.Metadata.TryGetValue(Module.s<string>(-1017178722), out notice))
             return;
 
         // Only the first matching prefix logs, so order matters if one prefix starts another;
         // unmatched notices are not logged.
         if (StartsWithText(notice, Module.o<string>(971420554)))
-            LogError(ConcatStrings(new string[] { Module.o<string>(-1495816470), Username, Module.q<string>(1459072611), notice, Module.r<string>(657917455), b.ColorHex }));
+            LogError(ConcatStrings(new string[] { Module.o<string>(-1495816470), Username, Module.q<string>(1459072611), notice, Module.r<string>(657917455), viewer.ColorHex }));
         else if (StartsWithText(notice, Module.o<string>(856241683)))
-            LogError(ConcatStrings(new string[] { Module.q<string>(717814857), Username, Module.p<string>(-1735399846), notice, Module.s<string>(1780150982), b.ColorHex }));
+            LogError(ConcatStrings(new string[] { Module.q<string>(717814857), Username, Module.p<string>(-1735399846), notice, Module.s<string>(1780150982), viewer.ColorHex }));
         else if (StartsWithText(notice, Module.p<string>(825996603)))
-            LogError(ConcatStrings(new string[] { Module.s<string>(-538660501), Username, Module.q<string>(-1147219842), notice, Module.s<string>(1780150982), b.ColorHex }));
+            LogError(ConcatStrings(new string[] { Module.s<string>(-538660501), Username, Module.q<string>(-1147219842), notice, Module.s<string>(1780150982), viewer.ColorHex }));
         else if (StartsWithText(notice, Module.q<string>(987154983)))
-            LogError(ConcatStrings(new string[] { Module.q<string>(717814857), Username, Module.o<string>(-218761113), notice, Module.o<string>(625883941), b.ColorHex }));
+            LogError(ConcatStrings(new string[] { Module.q<string>(717814857), Username, Module.o<string>(-218761113), notice, Module.o<string>(625883941), viewer.ColorHex }));
         else if (StartsWithText(notice, Module.p<string>(-1147964185)))
-            LogError(ConcatStrings(new string[] { Module.o<string>(-1495816470), Username, Module.q<string>(-1147219842), notice, Module.q<string>(2065660302), b.ColorHex }));
+            LogError(ConcatStrings(new string[] { Module.o<string>(-1495816470), Username, Module.q<string>(-1147219842), notice, Module.q<string>(2065660302), viewer.ColorHex }));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ParseHeaders(ChatViewer b)
+    private void ParseHeaders(ChatViewer viewer)
     {
         string restricted, enabled, count, limit;
 
         // Each setting is updated only when its tag is present, so absent tags keep the previous
         // state.
-        if (b.Metadata.TryGetValue(Module.o<string>(-141975199), out restricted))
+        if (viewer.Metadata.TryGetValue(Module.o<string>(-141975199), out restricted))
             IsRestricted = EqualsText(restricted, Module.q<string>(-1236618279));
 
-        if (b.Metadata.TryGetValue(Module.r<string>(589345007), out enabled))
+        if (viewer.Metadata.TryGetValue(Module.r<string>(589345007), out enabled))
             IsEnabled = EqualsText(enabled, Module.p<string>(1301803226));
 
         int itemCount;
         // A count or limit that fails to parse is skipped rather than reset.
-        if (b.Metadata.TryGetValue(Module.o<string>(-449118855), out count) && int.TryParse(count, out itemCount))
+        if (viewer.Metadata.TryGetValue(Module.o<string>(-449118855), out count) && int.TryParse(count, out itemCount))
             ItemCount = itemCount;
 
         int limitValue;
-        if (b.Metadata.TryGetValue(Module.o<string>(-833048425), out limit) && int.TryParse(limit, out limitValue))
+        if (viewer.Metadata.TryGetValue(Module.o<string>(-833048425), out limit) && int.TryParse(limit, out limitValue))
             Limit = limitValue;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void Shutdown(ChatViewer b)
+    private void Shutdown(ChatViewer viewer)
     {
         IsListening = true;
         LogDebug(TwitchChatClientBase.Logger, JoinThreeStrings(Module.p<string>(983493642), Username, Module.q<string>(-1911113409)));
@@ -174,27 +174,27 @@ public partial class TwitchChatClient : TwitchChatClientBase
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void MergeHeaders(ChatViewer b)
+    private void MergeHeaders(ChatViewer viewer)
     {
         // Only state for the current user is merged; events about other users are ignored.
-        if (IsNotEqualText(b.UserId, GetUserId(User)))
+        if (IsNotEqualText(viewer.UserId, GetUserId(User)))
             return;
 
-        // This key is removed from the event's own metadata before copying, so later readers of b
+        // This key is removed from the event's own metadata before copying, so later readers of viewer
         // no longer see it.
-        b.Metadata.Remove(Module.o<string>(-1063406167));
+        viewer.Metadata.Remove(Module.o<string>(-1063406167));
 
         // Later values overwrite earlier ones for the same key; keys already stored but absent
         // here are kept.
-        foreach (var keyValue in b.Metadata)
+        foreach (var keyValue in viewer.Metadata)
             emoteSets[keyValue.Key] = keyValue.Value;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void NotifyStateChanged(ChatViewer b)
+    private void NotifyStateChanged(ChatViewer viewer)
     {
         // With no user tag the clear applies to the whole room.
-        if (!b.Metadata.ContainsKey(Module.s<string>(1425348686)))
+        if (!viewer.Metadata.ContainsKey(Module.s<string>(1425348686)))
         {
             if (_plainEventRaised == null)
                 return;
@@ -203,17 +203,17 @@ public partial class TwitchChatClient : TwitchChatClientBase
             return;
         }
 
-        var userId = b.Metadata[Module.s<string>(1425348686)];
+        var userId = viewer.Metadata[Module.s<string>(1425348686)];
 
         // The presence of this key selects a timed clear; its duration is read from a different
         // key, which must then be present.
-        if (b.Metadata.ContainsKey(Module.p<string>(506029266)))
+        if (viewer.Metadata.ContainsKey(Module.p<string>(506029266)))
         {
             if (_delayInfoReceived == null)
                 return;
 
-            var duration = ParseInt(b.Metadata[Module.s<string>(129855427)]);
-            var userName = b.ColorHex;
+            var duration = ParseInt(viewer.Metadata[Module.s<string>(129855427)]);
+            var userName = viewer.ColorHex;
             var info = new DelayInfo
             {
                 UserId = userId,
@@ -230,7 +230,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         var alert = new PlainAlert
         {
             UserId = userId,
-            UserName = b.ColorHex
+            UserName = viewer.ColorHex
         };
         _plainAlertReceived.Invoke(this, alert);
     }

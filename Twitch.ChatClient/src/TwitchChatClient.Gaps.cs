@@ -84,8 +84,8 @@ public partial class TwitchChatClient : TwitchChatClientBase
 
     // Dispatcher (TwitchChatClient.MessageDispatch HandleMessage) targets no file defines; each raises the one event left
     // without a raiser whose payload fits the line (the PART target is TwitchChatClient.ViewerLeft's StartPollAsync).
-    private void HandleEventMessage(ChatViewer b) =>
-        _replyReceived?.Invoke(this, new ReplyMessage { UserName = b.Bio, TargetMessageId = GetTagValue(b.Metadata, "target-msg-id"), Message = b.ColorHex });
+    private void HandleEventMessage(ChatViewer viewer) =>
+        _replyReceived?.Invoke(this, new ReplyMessage { UserName = viewer.Bio, TargetMessageId = GetTagValue(viewer.Metadata, "target-msg-id"), Message = viewer.ColorHex });
 
     /// <summary>
     /// The delayed flush TwitchChatClient.CommandHandlers ThrottleRequest runs (its closure class is missing): once the delay
@@ -110,7 +110,7 @@ public partial class TwitchChatClient : TwitchChatClientBase
         }
     }
 
-    private void ConnectAsync(ChatViewer b) =>
+    private void ConnectAsync(ChatViewer viewer) =>
         _userJoined?.Invoke(this, new RawMessageEventArgs());
 
     // Events over the handler fields TwitchChatClient.cs declares without an event.
