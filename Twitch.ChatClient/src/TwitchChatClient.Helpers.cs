@@ -82,19 +82,19 @@ public partial class TwitchChatClient : TwitchChatClientBase
         Log.Debug(string.Format(Module.ResolveOffset<string>(-1105128734), Username, BadgeMap.Count));
     }
 
-    internal static string GetUserName(TwitchUser b)
+    internal static string GetUserName(TwitchUser user)
     {
-        return b.Name;
+        return user.Name;
     }
 
-    internal static Delegate CombineDelegates2(Delegate b, Delegate a)
+    internal static Delegate CombineDelegates2(Delegate source, Delegate value)
     {
-        return Delegate.Combine(b, a);
+        return Delegate.Combine(source, value);
     }
 
-    internal static Delegate RemoveDelegate2(Delegate b, Delegate a)
+    internal static Delegate RemoveDelegate2(Delegate source, Delegate value)
     {
-        return Delegate.Remove(b, a);
+        return Delegate.Remove(source, value);
     }
 
     internal static CancellationTokenSource CreateCancellationSource()
@@ -102,14 +102,14 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return new CancellationTokenSource();
     }
 
-    internal static bool StartsWithText(string b, string value)
+    internal static bool StartsWithText(string text, string value)
     {
-        return b.StartsWith(value);
+        return text.StartsWith(value);
     }
 
-    internal static string SubstringFrom(string b, int startIndex)
+    internal static string SubstringFrom(string text, int startIndex)
     {
-        return b.Substring(startIndex);
+        return text.Substring(startIndex);
     }
 
     internal static string ConcatStrings(string[] value)
@@ -117,24 +117,24 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return string.Concat(value);
     }
 
-    internal static string GetUserId(TwitchUser b)
+    internal static string GetUserId(TwitchUser user)
     {
-        return b.Id;
+        return user.Id;
     }
 
-    internal static string GetDisplayName(TwitchUser b)
+    internal static string GetDisplayName(TwitchUser user)
     {
-        return b.Display;
+        return user.Display;
     }
 
-    internal static ReadOnlySpan<char> AsCharSpan(string b)
+    internal static ReadOnlySpan<char> AsCharSpan(string text)
     {
-        return b.AsSpan();
+        return text.AsSpan();
     }
 
-    internal static int GetLength(string b)
+    internal static int GetLength(string text)
     {
-        return b.Length;
+        return text.Length;
     }
 
     internal static TwitchEmote CreateEmote(string id, string code, int x, int y)
@@ -147,19 +147,19 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return new ThirdPartyEmote(provider, id, name, width, height);
     }
 
-    internal static int GetTextLength(string b)
+    internal static int GetTextLength(string text)
     {
-        return b.Length;
+        return text.Length;
     }
 
-    internal static char GetCharAt(string b, int index)
+    internal static char GetCharAt(string text, int index)
     {
-        return b[index];
+        return text[index];
     }
 
-    internal static bool IsEqualText(string b, string value)
+    internal static bool IsEqualText(string text, string value)
     {
-        return b == value;
+        return text == value;
     }
 
     internal static DateTime GetCurrentTime()
@@ -172,9 +172,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return string.Format(format, arg0);
     }
 
-    internal static void LogVerbose(ILogger b, string messageTemplate)
+    internal static void LogVerbose(ILogger logger, string messageTemplate)
     {
-        b.Verbose(messageTemplate);
+        logger.Verbose(messageTemplate);
     }
 
     /// <summary>
@@ -201,29 +201,29 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return new TwitchUser();
     }
 
-    internal static void SetUserName(TwitchUser b, string value)
+    internal static void SetUserName(TwitchUser user, string value)
     {
-        b.Name = value;
+        user.Name = value;
     }
 
-    internal static void SetUserRole(TwitchUser b, ViewerRole value)
+    internal static void SetUserRole(TwitchUser user, ViewerRole value)
     {
-        b.Role = value;
+        user.Role = value;
     }
 
-    internal static void CancelSource2(CancellationTokenSource b)
+    internal static void CancelSource2(CancellationTokenSource source)
     {
-        b.Cancel();
+        source.Cancel();
     }
 
-    internal static Task RunTask(Func<Task> b)
+    internal static Task RunTask(Func<Task> action)
     {
-        return Task.Run(b);
+        return Task.Run(action);
     }
 
-    internal static SubscriptionTier ToSubscriptionTier(string b)
+    internal static SubscriptionTier ToSubscriptionTier(string text)
     {
-        return b.ToSubTier();
+        return text.ToSubTier();
     }
 
     internal static double Power(double x, double y)
@@ -231,9 +231,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return Math.Pow(x, y);
     }
 
-    internal static string ReplaceText(string b, string oldValue, string newValue)
+    internal static string ReplaceText(string text, string oldValue, string newValue)
     {
-        return b.Replace(oldValue, newValue);
+        return text.Replace(oldValue, newValue);
     }
 
     internal static void PrintLine(string value)
@@ -251,9 +251,9 @@ public partial class TwitchChatClient : TwitchChatClientBase
         return str0 + str1 + str2;
     }
 
-    internal static void LogDebug(ILogger b, string messageTemplate)
+    internal static void LogDebug(ILogger logger, string messageTemplate)
     {
-        b.Debug(messageTemplate);
+        logger.Debug(messageTemplate);
     }
 
     internal static bool IsNotEqualText(string a, string b)
