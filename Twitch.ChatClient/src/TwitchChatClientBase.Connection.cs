@@ -271,9 +271,9 @@ public abstract partial class TwitchChatClientBase {
 		// loop ends once the writer is completed on socket close and the queue has drained.
 		var reader = _incoming.Reader;
 		while (await reader.WaitToReadAsync()) {
-			while (reader.TryRead(out var b)) {
+			while (reader.TryRead(out var line)) {
 				try {
-					await HandleIncomingAsync(b);
+					await HandleIncomingAsync(line);
 				}
 				catch (Exception ex) {
 					Logger.Error(ex, $"{Username}.{nameof(ReadIncomingAsync)} | Failed to handle message.");
