@@ -42,7 +42,7 @@ partial class ApiClient
             thirdPart
         });
 
-        var result = await Delete<DataResponse<CachedPage>>(url)
+        var result = await Get<DataResponse<CachedPage>>(url)
             .ConfigureAwait(false);
 
         // Returns null when the response holds no records.
