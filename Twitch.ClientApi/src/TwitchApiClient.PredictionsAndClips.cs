@@ -113,7 +113,8 @@ public partial class TwitchApiClient
             // get 100 or the remaining getting
             int amt = count == -1 ? 100 : Math.Min(maxCount, 100);
             int amtToGet = Math.Min(maxCount, amt);
-            var clips = await GetClipsInRangeAsync(BroadcasterID, null, amtToGet, startDate, endDate);
+            // Each page after the first starts at the cursor the previous page gave.
+            var clips = await GetClipsInRangeAsync(BroadcasterID, i == 0 ? null : clipsCursor, amtToGet, startDate, endDate);
             if (clips == null || clips.Count == 0)
             {
                 break;
@@ -131,7 +132,7 @@ public partial class TwitchApiClient
             }
 
             maxCount -= amt;
-            if (maxCount == 0)
+            if (maxCount == 0 || clipsCursor == null)
             {
                 break;
             }
@@ -139,6 +140,9 @@ public partial class TwitchApiClient
 
         return clipList;
     }
+
+    /// <summary>The next page's cursor from the last GetClipsInRangeAsync; null after the last page.</summary>
+    private string clipsCursor;
 
     public async Task<List<ClipData>> GetClipsInRangeAsync(string BroadcasterID, string cursor, int count = -1, DateTime startDate = default(DateTime), DateTime endDate = default(DateTime))
     {
@@ -163,6 +167,7 @@ public partial class TwitchApiClient
         }
 
         var data = await GetRequest(url);
+        clipsCursor = (string)data?["pagination"]?["cursor"];
         if (data == null || ApiHelper.CheckForError(data, string.Empty))
             return new List<ClipData>();
 

@@ -103,7 +103,7 @@ public static partial class HelixRoutes
         });
 
         // Clips: filtered by each of broadcaster_id, game_id and id that the request gives, and
-        // by creation time between started_at and ended_at, which must be RFC3339.
+        // by creation time between started_at and ended_at, which must be RFC3339; paged.
         app.MapGet("/helix/clips", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
@@ -116,7 +116,7 @@ public static partial class HelixRoutes
                 var clips = store.Table("clips").OfType<JsonObject>().Where(c =>
                     new[] { "broadcaster_id", "game_id", "id" }.All(f => !request.Query.ContainsKey(f) || request.Query[f].Contains((string)c[f]))
                     && DateTimeOffset.Parse((string)c["created_at"], CultureInfo.InvariantCulture) is var created && created >= from && created <= to);
-                return Data(clips.Select(c => c.DeepClone()).ToList());
+                return Page1(request, clips.ToList(), 100);
             }
         });
 

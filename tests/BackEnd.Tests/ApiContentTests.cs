@@ -62,6 +62,8 @@ public class ApiContentTests
         var march = new DateTime(2024, 3, 1, 0, 0, 0, DateTimeKind.Utc);
         Assert.Single(await ApiClientTests.Client().GetTopClipsAsync("1001", "509658", march, march.AddDays(1)));
         Assert.Empty(await ApiClientTests.Client().GetTopClipsAsync("1001", "509658", march.AddDays(1), march.AddDays(2)));
+        // More than one page of 100: the second page follows the first page's cursor.
+        Assert.Equal(101, (await ApiClientTests.Client().GetClipsAsync("1002", 150)).Select(c => c.Id).Distinct().Count());
     }
 
     [Fact]
