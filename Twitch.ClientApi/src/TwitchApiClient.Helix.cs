@@ -229,9 +229,11 @@ public partial class TwitchApiClient
         if (channelId is null || token is null)
             throw new ArgumentException();
 
-        // Only the target channel is in the query. The caller's token is used here instead of the
-        // settings token.
-        string url = BaseUrl + "raids?to_broadcaster_id=" + channelId;
+        // The raiding broadcaster is the token's own user, which users answers with when given no
+        // filter. The caller's token is used here instead of the settings token.
+        HttpResponseMessage user = await SendRequestAsync(HttpMethod.Get, BaseUrl + "users", token);
+        string fromId = (string)JObject.Parse(await user.GetJsonString())["data"]?[0]?["id"];
+        string url = BaseUrl + "raids?from_broadcaster_id=" + fromId + "&to_broadcaster_id=" + channelId;
 
         HttpResponseMessage response = await SendRequestAsync(HttpMethod.Post, url, token);
         Stream body = await response.Content.ReadAsGZipStreamAsync();

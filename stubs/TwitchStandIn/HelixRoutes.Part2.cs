@@ -125,12 +125,15 @@ public static partial class HelixRoutes
             return Results.NoContent();
         });
 
-        // Raids: the token's user raids to_broadcaster_id; one pending raid at a time.
+        // Raids: from_broadcaster_id, the token's user, raids to_broadcaster_id; one pending raid
+        // at a time.
         app.MapPost("/helix/raids", (HttpRequest request) =>
         {
             if (!Authorized(request, store)) return Unauthorized();
-            var from = (string)request.Query["from_broadcaster_id"] ?? UserOfToken(request, store);
+            var from = (string)request.Query["from_broadcaster_id"];
             var to = (string)request.Query["to_broadcaster_id"];
+            if (string.IsNullOrEmpty(from)) return Error(400, "Missing required parameter \"from_broadcaster_id\"");
+            if (from != UserOfToken(request, store)) return Error(401, "from_broadcaster_id must match the token's user");
             lock (store.Lock)
             {
                 if (from == to) return Error(400, "The broadcaster may not raid themselves.");
