@@ -10,9 +10,8 @@ public partial class _ugoutZ8pQvyrXUDu39usLD8b57L
 		if (firstValue == secondValue)
 			return false;
 
-		// The string stops right after secondValue, leaving the JSON unclosed, and is passed on
-		// with a null body.
-		var url = "{" + "\"operationName\":\"Chat_CheckUserBan\"," + "\"query\":\"query Chat_CheckUserBan($channelLogin:String!,$userLogin:String!){user(login:$channelLogin){id roles{isAffiliate isPartner}}targetUser:user(login:$userLogin){id bannedStatus(channelID:$channelLogin){reason bannedAt}}}\"," + "\"variables\":{\"channelLogin\":\"" + firstValue + "\",\"userLogin\":\"" + secondValue;
+		// The whole GraphQL body goes in the first argument, with a null body after it.
+		var url = "{" + "\"operationName\":\"Chat_CheckUserBan\"," + "\"query\":\"query Chat_CheckUserBan($channelLogin:String!,$userLogin:String!){user(login:$channelLogin){id roles{isAffiliate isPartner}}targetUser:user(login:$userLogin){id bannedStatus(channelID:$channelLogin){reason bannedAt}}}\"," + "\"variables\":{\"channelLogin\":\"" + firstValue + "\",\"userLogin\":\"" + secondValue + "\"}}";
 
 		return await _SiEyrqPujgChr0RgO6uO3pxBYzL(url, null).ConfigureAwait(false);
 	}
@@ -22,7 +21,7 @@ public partial class _ugoutZ8pQvyrXUDu39usLD8b57L
 		if (firstValue == secondValue)
 			return false;
 
-		var url = "UNREADABLE_NAME_PREFIX" + firstValue + "\",\"userLogin\":\"" + secondValue;
+		var url = "UNREADABLE_NAME_PREFIX" + firstValue + "\",\"userLogin\":\"" + secondValue + "\"}}";
 
 		return await _SiEyrqPujgChr0RgO6uO3pxBYzL(url, null).ConfigureAwait(false);
 	}
