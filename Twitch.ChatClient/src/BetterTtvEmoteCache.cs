@@ -58,7 +58,7 @@ public class BetterTtvEmoteCache : IEmoteService
 
                 var outEmote = new ContactCard();
                 outEmote.Name = emote.Code;
-                outEmote.ImageUrl = $"{BttvUrl}emote/{emote.Id}/2x";
+                outEmote.ImageUrl = $"https://cdn.betterttv.net/emote/{emote.Id}/2x";
                 outEmote.Type = "";
 
                 _globalEmotes.Add(emote.Code, outEmote);
@@ -84,7 +84,7 @@ public class BetterTtvEmoteCache : IEmoteService
 
                 var outEmote = new ContactCard();
                 outEmote.Name = emote.Code;
-                outEmote.ImageUrl = $"{BttvUrl}emote/{emote.Id}/2x";
+                outEmote.ImageUrl = $"https://cdn.betterttv.net/emote/{emote.Id}/2x";
                 outEmote.Type = "";
 
                 _sameEmoteNames.Add(emote.Code, outEmote);
@@ -100,7 +100,7 @@ public class BetterTtvEmoteCache : IEmoteService
                 var outEmote = new ContactCard
                 {
                     Name = emote.Code,
-                    ImageUrl = $"{BttvUrl}emote/{emote.Id}/2x",
+                    ImageUrl = $"https://cdn.betterttv.net/emote/{emote.Id}/2x",
                     Type = ""
                 };
 

@@ -69,7 +69,7 @@ public class BttvEmoteClient : ChatModule
 
                 Banana banana = new Banana();
                 banana.Name = item.code;
-                banana.url = BTTV_URL + "emotes/" + item.id + "/1x";
+                banana.url = "https://cdn.betterttv.net/emote/" + item.id + "/1x";
                 banana.Type = "BTTV Global";
                 _globalBananaDictionary.Add(item.code, banana);
             }
@@ -96,7 +96,7 @@ public class BttvEmoteClient : ChatModule
 
                 Banana banana = new Banana();
                 banana.Name = item.code;
-                banana.url = BTTV_URL + "emotes/" + item.id + "/1x";
+                banana.url = "https://cdn.betterttv.net/emote/" + item.id + "/1x";
                 banana.Type = "BTTV Channel";
                 _channelBananaDictionary.Add(item.code, banana);
             }
@@ -107,7 +107,7 @@ public class BttvEmoteClient : ChatModule
             {
                 Banana banana = new Banana();
                 banana.Name = item.code;
-                banana.url = BTTV_URL + "emotes/" + item.id + "/1x";
+                banana.url = "https://cdn.betterttv.net/emote/" + item.id + "/1x";
                 banana.Type = "Shared";
 
                 if (_channelBananaDictionary.ContainsKey(item.code))
