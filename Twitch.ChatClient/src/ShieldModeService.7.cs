@@ -47,6 +47,11 @@ public partial class ShieldModeService
 
             return false;
         }
+        catch
+        {
+            isConnecting = false;
+            throw;
+        }
 
         if (currentUser == null)
         {
@@ -63,19 +68,36 @@ public partial class ShieldModeService
             Log.Debug("" + channelDisplayName + "");
 
             // The emote, badge and parser loads run together and must all finish before the socket
-            // connects.
+            // connects. A failed load, fetch or connect clears the flag, so a later call may try
+            // again.
             var tasks = new List<Task>();
             tasks.Add(Task.Run(InitializeAsync));
             tasks.Add(Task.Run(LoadBadgesAsync));
             tasks.AddRange(messageParsers.Select(parser => StartLoadAsync(parser)));
 
-            await Task.WhenAll(tasks);
+            try
+            {
+                await Task.WhenAll(tasks);
+            }
+            catch
+            {
+                isConnecting = false;
+                throw;
+            }
         }
 
         Reconnecting += OnEventAsync;
         ConnectionClosed += OnSocketClosed;
 
-        await ConnectAsync();
+        try
+        {
+            await ConnectAsync();
+        }
+        catch
+        {
+            isConnecting = false;
+            throw;
+        }
 
         isConnecting = false;
 

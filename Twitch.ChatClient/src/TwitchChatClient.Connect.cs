@@ -35,6 +35,10 @@ public partial class TwitchChatClient : TwitchChatClientBase
             Disconnect();
             RaiseDisconnected();
             return false;
+        } catch
+        {
+            isSubscribed = false;
+            throw;
         }
 
         if (User != null)
