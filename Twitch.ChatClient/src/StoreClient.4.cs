@@ -242,9 +242,9 @@ public partial class StoreClient : CacheBase
     private void RaiseClearChat(ViewerProfile b)
     {
         // A missing value falls back to "0", so AnnouncementColor is never null.
-        if (!b.Attributes.TryGetValue("emote-sets", out string emoteSetId))
+        if (!b.Attributes.TryGetValue("msg-param-color", out string announcementColor))
         {
-            emoteSetId = "0";
+            announcementColor = "0";
         }
 
         // If the tag is absent, TryGetValue leaves MessageId null.
@@ -268,7 +268,7 @@ public partial class StoreClient : CacheBase
             Badges = b.Notices,
             Message = b.Message ?? string.Empty,
             MonthsSubscribed = b.Level,
-            AnnouncementColor = emoteSetId
+            AnnouncementColor = announcementColor
         };
 
         clearChatReceived.Invoke(this, globalUserStateEvent);
