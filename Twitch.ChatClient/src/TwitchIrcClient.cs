@@ -284,7 +284,7 @@ public abstract class TwitchIrcClient
 
         Task.Run(PingLoopAsync);
 
-        RaiseJoined();
+        RaiseConnected();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
