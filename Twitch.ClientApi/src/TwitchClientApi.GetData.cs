@@ -40,7 +40,7 @@ public partial class TwitchApiClient
 
     public async Task<List<TwitchApiEmote>> GetChannelEmotesAsync(string channelName)
     {
-        var root = await this.GetAsync<ApiResponse<TwitchApiEmote>>("chat/emoticons?emotesets=0").ConfigureAwait(false);
+        var root = await this.GetAsync<ApiResponse<TwitchApiEmote>>($"chat/{channelName}/emoticons").ConfigureAwait(false);
 
         // The entries are copied into a new list, so callers can change it without altering
         // root.data.
@@ -51,7 +51,7 @@ public partial class TwitchApiClient
     {
         var badges = new List<TwitchApiBadge>();
 
-        var root = await this.GetAsync<ApiResponse<TwitchApiBadge>>("chat/badges").ConfigureAwait(false);
+        var root = await this.GetAsync<ApiResponse<TwitchApiBadge>>($"chat/{channelName}/badges").ConfigureAwait(false);
         if (root.data.Count > 0)
         {
             badges.AddRange(root.data);
