@@ -17,11 +17,11 @@ public partial class TwitchHelix
 		return await FetchListAsync<ChangeRecord>(url, -1).ConfigureAwait(false);
 	}
 
-	public async Task<List<ItemList>> GetUserFollowers(string prefix)
+	public async Task<List<ItemList>> GetUserFollowers(string prefix, string userId)
 	{
 		string url = string.Concat(new[] { "https://api.twitch.tv/helix/users/follows?",
 											 "client_id=", prefix, "&",
-											 "to_id=" });
+											 "to_id=", userId });
 		return await FetchListAsync<ItemList>(url, -1).ConfigureAwait(false);
 	}
 
