@@ -170,7 +170,7 @@ public abstract class IrcClientBase2
     {
         try
         {
-            await Sock.ConnectAsync(IRCHostname, IRCPort);
+            await Sock.ConnectAsync(IRCHostname, IRCPort, cancellationToken);
         }
         catch (SocketException e)
         {
