@@ -83,8 +83,7 @@ public class QueryStringParser : ChatViewer
         {
             HasRoleOverride = Metadata.ContainsKey("mod") && Metadata["mod"].Contains("1");
             IsSubscriber = Metadata.ContainsKey("subscriber") && Metadata["subscriber"].Contains("1");
-            // Having the mod tag set to 1 also sets IsBroadcaster, not only the broadcaster badge.
-            IsBroadcaster = HasRoleOverride | Metadata["badges"].Contains("broadcaster");
+            IsBroadcaster = Metadata["badges"].Contains("broadcaster");
             IsVip = Metadata["badges"].Contains("vip");
         }
 
