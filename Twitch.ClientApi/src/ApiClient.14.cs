@@ -13,7 +13,7 @@ query.Add("channel", FirstValue);
 query.Add("period", SecondValue);
 // Date filters are added only when both dates are set; one date alone is ignored.
 if (FromDate != default(DateTime) && ToDate != default(DateTime)) {
-query.Add("broadcast_type", FromDate.ToString("highlight"));
+query.Add("end_date", ToDate.ToString("o"));
 query.Add("start_date", FromDate.ToString("o"));
 }
 // Requests ten more than asked, capped at 100; -1 or anything 90 and above asks for 100. For
