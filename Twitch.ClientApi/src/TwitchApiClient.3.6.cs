@@ -185,10 +185,11 @@ public partial class TwitchApiClient
         // top games.
         foreach (string item in result3)
         {
-            // First throws InvalidOperationException when a requested name is missing from the top
-            // games. Names match with case-sensitive Equals. The output keeps the order of b, and
-            // a name listed twice is added twice.
-            result.Add(result2.First((Twitch.Common.Models.Api.Game g) => g.Game.Name.Equals(item)).Game);
+            // A name missing from the top games is skipped. Names match regardless of letter case.
+            // The output keeps the order of b, and a name listed twice is added twice.
+            Twitch.Common.Models.Api.Game game = result2.FirstOrDefault((Twitch.Common.Models.Api.Game g) => g.Game.Name.Equals(item, StringComparison.OrdinalIgnoreCase));
+            if (game != null)
+                result.Add(game.Game);
         }
         return result;
     }
