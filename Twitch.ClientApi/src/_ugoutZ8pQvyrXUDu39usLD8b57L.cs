@@ -10,7 +10,7 @@ public partial class _ugoutZ8pQvyrXUDu39usLD8b57L
 		if (firstValue == secondValue)
 			return false;
 
-		// The whole GraphQL body goes in the first argument, with a null body after it.
+		// The GraphQL request goes in the first argument; the second is null.
 		var url = "{" + "\"operationName\":\"Chat_CheckUserBan\"," + "\"query\":\"query Chat_CheckUserBan($channelLogin:String!,$userLogin:String!){user(login:$channelLogin){id roles{isAffiliate isPartner}}targetUser:user(login:$userLogin){id bannedStatus(channelID:$channelLogin){reason bannedAt}}}\"," + "\"variables\":{\"channelLogin\":\"" + firstValue + "\",\"userLogin\":\"" + secondValue + "\"}}";
 
 		return await _SiEyrqPujgChr0RgO6uO3pxBYzL(url, null).ConfigureAwait(false);
