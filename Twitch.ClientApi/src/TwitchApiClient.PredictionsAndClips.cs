@@ -55,10 +55,10 @@ public partial class TwitchApiClient
 
         var data = await GetRequest($"/predictions?broadcaster_id={channelID}&id={PredictionID}").ConfigureAwait(false);
 
-        if (ApiHelper.CheckForError(data, string.Empty))
+        if (data == null || ApiHelper.CheckForError(data, string.Empty))
             return new Prediction();
 
-        return data["data"][0].ToObject<Prediction>();
+        return data["data"]?.FirstOrDefault()?.ToObject<Prediction>() ?? new Prediction();
     }
 
     public async Task<Prediction> EndPredictionAsync(string channelID, Guid predictionID, PredictionEndType endType, Guid? winningOutcomeID = null)
@@ -293,7 +293,10 @@ public partial class TwitchApiClient
         ValidateParameters(ClipID);
 
         var data = await GetRequest($"/clips?id={ClipID}");
-        return data["data"][0].ToObject<ClipData>();
+        if (data == null || ApiHelper.CheckForError(data, string.Empty))
+            return new ClipData();
+
+        return data["data"]?.FirstOrDefault()?.ToObject<ClipData>() ?? new ClipData();
     }
 
 

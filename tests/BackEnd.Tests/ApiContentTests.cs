@@ -46,6 +46,8 @@ public class ApiContentTests
         var created = await api.CreatePredictionAsync("1001", "Win or lose?", new() { "Win", "Lose" }, 120);
         var id = Guid.Parse(created.Id);
         Assert.Equal("Win or lose?", (await api.GetPrediction("1001", created.Id)).Title);
+        Assert.Equal("Win or lose?", (await api.GetPredictionAsync("1001", created.Id)).Title);
+        Assert.Null((await api.GetPredictionAsync("1001", Guid.NewGuid().ToString())).Id); // an unknown id gives an empty prediction
 
         Assert.Equal("LOCKED", (await api.EndPrediction("1001", id, PredictionEndType.Locked)).Status);
         await Assert.ThrowsAsync<TwitchApiError>(() => api.EndPrediction("1001", id, PredictionEndType.Resolved, Guid.NewGuid()));
@@ -58,6 +60,8 @@ public class ApiContentTests
     {
         var clips = await ApiClientTests.Client().GetTopClipsAsync("1001", "509658");
         Assert.Equal("AwkwardHelplessSalamander", Assert.Single(clips).Id);
+        Assert.Equal("AwkwardHelplessSalamander", (await ApiClientTests.Client().GetClipAsync("AwkwardHelplessSalamander")).Id);
+        Assert.Null((await ApiClientTests.Client().GetClipAsync("NoSuchClip")).Id); // an unknown clip gives an empty clip
         Assert.Empty(await ApiClientTests.Client().GetTopClipsAsync("1001", "1", limit: 0));
         var march = new DateTime(2024, 3, 1, 0, 0, 0, DateTimeKind.Utc);
         Assert.Single(await ApiClientTests.Client().GetTopClipsAsync("1001", "509658", march, march.AddDays(1)));
