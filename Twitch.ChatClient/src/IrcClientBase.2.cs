@@ -487,7 +487,7 @@ public abstract class IrcClientBase
         if (command == "PING")
         {
             // Server pings are answered here so the server keeps the connection open.
-            await SendCommandAsync("PONG");
+            await SendCommandAsync("PONG :tmi.twitch.tv");
         }
         else if (command == "PONG")
         {

@@ -403,7 +403,7 @@ public abstract class IrcClientBase
         //received a ping, need to respond quickly with a pong to keep the connection alive
         if (command == "PING")
         {
-            await SendMessageAsync("PONG");
+            await SendMessageAsync("PONG :tmi.twitch.tv");
         }
         else if (command == "PONG")
         {

@@ -90,7 +90,7 @@ public partial class CacheWorker
                     }
                 case SubscriptionType.ChannelFollow:
                     {
-                        eventHandler = ChannelChatToConsole;
+                        eventHandler = ChannelFollow;
                         break;
                     }
                 case SubscriptionType.ChannelCheer:
