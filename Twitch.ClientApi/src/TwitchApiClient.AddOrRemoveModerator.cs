@@ -7,7 +7,8 @@ public partial class TwitchApiClient
 {
 	/// <summary>
 	/// Add sends POST and remove sends DELETE to the same URL. Both ids go in the query string, so
-	/// the request has no body.
+	/// the request has no body. A done change comes back as 204 with no body, a refusal as an error
+	/// object.
 	/// </summary>
 	internal async Task<bool> Helix_AddOrRemoveModerator(string authToken, string channel, string target, bool add)
 	{
@@ -15,12 +16,12 @@ public partial class TwitchApiClient
 
 		HttpMethod method = add ? HttpMethod.Post : HttpMethod.Delete;
 
-		bool success = await HttpRequest<bool>(method, apiUrl, authToken).ConfigureAwait(false);
-		return success;
+		string reply = await HttpRequest(method, apiUrl, authToken).ConfigureAwait(false);
+		return reply.Length == 0;
 	}
 
 	/// <summary>
-	/// The result is whatever the GraphQL response text parses to as a bool.
+	/// True when the reply holds the mutation's result with no error in it.
 	/// </summary>
 	internal async Task<bool> Mutation_AddOrRemoveModerator(string authToken, string channel, string target, bool add)
 	{
@@ -48,8 +49,8 @@ public partial class TwitchApiClient
 			}
 		};
 
-		bool success = await PersistedQueryRequest<bool>(query, param).ConfigureAwait(false);
-		return success;
+		JObject response = await PersistedQueryRequest<JObject>(query, param).ConfigureAwait(false);
+		return response?["updateChannelModeratorStatus"] is JObject result && result["error"] is null or { Type: JTokenType.Null };
 	}
 
 	/// <summary>

@@ -40,8 +40,8 @@ public partial class TwitchApiClient
 			 }
 		}";
 
-		bool? response = await PersistedQueryRequest<bool>(query, null).ConfigureAwait(false);
-		return response ?? false;
+		JObject response = await PersistedQueryRequest<JObject>(query, null).ConfigureAwait(false);
+		return response?["raidCancel"] is JObject;
 	}
 
 	/// <summary>

@@ -121,10 +121,10 @@ public class ApiModerationTests
     public async Task AModeratorIsAddedAndRemoved()
     {
         var api = ApiClientTests.Client("token-1003");
-        await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", true); // 204: the empty reply reads as false
+        Assert.True(await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", true));
         Assert.True(await api.CheckModeratorAsync("1003", "1002"));
-        await Assert.ThrowsAsync<ArgumentException>(() => api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", true)); // 400 body is no bool
-        await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", false);
+        Assert.False(await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", true)); // already a moderator: 400
+        Assert.True(await api.Helix_AddOrRemoveModerator("token-1003", "1003", "1002", false));
         Assert.False(await api.CheckModeratorAsync("1003", "1002"));
     }
 
