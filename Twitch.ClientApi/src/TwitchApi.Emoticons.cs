@@ -24,7 +24,7 @@ public partial class TwitchApi
     {
         List<Emoticon> emoticons;
 
-        var url = TwitchUrl.ChatAssets;
+        var url = $"{TwitchUrl.ChatAssets}={clientId}";
         var response = await SendApiRequestAsync(RequestMethod.Get, url)
             .ConfigureAwait(false);
 

@@ -71,8 +71,7 @@ public partial class TwitchApiClient
             }
         };
         var response = await GqlRequest(block);
-        // The result is true only when GqlRequest returns null; any reply text, success or error
-        // alike, gives false.
-        return response == null;
+        // A reply without GraphQL errors counts as success.
+        return response != null && JObject.Parse(response)["errors"] == null;
     }
 }

@@ -8,11 +8,12 @@ using Twitch.Common.Models.RequestBodies;
 public partial class TwitchApiClient
 {
     /// <summary>
-    /// channelName goes into the query string as is, without URL escaping.
+    /// The channel's id is looked up by its name, then its polls are listed.
     /// </summary>
     public async Task<List<Poll>> GetChannelPolls(string channelName)
     {
-        var url = $"users?login={channelName}";
+        var user = await GetUserByLoginAsync(channelName).ConfigureAwait(false);
+        var url = $"polls?broadcaster_id={user?.Id}";
         return await GetListAsync<Poll>(url, -1).ConfigureAwait(false);
     }
 }

@@ -26,8 +26,8 @@ public partial class TwitchApiClient
     }
 
     /// <summary>
-    /// The page and cursor arguments are never placed in the request, so every call asks for the
-    /// same first page of at most 30 entries.
+    /// Asks for a page of at most 30 entries, after the cursor when one is given. The page
+    /// argument is not sent.
     /// </summary>
     public async Task<UserTimeoutEntry> GetGameDirectory(string channelDisplayName, string gameName, string tags, int page = 0, string cursor = null)
     {
@@ -47,6 +47,7 @@ public partial class TwitchApiClient
             variables = new
             {
                 limit = 30,
+                cursor,
                 slug = gameName,
                 options = new
                 {
@@ -70,8 +71,8 @@ public partial class TwitchApiClient
     }
 
     /// <summary>
-    /// Any integrity reply counts as partnered; otherwise the result is always false, since the
-    /// currentUser node is read but never examined.
+    /// Any integrity reply counts as partnered; otherwise the currentUser node's partner role
+    /// decides.
     /// </summary>
     public async Task<bool> IsPartnered(string channelDisplayName, string userDisplayName)
     {
@@ -104,7 +105,7 @@ public partial class TwitchApiClient
 
             var data = teamResponse["data"]["currentUser"];
 
-            return false;
+            return (bool?)data?.SelectToken("roles.isPartner") == true;
         }
         catch (Exception ex)
         {

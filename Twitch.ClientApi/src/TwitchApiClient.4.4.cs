@@ -169,7 +169,7 @@ public partial class TwitchApiClient
     public async Task<ShieldModeStatus> UpdateShieldModeAsync(string target, string twitchname, bool isActive)
     {
         string body =
-            $@"[{{""operationName"":""ShieldModeButton_ActivateShieldMode"",""variables"":{{""channelLogin"":{JsonStringLiteral(target)},""hasChannelID"":false}},
+            $@"[{{""operationName"":""ShieldModeButton_ActivateShieldMode"",""variables"":{{""channelLogin"":{JsonStringLiteral(target)},""hasChannelID"":false,""isActive"":{(isActive ? "true" : "false")}}},
             ""extensions"":{{""persistedQuery"":{{""version"":1,""sha256Hash"":""fb0ac7abd9bd361e4589a7ab593538462ab316383f4167b135c8deefba2ec760""}}}}}}]";
         HttpResponseMessage response = await SendTwitchPost(body, null);
         if (response.IsSuccessStatusCode)

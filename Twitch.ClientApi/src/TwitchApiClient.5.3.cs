@@ -248,7 +248,8 @@ public partial class TwitchApiClient
     {
         try
         {
-            var msg = $"/delay {time}";
+            // A delay of 0 seconds turns it off.
+            var msg = $"/delay {(bool.TryParse(enabled, out var on) && !on ? "0" : time)}";
             return await this.SendMessageToChatAsync(channel, msg);
         }
         catch (Exception ex)

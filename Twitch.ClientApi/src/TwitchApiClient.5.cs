@@ -10,11 +10,12 @@ public partial class TwitchApiClient
     {
         var query = new JObject
         {
-            { "query", "\n      query ViewerCardModLogsCheckShieldStatus($targetLogin: String!, $channelLogin: String!) @include(if: $isModView) {\n        targetUser: user(login: $targetLogin) {\n          shieldModeStatus {\n            isActive\n          }\n          id\n        }\n        channel: user(login: $channelLogin) {\n          id\n          self {\n            isModerator\n          }\n        }\n      }\n    \n" }
+            { "query", "\n      query ViewerCardModLogsCheckShieldStatus($targetLogin: String!, $channelLogin: String!) @include(if: $isModView) {\n        targetUser: user(login: $targetLogin) {\n          shieldModeStatus {\n            isActive\n          }\n          id\n        }\n        channel: user(login: $channelLogin) {\n          id\n          self {\n            isModerator\n          }\n        }\n      }\n    \n" },
+            { "variables", new JObject { { "targetLogin", broadcasterId }, { "channelLogin", broadcasterId }, { "isModView", isModView } } }
         };
         var final = await CreateOnlineRequest(query, accessToken);
         // The flag is passed as the string form of the JSON value, so JSON true becomes "True".
-        return new ShieldModeStatus(final["targetUser"]["shieldModeStatus"]["isActive"].ToString(), broadcasterId);
+        return new ShieldModeStatus(final["data"]["targetUser"]["shieldModeStatus"]["isActive"].ToString(), broadcasterId);
     }
 
     public async Task<RaidResponse> StartRaidAsync(string sourceId, string targetLogin)
@@ -147,7 +148,7 @@ public partial class TwitchApiClient
 
     public async Task<bool> IsInGuestStarSessionAsync(string targetLogin, string accessToken, string sessionId)
     {
-        var session = await GetUserGuestSessionAsync(targetLogin, accessToken);
+        var session = await GetUserGuestSessionAsync(targetLogin, accessToken, sessionId);
         return session != null;
     }
 
@@ -159,7 +160,7 @@ public partial class TwitchApiClient
         return final["errors"] is null;
     }
 
-    public async Task<GuestSession?> GetUserGuestSessionAsync(string? targetLogin, string? accessToken)
+    public async Task<GuestSession?> GetUserGuestSessionAsync(string? targetLogin, string? accessToken, string sessionId = "")
     {
         var json = new JObject
         {
@@ -167,7 +168,7 @@ public partial class TwitchApiClient
             { "operationName", "GetUserGuestStarSession" },
             { "variables", new JObject
                 {
-                    { "sessionId", "" },
+                    { "sessionId", sessionId },
                     { "channel", targetLogin }
                 } }
         };
@@ -193,9 +194,9 @@ public partial class TwitchApiClient
             { "variables", new JObject
                 {
                     { "channel", targetLogin },
-                    { "guestID", sessionId },
+                    { "guestID", "" },
                     { "hostID", "" },
-                    { "sessionID", "" }
+                    { "sessionID", sessionId }
                 } }
         };
         var pairs = new List<CookiePair>();

@@ -166,10 +166,11 @@ public partial class TwitchApiClient
 			HttpRequestMessage request;
 			
 			string payloadString;
-			// The search form is a GET with variables and extensions in the URL. It reads
-			// data["extensions"], which this method never sets.
+			// The search form is a GET with variables and extensions in the URL; the query is then
+			// the persisted query's hash.
 			if (searchFor)
 			{
+				data["extensions"] = new JObject { ["persistedQuery"] = new JObject { ["version"] = 1, ["sha256Hash"] = query } };
 				method = HttpMethod.Get;
 				var builder = new UriBuilder(GqlUrl);
 				builder.Query = "operationName=SearchResultsPage_SearchResults&variables=" + Uri.EscapeDataString(data["variables"].ToString()) + "&extensions=" + Uri.EscapeDataString(data["extensions"].ToString());
